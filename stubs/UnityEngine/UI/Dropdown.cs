@@ -1,0 +1,93 @@
+// Stand-in for the Unity engine (UnityEngine.UI.Dropdown): option list, value and caption; no popup list is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Dropdown : Selectable
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] string m_Text;
+            [SerializeField] Sprite m_Image;
+
+            public OptionData() { }
+            public OptionData(string text) { m_Text = text; }
+            public OptionData(Sprite image) { m_Image = image; }
+            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
+
+            public string text { get { return m_Text; } set { m_Text = value; } }
+            public Sprite image { get { return m_Image; } set { m_Image = value; } }
+        }
+
+        [Serializable] public class DropdownEvent : UnityEvent<int> { }
+
+        [SerializeField] Text m_CaptionText;
+        [SerializeField] Image m_CaptionImage;
+        [SerializeField] int m_Value;
+        [SerializeField] List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
+
+        public Text captionText { get { return m_CaptionText; } set { m_CaptionText = value; RefreshShownValue(); } }
+        public Image captionImage { get { return m_CaptionImage; } set { m_CaptionImage = value; RefreshShownValue(); } }
+        public DropdownEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+
+        public List<OptionData> options
+        {
+            get { return m_Options; }
+            set { m_Options = value; RefreshShownValue(); }
+        }
+
+        // As in the engine: ignored while there are no options or when unchanged; otherwise clamped to the
+        // option range, shown in the caption, and onValueChanged fires.
+        public int value
+        {
+            get { return m_Value; }
+            set
+            {
+                if (value == m_Value || m_Options.Count == 0) return;
+                m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
+                RefreshShownValue();
+                m_OnValueChanged.Invoke(m_Value);
+            }
+        }
+
+        public void RefreshShownValue()
+        {
+            OptionData data = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
+            if (m_CaptionText != null) m_CaptionText.text = data != null && data.text != null ? data.text : "";
+            if (m_CaptionImage != null)
+            {
+                m_CaptionImage.sprite = data != null ? data.image : null;
+                m_CaptionImage.enabled = m_CaptionImage.sprite != null;
+            }
+        }
+
+        public void AddOptions(List<OptionData> options)
+        {
+            m_Options.AddRange(options);
+            RefreshShownValue();
+        }
+
+        public void AddOptions(List<string> options)
+        {
+            foreach (string s in options) m_Options.Add(new OptionData(s));
+            RefreshShownValue();
+        }
+
+        public void AddOptions(List<Sprite> options)
+        {
+            foreach (Sprite s in options) m_Options.Add(new OptionData(s));
+            RefreshShownValue();
+        }
+
+        public void ClearOptions()
+        {
+            m_Options.Clear();
+            m_Value = 0;
+            RefreshShownValue();
+        }
+    }
+}
