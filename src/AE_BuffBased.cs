@@ -129,7 +129,7 @@ public class AE_BuffBased : ActiveEquipment
     /// Checks run in order: cooldown, start energy, flux charges, target, distance, required item.
     /// Energy is taken before later checks, so a later failure still costs it.
     /// </summary>
-    public override void ActivateDeactivate(bool shiftPressed, Transform target)
+    public override void ActivateDeactivate(bool shiftPressed, Transform target = null)
     {
         if (!this.active)
         {

@@ -11,7 +11,7 @@ public class AE_WarpDriveActivator : ActiveEquipment
 
 	public AE_WarpDriveActivator(Equipment equip)
 	{
-		this.hasEmergencyWarp = equip.effects.Find(e => e.type == Effect.Type.EmergencyWarp) != null;
+		this.hasEmergencyWarp = equip.effects.Find(e => e.type == (int)EffectType.EmergencyWarp) != null;
 	}
 
     public override void ActivateDeactivate(bool shiftPressed, Transform target)

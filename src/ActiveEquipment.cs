@@ -32,7 +32,7 @@ public class ActiveEquipment // The equipment activated when H is pressed
     /// <summary>
     /// Flips the state with no checks; subclasses do their validation before calling this.
     /// </summary>
-    public virtual void ActivateDeactivate(bool shiftPressed, Transform target)
+    public virtual void ActivateDeactivate(bool shiftPressed, Transform target = null)
     {
         active = !active;
         if (active)
@@ -56,7 +56,7 @@ public class ActiveEquipment // The equipment activated when H is pressed
     /// Builds the subclass chosen by activeEquipmentIndex and registers it on the ship; ss must not
     /// be null because it is added to ss.activeEquips.
     /// </summary>
-    public static ActiveEquipment AddActivatedEquipment(Equipment equipment, SpaceShip ss, KeyCode key, int rarity, int qnt)
+    public static ActiveEquipment AddActivatedEquipment(Equipment equipment, SpaceShip ss, KeyCode key, int rarity, int qnt = 1)
     {
         ActiveEquipment act = new ActiveEquipment();
         float effectMod = equipment.effects[0].mod;

@@ -166,7 +166,7 @@ public class Drone : Entity {
         return s;
     }
 
-    public bool Launch (Transform newTarget, bool allowFailSound) {
+    public bool Launch (Transform newTarget, bool allowFailSound = true) {
         if(inHangar) {
             // Launching uses up one part item (3, 23) from the owner's cargo; Dock and
             // partsRecovery give it back.

@@ -119,7 +119,7 @@ public class Entity : MonoBehaviour {
 		} else {
 			currHP -= dmg;
 			ShowFX(point, impact.mode, true);
-			if (transform.CompareTag("Player") && GameData.data.gameMode == GameMode.Arena) ArenaControl.playerTookDamage = true;
+			if (transform.CompareTag("Player") && GameData.data.gameMode == (int)GameMode.Arena) ArenaControl.playerTookDamage = true;
 		}
 		if (currHP < 0) currHP = 0;
 		CallUpdateBar();

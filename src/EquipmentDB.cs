@@ -758,7 +758,7 @@ public class EquipmentDB {
         return result;
     }
 
-    public static float GetEnergyExpend(List<InstalledEquipment> equipments, int effectType, bool activated) {
+    public static float GetEnergyExpend(List<InstalledEquipment> equipments, int effectType = -1, bool activated = false) {
         float expend = 0f;
         int type = -1;
 

@@ -411,7 +411,7 @@ public class HPBarControl : MonoBehaviour
 	}
 	
 	
-	public void ShowFloatingText (string info, int colorType, float displayTime)
+	public void ShowFloatingText (string info, int colorType, float displayTime = 0f)
 	{
 		ShowFloatingText(info, colorType, displayTime, false);
 	}

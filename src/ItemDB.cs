@@ -225,7 +225,7 @@ public class ItemDB
     /// level window. After each full lap the window widens. It stops after 100 steps and then
     /// returns the last item checked, which may not match. The list must not be empty.
     /// </summary>
-    public static Item GetRandomItemFromList(Item[] list, int level, int desiredRarity, int levelFlexibility)
+    public static Item GetRandomItemFromList(Item[] list, int level, int desiredRarity, int levelFlexibility = 5)
     {
         Item result = null;
 
@@ -527,7 +527,7 @@ public class ItemDB
         return resultString;
     }
 
-    public static string GetItemNameModified(int itemID, int mode)
+    public static string GetItemNameModified(int itemID, int mode = 1)
     {
         Item item = GetItem(itemID);
         if (item == null)
@@ -536,7 +536,7 @@ public class ItemDB
         return GetItemNameModified(item, mode);
     }
 
-    public static string GetItemNameModified(Item item, int mode)
+    public static string GetItemNameModified(Item item, int mode = 1)
     {
         return GetItemNameModified(item, mode, true);
     }
@@ -651,7 +651,7 @@ public class ItemDB
         return priceMult;
     }
 
-    public static int RandomizeRarity(int rarityBooster, bool isCrafting)
+    public static int RandomizeRarity(int rarityBooster, bool isCrafting = false)
     {
         return RandomizeRarity(rarityBooster, isCrafting, GameData.itemRandom);
     }

@@ -1013,7 +1013,7 @@ public static class PChar
     /// minus half. All rank-change effects, such as perks, quests, friendly fire and map updates,
     /// run once at the end. Game mode 1 and faction 0 are exempt.
     /// </summary>
-    public static void AddRep(int factionID, int baseAmount, bool reflect, int posRankLimit, bool allowSkills)
+    public static void AddRep(int factionID, int baseAmount, bool reflect = false, int posRankLimit = -1, bool allowSkills = true)
     {
         if (GameData.data.gameMode == 1)
         {
@@ -1216,7 +1216,7 @@ public static class PChar
     /// Tutorials are shown only when enabled and in flight. When setAsSeen is false the tutorial
     /// can show again on later calls.
     /// </summary>
-    public static void ShowTutorial(int code, bool setAsSeen)
+    public static void ShowTutorial(int code, bool setAsSeen = true)
     {
         if (PChar.Char == null || !PChar.Char.showTutorial || PChar.ss == null)
         {

@@ -35,7 +35,7 @@ public class PassiveBuff : AE_BuffBased
     /// Builds the buff subtype for the given id. An unknown id gives a plain PassiveBuff. ss must
     /// not be null, because it is added to the ship's passive buff list.
     /// </summary>
-    public static PassiveBuff AddPassiveBuff(int id, SpaceShip ss, int qnt)
+    public static PassiveBuff AddPassiveBuff(int id, SpaceShip ss, int qnt = 1)
     {
         PassiveBuff pb = new PassiveBuff();
         switch (id)

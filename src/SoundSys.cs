@@ -211,7 +211,7 @@ public static class SoundSys
 	/// </summary>
 	/// <param name="id"> the id assigned to a sound. </param>
 	/// <param name="keepPlaying"> the sound is played as one shot on the second audio source without interrupting other sounds </param>
-	public static void PlaySound(int id, bool keepPlaying)
+	public static void PlaySound(int id, bool keepPlaying = true)
 	{
         // Must run first so the sources and clips are loaded before any clip is chosen or played.
         Validate();

@@ -149,7 +149,7 @@ public class Tooltip : MonoBehaviour
     /// <summary>
     /// Fills the tooltip and, when a second item is given, the comparison tooltip.
     /// </summary>
-    public static void ShowTooltipGlobal(GenericCargoItem genItem, GenericCargoItem genItem2, Tooltip tooltip1, Tooltip tooltip2, Transform anchorXToTransform, Transform anchorYToTransform)
+    public static void ShowTooltipGlobal(GenericCargoItem genItem, GenericCargoItem genItem2, Tooltip tooltip1, Tooltip tooltip2, Transform anchorXToTransform = null, Transform anchorYToTransform = null)
     {
         bool showSecond = genItem2 != null;
         bool bigImage = false;
@@ -220,7 +220,7 @@ public class Tooltip : MonoBehaviour
         }
     }
 
-    public void ShowItem(string text, bool bigImage, bool screenCenter)
+    public void ShowItem(string text, bool bigImage, bool screenCenter = false)
     {
         ShowItem(text, bigImage, screenCenter, null, null);
     }

@@ -703,7 +703,7 @@ public class WeaponCrafting : MonoBehaviour {
     /// the compType (default weapon, beam or missile) under transDest's Weapons child and
     /// configures it before Load.
     /// </summary>
-    public static void AddWeaponToShip(TWeapon weap, sbyte slot, int rarity, KeyCode key, Transform transDest, int ewdIndex, bool isPlayer, float delayTime, SpaceShip ss) {
+    public static void AddWeaponToShip(TWeapon weap, sbyte slot, int rarity, KeyCode key, Transform transDest, int ewdIndex = -1, bool isPlayer = false, float delayTime = 0, SpaceShip ss = null) {
         if(transDest == null) {
             Debug.Log("ERROR on AddWeaponToShip - No destination transform");
             return;
