@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Arena progress kept in the save (GameDataInfo.arenaData).
+/// </summary>
+[Serializable]
+public class ArenaPlayerData
+{
+    public int waveNumber = 1;
+}

@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The inventory panel: the ship's cargo and, while docked, the stock kept at that station.
+/// Selling, loading, unloading and jettisoning are confirmed through the input dialog, which
+/// holds the chosen cargo index in var1. The panel shows while its "Panel" child is active.
+/// </summary>
+public class Inventory : MonoBehaviour {
+
+    public static Inventory instance;
+
+    /// <summary>
+    /// The station the player is docked at, set by the docking screen; null in space.
+    /// </summary>
+    [System.NonSerialized] public Station currStation;
+
+    public bool inStation {
+        get { return currStation != null; }
+    }
+
+    private GameObject panel;
+    private Text cargoText;
+    private Text stationText;
+    private Text creditsText;
+    private CargoSystem cs;
+    private CargoItem selectedItem;
+
+    void Awake() {
+        if (instance == null) {
+            instance = this;
+        }
+        panel = transform.Find("Panel").gameObject;
+        cargoText = panel.transform.Find("CargoText").GetComponent<Text>();
+        stationText = panel.transform.Find("StationText").GetComponent<Text>();
+        creditsText = panel.transform.Find("CreditsText").GetComponent<Text>();
+    }
+
+    private CargoSystem PlayerCargo {
+        get {
+            if (cs == null) cs = GameObject.FindGameObjectWithTag("Player").GetComponent<CargoSystem>();
+            return cs;
+        }
+    }
+
+    private CargoItem ChosenItem() {
+        int index = InputDialog.inst.var1;
+        List<CargoItem> cargo = PlayerCargo.cargo;
+        if (index < 0 || index >= cargo.Count) return null;
+        return cargo[index];
+    }
+
+    /// <summary>
+    /// Sells up to qnt units of the chosen stack (carried or stored here) to the docked station;
+    /// they join its market. Ships, crew and quest packages cannot be sold.
+    /// </summary>
+    public void SellCargoItem(int qnt) {
+        CargoItem ci = ChosenItem();
+        if (ci == null || !inStation || !currStation.hasMarket || currStation.market == null) return;
+        if (ci.stockStationID != -1 && ci.stockStationID != currStation.id) return;
+        if (ci.itemType > ItemEntry.ENTRY_ITEM) return;
+        if (ci.itemType == ItemEntry.ENTRY_ITEM && ItemDB.GetItem(ci.itemID).type == ItemType.Package) return;
+
+        if (qnt > ci.qnt) qnt = ci.qnt;
+        SpaceShip ss = PlayerCargo.GetComponent<SpaceShip>();
+        float unitPrice = MarketSystem.GetSellPrice(currStation, ci.itemType, ci.itemID, ci.rarity, ss);
+
+        PlayerCargo.credits += unitPrice * qnt;
+        RemoveFromStack(ci, qnt);
+
+        // Offered again at the station's price, or at the plain value when it had no offer.
+        MarketSystem.AddOffer(currStation.market, ci.itemType, ci.itemID, ci.rarity, qnt, MarketSystem.GetBaseValue(ci.itemType, ci.itemID, ci.rarity));
+        MarketSystem.SortMarket(currStation.market);
+
+        SoundSys.PlaySound(21, true); // cash
+        RefreshIfOpen(null, true, true);
+    }
+
+    /// <summary>
+    /// A stack in the ship is unloaded into the docked station's stock; a stack stored here is
+    /// loaded into the ship, as much as fits.
+    /// </summary>
+    public void LoadUnloadX(int qnt) {
+        CargoItem ci = ChosenItem();
+        if (ci == null || !inStation || ci.itemType == ItemEntry.ENTRY_SHIP) return;
+        if (qnt > ci.qnt) qnt = ci.qnt;
+
+        int destination;
+        if (ci.stockStationID == -1) {
+            destination = currStation.id;
+        } else if (ci.stockStationID == currStation.id) {
+            destination = -1;
+            qnt = Mathf.Min(qnt, PlayerCargo.UnitsThatFit(ci.itemType, ci.itemID));
+            if (qnt <= 0) {
+                SoundSys.PlaySound(3, true); // error: no room
+                return;
+            }
+        } else {
+            return;
+        }
+
+        RemoveFromStack(ci, qnt);
+        PlayerCargo.StoreItem(ci.itemType, ci.itemID, ci.rarity, qnt, ci.pricePaid, destination, ci.shipLoadoutID, ci.extraData);
+        RefreshIfOpen(null, true, true);
+    }
+
+    /// <summary>
+    /// Throws up to qnt units of a carried stack out of the airlock.
+    /// </summary>
+    public void JettisonItem(int qnt) {
+        CargoItem ci = ChosenItem();
+        if (ci == null || ci.stockStationID != -1 || ci.itemType == ItemEntry.ENTRY_SHIP) return;
+        if (qnt > ci.qnt) qnt = ci.qnt;
+
+        PlayerCargo.AirlockItem(ci.itemType, ci.itemID, ci.rarity, qnt, ci.pricePaid, 20f, ci.shipLoadoutID, ci.extraData);
+        RemoveFromStack(ci, qnt);
+        RefreshIfOpen(null, true, true);
+    }
+
+    private void RemoveFromStack(CargoItem ci, int qnt) {
+        ci.qnt -= qnt;
+        if (ci.qnt <= 0) PlayerCargo.cargo.Remove(ci);
+    }
+
+    /// <summary>
+    /// Rewrites the shown lists when the panel is open. selectItem, when given, is marked as the
+    /// chosen entry.
+    /// </summary>
+    public void RefreshIfOpen(CargoItem selectItem, bool refreshShip, bool refreshStation) {
+        if (selectItem != null) selectedItem = selectItem;
+        if (panel == null || !panel.activeSelf) return;
+
+        CargoSystem cargoSys = PlayerCargo;
+        SpaceShip ss = cargoSys.GetComponent<SpaceShip>();
+
+        if (refreshShip) {
+            string text = cargoSys.GetUsedCargoSpace().ToString("0.##") + " / " + cargoSys.cargoSpace;
+            text += ListStacks(cargoSys.cargo, -1, ss);
+            cargoText.text = text;
+        }
+        if (refreshStation) {
+            stationText.text = inStation ? currStation.stationName + ListStacks(cargoSys.cargo, currStation.id, ss) : string.Empty;
+        }
+        creditsText.text = MarketSystem.GetSimplePriceString(cargoSys.credits, false);
+    }
+
+    private string ListStacks(List<CargoItem> cargo, int stockStationID, SpaceShip ss) {
+        string text = string.Empty;
+        for (int i = 0; i < cargo.Count; i++) {
+            CargoItem c = cargo[i];
+            if (c.stockStationID != stockStationID) continue;
+            GenericCargoItem gci = new GenericCargoItem(c.itemType, c.itemID, c.rarity, ss, c, currStation, c.extraData);
+            text += "\n" + (c == selectedItem ? "> " : "") + (c.qnt > 1 ? "(" + c.qnt + ") " : "") + gci.name;
+        }
+        return text;
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// What a scripted NPC does once NPCDefeatVerify finds it beaten.
+/// </summary>
+public enum NPCDefeatedAction
+{
+    None,
+    WarpAway
+}
