@@ -12,7 +12,7 @@ public enum EffectType
     FighterScreen = 29,
     JamShip = 31,
     PerkRequisite = 42, // tech level that knowledge can stand in for
-    EmergencyWarp = 71  // warp drive activator may jump to the nearest sector
+    EmergencyWarp = 77  // warp drive activator may jump to the nearest sector
 }
 
 /// <summary>
