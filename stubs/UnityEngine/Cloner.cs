@@ -136,6 +136,30 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>As the engine's serializer does, gives null serialized fields of game types empty lists and arrays,
+        /// "" strings and new [Serializable] objects.</summary>
+        internal static void FillNullFields(object o, int depth = 0)
+        {
+            for (Type t = o.GetType(); !IsEngineBase(t) && !IsStubType(t); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerializedField(f) || f.GetValue(o) != null) continue;
+                    Type ft = f.FieldType;
+                    object v = null;
+                    if (ft == typeof(string)) v = "";
+                    else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(ft);
+                    else if (depth < 7 && ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        v = Activator.CreateInstance(ft);
+                        FillNullFields(v, depth + 1);
+                    }
+                    if (v != null) f.SetValue(o, v);
+                }
+            }
+        }
+
         static object Copy(object value, Dictionary<object, object> map, int depth, bool stub)
         {
             if (value == null) return null;

@@ -76,6 +76,7 @@ namespace UnityEngine
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObject = this;
+            Cloner.FillNullFields(c);
             components.Add(c);
             EngineLoop.ComponentAdded(c);
             return c;

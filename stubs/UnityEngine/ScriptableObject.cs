@@ -18,6 +18,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.FillNullFields(so);
             EngineLoop.CallMessage(so, "Awake");
             EngineLoop.CallMessage(so, "OnEnable");
             return so;
