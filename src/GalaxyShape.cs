@@ -1,10 +1,8 @@
 /// <summary>
-/// Shape of a fixed-size galaxy. GameData.CreateGalaxy sets Sphere while
-/// GameDataInfo.IsQuadrantInsideGalaxyShape fills only Circular (and SetMainQuadrantForFaction
-/// retries until a quadrant is inside), so the two name the same round shape.
+/// Shape of a fixed-size galaxy. GameDataInfo.IsQuadrantInsideGalaxyShape fills only Circular.
 /// </summary>
 public enum GalaxyShape
 {
     Circular = 0,
-    Sphere = Circular
+    Sphere = 1
 }

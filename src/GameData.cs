@@ -23,7 +23,7 @@ public class GameData : MonoBehaviour
     public static string tempSaveGamePath { get { return Application.dataPath + saveFolderName + "/TempSaveGameData.dat"; } }
     public static string tempInfoGamePath { get { return Application.dataPath + saveFolderName + "/TempSaveGameData_Info.dat"; } }
     public static string lastSaveGameBackupPath { get { return Application.dataPath + saveFolderName + "/LastSaveGameDataBackup.dat"; } }
-    public static string lastSaveGameInfoBackupPath { get { return Application.dataPath + "/LastSaveGameInfoBackup.dat"; } }
+    public static string lastSaveGameInfoBackupPath { get { return Application.dataPath + saveFolderName + "/LastSaveGameInfoBackup.dat"; } }
     public static string fullSaveGamePath { get { return shortSaveGamePath + gameFileIndex.ToString("00") + saveType + ".dat"; } }
     public static string fullSaveGameBackupPath { get { return shortSaveGamePath + gameFileIndex.ToString("00") + "_Bkp.dat"; } }
     public static string fullSaveInfoPath { get { return shortInfoGamePath + gameFileIndex.ToString("00") + "_Info.dat"; } }
@@ -79,7 +79,7 @@ public class GameData : MonoBehaviour
         {
             stationsThread.Start();
         }
-        if (findNearestSectorThread == null)
+        if (findNearestSectorThread == null || !findNearestSectorThread.IsAlive)
         {
             findNearestSectorThread = new Thread(data.FindNearestSector);
         }
@@ -350,7 +350,7 @@ public class GameData : MonoBehaviour
     {
         CreateInitialSector();
 
-        data.galaxy.shape = GalaxyShape.Sphere;
+        data.galaxy.shape = GalaxyShape.Circular;
         int _size = data.galaxy.size + 1;
         data.fixedSize = true;
         if (_size >= 32)
@@ -393,10 +393,10 @@ public class GameData : MonoBehaviour
             _outRange = Mathf.RoundToInt((float)_size * 0.33f);
             for (int i = -_outRange; i <= _outRange; i++)
             {
-                data.CreateFullQuadrant(i, -_size - 1, UnityEngine.Random.Range(0.6f, 0.8f));
-                data.CreateFullQuadrant(i, _size + 1, UnityEngine.Random.Range(0.6f, 0.8f));
-                data.CreateFullQuadrant(-_size - 1, i, UnityEngine.Random.Range(0.6f, 0.8f));
-                data.CreateFullQuadrant(_size + 1, i, UnityEngine.Random.Range(0.6f, 0.8f));
+                data.CreateFullQuadrant(i, -_size - 2, UnityEngine.Random.Range(0.6f, 0.8f));
+                data.CreateFullQuadrant(i, _size + 2, UnityEngine.Random.Range(0.6f, 0.8f));
+                data.CreateFullQuadrant(-_size - 2, i, UnityEngine.Random.Range(0.6f, 0.8f));
+                data.CreateFullQuadrant(_size + 2, i, UnityEngine.Random.Range(0.6f, 0.8f));
             }
         }
     }

@@ -31,6 +31,7 @@ public class MenuControl : MonoBehaviour
 
     void Awake()
     {
+        GameData.Validate(); // the options read GameData.data (permadeath) before any game exists
         if (menuPanel == null) menuPanel = Child("Panel");
         if (newGameSetupControl == null && transform.Find("NewGameSetup") != null)
             newGameSetupControl = transform.Find("NewGameSetup").GetComponent<NewGameSetupControl>();

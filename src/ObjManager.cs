@@ -59,11 +59,10 @@ public static class ObjManager
     }
 
     /// <summary>
-    /// The LaserBeam component of a laser beam prefab.
+    /// A laser beam asset (LaserBeam is a ScriptableObject).
     /// </summary>
     public static LaserBeam GetLaser(string path)
     {
-        GameObject go = Get<GameObject>(path);
-        return go != null ? go.GetComponent<LaserBeam>() : null;
+        return Get<LaserBeam>(path);
     }
 }

@@ -1,0 +1,55 @@
+// Test harness: the engine stand-in is static, so tests run one at a time. Each test starts from the
+// repository root (the game reads Language/ and Resources/ from the working directory), a reset engine,
+// cleared game state and a scene built by the host, as the program starts it.
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Harness
+{
+    public const float Frame = 1f / 60f;
+
+    // The test assembly's folder (not a shadow copy), walked up to the folder holding README.md.
+    public static string RepoRoot()
+    {
+        DirectoryInfo dir = new DirectoryInfo(System.AppDomain.CurrentDomain.BaseDirectory);
+        while (dir != null && !File.Exists(Path.Combine(dir.FullName, "README.md"))) dir = dir.Parent;
+        return dir != null ? dir.FullName : Directory.GetCurrentDirectory();
+    }
+
+    /// <summary>A fresh engine with the named scene loaded (its first frame run).</summary>
+    public static void Start(string scene)
+    {
+        Directory.SetCurrentDirectory(RepoRoot());
+        GameData.StopThreadFunctions();
+        Steamworks.SteamAPI.SetLoggedInForTests(false);
+        EngineLoop.Reset();
+        SteamStats.active = false;
+        GameData.data = null;
+        PChar.Char = null;
+        SceneManager.sceneBuilder = Scenes.Build;
+        SceneManager.LoadScene(scene);
+        EngineLoop.Step(Frame);
+    }
+
+    /// <summary>Runs frames for that many seconds, delivering store callbacks each frame as the host does.</summary>
+    public static void Run(float seconds)
+    {
+        for (float t = 0f; t < seconds - 1e-5f; t += Frame)
+        {
+            EngineLoop.Step(Frame);
+            Steamworks.SteamAPI.RunCallbacks();
+        }
+    }
+
+    /// <summary>Leaves the store logged out and the galaxy threads stopped.</summary>
+    public static void End()
+    {
+        Steamworks.SteamAPI.SetLoggedInForTests(false);
+        SteamStats.active = false;
+        GameData.StopThreadFunctions();
+    }
+}
