@@ -96,9 +96,12 @@ namespace UnityEngine
         /// <summary>Called by SceneManager.LoadScene: the load happens at the end of the current (or next) frame.</summary>
         public static void RequestSceneLoad(string name) { pendingScene = name; }
 
-        /// <summary>Destroys everything (without messages) and clears the clock, timers, input and caches. For tests.</summary>
+        /// <summary>Destroys everything (with OnDisable/OnDestroy, as at the end of a run) and clears the clock, timers, input and caches. For tests.</summary>
         public static void Reset()
         {
+            // As at the end of a run: OnDisable and OnDestroy let behaviours leave the static events they joined.
+            foreach (GameObject go in sceneObjects.ToArray())
+                if (!go.destroyed && go.transform.parentTf == null) DestroyGameObject(go);
             foreach (GameObject go in sceneObjects)
             {
                 go.destroyed = true;

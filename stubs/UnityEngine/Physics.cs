@@ -179,8 +179,9 @@ namespace UnityEngine
 
             Dictionary<long, Pair> before = touching;
             touching = now;
-            foreach (KeyValuePair<long, Pair> kv in now)
-                Send(kv.Value, before.ContainsKey(kv.Key) ? "Stay" : "Enter");
+            // a copy: a callback may call IgnoreCollision, which drops the pair from the touching set
+            foreach (KeyValuePair<long, Pair> kv in new List<KeyValuePair<long, Pair>>(now))
+                if (!ignored.Contains(kv.Key)) Send(kv.Value, before.ContainsKey(kv.Key) ? "Stay" : "Enter");
             foreach (KeyValuePair<long, Pair> kv in before)
                 if (!now.ContainsKey(kv.Key) && kv.Value.a && kv.Value.b && !ignored.Contains(kv.Key)) Send(kv.Value, "Exit");
         }
