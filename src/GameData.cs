@@ -13,6 +13,8 @@ public class GameData : MonoBehaviour
     public static float timeGameStarted = 0f;
     public static Thread stationsThread;
     public static Thread findNearestSectorThread;
+    // Set to end the stations thread: it waits on this between passes (Thread.Abort crashes Mono on arm64).
+    public static readonly ManualResetEvent stopThreads = new ManualResetEvent(false);
     public static Thread fileThread1;
     public static bool file1Done;
     public static bool file2Done;
@@ -74,6 +76,7 @@ public class GameData : MonoBehaviour
         if (stationsThread == null)
         {
             stationsThread = new Thread(data.UpdatesAsync);
+            stopThreads.Reset();
         }
         if (!stationsThread.IsAlive)
         {
@@ -92,12 +95,13 @@ public class GameData : MonoBehaviour
     {
         if (stationsThread != null)
         {
-            stationsThread.Abort();
+            stopThreads.Set();
+            stationsThread.Join();
             stationsThread = null;
         }
         if (findNearestSectorThread != null)
         {
-            findNearestSectorThread.Abort();
+            findNearestSectorThread.Join();
             findNearestSectorThread = null;
         }
     }

@@ -444,9 +444,9 @@ public class GameDataInfo
                         {
                             if (currSec.attackers[j].UpdateBattle())
                             {
-                                // Removing at j without stepping j back skips the next attacker in
-                                // the list until the next pass.
+                                // j steps back so the next attacker is not skipped.
                                 currSec.attackers.RemoveAt(j);
+                                j--;
                                 modifiedOne = true;
                             }
                         }
@@ -464,12 +464,12 @@ public class GameDataInfo
             // seconds.
             if (startBoostTimer > 0)
             {
-                Thread.Sleep(100);
+                if (GameData.stopThreads.WaitOne(100)) return;
                 startBoostTimer--;
             }
             else
             {
-                Thread.Sleep(5000);
+                if (GameData.stopThreads.WaitOne(5000)) return;
             }
 
         }
