@@ -46,6 +46,7 @@ public static class Scenes
         MainCamera(true);
         Transform canvas = NewCanvas();
         Tooltips(canvas);
+        SideInfoPanel(canvas);
         MenuControl menu = MainMenu(canvas, 1);
         Transform setup = menu.transform.Find("NewGameSetup");
         NewGameSetupControl ngs = setup.gameObject.AddComponent<NewGameSetupControl>();
@@ -85,6 +86,10 @@ public static class Scenes
 
         Transform canvas = NewCanvas();
         Tooltips(canvas);
+        // Before the player's ship: the ship's Awake puts its equipment icons (a saved cooldown) in this row.
+        BuffIcons buffs = Add<BuffIcons>(canvas, "BuffIcons");
+        Node(buffs.transform, "BuffPanel");
+        Node(buffs.transform, "CooldownPanel");
 
         // The player's ship is in the scene from the start (the panels look it up in Awake); GameManager places it.
         GameObject player = UnityEngine.Object.Instantiate(Prefab("Ships/PlayerShip"));
@@ -110,9 +115,9 @@ public static class Scenes
         Add<InputField>(dialog, "Panel/NumberInput");
         Add<InputField>(dialog, "Panel/TextInput");
         Label(dialog, "Panel/Text");
-        Btn(dialog, "Panel/BtnExecute", "OK", null);
-        Hide(dialog.Find("Panel").gameObject);
-        dialog.gameObject.AddComponent<InputDialog>();
+        Button execute = Btn(dialog, "Panel/BtnExecute", "OK", null);
+        // The panel stays active until InputDialog.Awake has found the button's label; Awake hides it.
+        execute.onClick.AddListener(dialog.gameObject.AddComponent<InputDialog>().Execute);
 
         Transform quests = Node(canvas, "QuestControl").transform;
         Label(quests, "MainPanel/Text");
@@ -122,12 +127,7 @@ public static class Scenes
         Label(canvas, "InfoPanel/Text");
         Add<InfoPanelControl>(canvas, "InfoPanel");
 
-        Transform side = Add<Image>(canvas, "SideInfo").transform;
-        for (int i = 0; i < 8; i++)
-        {
-            Label(side, "Slot" + i + "/Text");
-            side.Find("Slot" + i).gameObject.AddComponent<SideInfoSlot>();
-        }
+        SideInfoPanel(canvas);
 
         SidePanelControl sidePanel = Add<SidePanelControl>(canvas, "SidePanel");
         sidePanel.sidePanelPerk = Prefab("UI/SidePanelPerk");
@@ -137,16 +137,27 @@ public static class Scenes
         Add<Image>(tutorial, "Panel/BG");
         Label(tutorial, "Panel/MainText");
         Label(tutorial, "Panel/Tittle");
-        Add<Toggle>(tutorial, "Panel/ShowToggle");
-        Add<Toggle>(tutorial, "Panel/PauseToggle");
-        tutorial.gameObject.AddComponent<TutorialControl>();
+        // The two option toggles start checked and call the panel's handlers when clicked.
+        Toggle showToggle = Add<Toggle>(tutorial, "Panel/ShowToggle");
+        Toggle pauseToggle = Add<Toggle>(tutorial, "Panel/PauseToggle");
+        showToggle.isOn = pauseToggle.isOn = true;
+        TutorialControl tutorialControl = tutorial.gameObject.AddComponent<TutorialControl>();
+        showToggle.onValueChanged.AddListener(tutorialControl.TurnTutorialOnOff);
+        pauseToggle.onValueChanged.AddListener(tutorialControl.SetPauseOnTutorial);
 
         Add<WaypointMasterControl>(canvas, "MinimapTemp");
-        BuffIcons buffs = Add<BuffIcons>(canvas, "BuffIcons");
-        Node(buffs.transform, "BuffPanel");
-        Node(buffs.transform, "CooldownPanel");
 
-        Hide(Node(canvas, "Character/MainPanel"));
+        // The character screen's skill tree: one slot per skill asset (frame, icon, points counter).
+        Transform charPanel = Node(canvas, "Character/MainPanel").transform;
+        foreach (Skill skill in Resources.LoadAll<Skill>("Skills"))
+        {
+            Transform skillSlot = Add<Image>(charPanel, "SkillTree/Skill" + skill.id).transform;
+            Add<Image>(skillSlot, "Sprite");
+            Add<Image>(skillSlot, "Points");
+            Label(skillSlot, "Points/Text");
+            skillSlot.gameObject.AddComponent<SkillSlot>().skillReference = skill;
+        }
+        Hide(charPanel.gameObject);
         Add<Image>(canvas, "UICover/Panel");
         Add<UICoverControl>(canvas, "UICover");
 
@@ -155,14 +166,29 @@ public static class Scenes
         fleet.rowPrefab = Prefab("UI/FleetRow");
         fleet.background = Add<Image>(fleet.transform, "BG");
 
-        Hide(Add<CrewAssignDialog>(canvas, "CrewAssignDialog").gameObject);
+        // Seat buttons three levels under the crew dialog, captain rows five (the slots look their dialog up so).
+        CrewAssignDialog crewDialog = Add<CrewAssignDialog>(canvas, "CrewAssignDialog");
+        foreach (CrewPosition position in Enum.GetValues(typeof(CrewPosition)))
+            Add<CrewPositionSlot>(crewDialog.transform, "Panel/Positions/" + position).crewPosition = position;
+        Hide(crewDialog.gameObject);
         AssignCaptainDialog captain = Add<AssignCaptainDialog>(canvas, "AssignCaptainDialog");
-        captain.content = Node(captain.transform, "Content").transform;
+        captain.content = Node(captain.transform, "Panel/ScrollView/Viewport/Content").transform;
         captain.slotPrefab = Prefab("UI/CrewAssignSlot");
         Hide(captain.gameObject);
 
         MainMenu(canvas, 2);
         Fade(canvas);
+    }
+
+    // The message log (MainCanvas/SideInfo); in the menu it takes the reputation messages of the starting perks.
+    static void SideInfoPanel(Transform canvas)
+    {
+        Transform side = Add<Image>(canvas, "SideInfo").transform;
+        for (int i = 0; i < 8; i++)
+        {
+            Label(side, "Slot" + i + "/Text");
+            side.Find("Slot" + i).gameObject.AddComponent<SideInfoSlot>();
+        }
     }
 
     // The station screen (MainCanvas/StationDocking): docking panel, market and the workshop.
@@ -204,6 +230,8 @@ public static class Scenes
         wc.modifierSlot = Prefab("UI/WeaponModifierSlot");
         ws.gameObject.AddComponent<BlueprintCrafting>().materialSlot = Prefab("UI/CraftingMaterialSlot");
         ws.gameObject.AddComponent<ShipEnhancement>().enhancementSlot = Prefab("UI/ShipEnhancementSlot");
+        // WeaponCrafting switches the workshop off in its Start; the docking panel's button brings it up.
+        Btn(st, "DockingPanel/BtnWorkshop", "Workshop", () => { ws.gameObject.SetActive(true); wc.Open(); });
     }
 
     // ===================== Shared parts =====================
@@ -312,6 +340,10 @@ public static class Scenes
         Toggles(aud, "AlarmSounds", "SafeMusic");
         Dropdowns(vid, "ResolutionDropdown", "GraphicsDropdown", "FullscreenModeDropdown", "AntialiasingFXAADropdown");
         Toggles(vid, "Fullscreen", "Antialiasing", "ProjectileLights", "VSyncMode", "ScreenFade");
+        // The fullscreen toggle's caption follows the language (main section 0, line 455).
+        LangText fullscreenCaption = Label(vid, "Fullscreen/Label").gameObject.AddComponent<LangText>();
+        fullscreenCaption.textCode = 455;
+        fullscreenCaption.Refresh();
         Labels(vid, "Bloom", "TargetFPS");
         Sliders(vid, "BloomSlider", "TargetFPSSlider");
         Dropdowns(gen, "Dropdown");
@@ -320,6 +352,14 @@ public static class Scenes
         Toggles(gen, "TutorialMode", "FloatingNumbersMode", "UseGenericShipIcon", "RunInBackgroundMode", "AutoSaveMode",
             "FriendlyFireMode", "ShowFriendly", "ShowNeutral", "ShowHostile", "ShowAllied", "ColorblindMode");
         Add<InputField>(gen, "AutoSaveMode/AutoSaveTime");
+        // Sliders whose range is not 0..1 (SetupControl's clamps and steps); one option per quality level and per FXAA preset (0..4).
+        Range(vid, "BloomSlider", 0.1f, 0.75f); Range(vid, "TargetFPSSlider", 30, 240); Range(gen, "UIScaleSlider", 0.5f, 1.2f);
+        Range(gen, "TooltipScaleSlider", 0.5f, 1.5f); Range(gen, "TooltipDelaySlider", 0, 20); Range(gen, "NameLabelScaleSlider", 0.5f, 1.5f);
+        Range(gen, "DroneGlowIntensitySlider", 0, 10);
+        Dropdown quality = vid.Find("GraphicsDropdown").GetComponent<Dropdown>();
+        quality.ClearOptions();
+        quality.AddOptions(new System.Collections.Generic.List<string>(QualitySettings.names));
+        vid.Find("AntialiasingFXAADropdown").GetComponent<Dropdown>().AddOptions(new System.Collections.Generic.List<string> { "", "", "" });
         foreach (string c in new[] { "FriendlyColor", "NeutralColor", "HostileColor", "AlliedColor", "RepairDroneColor", "AttackDroneColor" })
             Add<Image>(gen, c + "/Color");
         Label(ctl, "LaunchShipButton/Text");
@@ -385,6 +425,7 @@ public static class Scenes
     static void Labels(Transform p, params string[] paths) { foreach (string s in paths) Label(p, s); }
     static void Toggles(Transform p, params string[] paths) { foreach (string s in paths) Add<Toggle>(p, s); }
     static void Sliders(Transform p, params string[] paths) { foreach (string s in paths) Add<Slider>(p, s); }
+    static void Range(Transform p, string path, float min, float max) { Slider s = p.Find(path).GetComponent<Slider>(); s.minValue = min; s.maxValue = max; }
 
     // Dropdowns with two blank options (the code relabels the first two of some).
     static void Dropdowns(Transform p, params string[] paths)

@@ -39,11 +39,13 @@ public class ActiveEquipment // The equipment activated when H is pressed
         {
             if (isPlayer) SoundSys.PlaySound(13);
             this.AfterActivate();
+            this.SaveState();
         }
         else
         {
             if (isPlayer) SoundSys.PlaySound(14);
             this.AfterDeactivate();
+            this.RemoveSaveState();
         }
     }
 

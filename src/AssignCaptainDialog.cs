@@ -70,6 +70,18 @@ public class AssignCaptainDialog : MonoBehaviour
             CrewDB.PutInCargo(cs, fleetMember.crewMemberID);
         }
         fleetMember.crewMemberID = crewMember.id;
+        // A fleet ship flying in the sector is recalculated, so it carries its new captain's bonuses at once.
+        if (PlayerControl.inst != null)
+        {
+            foreach (GameObject merc in PlayerControl.inst.mercenaries)
+            {
+                AIControl aic = merc != null ? merc.GetComponent<AIControl>() : null;
+                if (aic != null && aic.Char == fleetMember)
+                {
+                    merc.GetComponent<SpaceShip>().UpdateShipForAI();
+                }
+            }
+        }
         if (Inventory.instance != null)
         {
             Inventory.instance.RefreshIfOpen(null, true, true);

@@ -56,15 +56,25 @@ public class BuffControl : MonoBehaviour {
     }
 
     public void Begin() {
+        if (!running) RequestOwnerUpdate();
         running = true;
         ShowVisuals(true);
         ApplyStatuses();
     }
 
     public void End() {
+        if (running) RequestOwnerUpdate();
         running = false;
         ShowVisuals(false);
         RemoveStatuses();
+    }
+
+    // Equipment that changes ship stats while on (heatsink, cloak, stabilizer...) applies it in
+    // AfterShipUpdate, so the player's ship is recalculated when such a buff starts or stops.
+    void RequestOwnerUpdate() {
+        if (activeEquipment == null || owner == null) return;
+        PlayerControl pc = owner.GetComponent<PlayerControl>();
+        if (pc != null) pc.calculateShipASAP = true;
     }
 
     /// <summary>

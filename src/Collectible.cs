@@ -616,7 +616,7 @@ public class Collectible : MonoBehaviour
 
 					SoundSys.PlaySound(11, true);
 
-					string itemName = "Unknown Object";
+					string itemName = this.itemName;
 
 					if (itemType == ItemEntry.ENTRY_SHIP)
 					{

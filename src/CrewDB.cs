@@ -102,7 +102,8 @@ public static class CrewDB
                     break;
                 }
                 CrewPosition position;
-                if (bonusPositions.TryGetValue(bonus.GetType(), out position))
+                // Ship enhancements share the crew bonus classes but are workshop installs, not crew skills.
+                if (!bonus.isEnhancement && bonusPositions.TryGetValue(bonus.GetType(), out position))
                 {
                     lists[(int)position].Add(id);
                 }

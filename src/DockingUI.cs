@@ -86,10 +86,20 @@ public class DockingUI : MonoBehaviour
 
         station.UpdateData();
         if (Inventory.instance != null) Inventory.instance.currStation = station;
+        // The trade codex remembers the item prices of this market.
+        if (station.market != null)
+        {
+            foreach (MarketItem mi in station.market)
+            {
+                if (mi.itemType == ItemEntry.ENTRY_ITEM) PChar.Char.codex.RegisterPrice(mi.itemID, mi.price, station.id);
+            }
+        }
 
         if (dockPrompt != null) dockPrompt.SetActive(false);
         if (dockingPanel != null) dockingPanel.SetActive(true);
         if (stationNameText != null) stationNameText.text = station.stationName + " [" + station.level + "]";
+        // A workshop lists the bonuses it gives to the weapons crafted there.
+        if (stationNameText != null && station.craftingBonuses != null) stationNameText.text += "\n\n" + station.craftingBonuses.GetStr();
         if (UICoverControl.inst != null) UICoverControl.inst.AdjustCoverSize(1);
 
         ShowQuests();

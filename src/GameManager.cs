@@ -285,6 +285,13 @@ public class GameManager : MonoBehaviour
             player.transform.position = pos;
             player.transform.rotation = rot;
         }
+        // The hull as GameData.GetGameData kept it (save, warp); a new game or a dead ship starts full.
+        SpaceShip ship = player.GetComponent<SpaceShip>();
+        SpaceShipData shipData = GameData.data.spaceShipData;
+        if (ship != null && shipData.HPbase > 0 && shipData.HPstatus > 0)
+        {
+            ship.currHP = Mathf.Min(shipData.HPstatus, ship.baseHP);
+        }
         MakeSafePosition(player.transform.position, 4 * player.transform.localScale.x);
         return player;
     }
@@ -504,6 +511,9 @@ public class GameManager : MonoBehaviour
         c.factionIndex = sector.factionControl;
         c.level = Mathf.Max(1, sector.level);
         c.shipData = PatrolShip(c.factionIndex, c.level);
+        // Named after its faction and ship, e.g. "Pirate Reaver", for its label.
+        ShipModelData model = ShipDB.GetModel(c.shipData.shipModelID);
+        c.name = FactionDB.GetFaction(c.factionIndex).namePrefix + (model != null ? " " + model.modelName : "");
         if (sector.aiChars != null) sector.aiChars.Add(c);
 
         GameObject go = SpawnShip(c, RandomSectorPosition(PlayerControl.inst.transform.position));
@@ -526,6 +536,8 @@ public class GameManager : MonoBehaviour
         sd.shipModelID = model.id;
         sd.weaponSpace = model.weaponSpace;
         sd.equipmentSpace = model.equipSpace;
+        // A generator and an impulse drive, as every ship needs to fly (and to power its weapon).
+        ShipLoadout.AddBasicShipEquipment(sd, (int)model.shipClass);
         TWeapon w = GameData.data.GetRandomWeaponForAI(model.weaponSpace, 0, level, false, false, false, false, false, false, faction);
         if (w != null)
         {

@@ -119,9 +119,9 @@ public class HPBarControl : MonoBehaviour
 				{
 					floatingTextBuffer[i].dealer = null;
 					Destroy(floatingTextBuffer[i].floatingText.gameObject);
-					// Removing while walking forward skips the next entry this tick; it is checked
-					// on the next 0.1 s pass.
+					// i steps back so the next entry is not skipped.
 					floatingTextBuffer.RemoveAt(i);
+					i--;
 				}
 			}
 			timeCount = 0.1f;

@@ -67,16 +67,16 @@ public class InputDialog : MonoBehaviour
 	
 	
 	/// <summary>
-	/// An empty field or a quantity below 1 leaves the dialog open and does nothing; int.Parse
-	/// throws on non-numeric text.
+	/// In the quantity modes an empty field or a quantity below 1 leaves the dialog open and does
+	/// nothing; int.Parse throws on non-numeric text. The rename modes (10 and above) skip the field.
 	/// </summary>
 	public void Execute()
 	{
-		if (numberInput.text == "")
+		if (mode < 10 && numberInput.text == "")
 		{
 			return;
 		}
-		int n = int.Parse (numberInput.text);
+		int n = mode < 10 ? int.Parse (numberInput.text) : 1;
 		if (n < 1)
 		{
 			return;
@@ -101,8 +101,7 @@ public class InputDialog : MonoBehaviour
 		{
 			inventory.JettisonItem (n);
 		}
-		// Modes 10 and above read textInput instead of the quantity, but still need the number
-		// field to hold a positive value.
+		// Modes 10 and above read textInput instead of the quantity.
 		if (mode == 10)
 		{
 			// Rename weapon

@@ -212,7 +212,7 @@ public class MenuControl : MonoBehaviour
     }
 
     /// <summary>
-    /// One row per used save slot with its character, level and last save time.
+    /// One row per used save slot with its character, level, credits, game mode, play time (h:mm) and last save time.
     /// </summary>
     void ShowSaveSlots()
     {
@@ -238,8 +238,10 @@ public class MenuControl : MonoBehaviour
             Text text = row.GetComponentInChildren<Text>(true);
             if (text != null)
             {
-                text.text = "<b>" + info.charName + "</b> [" + info.level + "]  " +
-                    GameOptions.GetGameMode(info.gameMode) + "  " + info.lastSaveDateTime.ToString("g");
+                int minutes = (int)(info.timePlayed / 60f);
+                text.text = "<b>" + info.charName + "</b> [" + info.level + "]  " + info.credits.ToString("0") + " cr  " +
+                    GameOptions.GetGameMode(info.gameMode) + "  " + (minutes / 60) + ":" + (minutes % 60).ToString("00") + "  " +
+                    info.lastSaveDateTime.ToString("g");
             }
             Button button = row.GetComponentInChildren<Button>(true);
             if (button != null)

@@ -672,12 +672,12 @@ public static class PChar
         {
             for (int i = 0; i < PChar.Char.perks.Count; i++)
             {
-                // Removing inside this forward loop shifts the next perk into index i, which the
-                // following i++ then skips until the next call.
+                // Removing shifts the next perk into index i, so i steps back.
                 perk = PerkDB.Get(PChar.Char.perks[i].perkID);
                 if (perk.duration > 0f && timePlayed > PChar.Char.perks[i].timeAcquired + perk.duration)
                 {
                     PChar.RemovePerk(PChar.Char.perks[i].perkID);
+                    i--;
                 }
             }
         }

@@ -151,7 +151,7 @@ public class ProjectileControl : MonoBehaviour {
 				// Hit child colliders are resolved to their owning ship so distance uses the ship
 				// position.
 				ss = h.GetComponent<ColliderControl> ().ownerEntity as SpaceShip;
-				h = ss.transform;
+				if (ss) h = ss.transform;
 			} else {
 				ss = h.GetComponent<SpaceShip> ();
 			}

@@ -53,8 +53,9 @@ public class ProximityMeleeWeapon : MeleeWeaponControl {
 						hit = true;
 					} else {
 						// Entities destroyed while inside are dropped here, as no exit event may
-						// come.
+						// come; i steps back so the next entry is not skipped.
 						currCollisions.RemoveAt (i);
+						i--;
 					}
 				}
 				if (audioS) {

@@ -20,7 +20,7 @@ public class Quadrant
         this.x = x;
         this.y = y;
         // 3 to 8 sectors: few enough that free spots (no sector in the 3x3 block around) remain in
-        // a 10 x 10 quadrant even when it is filled twice (the outer ring of GameData.CreateGalaxy).
+        // a 10 x 10 quadrant.
         sectorDensity = UnityEngine.Random.Range(30, 81);
     }
 

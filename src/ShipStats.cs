@@ -77,7 +77,7 @@ public class ShipStats
     // Sensors and weapons
     public int scannerPower;
     public float sensorPower = 1f;
-    public int lootDetectionRange;
+    public int lootDetectionRange = 100; // base range every ship has; gear (effect 58) and Explorer add to it
     public float weaponCooling;
     public bool weaponStabilized;
     public bool hasAimObj;

@@ -815,12 +815,12 @@ public class SpaceShip : Entity {
         }
 
         // Hits by player mercenaries that guard the player count as player damage for kill
-        // rewards.
+        // rewards; only the shield's part is counted here (Entity counts the hull's part).
         if (dmgDealer != null && dmgType != DamageType.Repair) {
             if (dmgDealer.IsAI && dmgDealer.AIControl is AIMercenary && (dmgDealer.AIControl as AIMercenary).isGuardingPlayer) {
-                dmgByPlayer += dmg;
+                dmgByPlayer += Mathf.Min(dmg, stats.currShield);
             } else if (dmgDealer.IsPlayer) {
-                dmgByPlayer += dmg;
+                dmgByPlayer += Mathf.Min(dmg, stats.currShield);
             }
         }
 
@@ -853,7 +853,7 @@ public class SpaceShip : Entity {
             // overflow to the hull shows its own text.
             if (stats.currShield > 0 && hpBarControl != null) {
                 if (impact.textMode == 2) { // Persistent
-                    hpBarControl.ShowPersistFloatingText(dmg, 2, dmgDealer, dmgTextSize);
+                    hpBarControl.ShowPersistFloatingText(stats.currShield, 2, dmgDealer, dmgTextSize);
                 } else {
                     hpBarControl.ShowFloatingText("<size=" + dmgTextSize + ">" + stats.currShield.ToString(".#") + "</size>", 2);
                 }
@@ -1045,8 +1045,7 @@ public class SpaceShip : Entity {
             if(tf.eulerAngles.y != lastYRotation) {
                 float dif = lastYRotation - tf.eulerAngles.y;
                 // Lean comes only from small yaw changes under 10 degrees, so a jump across 0/360
-                // does not add a huge lean. The clamped dif is not used; the raw difference times
-                // 2 is added.
+                // does not add a huge lean; the difference, clamped to 1 degree, adds twice its size.
                 if (dif < 10 && dif > -10) {
                     if(dif > 1) {
                         dif = 1;
@@ -1054,7 +1053,7 @@ public class SpaceShip : Entity {
                     if(dif < -1) {
                         dif = -1;
                     }
-                    leanValue += (lastYRotation - tf.eulerAngles.y) * 2;
+                    leanValue += dif * 2;
                 }
                 if (leanValue > maxLeanValue) {
                     leanValue = maxLeanValue;
@@ -1567,10 +1566,10 @@ public class SpaceShip : Entity {
                     break;
                 }
                 if (pitch > 0 && stats.acceleration > 0) {
-                    thrusters.GetComponentInChildren<AudioSource>().pitch = pitch;
-                    thrusters.GetComponentInChildren<AudioSource>().volume = SoundSys.SFXvolume;
+                    thrusters.GetComponentInChildren<AudioSource>(true).pitch = pitch;
+                    thrusters.GetComponentInChildren<AudioSource>(true).volume = SoundSys.SFXvolume;
                 } else {
-                    thrusters.GetComponentInChildren<AudioSource>().volume = 0;
+                    thrusters.GetComponentInChildren<AudioSource>(true).volume = 0;
                 }
             }
             ShowThrusterFX(particle);
@@ -1674,7 +1673,7 @@ public class SpaceShip : Entity {
     }
     
     public void AdjustSounds() { // for using in options menu
-        thrusters.GetComponentInChildren<AudioSource>().volume = SoundSys.SFXvolume * .8f;
+        thrusters.GetComponentInChildren<AudioSource>(true).volume = SoundSys.SFXvolume * .8f;
     }
 
     /// <summary>
@@ -2215,6 +2214,7 @@ public class SpaceShip : Entity {
             c.qnt -= minQnt;
             if (c.qnt <= 0) {
                 cs.cargo.RemoveAt(n);
+                n--;
             }
             shipHasInvalidItem = true;
         }
@@ -2468,6 +2468,7 @@ public class SpaceShip : Entity {
         
         // Reseting variables
         stats.baseEnergy = 5;
+        stats.weaponCooling = GameDefinitions.shipClassDef[shipClass - 1].baseWeaponCooling; // before AfterShipUpdate (heatsink)
         stats.mass = shipModel.data.mass;
         int matTypeThruster = (stats.modelData.manufacturer == TFaction.Venghi || stats.modelData.manufacturer == TFaction.Tecnomancers) ? 1 : (stats.modelData.manufacturer == TFaction.Pirates) ? 2 : 0;
 
@@ -2702,7 +2703,6 @@ public class SpaceShip : Entity {
             }
         }
 
-        stats.weaponCooling = GameDefinitions.shipClassDef[shipClass - 1].baseWeaponCooling;
         YO = EquipmentDB.GetEffect(equips, 19) / 100f;
 
         for (i = 0; i < slotHeatCap.Length; i++) {

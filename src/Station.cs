@@ -355,13 +355,12 @@ public class Station
             else level = 1;
 
             cm = CrewDB.CreateCrewMember(level, 1, 3, factionIndex, false, GenRand);
-            // Because of the else-if, a candidate counted as an engineer is not also checked for
-            // pilot. A pilot is guaranteed below if none was flagged.
+            // An engineer and a pilot are guaranteed below if none was flagged.
             if (cm.GetSkillRank(CrewPosition.Engineer) >= 0)
             {
                 hasEngie = true;
             }
-            else if (cm.GetSkillRank(CrewPosition.Pilot) >= 0)
+            if (cm.GetSkillRank(CrewPosition.Pilot) >= 0)
             {
                 hasPilot = true;
             }
@@ -826,9 +825,9 @@ public class Station
                         blueprintExp += ShipDB.GetModel(bp.itemID).sortPower;
                     }
 
-                    // Integer math: the average sortPower of the rewards is multiplied by 2 (easy)
-                    // or 6 (hard), because the cast truncates 2.5 to 2. Then 5 is added.
-                    int hours = 5 + blueprintExp / sq.quest.rewards.Length * (int)(diff == 0 ? 2.5f : 6);
+                    // The average sortPower of the rewards (whole number) times 2.5 (easy) or 6
+                    // (hard), cut to a whole number, plus 5.
+                    int hours = 5 + (int)(blueprintExp / sq.quest.rewards.Length * (diff == 0 ? 2.5f : 6));
 
                     // OBJECTIVES
                     sq.quest.objectives[0].par4 = hours;

@@ -664,7 +664,7 @@ public class WeaponCrafting : MonoBehaviour {
             newID = preset.weaponIndex;
         } else {
             // Must create it:
-            if(resultWeaponName.text.Length > 34) resultWeaponName.text = resultWeaponName.text.Remove(33);
+            if(resultWeaponName.text.Length > 34) resultWeaponName.text = resultWeaponName.text.Remove(34);
 
             currWeapon.name = resultWeaponName.text;
             newID = GameData.data.AddWeaponData(currWeapon);
@@ -767,7 +767,7 @@ public class WeaponCrafting : MonoBehaviour {
                 }
 
                 s = currComponents[j].qnt > 1 ? "(" + currComponents[j].qnt + ") " : "";
-                selComponentsPanel.GetChild(i).GetChild(0).GetComponentInChildren<Text>().text = "<color=white>" + s + comp.componentName + "</color>";
+                selComponentsPanel.GetChild(i).GetChild(0).GetComponentInChildren<Text>(true).text = "<color=white>" + s + comp.componentName + "</color>";
                 if(comp.sprite != null) {
                     selComponentsPanel.GetChild(i).GetChild(0).Find("Image").GetComponent<Image>().sprite = comp.sprite;
                 }
@@ -803,7 +803,7 @@ public class WeaponCrafting : MonoBehaviour {
                 }
 
                 s = currModifiers[j].qnt > 1 ? "(" + currModifiers[j].qnt + ") " : "";
-                selModifiersPanel.GetChild(i).GetChild(0).GetComponentInChildren<Text>().text = "<color=white>" + s + mod.modifierName + "</color>";
+                selModifiersPanel.GetChild(i).GetChild(0).GetComponentInChildren<Text>(true).text = "<color=white>" + s + mod.modifierName + "</color>";
                 if(mod.sprite != null) {
                     selModifiersPanel.GetChild(i).GetChild(0).Find("Image").GetComponent<Image>().sprite = mod.sprite;
                 }
@@ -860,7 +860,7 @@ public class WeaponCrafting : MonoBehaviour {
                     // Modify the object's parameters:
                     var wcs = componentsPanel.GetChild(j).GetComponent<WeaponComponentSlot>();
                     btn = componentsPanel.GetChild(j).GetChild(0).GetComponent<Button>();
-                    txt = componentsPanel.GetChild(j).GetChild(0).GetComponentInChildren<Text>();
+                    txt = componentsPanel.GetChild(j).GetChild(0).GetComponentInChildren<Text>(true);
                     wcs.mode = 1;
                     wcs.componentIndex = j;
                     wcs.id = wc.id;
