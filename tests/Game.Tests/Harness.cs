@@ -35,6 +35,27 @@ public static class Harness
         EngineLoop.Step(Frame);
     }
 
+    /// <summary>A new game started from the menu as the player starts it (name, first ship card the setup
+    /// accepts, Start); returns the player's ship in Scene_1.</summary>
+    public static SpaceShip NewGame()
+    {
+        Start("Menu");
+        Run(0.5f);
+        MenuControl menu = Object.FindObjectOfType<MenuControl>();
+        menu.OpenNewGame();
+        NewGameSetupControl setup = menu.newGameSetupControl;
+        setup.SetCharName("Tester");
+        setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
+        foreach (PerkControl card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<PerkControl>())
+        {
+            card.Click();
+            if (setup.newGameSetup.shipID != 0) break;
+        }
+        Assert.True(setup.StartGame(), "the new game starts");
+        Run(1f);
+        return GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
+    }
+
     /// <summary>Runs frames for that many seconds, delivering store callbacks each frame as the host does.</summary>
     public static void Run(float seconds)
     {

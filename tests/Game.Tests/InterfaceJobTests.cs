@@ -1,0 +1,356 @@
+// Interface jobs (issue 11): tooltips (J29), the input dialog (J31) and the small UI helpers (J32), run in
+// Scene_1 after a new game from the menu.
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class InterfaceJobTests
+{
+    static Transform Canvas() { return GameObject.FindGameObjectWithTag("MainCanvas").transform; }
+
+    // ---------- J29 tooltips ----------
+
+    [Fact]
+    public void HoveredItemsShowTheirTextAfterTheDelayBesideTheMouseWithTheComparedOneAndShiftExtras()
+    {
+        Vector3 scale = Tooltip.scale;
+        float delay = Tooltip.delayTime;
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Canvas().Find("MainMenu/Setup").GetComponent<SetupControl>().SetTooltipDelay(6f);   // the options' slider: 0.3 s
+            Tooltip tip = Canvas().Find("Tooltip").GetComponent<Tooltip>();
+            Tooltip tip2 = Canvas().Find("Tooltip2").GetComponent<Tooltip>();
+            RectTransform rect = tip.GetComponent<RectTransform>();
+
+            // Equipment compared with the installed one, mouse on the lower left.
+            Input.mousePosition = new Vector3(300, 200, 0);
+            GenericCargoItem a = new GenericCargoItem(2, 1, 0), b = new GenericCargoItem(2, 2, 0);
+            Tooltip.ShowTooltipGlobal(a, b, tip, tip2);
+            Assert.True(tip.gameObject.activeSelf && tip2.gameObject.activeSelf);
+            Harness.Run(0.2f);
+            Assert.Equal(Vector3.zero, tip.transform.localScale);
+            Harness.Run(0.2f);
+            Assert.Equal(0.95f, tip.transform.localScale.x, 3);
+            Assert.Contains(a.str, tip.transform.Find("Text").GetComponent<Text>().text);
+            Assert.Contains(b.str, tip2.transform.Find("Text").GetComponent<Text>().text);
+            Assert.Equal("Installed", tip2.transform.Find("TopText/Text").GetComponent<Text>().text);
+            Assert.Equal(Input.mousePosition, tip.transform.position);
+            Assert.Equal(new Vector2(-0.1f, -0.1f), rect.pivot);
+            Assert.Equal(-1.1f, tip2.GetComponent<RectTransform>().pivot.x, 3);   // one width further right
+
+            // On the upper right the tooltips flip to the mouse's left and hang down.
+            Input.mousePosition = new Vector3(1500, 900, 0);
+            Harness.Run(0.1f);
+            Assert.Equal(new Vector2(1.05f, 1.1f), rect.pivot);
+
+            // A ship: Shift shows its image and weapon-slot markers; the second is the current ship.
+            GenericCargoItem model = new GenericCargoItem(4, ship.shipData.shipModelID, 0);
+            Tooltip.ShowTooltipGlobal(model, model, tip, tip2);
+            Input.SetButton("Shift", true);
+            Harness.Run(0.5f);
+            Transform extras = tip.transform.Find("Extras");
+            Assert.True(extras.gameObject.activeSelf);
+            int slots = ObjManager.GetShip("Ship Models/ShipModel" + model.itemID.ToString("D2")).transform.Find("WeaponSlots").childCount;
+            Assert.Equal(slots, extras.Find("Slots").childCount);
+            Assert.Equal("Current ship", tip2.transform.Find("TopText/Text").GetComponent<Text>().text);
+            Input.SetButton("Shift", false);
+            Harness.Run(0.1f);
+            Assert.False(extras.gameObject.activeSelf);
+
+            // Taller than 90% of the screen (as the layout sizes it): it shrinks to fit.
+            rect.sizeDelta = new Vector2(300, 1200);
+            Harness.Run(0.2f);
+            Assert.Equal(Screen.height * 0.9f / 1200f, tip.transform.localScale.y, 3);
+        }
+        finally { Tooltip.scale = scale; Tooltip.delayTime = delay; Harness.End(); }
+    }
+
+    // ---------- J31 input dialog ----------
+
+    // Flies the player into the docking range of the sector's station and presses the dock key.
+    static Station Dock(SpaceShip ship)
+    {
+        GameObject stGO = GameObject.FindGameObjectWithTag("Station");
+        ship.transform.position = stGO.transform.position + new Vector3(0, 0, 30);
+        Harness.Run(0.2f);
+        Press(GameOptions.defaultKeys.dockShip);
+        DockingUI dock = Canvas().Find("StationDocking").GetComponent<DockingUI>();
+        Assert.True(dock.playerDocked, "docked");
+        return dock.station;
+    }
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Harness.Run(Harness.Frame);
+        Input.SetKey(key, false);
+        Harness.Run(Harness.Frame);
+    }
+
+    // Opens the dialog as the panels do, types the quantity and presses OK.
+    static void Confirm(int mode, int index, string qnt)
+    {
+        InputDialog.inst.Open(mode, index);
+        Canvas().Find("InputDialog/Panel/NumberInput").GetComponent<InputField>().text = qnt;
+        Canvas().Find("InputDialog/Panel/BtnExecute").GetComponent<Button>().onClick.Invoke();
+    }
+
+    static int Stack(SpaceShip ship, int itemID, int stockStationID)
+    {
+        return ship.cs.cargo.FindIndex(c => c.itemType == 3 && c.itemID == itemID && c.stockStationID == stockStationID);
+    }
+
+    [Fact]
+    public void DialogBuysSellsUnloadsLoadsAndJettisonsGoodsAndBlocksTheShipKeysWhileOpen()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Station st = Dock(ship);
+            Transform inv = Canvas().Find("Inventory/Panel");
+            inv.gameObject.SetActive(true);
+            Transform panel = Canvas().Find("InputDialog/Panel");
+            int offer = st.market.FindIndex(m => m.itemType == 3 && m.qnt >= 3);
+            MarketItem goods = st.market[offer];
+            int id = goods.itemID, offered = goods.qnt;
+            float credits = ship.cs.credits;
+
+            // Buy: the number field with "Buy"; the launch key does nothing while the dialog is open.
+            InputDialog.inst.Open(0, offer);
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.True(panel.Find("NumberInput").gameObject.activeSelf);
+            Assert.False(panel.Find("TextInput").gameObject.activeSelf);
+            Assert.Equal("Buy", panel.Find("Text").GetComponent<Text>().text);
+            Press(GameOptions.defaultKeys.launchShip);
+            Assert.True(Canvas().Find("StationDocking").GetComponent<DockingUI>().playerDocked, "still docked");
+            Confirm(0, offer, "2");
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.Equal(offered - 2, goods.qnt);
+            Assert.True(ship.cs.credits < credits, "credits paid");
+            Assert.Equal(2, ship.cs.cargo[Stack(ship, id, -1)].qnt);
+            string name = new GenericCargoItem(3, id, goods.rarity).name;
+            Assert.Contains("(2) " + name, inv.Find("CargoText").GetComponent<Text>().text);
+
+            // Unload one into the station's stock, load it back, sell one.
+            Confirm(3, Stack(ship, id, -1), "1");
+            Assert.Equal(1, ship.cs.cargo[Stack(ship, id, st.id)].qnt);
+            Assert.Contains(name, inv.Find("StationText").GetComponent<Text>().text);
+            Confirm(2, Stack(ship, id, st.id), "1");
+            Assert.Equal(-1, Stack(ship, id, st.id));
+            Assert.Equal(2, ship.cs.cargo[Stack(ship, id, -1)].qnt);
+            float paid = ship.cs.credits;
+            Confirm(1, Stack(ship, id, -1), "1");
+            Assert.True(ship.cs.credits > paid, "sold");
+            Assert.Equal(1, ship.cs.cargo[Stack(ship, id, -1)].qnt);
+
+            // Jettison the last one in space: it leaves the hold and floats as loot.
+            Press(GameOptions.defaultKeys.launchShip);
+            Confirm(4, Stack(ship, id, -1), "1");
+            Assert.Equal(-1, Stack(ship, id, -1));
+            Harness.Run(0.2f);
+            Assert.Contains(Object.FindObjectsOfType<Collectible>(), c => c.itemID == id);
+        }
+        finally { Harness.End(); }
+    }
+
+    [Fact]
+    public void DialogRenamesAWeaponAndACrewMemberIgnoresZeroOrEmptyAndCancelCloses()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Station st = Dock(ship);
+            Transform panel = Canvas().Find("InputDialog/Panel");
+            InputField text = panel.Find("TextInput").GetComponent<InputField>();
+            Button ok = panel.Find("BtnExecute").GetComponent<Button>();
+
+            string oldName = GameData.data.weaponList[0].name;
+            InputDialog.inst.Open(10, 0);
+            Assert.False(panel.Find("NumberInput").gameObject.activeSelf);
+            Assert.Equal(oldName, text.text);
+            Assert.Equal("Rename <b>" + oldName + "</b>", panel.Find("Text").GetComponent<Text>().text);
+            text.text = "Zapper";
+            ok.onClick.Invoke();
+            Assert.Equal("Zapper", GameData.data.weaponList[0].name);
+            Assert.False(panel.gameObject.activeSelf);
+
+            CrewMember crew = CrewDB.GetCrewMember(st.crewForHireIDs[0]);
+            InputDialog.inst.Open(12, crew.id);
+            text.text = "Ace";
+            ok.onClick.Invoke();
+            Assert.Equal("Ace", crew.aiChar.nickname);
+
+            // A quantity of 0 or an empty field leaves the dialog open and the credits as they were.
+            float credits = ship.cs.credits;
+            foreach (string qnt in new[] { "0", "" })
+            {
+                Confirm(0, 0, qnt);
+                Assert.True(panel.gameObject.activeSelf);
+                Assert.Equal(credits, ship.cs.credits);
+            }
+            Input.SetButton("Cancel", true);
+            Harness.Run(Harness.Frame);
+            Input.SetButton("Cancel", false);
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.False(PlayerControl.inst.blockKeyboard);
+        }
+        finally { Harness.End(); }
+    }
+
+    // ---------- J32 UI helpers ----------
+
+    [Fact]
+    public void CoverDimsBehindTheQuestLogWhileDockedAndTheHelpOpensAndClosesWithEscape()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Dock(ship);
+            Transform cover = Canvas().Find("UICover/Panel");
+            Image dim = cover.GetComponent<Image>();
+            QuestControl quests = Canvas().Find("QuestControl").GetComponent<QuestControl>();
+            quests.Open();
+            Harness.Run(0.15f);
+            Assert.True(cover.gameObject.activeSelf);
+            Assert.InRange(dim.color.a, 0.1f, 0.8f);
+            Harness.Run(0.5f);
+            Assert.Equal(0.9f, dim.color.a, 3);
+
+            quests.Close();                      // docking still open: the cover fades out
+            Harness.Run(0.5f);
+            Assert.False(cover.gameObject.activeSelf);
+            quests.Open();
+            Harness.Run(0.1f);
+            Assert.True(cover.gameObject.activeSelf);
+            quests.Close();
+            Press(GameOptions.defaultKeys.launchShip);
+            Harness.Run(0.1f);
+            Assert.False(cover.gameObject.activeSelf);
+
+            // The pause menu's help button opens the help; Escape closes it and the menu panel stays.
+            Transform menu = Canvas().Find("MainMenu");
+            menu.Find("Panel/BtnHelp").GetComponent<Button>().onClick.Invoke();
+            Assert.True(menu.Find("Help").gameObject.activeSelf);
+            Press(KeyCode.Escape);
+            Assert.False(menu.Find("Help").gameObject.activeSelf);
+            Assert.True(menu.Find("Panel").gameObject.activeSelf);
+        }
+        finally { Harness.End(); }
+    }
+
+    [Fact]
+    public void WaypointArrowPointsAtATargetBeyondScannerRangeScalesAndBlinks()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            float scanner = ship.stats.scannerPower;
+            GameObject target = new GameObject("Beacon");
+            target.transform.position = ship.transform.position + new Vector3(scanner * 0.5f, 0, 0);
+            WaypointArrowControl arrow = Canvas().Find("MinimapTemp").GetComponent<WaypointMasterControl>().AddCollectibleIcon(target.transform, 0);
+            Image pointer = arrow.transform.GetChild(0).GetComponent<Image>();
+            Harness.Run(0.2f);
+            Assert.False(pointer.gameObject.activeSelf);    // inside scanner range the minimap shows it
+
+            float dist = scanner + 200f;
+            target.transform.position = ship.transform.position + new Vector3(dist, 0, 0);
+            Harness.Run(0.2f);
+            Assert.True(pointer.gameObject.activeSelf);
+            Assert.Equal(270f, arrow.transform.eulerAngles.z, 1);   // to the right of the ship
+            float size = Mathf.Lerp(0.6f, 1.5f, (1000 - dist) / 1000);
+            Assert.Equal(size, pointer.transform.localScale.x, 3);
+            float a = pointer.color.a;
+            Harness.Run(0.1f);
+            Assert.NotEqual(a, pointer.color.a);              // blinking
+
+            Object.Destroy(target);
+            Harness.Run(0.2f);
+            Assert.False(arrow.gameObject.activeSelf);
+        }
+        finally { Harness.End(); }
+    }
+
+    // The small helpers the prefabs carry, put on scene objects as their prefabs would have them.
+    [Fact]
+    public void SmallHelpersDoTheirJobInTheScene()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+
+            // Minimap icon of an object shows only inside scanner range.
+            GameObject wreck = new GameObject("Wreck");
+            GameObject icon = new GameObject("MinimapIcon");
+            icon.transform.SetParent(wreck.transform, false);
+            wreck.AddComponent<HideShowObject>();
+            wreck.transform.position = ship.transform.position + new Vector3(0, 0, ship.stats.scannerPower + 50);
+            Harness.Run(0.2f);
+            Assert.False(icon.activeSelf);
+            wreck.transform.position = ship.transform.position + new Vector3(0, 0, ship.stats.scannerPower - 50);
+            Harness.Run(0.2f);
+            Assert.True(icon.activeSelf);
+
+            // The rotating preview of the player's ship.
+            GameObject preview = new GameObject("ShipImage");
+            GameObject model = new GameObject("Model");
+            model.transform.SetParent(preview.transform, false);
+            ModelRotator rotator = model.AddComponent<ModelRotator>();
+            GameObject cam = new GameObject("Camera");
+            cam.transform.SetParent(new GameObject("CameraBase").transform, false);
+            cam.transform.parent.SetParent(preview.transform, false);
+            new GameObject("Light").transform.SetParent(cam.transform, false);
+            cam.transform.GetChild(0).gameObject.AddComponent<Light>();
+            ShipImageControl image = preview.AddComponent<ShipImageControl>();
+            image.Setup(ship);
+            Harness.Run(0.5f);
+            Transform copy = model.transform.GetChild(0);
+            Assert.Null(copy.GetComponent<SpaceShip>());
+            Assert.Equal(ship.shipData.shipModelID, image.currModelID);
+            Assert.True(model.transform.localEulerAngles.y > 1f, "the model turns");
+            Assert.Equal(EquipmentDB.GetThrusterExhaustMat(ship.thrusterMatIndex), copy.Find("Thrusters").GetChild(0).GetComponent<Renderer>().material);
+
+            // Galaxy map: a colour swatch notes the selected sector; a label follows its tile.
+            GalaxyMap map = GalaxyMap.instance;
+            TSector other = GameData.data.sectors.Find(x => x != GameData.data.GetCurrentSector());
+            other.spotted = true;                // a sector the player has spotted
+            map.Open();
+            Harness.Run(0.1f);
+            int index = GameData.data.sectors.IndexOf(other);
+            map.SelectSector(other);
+            GameObject swatch = new GameObject("Red", typeof(RectTransform));
+            swatch.AddComponent<Image>().color = Color.red;
+            swatch.AddComponent<IconColorSelect>().galaxyMap = map;
+            swatch.GetComponent<IconColorSelect>().Click();
+            map.SelectSector(null);
+            Transform tile = map.transform.Find("Tiles/" + other.name);
+            Assert.Equal(Color.red, tile.GetComponent<Renderer>().material.color);
+
+            GameObject label = new GameObject("Label", typeof(RectTransform));
+            label.transform.SetParent(Canvas(), false);
+            label.AddComponent<GalaxyMapLabel>().owner = tile;
+            Camera mapCam = map.transform.Find("Camera").GetComponent<Camera>();
+            mapCam.orthographicSize = 30f;
+            Harness.Run(0.1f);
+            Assert.Equal(mapCam.WorldToScreenPoint(tile.position), label.transform.position);
+            Assert.Equal(0.5f, label.transform.localScale.x, 3);
+            Object.Destroy(tile.gameObject);
+            Harness.Run(1f);
+            Assert.True(label == null, "the label goes with its owner");
+
+            // A flickering light and a link button.
+            Light lamp = new GameObject("Lamp").AddComponent<Light>();
+            lamp.gameObject.AddComponent<LightFlicker>();
+            Harness.Run(0.15f);
+            float first = lamp.intensity;
+            Harness.Run(0.15f);
+            Assert.InRange(lamp.intensity, 1f, 3f);
+            Assert.NotEqual(first, lamp.intensity);
+            URLIntegration link = new GameObject("Link").AddComponent<URLIntegration>();
+            link.url = "https://example.org/";
+            link.OpenURL();
+            Assert.Equal("https://example.org/", Application.lastOpenedURL);
+        }
+        finally { Harness.End(); }
+    }
+}

@@ -1,0 +1,307 @@
+// Item, loot and crafting jobs (issue 10): J25 items and blueprints, J26 loot in space, J27 the weapon workshop,
+// J28 blueprint crafting rows and ship enhancement slots.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ItemJobTests
+{
+    static Transform Docking() { return GameObject.Find("StationDocking").transform; }
+
+    // Docks at the station: in its docking range, the dock key's handler.
+    static DockingUI Dock(Station station)
+    {
+        DockingUI dock = Docking().GetComponent<DockingUI>();
+        dock.EnterStationRange(station);
+        Assert.True(dock.Dock());
+        return dock;
+    }
+
+    static Station FirstStation()
+    {
+        return GameObject.FindGameObjectWithTag("Station").GetComponent<AIStationControl>().station;
+    }
+
+    // The docking panel's workshop button.
+    static WeaponCrafting OpenWorkshop()
+    {
+        Docking().Find("DockingPanel/BtnWorkshop").GetComponent<Button>().onClick.Invoke();
+        return Docking().Find("Workshop").GetComponent<WeaponCrafting>();
+    }
+
+    static string Messages()
+    {
+        string all = "";
+        foreach (Text t in GameObject.Find("SideInfo").GetComponentsInChildren<Text>(true)) all += t.text + "\n";
+        return all;
+    }
+
+    static string Warning() { return GameObject.Find("InfoPanel").GetComponentInChildren<Text>(true).text; }
+
+    static string TextAt(Transform root, string path) { return root.Find(path).GetComponent<Text>().text; }
+
+    static int Carried(SpaceShip ss, int itemType, int itemID, int stockStationID = -1)
+    {
+        int n = 0;
+        foreach (CargoItem c in ss.cs.cargo) if (c.itemType == itemType && c.itemID == itemID && c.stockStationID == stockStationID) n += c.qnt;
+        return n;
+    }
+
+    [Fact]
+    public void J25_ItemTooltipShowsRarityNamePricePaidCodexPricesAndBlueprintProgress()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            // Trade Codex III installed: the ship's gear sets the codex level.
+            ss.shipData.equipments.Add(new InstalledEquipment { equipmentID = 63, rarity = 1, qnt = 1 });
+            ss.GetShipModel();
+            Assert.Equal(3, PChar.Char.GetTradeCodex());
+
+            Station st = FirstStation();
+            Dock(st);
+            int offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM);
+            MarketItem mi = st.market[offer];
+            float price = mi.price;
+            InputDialog.inst.var1 = offer;
+            Docking().GetComponentInChildren<Market>().BuyMarketItem(1);
+            CargoItem bought = ss.cs.cargo.Find(c => c.itemType == ItemEntry.ENTRY_ITEM && c.itemID == mi.itemID);
+            Item item = ItemDB.GetItem(mi.itemID);
+
+            string tip = new GenericCargoItem(bought.itemType, bought.itemID, bought.rarity, ss, bought, st, null).str;
+            Assert.Contains(ItemDB.GetRarityColor(item.rarity) + "<b>" + item.itemName + "</b></color>", tip);
+            Assert.Contains("Price paid: " + ColorSys.money2 + "ͼ " + bought.pricePaid.ToString("N1"), tip);
+            Assert.Contains("Trade codex: where prices were seen", tip);
+            Assert.Contains("Average price: " + ColorSys.money2 + "ͼ " + price.ToString("N1"), tip);
+            Assert.Contains("Lowest price: " + ColorSys.money2 + "ͼ " + price.ToString("N1") + "</color> " + ColorSys.infoPos + "(here)", tip);
+            Assert.Contains("Seen once", tip);
+
+            // Colour-blind mode puts the tier in front of the rarity colour.
+            GameOptions.colorblindMode = true;
+            Assert.StartsWith("<color=#676767>[</color>T3<color=#676767>]</color> ", ItemDB.GetItemNameModified(ItemDB.GetItem(7), 1));
+            GameOptions.colorblindMode = false;
+
+            // An ammunition blueprint at 2.35 shows its way to level 3.
+            PChar.Char.AddBlueprint(ItemEntry.ENTRY_ITEM, 13, 2.35f);
+            Assert.Contains("Blueprint progress: <b>(35% toward " + ItemDB.GetRarityColor(3) + "Rarity 3</color>)</b>",
+                ItemDB.GetItemString(13, 1, false, null));
+
+            // With every item blueprint maxed, an item blueprint roll gives a weapon or equipment blueprint.
+            for (int i = 0; i < ItemDB.count; i++)
+            {
+                Item it = ItemDB.GetItemByIndex(i);
+                if (it.randomDrop && it.craftable) PChar.Char.AddBlueprint(ItemEntry.ENTRY_ITEM, it.id, 4f);
+            }
+            Blueprint bp = Blueprint.GetRandomBlueprint(3, 5, DropLevel.Normal, 0, 5, new System.Random(1));
+            Assert.True(bp.itemType == 1 || bp.itemType == 2, "item type " + bp.itemType);
+            Assert.Equal(4, Blueprint.GetRandomBlueprint(4, 5, DropLevel.Normal, 0, 5, new System.Random(1)).itemType);
+        }
+        finally { GameOptions.colorblindMode = false; Harness.End(); }
+    }
+
+    [Fact]
+    public void J26_LootIsDetectedCollectedAndStoredAtAFriendlyStation()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            Vector3 p = ss.transform.position;
+
+            // Drifting loot inside the scanner range: icon, label, waypoint and the detection message.
+            Collectible copper = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_ITEM, 9, 1, p + new Vector3(0, 0, 60), 2);
+            copper.timeToDestroy = -1f;
+            Harness.Run(0.5f);
+            Assert.True(copper.transform.Find("MinimapIcon").gameObject.activeSelf);
+            Assert.True(copper.detected);
+            Assert.Contains("Copper</color> detected", Messages());
+            Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.name == "TextName" && t.text == "(2) " + ItemDB.GetItemNameModified(ItemDB.GetItem(9), 0));
+            Assert.Single(GameObject.Find("MinimapTemp").GetComponentsInChildren<WaypointArrowControl>());
+
+            // Flying into it puts it into the cargo.
+            copper.transform.position = ss.transform.position;
+            Harness.Run(0.5f);
+            Assert.True(copper == null);
+            Assert.Equal(2, Carried(ss, ItemEntry.ENTRY_ITEM, 9));
+            Assert.Contains("Copper</color> has been moved into the cargo hold.", Messages());
+
+            // An escape pod gives a crew member; a supply crate comes aboard wherever it is; a wreck gets its model.
+            Collectible pod = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_CREW, -1, 1, ss.transform.position, 1);
+            Collectible crate = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_ITEM, 0, 1, p + new Vector3(0, 0, 900), 1);
+            Collectible wreck = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_SHIP, 1, 1, p + new Vector3(0, 0, 300), 1);
+            Collectible timed = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_ITEM, 5, 1, p + new Vector3(0, 0, 500), 1);
+            timed.timeToDestroy = 2f;
+            Harness.Run(0.5f);
+            pod.transform.position = ss.transform.position;   // flying into the pod
+            Harness.Run(0.5f);
+            Assert.True(pod == null && crate == null);
+            Assert.Contains(ss.cs.cargo, c => c.itemType == ItemEntry.ENTRY_CREW);
+            Assert.Equal(1, Carried(ss, ItemEntry.ENTRY_ITEM, 0));
+            Assert.Equal("Object", wreck.tag);
+            Assert.Equal(ShipDB.GetModel(1).hullPoints, wreck.GetComponent<Entity>().baseHP);
+            Assert.NotNull(wreck.GetComponent<Collider>());
+            Assert.False(timed == null);
+            Harness.Run(1.5f);
+            Assert.True(timed == null, "timed loot expires");
+
+            // Loot drifting into a friendly station's communication range is stored there.
+            GameObject stationGo = GameObject.FindGameObjectWithTag("Station");
+            Station st = stationGo.GetComponent<AIStationControl>().station;
+            Assert.True(PChar.GetRepRank(st.factionIndex) >= 0);
+            Collectible rockets = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_ITEM, 13, 1, stationGo.transform.Find("DockingControl").position, 3);
+            Harness.Run(1f);
+            Assert.True(rockets == null);
+            Assert.Equal(3, Carried(ss, ItemEntry.ENTRY_ITEM, 13, st.id));
+            Assert.Contains("<b>Rockets</b></color> has been moved into the cargo hold.", Messages());
+        }
+        finally { Harness.End(); }
+    }
+
+    [Fact]
+    public void J27_WorkshopDesignsBuildsStoresAndSharesAWeapon()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            Station st = FirstStation();
+            Dock(st);
+            PChar.Char.techLevel = 4;
+            WeaponCrafting wc = OpenWorkshop();
+            Assert.True(wc.gameObject.activeSelf && wc.isActive);
+            Transform w = wc.transform.Find("Weapons");
+            Transform comps = w.Find("Panels/Components/ScrollView/Panel");
+            Transform mods = w.Find("Panels/Modifiers/ScrollView/Panel");
+
+            // Cores above the tech level are greyed out; after a core, the list is that core and the boosters.
+            WeaponComponentSlot rail = System.Array.Find(comps.GetComponentsInChildren<WeaponComponentSlot>(), s => s.id == 4);
+            Assert.False(rail.transform.GetChild(0).GetComponent<Button>().interactable);
+            System.Array.Find(comps.GetComponentsInChildren<WeaponComponentSlot>(), s => s.id == 0).SlotClick();
+            wc.AddComponent();
+            WeaponComponentSlot[] listed = comps.GetComponentsInChildren<WeaponComponentSlot>();
+            Assert.Equal("Laser Core", listed[0].transform.GetChild(0).GetComponentInChildren<Text>().text);
+            Assert.All(listed, s => Assert.True(s.id == 0 || Crafting.GetWeaponComponent(s.id).isBooster > 0));
+            Assert.False(System.Array.Find(listed, s => s.id == 15).transform.GetChild(0).GetComponent<Button>().interactable);
+            System.Array.Find(listed, s => s.id == 12).SlotClick();
+            wc.AddComponent();
+            mods.GetChild(5).GetComponent<WeaponModifierSlot>().SlotClick();   // Direct Fire
+            wc.AddModifier();
+            // Its exclusive group partner (Lobbing Launcher) is greyed out; other groups stay open.
+            Assert.False(mods.GetChild(6).GetChild(0).GetComponent<Button>().interactable);
+            Assert.True(mods.GetChild(0).GetChild(0).GetComponent<Button>().interactable);
+            Assert.True(mods.GetChild(1).GetChild(0).GetComponent<Button>().interactable);
+
+            Transform res = w.Find("Result");
+            Assert.Equal("Direct Laser", res.Find("EdtWeaponName").GetComponent<InputField>().text);
+            Assert.Equal("Components: 3", TextAt(res, "Text2"));
+            Assert.Contains(ColorSys.infoNeg + "(2)" + ItemDB.GetItemNameModified(43, 1), TextAt(res, "Text1"));
+            float cost = wc.currWeapon.price(1) * 0.15f + 100f;   // 100 + price x the modifier's cost
+            Assert.Contains("Crafting cost: " + MarketSystem.GetSimplePriceString2(cost), TextAt(res, "Text1"));
+
+            // Short of materials, then of credits: refused with a warning, nothing taken.
+            wc.BuildWeapon();
+            Assert.EndsWith("You don't have the resources for this task.", Warning());
+            ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 43, 1, 5);
+            ss.cs.credits = 50;
+            wc.BuildWeapon();
+            Assert.EndsWith("You don't have enough credits for this work.", Warning());
+            Assert.Equal(5, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
+
+            ss.cs.credits = 1000;
+            wc.BuildWeapon();
+            CargoItem built = ss.cs.cargo.Find(c => c.itemType == 1);
+            Assert.Equal("Direct Laser", GameData.data.weaponList[built.itemID].name);
+            Assert.Equal(-1, built.stockStationID);
+            Assert.Equal(3, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
+            Assert.Equal(1000 - cost, ss.cs.credits, 2);
+            Assert.Contains("Direct Laser</b></color></b> built.", Messages());
+            Assert.True(PChar.Char.currXP > 0);
+
+            // The design became a preset: copy it as text, paste it back, load it from the dropdown, delete it.
+            Dropdown presets = w.Find("PresetsDropdown").GetComponent<Dropdown>();
+            Assert.Equal(2, presets.options.Count);
+            wc.CopyWeaponPresetToClipboard();
+            Assert.Equal("<SV_WeaponPreset:Direct Laser:LAS01DMG01:df01>", GUIUtility.systemCopyBuffer);
+            wc.ResetWeapon();
+            Assert.Equal("Components: 0", TextAt(res, "Text2"));
+            wc.PasteWeaponPresetFromClipboard();
+            Assert.Equal("Components: 3", TextAt(res, "Text2"));
+            Assert.EndsWith("This design matches a saved preset.", Warning());
+            wc.ResetWeapon();
+            presets.value = 1;
+            wc.LoadWeaponPreset(presets.value);
+            Assert.Contains("Direct Laser", res.Find("EdtWeaponName").GetComponent<InputField>().text);
+            Assert.True(w.Find("BtnDelete").gameObject.activeSelf);
+            wc.DeleteWeaponPreset();
+            Assert.Equal(0, GameData.data.GetWeaponPresetsCount());
+            Assert.Single(presets.options);
+
+            GUIUtility.systemCopyBuffer = "<SV_WeaponPreset:Junk:XYZ01:>";
+            wc.PasteWeaponPresetFromClipboard();
+            Assert.EndsWith("The clipboard holds no valid weapon design.", Warning());
+        }
+        finally { Harness.End(); }
+    }
+
+    [Fact]
+    public void J28_BlueprintMaterialRowsShipEnhancementSlotsAndWorkshopBonuses()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            Station st = FirstStation();
+            DockingUI dock = Dock(st);
+            WeaponCrafting wc = OpenWorkshop();
+            BlueprintCrafting bc = wc.GetComponent<BlueprintCrafting>();
+
+            // Circuit Boards need 2 Nanites (carried) and 1 Copper (short: red).
+            ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 43, 1, 2);
+            PChar.Char.AddBlueprint(ItemEntry.ENTRY_ITEM, 44, 1f);
+            PChar.Char.AddBlueprint(ItemEntry.ENTRY_ITEM, 43, 1f);
+            bc.Open();
+            bc.SelectBlueprint(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 44, 1), true);
+            CraftingMaterialSlot[] rows = wc.transform.Find("Blueprints/Materials").GetComponentsInChildren<CraftingMaterialSlot>();
+            Assert.Equal(2, rows.Length);
+            Assert.Equal(ItemDB.GetItemNameModified(43), TextAt(rows[0].transform, "Button/ItemName"));
+            Assert.Equal(ColorSys.silver + "<b>2</b></color>", TextAt(rows[0].transform, "Button/Quantity"));
+            Assert.Equal(ColorSys.infoNeg + "<b>1</b></color>", TextAt(rows[1].transform, "Button/Quantity"));
+            Assert.Same(ItemDB.GetItem(9).sprite, rows[1].transform.Find("Button/Image").GetComponent<Image>().sprite);
+            // Nanites are craftable and known: clicking the row opens their blueprint.
+            rows[0].SlotClick();
+            Assert.StartsWith("<size=14>" + ItemDB.GetItemNameModified(ItemDB.GetItem(43), constants.Item_Name_Bold), TextAt(wc.transform, "Blueprints/Info"));
+
+            // Ship enhancements: three free slots; a rank 1 enhancement costs 3 Nanites, 1 Circuit Board, 2 gear charges.
+            ShipEnhancement se = wc.GetComponent<ShipEnhancement>();
+            se.Open();
+            Transform installed = wc.transform.Find("ShipEnhancement/Installed");
+            Assert.All(installed.GetComponentsInChildren<ShipEnhancementSlot>(), s => Assert.Contains("Free Slot", TextAt(s.transform, "Text")));
+            ShipBonus velocity = ShipBonusDB.Get(15);
+            List<CraftMaterial> mats = Crafting.GetShipBonusCraftingMaterials(velocity);
+            Assert.Equal(new[] { 43, 3, 44, 1 }, new[] { mats[0].itemID, mats[0].quantity, mats[1].itemID, mats[1].quantity });
+            Assert.Equal(2, Crafting.GetShipBonusCraftingCostWithGearCharges(velocity));
+            ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 43, 1, 1);
+            ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 44, 1, 1);
+            ss.shipData.gearChargeCount = 2;
+            ShipEnhancementSlot offer = System.Array.Find(wc.transform.Find("ShipEnhancement/Available").GetComponentsInChildren<ShipEnhancementSlot>(), s => s.shipBonusID == 15);
+            offer.SlotClick();
+            Assert.Equal(new List<int> { 15 }, ss.shipData.enhancements);
+            Assert.Equal(0, ss.shipData.gearChargeCount);
+            Assert.Equal(0, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
+            ShipEnhancementSlot slot = installed.GetChild(0).GetComponent<ShipEnhancementSlot>();
+            float scale = 1f + ss.stats.enhancementModBonus;
+            Assert.Equal(ItemDB.GetRarityColor(1, false) + "<b>[Rarity 1]</b></color> " + velocity.GetStr(1, scale, ColorSys.infoText3), TextAt(slot.transform, "Text"));
+            slot.RemoveEnhancement();
+            Assert.Empty(ss.shipData.enhancements);
+            Assert.Contains("Free Slot", TextAt(installed.GetChild(0), "Text"));
+
+            // A workshop station shows its crafting bonuses on the docking panel.
+            dock.Undock();
+            Workshop workshop = new Workshop(5, new Coordenates(0, 0), st.factionIndex);
+            workshop.sectorIndex = st.sectorIndex;
+            Dock(workshop);
+            string panel = TextAt(Docking(), "DockingPanel/StationName");
+            Assert.Contains("<b>Crafting bonuses</b>", panel);
+            Assert.Contains("Critical chance: </color><b>+5%</b>", panel);
+        }
+        finally { Harness.End(); }
+    }
+}

@@ -1,0 +1,432 @@
+// The menu's jobs (issue 5): J2 options, J3 language, J4 new game, J5 save and load.
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuJobTests
+{
+    // ---------- helpers ----------
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Harness.Run(Harness.Frame);
+        Input.SetKey(key, false);
+        Harness.Run(Harness.Frame);
+    }
+
+    static void Click(Transform parent, string path)
+    {
+        parent.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    static MenuControl Menu()
+    {
+        return Object.FindObjectsOfType<MenuControl>().First();
+    }
+
+    // The menu's new-game screen, opened with its button; the slot's Start has run.
+    static NewGameSetupControl OpenNewGame()
+    {
+        Harness.Start("Menu");
+        Harness.Run(0.5f);
+        MenuControl menu = Menu();
+        Click(menu.transform, "Panel/BtnNewGame");
+        Harness.Run(0.1f);
+        return menu.newGameSetupControl;
+    }
+
+    static void NewGame(string charName)
+    {
+        NewGameSetupControl setup = OpenNewGame();
+        setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke(charName);
+        setup.GetComponentInChildren<StartingShipControl>().AddShip(1);
+        Click(setup.transform, "BtnStart");
+        Harness.Run(1f);
+        Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
+    }
+
+    // Options and key files are kept across starts: each test that changes them puts them back.
+    static string PrefsFile { get { return Path.Combine(Application.dataPath, "PlayerPrefs.txt"); } }
+    static string KeysFile { get { return Path.Combine(Application.dataPath, "defaultKeys.dat"); } }
+
+    static byte[] Keep(string path) { return File.Exists(path) ? File.ReadAllBytes(path) : null; }
+
+    static void PutBack(string path, byte[] bytes)
+    {
+        if (bytes != null) File.WriteAllBytes(path, bytes);
+        else if (File.Exists(path)) File.Delete(path);
+    }
+
+    // GameOptions loads once per run of the program: a new start (or a test putting the options file back) loads again.
+    // Harness.Start does not destroy the last scene's objects through OnDestroy, so the name-label listeners of earlier
+    // tests' bars are dropped as a new program start would have none.
+    static void NewProgramStart()
+    {
+        typeof(GameOptions).GetField("loaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(SetupControl).GetField("OnUpdateNameLabel", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, (System.Action)delegate { });
+    }
+
+    // ---------- J2 options ----------
+
+    [Fact]
+    public void OptionsApplyAndSaveEachSettingAndANewStartShowsThemAgain()
+    {
+        Directory.SetCurrentDirectory(Harness.RepoRoot());
+        byte[] prefs = Keep(PrefsFile), keys = Keep(KeysFile);
+        try
+        {
+            NewProgramStart();
+            Harness.Start("Menu");
+            Harness.Run(0.5f);
+            MenuControl menu = Menu();
+            Click(menu.transform, "Panel/BtnOptions");
+            Harness.Run(0.1f);
+            SetupControl setup = menu.setupControl;
+            Transform gen = setup.transform.Find("GeneralPanel"), vid = setup.transform.Find("VideoPanel"), aud = setup.transform.Find("AudioPanel");
+            Assert.True(setup.gameObject.activeSelf);
+            Assert.False(menu.menuPanel.activeSelf);
+            Assert.Equal(PlayerPrefs.GetFloat("musicVolume", 0.7f), aud.Find("MusicSlider").GetComponent<Slider>().value);
+
+            setup.SetMusicVolume(0.25f);
+            Assert.Equal("Music volume: <b>25%</b>", aud.Find("MusicVolume").GetComponent<Text>().text);
+            setup.SetSFXVolume(0.5f);
+            Assert.Equal(0.5f, SoundSys.SFXvolume);
+            setup.SetUIAlpha(0.3f);
+            setup.SetUIScale(2f);
+            Assert.Equal("Interface scale: <b>120%</b>", gen.Find("UIScale").GetComponent<Text>().text);
+            setup.SetTooltipScale(1.1f);
+            setup.SetTooltipDelay(8f);
+            Assert.Equal(0.4f, Tooltip.delayTime);
+            setup.SetNameLabelScale(0.8f);
+            setup.SetGraphicsQuality(2);
+            Assert.Equal(2, QualitySettings.GetQualityLevel());
+            setup.SetFullscreenMode(0);
+            setup.SetFullscreen(false);
+            Assert.False(Screen.fullScreen);
+            setup.SetAntialiasing(false);
+            Assert.False(setup.ppp.antialiasing.enabled);
+            Assert.False(vid.Find("AntialiasingFXAADropdown").gameObject.activeSelf);
+            setup.SetAntialiasingFXAAPreset(3);
+            setup.SetBloom(0.5f);
+            Assert.Equal(0.5f, setup.ppp.bloom.settings.bloom.intensity);
+            setup.SetTargetFramerate(60f);
+            Assert.Equal(60, Application.targetFrameRate);
+            setup.SetVSyncMode(false);
+            setup.SetRunInBackground(true);
+            setup.SetFloatingNumbersMode(false);
+            setup.SetUseGenericShipIcon(true);
+            setup.SetAutoSaveMode(false);
+            setup.SetDroneGlowIntensity(3f);
+            setup.SetRelationColorIndex(2);
+            setup.SetRelationColor(Color.blue);
+            Assert.Equal(Color.blue, gen.Find("HostileColor").GetChild(0).GetComponent<Image>().color);
+            setup.SetFriendlyFireMode(true);
+            setup.SetColorblindMode(true);
+            Assert.Equal("<color=#676767>[</color>T3<color=#676767>]</color> ", GameOptions.GetColorblindTier(3));
+            setup.SetScreenFade(false);
+            setup.SetShowHostileNames(false);
+            Assert.False(GameOptions.ShowShipName(2));
+
+            // A key for the first equipment of the key list, and the launch key.
+            EquipmentKeySlot row = setup.transform.Find("ControlsPanel/EquipmentKeys/Panel/Content").GetChild(0).GetComponent<EquipmentKeySlot>();
+            row.Rebind();
+            Press(KeyCode.F6);
+            setup.RebindDefaultKey(0);
+            Press(KeyCode.F7);
+            Assert.Equal("F6", row.transform.Find("KeyButton/Text").GetComponent<Text>().text);
+            Assert.True(File.Exists(KeysFile), "defaultKeys.dat is written");
+
+            Press(KeyCode.Escape);
+            Assert.False(setup.gameObject.activeSelf);
+            Assert.True(menu.menuPanel.activeSelf);
+
+            // A new start of the program shows the same values.
+            NewProgramStart();
+            Harness.Start("Menu");
+            Harness.Run(0.5f);
+            Assert.Equal(KeyCode.F6, GameOptions.defaultKeys.GetKey(row.equipment.id));
+            Assert.Equal(KeyCode.F7, GameOptions.defaultKeys.launchShip);
+            menu = Menu();
+            Click(menu.transform, "Panel/BtnOptions");
+            setup = menu.setupControl;
+            gen = setup.transform.Find("GeneralPanel"); vid = setup.transform.Find("VideoPanel"); aud = setup.transform.Find("AudioPanel");
+            Assert.Equal(0.25f, aud.Find("MusicSlider").GetComponent<Slider>().value);
+            Assert.Equal(0.5f, aud.Find("SFXSlider").GetComponent<Slider>().value);
+            Assert.Equal(0.3f, gen.Find("UIAlphaSlider").GetComponent<Slider>().value);
+            Assert.Equal(1.2f, gen.Find("UIScaleSlider").GetComponent<Slider>().value);
+            Assert.Equal(1.1f, gen.Find("TooltipScaleSlider").GetComponent<Slider>().value);
+            Assert.Equal("Tooltip delay: <b>400 ms</b>", gen.Find("TooltipDelay").GetComponent<Text>().text);
+            Assert.Equal(0.8f, gen.Find("NameLabelScaleSlider").GetComponent<Slider>().value);
+            Assert.Equal(2, vid.Find("GraphicsDropdown").GetComponent<Dropdown>().value);
+            Assert.Equal(0, vid.Find("FullscreenModeDropdown").GetComponent<Dropdown>().value);
+            Assert.False(vid.Find("Fullscreen").GetComponent<Toggle>().isOn);
+            Assert.False(vid.Find("Antialiasing").GetComponent<Toggle>().isOn);
+            Assert.Equal(3, vid.Find("AntialiasingFXAADropdown").GetComponent<Dropdown>().value);
+            Assert.Equal("Bloom: <b>50%</b>", vid.Find("Bloom").GetComponent<Text>().text);
+            Assert.Equal(60f, vid.Find("TargetFPSSlider").GetComponent<Slider>().value);
+            Assert.False(vid.Find("VSyncMode").GetComponent<Toggle>().isOn);
+            Assert.False(vid.Find("ScreenFade").GetComponent<Toggle>().isOn);
+            Assert.True(gen.Find("RunInBackgroundMode").GetComponent<Toggle>().isOn);
+            Assert.False(gen.Find("FloatingNumbersMode").GetComponent<Toggle>().isOn);
+            Assert.True(gen.Find("UseGenericShipIcon").GetComponent<Toggle>().isOn);
+            Assert.False(gen.Find("AutoSaveMode").GetComponent<Toggle>().isOn);
+            Assert.Equal("Drone glow intensity: <b>3</b>", gen.Find("DroneGlowIntensity").GetComponent<Text>().text);
+            Assert.Equal(Color.blue, gen.Find("HostileColor").GetChild(0).GetComponent<Image>().color);
+            Assert.True(gen.Find("FriendlyFireMode").GetComponent<Toggle>().isOn);
+            Assert.True(gen.Find("ColorblindMode").GetComponent<Toggle>().isOn);
+            Assert.False(gen.Find("ShowHostile").GetComponent<Toggle>().isOn);
+            Assert.True(gen.Find("ShowFriendly").GetComponent<Toggle>().isOn);
+            Assert.Equal("F7", setup.transform.Find("ControlsPanel/LaunchShipButton/Text").GetComponent<Text>().text);
+        }
+        finally
+        {
+            Harness.End();
+            PutBack(PrefsFile, prefs);
+            PutBack(KeysFile, keys);
+            NewProgramStart();
+        }
+    }
+    // ---------- J3 language ----------
+
+    [Fact]
+    public void LanguageFilesGiveTheLinesAndTheLanguageChoiceRefreshesLabelsAndCatalogues()
+    {
+        Directory.SetCurrentDirectory(Harness.RepoRoot());
+        byte[] prefs = Keep(PrefsFile);
+        try
+        {
+            Harness.Start("Menu");
+            Harness.Run(0.5f);
+            Assert.Equal("Music volume", Lang.Get(0, 9));
+            Assert.Equal("Deliver to Tau. Time left: 5", Lang.Get(0, 388, "Tau", 5));
+            Assert.Equal("10% chance to find ore in wrecks, 2 per gear charge.", Lang.Get(5, 430, "10%", "2", "ore"));
+            Assert.Equal("LANG. ERROR on [0] 5000", Lang.Get(0, 5000));
+            Assert.Equal("LANG. ERROR: no section 40", Lang.Get(40, 0));
+            Assert.StartsWith("The galaxy is split", Lang.GetLore(0));
+            Assert.Equal("LORE. ERROR on 500", Lang.GetLore(500));
+            Assert.Equal("Press " + GameOptions.defaultKeys.launchShip.ToString().Replace("Alpha", "") + " to launch, W to fly.",
+                Lang.ReplaceInputKeys("Press <key=9> to launch, <key=0> to fly."));
+
+            // The options' language choice reads the files again and renames labels and catalogues.
+            MenuControl menu = Menu();
+            Click(menu.transform, "Panel/BtnOptions");
+            Text caption = menu.setupControl.transform.Find("VideoPanel/Fullscreen/Label").GetComponent<Text>();
+            Assert.Equal("Fullscreen", caption.text);
+            caption.text = "";
+            Equipment equipment = EquipmentDB.GetEquipment(3);
+            string equipmentName = equipment.equipName;
+            equipment.equipName = "";
+            menu.setupControl.SetLanguageTo(0);
+            Assert.Equal("Fullscreen", caption.text);
+            Assert.Equal(equipmentName, equipment.equipName);
+            Assert.Equal(0, PlayerPrefs.GetInt("currentLanguage", -1));
+
+            // Tutorial texts, with their markup and key names, in the game.
+            NewGame("Reader");
+            Assert.Equal("Enemy Drones", Tutorial.GetTitle(34));
+            Assert.Equal("An enemy launched <b>" + ColorSys.tutorial1 + "attack drones</color></b> at you.\nShoot them down, or press LeftShift to boost away.</color>",
+                Tutorial.GetText(34, ""));
+        }
+        finally
+        {
+            Harness.End();
+            PutBack(PrefsFile, prefs);
+        }
+    }
+
+    // ---------- J4 new game ----------
+
+    [Fact]
+    public void NewGameBuildsTheCharacterShipCrewAndGalaxyFromTheSetupChoices()
+    {
+        Directory.SetCurrentDirectory(Harness.RepoRoot());
+        byte[] prefs = Keep(PrefsFile);
+        try
+        {
+            NewGameSetupControl setup = OpenNewGame();
+            StartingShipControl slot = setup.GetComponentInChildren<StartingShipControl>();
+            InputField nameInput = setup.transform.Find("NameInput").GetComponent<InputField>();
+
+            // A blank name is refused: the menu stays.
+            nameInput.onEndEdit.Invoke("   ");
+            slot.SetRandomShipMode();
+            Click(setup.transform, "BtnStart");
+            Harness.Run(0.2f);
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+            Assert.True(setup.gameObject.activeSelf);
+
+            // Ship slot: a ship costs its rarity, removing it gives the point back.
+            Assert.True(slot.AddShip(1));
+            Assert.Equal(setup.startingPoints - 1, setup.PointsLeft());
+            slot.RemoveShip();
+            Assert.Equal(0, setup.newGameSetup.shipID);
+            Assert.Equal(setup.startingPoints, setup.PointsLeft());
+
+            nameInput.onEndEdit.Invoke(" Ripley ");
+            foreach (int perk in new[] { 305, 3, 1 }) Assert.True(setup.TogglePerk(PerkDB.Get(perk)));
+            Assert.True(slot.AddShip(1));
+            setup.transform.Find("DifficultyDropdown").GetComponent<Dropdown>().onValueChanged.Invoke(2);
+            setup.transform.Find("GalaxySizeDropdown").GetComponent<Dropdown>().onValueChanged.Invoke(3);
+            PlayerPrefs.SetInt("BoostToggle", 1);
+            PlayerPrefs.SetInt("SteerMode", 1);
+            Click(setup.transform, "BtnStart");
+            Harness.Run(1f);
+            Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
+
+            GameDataInfo data = GameData.data;
+            Assert.Equal("Ripley", data.character.name);
+            Assert.Same(data.character, PChar.Char);
+            Assert.Equal(2, data.difficulty);
+            // Capacity first, then experience and feat, then karma; the karma perk sets the pirates to rank 1.
+            Assert.Equal(new[] { 1, 3, 305 }, data.character.perks.Select(p => p.perkID).ToArray());
+            Assert.Equal(1, PChar.GetRepRank((int)TFaction.Pirates));
+            Assert.Equal(1000f, PlayerControl.inst.GetComponent<CargoSystem>().credits);
+
+            SpaceShipData ship = data.spaceShipData;
+            Assert.Equal(1, ship.shipModelID);
+            Assert.Equal(new[] { KeyCode.Mouse0, KeyCode.Mouse1 }, ship.weapons.Select(w => w.key).ToArray());
+            Assert.Equal(new[] { 0, 7 }, ship.weapons.Select(w => w.weaponIndex).ToArray());
+            foreach (int equipment in new[] { 3, 12, 11, 65, 20 })
+                Assert.Contains(ship.equipments, e => e.equipmentID == equipment);
+            foreach (CrewSeat seat in ship.GetShipModelData().crewSpace)
+                Assert.True(ship.members.Count(m => m.position == seat.position) >= seat.minRequired, "seat " + seat.position + " is manned");
+            Assert.All(ship.members, m => Assert.Contains(data.crew, c => c.id == m.crewMemberID));
+
+            // A fixed galaxy of radius 4 quadrants around the start sector, with the factions' home sectors.
+            Assert.True(data.fixedSize);
+            Assert.Equal(4, data.galaxy.size);
+            Assert.NotEmpty(data.quadrants);
+            Assert.All(data.quadrants, q => Assert.True(Vector2.Distance(new Vector2(q.x, q.y), Vector2.zero) <= 4f, "quadrant " + q.x + "," + q.y));
+            Assert.True(data.sectors.Count > data.quadrants.Count, "the quadrants hold sectors");
+            Assert.Equal(0, data.currentSectorIndex);
+            Assert.Equal(GameData.startSectorX, data.sectors[0].x);
+            Assert.Equal(GameData.startSectorY, data.sectors[0].y);
+            Assert.NotEmpty(data.factionsData);
+            foreach (FactionData faction in data.factionsData.Where(f => f.mainSector != null))
+                Assert.Contains(data.sectors, s => s.x == faction.mainSector.x && s.y == faction.mainSector.y && s.factionControl > 0);
+            TSector start = data.GetCurrentSector();
+            Assert.NotEmpty(start.stationIDs);
+            foreach (int id in start.stationIDs)
+            {
+                Station station = StationSystem.GetStation(id, false);
+                Assert.Equal(0, station.sectorIndex);
+                Assert.InRange(station.factionIndex, 0, System.Enum.GetValues(typeof(TFaction)).Length - 1);
+            }
+
+            Assert.Equal(0, PlayerPrefs.GetInt("BoostToggle"));
+            Assert.Equal(0, PlayerPrefs.GetInt("SteerMode"));
+            Assert.Equal(0, PlayerPrefs.GetInt("AimMode"));
+        }
+        finally
+        {
+            Harness.End();
+            PutBack(PrefsFile, prefs);
+        }
+    }
+    // ---------- J5 save and load ----------
+
+    // The load panel's row of the slot: one row per used slot, in slot order.
+    static Text SlotRow(MenuControl menu, int slot)
+    {
+        int row = Enumerable.Range(1, slot - 1).Count(GameData.ExistsAnySaveFile);
+        return menu.loadSlotsContent.GetComponentsInChildren<Text>()[row];
+    }
+
+    [Fact]
+    public void SavingInGameListsTheSlotInTheMenuAndLoadingItRestoresTheGame()
+    {
+        Directory.SetCurrentDirectory(Harness.RepoRoot());
+        byte[] prefs = Keep(PrefsFile), backup = Keep(GameData.lastSaveGameBackupPath), infoBackup = Keep(GameData.lastSaveGameInfoBackupPath);
+        int slot = -1;
+        try
+        {
+            NewGame("Saver");
+            slot = GameData.gameFileIndex;
+            MenuControl pause = Menu();
+
+            // Auto-save on, every minute, from the pause menu's options.
+            Press(KeyCode.Escape);
+            Click(pause.transform, "Panel/BtnOptions");
+            pause.setupControl.SetAutoSaveMode(true);
+            pause.setupControl.SetAutoSaveTime("1");
+            Press(KeyCode.Escape);
+            Press(KeyCode.Escape);
+            Assert.False(pause.menuPanel.activeSelf);
+            Harness.Run(61f);
+            GameData.SetSaveType(1);
+            Assert.True(File.Exists(GameData.fullSaveGamePath), "the auto-save file is written");
+            GameData.SetSaveType(0);
+
+            // Damaged, richer and elsewhere; saved from the pause menu.
+            SpaceShip ship = PlayerControl.inst.GetSpaceShip;
+            ship.currHP = Mathf.Round(ship.baseHP * 0.5f);
+            ship.GetComponent<CargoSystem>().credits = 4321f;
+            ship.transform.position = new Vector3(120f, 0f, -80f);
+            float hp = ship.currHP;
+            int sectors = GameData.data.sectors.Count, sectorIndex = GameData.data.currentSectorIndex;
+            Press(KeyCode.Escape);
+            Click(pause.transform, "Panel/BtnSave");
+            Assert.True(File.Exists(GameData.fullSaveGamePath));
+            Assert.True(File.Exists(GameData.fullSaveInfoPath));
+            Assert.EndsWith("SaveGameData_" + slot.ToString("00") + "_Info.dat", GameData.fullSaveInfoPath);
+            Assert.False(File.Exists(GameData.tempSaveGamePath));
+            Assert.False(File.Exists(GameData.tempInfoGamePath));
+            // Saving again replaces the file and keeps the last one as the backup.
+            File.Delete(GameData.lastSaveGameBackupPath);
+            Click(pause.transform, "Panel/BtnSave");
+            Assert.True(File.Exists(GameData.lastSaveGameBackupPath));
+            Assert.False(File.Exists(GameData.tempSaveGamePath));
+
+            // The menu lists the slot and loads it.
+            Click(pause.transform, "Panel/BtnExit");
+            Harness.Run(0.5f);
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+            MenuControl menu = Menu();
+            Click(menu.transform, "Panel/BtnLoadGame");
+            Text row = SlotRow(menu, slot);
+            Assert.StartsWith("<b>Saver</b> [1]  4321 cr  Standard  0:01  ", row.text);
+            row.GetComponentInParent<Button>().onClick.Invoke();
+            Harness.Run(1f);
+            Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
+            ship = PlayerControl.inst.GetSpaceShip;
+            Assert.Equal("Saver", PChar.Char.name);
+            Assert.Equal(4321f, ship.GetComponent<CargoSystem>().credits);
+            Assert.Equal(120f, ship.transform.position.x, 0);
+            Assert.Equal(-80f, ship.transform.position.z, 0);
+            Assert.Equal(hp, ship.currHP);
+            Assert.Equal(sectors, GameData.data.sectors.Count);
+            Assert.Equal(sectorIndex, GameData.data.currentSectorIndex);
+
+            // A broken info file gives the error entry; the game still loads from the slot.
+            File.WriteAllText(GameData.fullSaveInfoPath, "not an info file");
+            Press(KeyCode.Escape);
+            Click(Menu().transform, "Panel/BtnExit");
+            Harness.Run(0.5f);
+            menu = Menu();
+            Click(menu.transform, "Panel/BtnLoadGame");
+            row = SlotRow(menu, slot);
+            Assert.StartsWith("<b>ERROR ON INFO FILE.</b> [-1]", row.text);
+            row.GetComponentInParent<Button>().onClick.Invoke();
+            Harness.Run(1f);
+            Assert.Equal("Saver", PChar.Char.name);
+            File.Delete(GameData.fullSaveInfoPath);
+            Assert.Equal("ERROR ON INFO FILE.", GameManager.instance.GetComponent<GameData>().GetSaveGameInfo().charName);
+        }
+        finally
+        {
+            Harness.End();
+            PutBack(PrefsFile, prefs);
+            PutBack(GameData.lastSaveGameBackupPath, backup);
+            PutBack(GameData.lastSaveGameInfoBackupPath, infoBackup);
+            NewProgramStart();
+            if (slot > 0)
+                foreach (string f in Directory.GetFiles(Path.GetDirectoryName(GameData.fullSaveGamePath), "SaveGameData_" + slot.ToString("00") + "*"))
+                    File.Delete(f);
+        }
+    }
+}
