@@ -398,6 +398,13 @@ public class AIControl : MonoBehaviour {
     /// The closest visible enemy ship within range of a point.
     /// </summary>
     protected Transform ScanForEnemy(Vector3 center, float range) {
+        return NearestEnemy(ss, center, range);
+    }
+
+    /// <summary>
+    /// The closest visible ship within range of a point that is hostile to ss.
+    /// </summary>
+    public static Transform NearestEnemy(SpaceShip ss, Vector3 center, float range) {
         if (ss.ffSys == null) return null;
         Collider[] hits = Physics.OverlapSphere(center, range, shipLayerMask);
         Transform best = null;

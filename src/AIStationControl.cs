@@ -129,26 +129,6 @@ public class AIStationControl : MonoBehaviour {
 
     // Closest visible ship in reach that is hostile to the station.
     Transform Scan() {
-        if (ss.ffSys == null) return null;
-        Collider[] hits = Physics.OverlapSphere(transform.position, Range, 1 << 9);
-        Transform best = null;
-        float bestDist = float.MaxValue;
-        for (int i = 0; i < hits.Length; i++) {
-            SpaceShip other;
-            if (hits[i].CompareTag("Collider")) {
-                ColliderControl cc = hits[i].GetComponent<ColliderControl>();
-                other = cc != null ? cc.ownerEntity as SpaceShip : null;
-            } else {
-                other = hits[i].GetComponent<SpaceShip>();
-            }
-            if (other == null || other == ss || other.currHP <= 0 || other.IsCloaked) continue;
-            if (!ss.ffSys.TargetIsEnemy(other.ffSys)) continue;
-            float d = Vector3.Distance(transform.position, other.transform.position);
-            if (d < bestDist) {
-                bestDist = d;
-                best = other.transform;
-            }
-        }
-        return best;
+        return AIControl.NearestEnemy(ss, transform.position, Range);
     }
 }
