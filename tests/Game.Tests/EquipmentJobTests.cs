@@ -410,4 +410,42 @@ public class EquipmentJobTests
         }
         finally { Harness.End(); }
     }
+
+    // J24: the AI's slot mapping by faction, class and level, and the loot/market pick's filters.
+    [Fact]
+    public void AIAndLootPicksFollowFactionClassLevelAndDropRules()
+    {
+        try
+        {
+            Harness.NewGame();
+            AICharacter venghi = new AICharacter { factionIndex = (int)TFaction.Venghi, level = 15 };
+            AICharacter fed = new AICharacter { factionIndex = (int)TFaction.Federation, level = 15 };
+            Assert.Equal(48, EquipmentDB.GetEquipmentByType(17, ShipClassLevel.Fighter, venghi).id);   // Venghi 'Flare' Shield
+            Assert.Equal(57, EquipmentDB.GetEquipmentByType(5, ShipClassLevel.Fighter, venghi).id);    // Venghi Hull
+            Assert.Equal(46, EquipmentDB.GetEquipmentByType(17, ShipClassLevel.Fighter, fed).id);      // level 10+: 'Quantum'
+            Assert.Equal(45, EquipmentDB.GetEquipmentByType(17, ShipClassLevel.Destroyer, fed).id);    // bigger: 'Duality'
+            fed.level = 20;
+            Assert.Equal(53, EquipmentDB.GetEquipmentByType(17, ShipClassLevel.Fighter, fed).id);      // level 20+: '+21'
+            fed.level = 5;
+            Assert.Equal(17, EquipmentDB.GetEquipmentByType(17, ShipClassLevel.Fighter, fed).id);
+            Assert.Equal(32, EquipmentDB.GetEquipmentByType(11, ShipClassLevel.Destroyer, fed).id);    // Long Range Scanner
+            Assert.Equal(24, EquipmentDB.GetEquipmentByType(23, ShipClassLevel.Destroyer, fed).id);
+
+            // Loot picks as Blueprint and MarketSystem ask for them: own-faction or neutral, normal drops, with rarity.
+            System.Random rand = new System.Random(7);
+            var low = new List<Equipment>();
+            var high = new List<Equipment>();
+            for (int i = 0; i < 200; i++)
+            {
+                low.Add(EquipmentDB.GetRandomEquipment(0, 99, 1, 3, -1, ShipClassLevel.Kraken, (int)TFaction.Pirates, false, DropLevel.Normal, 0, rand));
+                high.Add(EquipmentDB.GetRandomEquipment(0, 99, 1, 40, -1, ShipClassLevel.Kraken, (int)TFaction.Venghi, false, DropLevel.Normal, 3, rand));
+            }
+            Assert.All(low.Concat(high), e => Assert.True(e.rarityMod > 0 && e.dropLevel == DropLevel.Normal, e.refName));
+            Assert.All(low, e => Assert.Equal(0, e.repReq.factionIndex));
+            Assert.All(high, e => Assert.Contains(e.repReq.factionIndex, new[] { 0, (int)TFaction.Venghi }));
+            Assert.Contains(high, e => e.repReq.factionIndex == (int)TFaction.Venghi);
+            Assert.True(low.Max(e => e.itemLevel) < high.Max(e => e.itemLevel), "a higher level reaches stronger equipment");
+        }
+        finally { Harness.End(); }
+    }
 }

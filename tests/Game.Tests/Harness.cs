@@ -27,6 +27,7 @@ public static class Harness
         GameData.StopThreadFunctions();
         Steamworks.SteamAPI.SetLoggedInForTests(false);
         EngineLoop.Reset();
+        GameManager.predefinitions = null; // loaded anew, as on a fresh start: no weapon data changed by another test
         SteamStats.active = false;
         GameData.data = null;
         PChar.Char = null;

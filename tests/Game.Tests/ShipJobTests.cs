@@ -312,6 +312,61 @@ public class ShipJobTests
         finally { Harness.End(); }
     }
 
+    [Fact]
+    public void AHomingMissileFollowsItsTargetBlastsWithFalloffAndCanBeShotDown()
+    {
+        try
+        {
+            SpaceShip player = NewGame();
+            // The player fits a homing missile launcher (blast radius 5) and a heavy flak that can hit shots.
+            player.shipData.weapons.Add(new EquipedWeapon { weaponIndex = 9, key = KeyCode.Alpha8 });
+            player.shipData.weapons.Add(new EquipedWeapon { weaponIndex = 36, key = KeyCode.Alpha9 });
+            player.shipData.cargo.Add(new CargoItem { itemType = ItemEntry.ENTRY_ITEM, itemID = 14, qnt = 5 });
+            PlayerControl pc = player.GetComponent<PlayerControl>();
+            pc.CalculateShip(true);
+            Harness.Run(0.1f);
+
+            // A missile fired at a rock that then moves aside homes in on it; a smaller rock beside it takes less.
+            Vector3 at = player.transform.position + player.transform.forward * 40f;
+            Entity rock = Rock(at, 2f), rock2 = Rock(at + new Vector3(0, 0, 4f), 1f);
+            rock.Rb.useGravity = rock2.Rb.useGravity = false;
+            rock.gameObject.layer = rock2.gameObject.layer = 10; // the asteroids' layer, which blasts scan
+            pc.SetTarget(rock.transform);
+            Input.SetKey(KeyCode.Alpha8, true);
+            for (int i = 0; i < 60 && Object.FindObjectOfType<Missle>() == null; i++) Harness.Run(Harness.Frame);
+            Input.SetKey(KeyCode.Alpha8, false);
+            Assert.NotNull(Object.FindObjectOfType<Missle>());
+            rock.transform.position += player.transform.right * 15f;
+            rock2.transform.position += player.transform.right * 15f;
+            Harness.Run(3f);
+            float hit = 1000 - rock.currHP, blast = 1000 - rock2.currHP;
+            Assert.True(hit > 0 && blast > 0 && blast < hit, "falloff: " + hit + " " + blast + " " + Errors());
+
+            // A pirate's missile at the player has 10 HP: the flak shoots it down and it goes back to its pool.
+            SpaceShip pirate = Pirate(player.transform.position + player.transform.forward * 60f);
+            pirate.AIControl.enabled = false;
+            pirate.shipData.weapons.Clear();
+            pirate.shipData.weapons.Add(new EquipedWeapon { weaponIndex = 9 });
+            pirate.shipData.cargo.Add(new CargoItem { itemType = ItemEntry.ENTRY_ITEM, itemID = 14, qnt = 5 });
+            pirate.AIControl.InstallWeapons();
+            Harness.Run(0.1f);
+            pirate.weapons[0].Fire(player.transform, false);
+            Missle missile = null;
+            for (int i = 0; i < 60 && missile == null; i++) { Harness.Run(Harness.Frame); missile = Object.FindObjectOfType<Missle>(); }
+            pirate.weapons[0].HoldFire();
+            Assert.NotNull(missile);
+            pc.SetTarget(missile.transform);
+            Input.SetKey(KeyCode.Alpha9, true);
+            float hp = player.currHP;
+            Harness.Run(3f);
+            Input.SetKey(KeyCode.Alpha9, false);
+            Assert.False(missile.gameObject.activeSelf, "shot down");
+            Assert.True(missile.currHP <= 0.6f, "missile HP " + missile.currHP + " " + Errors());
+            Assert.Equal(hp, player.currHP);
+        }
+        finally { Harness.End(); }
+    }
+
     // ---------- J23 melee aura ----------
 
     [Fact]
