@@ -164,34 +164,12 @@ public class ShipCrew
 
     public void ApplyShipBonuses(List<SkillShipBonus> bonuses, SpaceShip target)
     {
-        for (int i = 0; i < bonuses.Count; i++)
-        {
-            ShipBonus sb = bonuses[i].GetShipBonus();
-            if (sb == null)
-            {
-                continue;
-            }
-            int level;
-            float mod;
-            GetLevelAndMod(bonuses[i], out level, out mod);
-            sb.ApplyBonus(target, level, mod);
-        }
+        ForEachBonus(bonuses, (sb, level, mod) => sb.ApplyBonus(target, level, mod));
     }
 
     public void ApplyCharacterBonuses(List<SkillShipBonus> bonuses, BaseCharacter character)
     {
-        for (int i = 0; i < bonuses.Count; i++)
-        {
-            ShipBonus sb = bonuses[i].GetShipBonus();
-            if (sb == null)
-            {
-                continue;
-            }
-            int level;
-            float mod;
-            GetLevelAndMod(bonuses[i], out level, out mod);
-            sb.ApplyBonus(character, level, mod);
-        }
+        ForEachBonus(bonuses, (sb, level, mod) => sb.ApplyBonus(character, level, mod));
     }
 
     /// <summary>
@@ -199,6 +177,12 @@ public class ShipCrew
     /// </summary>
     public void ApplyFleetShipBonuses(List<SkillShipBonus> bonuses, SpaceShip target)
     {
+        ForEachBonus(bonuses, (sb, level, mod) => sb.ApplyFleetShipBonus(target, level));
+    }
+
+    // Hands each bonus that has a ship bonus asset to apply, with its seat level and modifier.
+    private void ForEachBonus(List<SkillShipBonus> bonuses, System.Action<ShipBonus, int, float> apply)
+    {
         for (int i = 0; i < bonuses.Count; i++)
         {
             ShipBonus sb = bonuses[i].GetShipBonus();
@@ -209,7 +193,7 @@ public class ShipCrew
             int level;
             float mod;
             GetLevelAndMod(bonuses[i], out level, out mod);
-            sb.ApplyFleetShipBonus(target, level);
+            apply(sb, level, mod);
         }
     }
 

@@ -37,10 +37,12 @@ public static class Harness
     }
 
     /// <summary>A new game started from the menu as the player starts it (name, first ship card the setup
-    /// accepts, Start); returns the player's ship in Scene_1.</summary>
-    public static SpaceShip NewGame()
+    /// accepts, Start), with the engine's random numbers seeded when a seed is given; returns the player's
+    /// ship in Scene_1.</summary>
+    public static SpaceShip NewGame(int seed = -1)
     {
         Start("Menu");
+        if (seed >= 0) Random.InitState(seed); // the engine's random numbers (other sources still vary)
         Run(0.5f);
         MenuControl menu = Object.FindObjectOfType<MenuControl>();
         menu.OpenNewGame();

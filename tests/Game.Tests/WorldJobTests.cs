@@ -11,25 +11,7 @@ public class WorldJobTests
 {
     // A new game from the menu, as the player starts it (StartTests); returns the player's ship in Scene_1.
     // The engine's random numbers are seeded (other random sources still vary the galaxy a little).
-    static SpaceShip NewGame(int seed = 7)
-    {
-        Harness.Start("Menu");
-        UnityEngine.Random.InitState(seed);
-        Harness.Run(0.5f);
-        MenuControl menu = Object.FindObjectOfType<MenuControl>();
-        menu.OpenNewGame();
-        NewGameSetupControl setup = menu.newGameSetupControl;
-        setup.SetCharName("Tester");
-        setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
-        foreach (PerkControl card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<PerkControl>())
-        {
-            card.Click();
-            if (setup.newGameSetup.shipID != 0) break;
-        }
-        Assert.True(setup.StartGame());
-        Harness.Run(1f);
-        return GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
-    }
+    static SpaceShip NewGame(int seed = 7) { return Harness.NewGame(seed); }
 
     // J6: the galaxy map's warp takes the player to the selected sector: its data is generated, Scene_1 loads
     // again with the player where the warp drops him and the sector's stations in the scene.
