@@ -39,13 +39,14 @@ public class ActiveEquipment // The equipment activated when H is pressed
         {
             if (isPlayer) SoundSys.PlaySound(13);
             this.AfterActivate();
-            this.SaveState();
+            // Passive buffs have no equipment to key a saved state by.
+            if (equipment != null) this.SaveState();
         }
         else
         {
             if (isPlayer) SoundSys.PlaySound(14);
             this.AfterDeactivate();
-            this.RemoveSaveState();
+            if (equipment != null) this.RemoveSaveState();
         }
     }
 

@@ -317,10 +317,11 @@ public class EquipmentJobTests
         Harness.Run(1f);
     }
 
-    // J21: gear charges make their passive buff object and icon showing the count. (Debris camouflage and
-    // scavenger's wit come from BaseCharacter.passiveBuff, which nothing fills: see the report.)
+    // J21: the workshop's debris camouflage and scavenger's wit enhancements and the gear charges make their
+    // passive buff objects and icons; scavenger's wit adds 0.4% efficiency a charge; the camouflage hides the
+    // ship until it rams something.
     [Fact]
-    public void GearChargesMakeTheirPassiveBuffObjectAndIcon()
+    public void EnhancementsAndGearChargesMakeTheirPassiveBuffs()
     {
         try
         {
@@ -328,13 +329,27 @@ public class EquipmentJobTests
             ship.shipData.gearChargeCount = 5;
             ship.changePassiveBuffs = true;
             ship.GetComponent<PlayerControl>().CalculateShip(true);
+            float efficiency = ship.stats.globalEfficiencyBonus;
+            ship.shipData.enhancements = new List<int> { 18, 19 };
+            ship.changePassiveBuffs = true;
+            ship.GetComponent<PlayerControl>().CalculateShip(true);
             Harness.Run(0.2f);
 
-            PassiveBuff b = ship.GetPassiveBuff(3);
-            Assert.NotNull(b);
-            Assert.Same(ship.transform, b.GetCurrBuffGO.transform.parent);
-            Assert.Contains(Lang.Get(5, 432), b.buffIconControl.tooltip);
-            Assert.Equal("5", b.buffIconControl.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+            PassiveBuff gear = ship.GetPassiveBuff(3);
+            Assert.Equal("5", gear.buffIconControl.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+            PassiveBuff wit = ship.GetPassiveBuff(2);
+            Assert.Same(ship.transform, wit.GetCurrBuffGO.transform.parent);
+            Assert.Contains(Lang.Get(5, 429), wit.buffIconControl.tooltip);
+            Assert.Equal(efficiency + 0.02f, ship.stats.globalEfficiencyBonus, 4);
+
+            PassiveBuff camouflage = ship.GetPassiveBuff(1);
+            Assert.IsType<PB_DebrisCamouflage>(camouflage);
+            Assert.False(ship.IsCloaked);
+            camouflage.ActivateDeactivate(false);
+            Assert.True(ship.IsCloaked);
+            ship.AfterDealingImpactDamage();
+            Assert.False(ship.IsCloaked);
+            Assert.False(camouflage.active);
         }
         finally { Harness.End(); }
     }
