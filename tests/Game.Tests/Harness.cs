@@ -28,6 +28,11 @@ public static class Harness
         Steamworks.SteamAPI.SetLoggedInForTests(false);
         EngineLoop.Reset();
         GameManager.predefinitions = null; // loaded anew, as on a fresh start: no weapon data changed by another test
+        // The game's caches of loaded assets start empty too, as in a new process, so that the ship models' catalogue
+        // (which sets each model's id on its prefab) and ObjManager hand out the same prefabs.
+        const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        ((System.Collections.IDictionary)typeof(ObjManager).GetField("cache", hidden).GetValue(null)).Clear();
+        typeof(ShipDB).GetField("models", hidden).SetValue(null, null);
         SteamStats.active = false;
         GameData.data = null;
         PChar.Char = null;

@@ -38,6 +38,8 @@ public class ShipJobTests
         Assert.True(setup.StartGame());
         PChar.Char.showTutorial = false; // tutorials off (the tutorial panel's toggle), so none pauses the game
         Harness.Run(1f);
+        // The start sector's stations stand at random places; moved far off, none is rammed or joins a fight here.
+        foreach (GameObject station in GameObject.FindGameObjectsWithTag("Station")) station.transform.position += new Vector3(5000, 0, 5000);
         return GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
     }
 
