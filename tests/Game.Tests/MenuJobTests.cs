@@ -134,7 +134,7 @@ public class MenuJobTests
 
             // A key for the first equipment of the key list, and the launch key.
             EquipmentKeySlot row = setup.transform.Find("ControlsPanel/EquipmentKeys/Panel/Content").GetChild(0).GetComponent<EquipmentKeySlot>();
-            row.Rebind();
+            row.transform.Find("KeyButton").GetComponent<Button>().onClick.Invoke();
             Press(KeyCode.F6);
             setup.RebindDefaultKey(0);
             Press(KeyCode.F7);
