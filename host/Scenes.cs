@@ -53,13 +53,23 @@ public static class Scenes
         Label(setup, "PointsText");
         ngs.tooltip = canvas.Find("Tooltip").GetComponent<Tooltip>();
         Add<InputField>(setup, "NameInput").onEndEdit.AddListener(ngs.SetCharName);
-        Add<Dropdown>(setup, "GameModeDropdown").onValueChanged.AddListener(ngs.SetGameMode);
-        Add<Dropdown>(setup, "DifficultyDropdown").onValueChanged.AddListener(ngs.SetDifficulty);
-        Add<Dropdown>(setup, "GalaxySizeDropdown").onValueChanged.AddListener(ngs.SetGalaxySize);
+        // The choices GameData.NewGame and CreateGalaxy take, named from Language/ (main section 0); each shows the setup's default.
+        Dropdown modes = Add<Dropdown>(setup, "GameModeDropdown");
+        modes.AddOptions(new System.Collections.Generic.List<string> { GameOptions.GetGameMode(0), GameOptions.GetGameMode(1), GameOptions.GetGameMode(2) });
+        modes.onValueChanged.AddListener(ngs.SetGameMode);
+        Dropdown difficulty = Add<Dropdown>(setup, "DifficultyDropdown");
+        difficulty.AddOptions(new System.Collections.Generic.List<string> { Lang.Get(0, 376), Lang.Get(0, 377), Lang.Get(0, 378) });
+        difficulty.value = 1;
+        difficulty.onValueChanged.AddListener(ngs.SetDifficulty);
+        Dropdown sizes = Add<Dropdown>(setup, "GalaxySizeDropdown");
+        sizes.AddOptions(new System.Collections.Generic.List<string> { Lang.Get(0, 379), Lang.Get(0, 380), Lang.Get(0, 381), Lang.Get(0, 382) });
+        sizes.onValueChanged.AddListener(ngs.SetGalaxySize);
         Add<Toggle>(setup, "Permadeath").onValueChanged.AddListener(ngs.SetPermadeath);
         Btn(setup, "BtnStart", "Start", () => ngs.StartGame());
         Btn(setup, "BtnBack", "Back", menu.CloseNewGame);
         Hide(Node(setup, "ShipsPanel/Content").transform.parent.gameObject);
+        Node(setup, "Perks/Content");
+        ngs.perkGO = Prefab("UI/Perk");
         StartingShipControl slot = Add<StartingShipControl>(setup, "StartingShip");
         slot.basePerkGO = Prefab("UI/Perk");
         slot.newGameSC = ngs;
@@ -359,14 +369,67 @@ public static class Scenes
         Dropdown quality = vid.Find("GraphicsDropdown").GetComponent<Dropdown>();
         quality.ClearOptions();
         quality.AddOptions(new System.Collections.Generic.List<string>(QualitySettings.names));
-        vid.Find("AntialiasingFXAADropdown").GetComponent<Dropdown>().AddOptions(new System.Collections.Generic.List<string> { "", "", "" });
         foreach (string c in new[] { "FriendlyColor", "NeutralColor", "HostileColor", "AlliedColor", "RepairDroneColor", "AttackDroneColor" })
             Add<Image>(gen, c + "/Color");
-        Label(ctl, "LaunchShipButton/Text");
-        Label(ctl, "DockShipButton/Text");
+        vid.Find("AntialiasingFXAADropdown").GetComponent<Dropdown>().options = new System.Collections.Generic.List<Dropdown.OptionData>(
+            Array.ConvertAll(Enum.GetNames(typeof(AntialiasingModel.FxaaPreset)), n => new Dropdown.OptionData(n)));
+        // One option per language whose files ship, in the order of the language codes (the option index is the code).
+        Dropdown languages = gen.Find("Dropdown").GetComponent<Dropdown>();
+        languages.ClearOptions();
+        for (int code = 0; code <= 10 && System.IO.File.Exists("Language/" + Lang.GetLanguageName(code) + "_main.txt"); code++)
+            languages.options.Add(new Dropdown.OptionData(System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(Lang.GetLanguageName(code))));
+        languages.RefreshShownValue();
+        Button launchKey = Btn(ctl, "LaunchShipButton", "", null), dockKey = Btn(ctl, "DockShipButton", "", null);
+        Button mapper = Btn(ctl, "BtnControlMapper", "Controller", null);
         SetupControl setup = s.gameObject.AddComponent<SetupControl>();
         setup.ppp = ScriptableObject.CreateInstance<PostProcessingProfile>();
         setup.equipmentKeySlot = Prefab("UI/EquipmentKeySlot");
+
+        // The inspector's joins: each widget calls its handler (after Awake, which loads the settings into the handlers' fields).
+        void Slide(Transform p, string path, UnityAction<float> call) { p.Find(path).GetComponent<Slider>().onValueChanged.AddListener(call); }
+        void Tick(Transform p, string path, UnityAction<bool> call) { p.Find(path).GetComponent<Toggle>().onValueChanged.AddListener(call); }
+        void Pick(Transform p, string path, UnityAction<int> call) { p.Find(path).GetComponent<Dropdown>().onValueChanged.AddListener(call); }
+        Slide(aud, "MusicSlider", setup.SetMusicVolume); Slide(aud, "SFXSlider", setup.SetSFXVolume);
+        Tick(aud, "AlarmSounds", setup.SetAlarmSounds); Tick(aud, "SafeMusic", setup.SetSafeMusic);
+        Pick(vid, "ResolutionDropdown", setup.SetResolution); Pick(vid, "GraphicsDropdown", setup.SetGraphicsQuality);
+        Pick(vid, "FullscreenModeDropdown", setup.SetFullscreenMode); Pick(vid, "AntialiasingFXAADropdown", setup.SetAntialiasingFXAAPreset);
+        Tick(vid, "Fullscreen", setup.SetFullscreen); Tick(vid, "Antialiasing", setup.SetAntialiasing); Tick(vid, "ProjectileLights", setup.SetProjectileLights);
+        Tick(vid, "VSyncMode", setup.SetVSyncMode); Tick(vid, "ScreenFade", setup.SetScreenFade);
+        Slide(vid, "BloomSlider", setup.SetBloom); Slide(vid, "TargetFPSSlider", setup.SetTargetFramerate);
+        Pick(gen, "Dropdown", setup.SetLanguageTo);
+        Slide(gen, "UIAlphaSlider", setup.SetUIAlpha); Slide(gen, "UIScaleSlider", setup.SetUIScale); Slide(gen, "TooltipScaleSlider", setup.SetTooltipScale);
+        Slide(gen, "TooltipDelaySlider", setup.SetTooltipDelay); Slide(gen, "NameLabelScaleSlider", setup.SetNameLabelScale);
+        Slide(gen, "DroneGlowIntensitySlider", setup.SetDroneGlowIntensity);
+        Tick(gen, "TutorialMode", setup.SetTutorialMode); Tick(gen, "FloatingNumbersMode", setup.SetFloatingNumbersMode);
+        Tick(gen, "UseGenericShipIcon", setup.SetUseGenericShipIcon); Tick(gen, "RunInBackgroundMode", setup.SetRunInBackground);
+        Tick(gen, "AutoSaveMode", setup.SetAutoSaveMode); Tick(gen, "FriendlyFireMode", setup.SetFriendlyFireMode);
+        Tick(gen, "ShowFriendly", setup.SetShowFriendlyNames); Tick(gen, "ShowNeutral", setup.SetShowNeutralNames);
+        Tick(gen, "ShowHostile", setup.SetShowHostileNames); Tick(gen, "ShowAllied", setup.SetShowAlliedNames);
+        Tick(gen, "ColorblindMode", setup.SetColorblindMode);
+        gen.Find("AutoSaveMode/AutoSaveTime").GetComponent<InputField>().onEndEdit.AddListener(setup.SetAutoSaveTime);
+        // A colour row picks which colour SetRelationColor changes (0 friendly ... 5 attack drones).
+        string[] colors = { "FriendlyColor", "NeutralColor", "HostileColor", "AlliedColor", "RepairDroneColor", "AttackDroneColor" };
+        for (int i = 0; i < colors.Length; i++)
+        {
+            int index = i;
+            Add<Button>(gen, colors[i]).onClick.AddListener(() => setup.SetRelationColorIndex(index));
+        }
+        launchKey.onClick.AddListener(() => setup.RebindDefaultKey(0));
+        dockKey.onClick.AddListener(() => setup.RebindDefaultKey(1));
+        mapper.onClick.AddListener(setup.OpenControlMapper);
+        // The page tabs: each remembers its page (SetCurrentPanel) and shows it; Back closes the options.
+        Transform[] pages = { gen, vid, aud, ctl };
+        string[] tabs = { "General", "Video", "Audio", "Controls" };
+        for (int i = 0; i < pages.Length; i++)
+        {
+            int page = i;
+            Btn(s, "Tabs/Btn" + tabs[i], tabs[i], () =>
+            {
+                setup.SetCurrentPanel(page);
+                for (int j = 0; j < pages.Length; j++) pages[j].gameObject.SetActive(j == page);
+            });
+        }
+        Btn(s, "BtnClose", "Back", () => setup.Close(true));
     }
 
     // ===================== Helpers =====================

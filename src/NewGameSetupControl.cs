@@ -18,8 +18,13 @@ public class NewGameSetupControl : MonoBehaviour
     public int saveSlots = 10;
     public string gameSceneName = "Scene_1";
 
+    /// <summary>Galaxy sizes by option of the size dropdown: the open galaxy (31 or more: no fixed size), then small, medium and large.</summary>
+    public int[] galaxySizes = { 31, 3, 5, 7 };
+
     public Text pointsText;
     public Tooltip tooltip;
+    /// <summary>The card shown for each starting perk (Perks/Content).</summary>
+    public GameObject perkGO;
     public GameData gameData;
 
     void Awake()
@@ -38,7 +43,29 @@ public class NewGameSetupControl : MonoBehaviour
     public void Open()
     {
         gameObject.SetActive(true);
+        ShowPerks();
         ShowStartingPoints();
+    }
+
+    /// <summary>
+    /// One card per perk the player has unlocked of the kinds CreateDefaultChar grants (not the
+    /// background perks); a click takes the perk or gives it back.
+    /// </summary>
+    void ShowPerks()
+    {
+        Transform content = transform.Find("Perks/Content");
+        if (content == null || perkGO == null) return;
+        for (int i = content.childCount - 1; i >= 0; i--)
+        {
+            Destroy(content.GetChild(i).gameObject);
+        }
+        foreach (Perk loaded in Resources.LoadAll<Perk>("Perks"))
+        {
+            Perk perk = PerkDB.Get(loaded.id);
+            if (perk.type == PerkType.Background || !PerkDB.IsUnlocked(perk.id)) continue;
+            GameObject card = Instantiate(perkGO, content);
+            card.GetComponent<PerkControl>().Setup(perk, tooltip, null, false, delegate (PerkControl pc) { TogglePerk(perk); });
+        }
     }
 
     public void Close()
@@ -98,7 +125,9 @@ public class NewGameSetupControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds the perk if the points allow it, or takes it back if already chosen.
+    /// Adds the perk if the points allow it, or takes it back if already chosen. Refused: a perk
+    /// not unlocked, a background perk and a second capacity perk (CreateDefaultChar grants none
+    /// of these).
     /// </summary>
     public bool TogglePerk(Perk perk)
     {
@@ -109,7 +138,8 @@ public class NewGameSetupControl : MonoBehaviour
             ShowStartingPoints();
             return true;
         }
-        if (PointsLeft() < 1)
+        if (PointsLeft() < 1 || !PerkDB.IsUnlocked(perk.id) || perk.type == PerkType.Background ||
+            (perk.type == PerkType.Capacity && newGameSetup.startingPerks.Exists(p => p.type == PerkType.Capacity)))
         {
             return false;
         }
@@ -138,9 +168,12 @@ public class NewGameSetupControl : MonoBehaviour
         newGameSetup.gameMode = mode;
     }
 
-    public void SetDifficulty(int difficulty)
+    /// <summary>
+    /// By option of the difficulty dropdown: cadet (-1), normal (0), hard (1).
+    /// </summary>
+    public void SetDifficulty(int option)
     {
-        newGameSetup.difficulty = difficulty;
+        newGameSetup.difficulty = option - 1;
     }
 
     public void SetPermadeath(bool mode)
@@ -148,9 +181,9 @@ public class NewGameSetupControl : MonoBehaviour
         newGameSetup.permadeath = mode;
     }
 
-    public void SetGalaxySize(int size)
+    public void SetGalaxySize(int option)
     {
-        newGameSetup.galaxySize = size;
+        newGameSetup.galaxySize = galaxySizes[option];
     }
 
     // ----- Start -----

@@ -4,6 +4,7 @@
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -41,26 +42,27 @@ public static class Harness
         EngineLoop.Step(Frame);
     }
 
-    /// <summary>A new game started from the menu as the player starts it (name, first ship card the setup
-    /// accepts, Start), with the engine's random numbers seeded when a seed is given; returns the player's
-    /// ship in Scene_1.</summary>
+    /// <summary>A new game started from the menu as the player starts it through the widgets (name, the first ship
+    /// card the setup accepts, Start), with the engine's random numbers seeded when a seed is given; returns the
+    /// player's ship in Scene_1.</summary>
     public static SpaceShip NewGame(int seed = -1)
     {
         Start("Menu");
         if (seed >= 0) Random.InitState(seed); // the engine's random numbers (other sources still vary)
         Run(0.5f);
         MenuControl menu = Object.FindObjectOfType<MenuControl>();
-        menu.OpenNewGame();
-        NewGameSetupControl setup = menu.newGameSetupControl;
-        setup.SetCharName("Tester");
-        setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
-        foreach (PerkControl card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<PerkControl>())
+        menu.transform.Find("Panel/BtnNewGame").GetComponent<Button>().onClick.Invoke();
+        Transform setup = menu.newGameSetupControl.transform;
+        setup.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Tester");
+        setup.Find("StartingShip/BtnChoose").GetComponent<Button>().onClick.Invoke();
+        foreach (Button card in setup.Find("ShipsPanel/Content").GetComponentsInChildren<Button>())
         {
-            card.Click();
-            if (setup.newGameSetup.shipID != 0) break;
+            card.onClick.Invoke();
+            if (menu.newGameSetupControl.newGameSetup.shipID != 0) break;
         }
-        Assert.True(setup.StartGame(), "the new game starts");
+        setup.Find("BtnStart").GetComponent<Button>().onClick.Invoke();
         Run(1f);
+        Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
         return GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
     }
 

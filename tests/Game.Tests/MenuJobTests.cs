@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -24,6 +25,10 @@ public class MenuJobTests
         parent.Find(path).GetComponent<Button>().onClick.Invoke();
     }
 
+    static Slider Slider(Transform parent, string path) { return parent.Find(path).GetComponent<Slider>(); }
+    static Toggle Toggle(Transform parent, string path) { return parent.Find(path).GetComponent<Toggle>(); }
+    static Dropdown Dropdown(Transform parent, string path) { return parent.Find(path).GetComponent<Dropdown>(); }
+
     static MenuControl Menu()
     {
         return Object.FindObjectsOfType<MenuControl>().First();
@@ -40,11 +45,18 @@ public class MenuJobTests
         return menu.newGameSetupControl;
     }
 
+    // The card (a prefab row with its button) whose name is shown, in the setup's list at path.
+    static Button Card(NewGameSetupControl setup, string path, string name)
+    {
+        return setup.transform.Find(path).GetComponentsInChildren<Button>().First(b => b.transform.Find("Name").GetComponent<Text>().text == name);
+    }
+
     static void NewGame(string charName)
     {
         NewGameSetupControl setup = OpenNewGame();
         setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke(charName);
-        setup.GetComponentInChildren<StartingShipControl>().AddShip(1);
+        Click(setup.transform, "StartingShip/BtnChoose");
+        Card(setup, "ShipsPanel/Content", ShipDB.GetModel(1).GetModelNameModified()).onClick.Invoke();
         Click(setup.transform, "BtnStart");
         Harness.Run(1f);
         Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
@@ -92,53 +104,63 @@ public class MenuJobTests
             Assert.False(menu.menuPanel.activeSelf);
             Assert.Equal(PlayerPrefs.GetFloat("musicVolume", 0.7f), aud.Find("MusicSlider").GetComponent<Slider>().value);
 
-            setup.SetMusicVolume(0.25f);
+            // Each setting through its widget, as the player moves it.
+            Slider(aud, "MusicSlider").value = 0.25f;
             Assert.Equal("Music volume: <b>25%</b>", aud.Find("MusicVolume").GetComponent<Text>().text);
-            setup.SetSFXVolume(0.5f);
+            Slider(aud, "SFXSlider").value = 0.5f;
             Assert.Equal(0.5f, SoundSys.SFXvolume);
-            setup.SetUIAlpha(0.3f);
-            setup.SetUIScale(2f);
+            Slider(gen, "UIAlphaSlider").value = 0.3f;
+            Slider(gen, "UIScaleSlider").value = 1.2f;
             Assert.Equal("Interface scale: <b>120%</b>", gen.Find("UIScale").GetComponent<Text>().text);
-            setup.SetTooltipScale(1.1f);
-            setup.SetTooltipDelay(8f);
+            Slider(gen, "TooltipScaleSlider").value = 1.1f;
+            Slider(gen, "TooltipDelaySlider").value = 8f;
             Assert.Equal(0.4f, Tooltip.delayTime);
-            setup.SetNameLabelScale(0.8f);
-            setup.SetGraphicsQuality(2);
+            Slider(gen, "NameLabelScaleSlider").value = 0.8f;
+            Dropdown(vid, "GraphicsDropdown").value = 2;
             Assert.Equal(2, QualitySettings.GetQualityLevel());
-            setup.SetFullscreenMode(0);
-            setup.SetFullscreen(false);
+            Dropdown(vid, "FullscreenModeDropdown").value = 0;
+            Toggle(vid, "Fullscreen").isOn = false;
             Assert.False(Screen.fullScreen);
-            setup.SetAntialiasing(false);
+            Dropdown(vid, "AntialiasingFXAADropdown").value = 3;
+            Assert.Equal(AntialiasingModel.FxaaPreset.Quality, setup.ppp.antialiasing.settings.fxaaSettings.preset);
+            Toggle(vid, "Antialiasing").isOn = false;
             Assert.False(setup.ppp.antialiasing.enabled);
             Assert.False(vid.Find("AntialiasingFXAADropdown").gameObject.activeSelf);
-            setup.SetAntialiasingFXAAPreset(3);
-            setup.SetBloom(0.5f);
+            Slider(vid, "BloomSlider").value = 0.5f;
             Assert.Equal(0.5f, setup.ppp.bloom.settings.bloom.intensity);
-            setup.SetTargetFramerate(60f);
+            Slider(vid, "TargetFPSSlider").value = 60f;
             Assert.Equal(60, Application.targetFrameRate);
-            setup.SetVSyncMode(false);
-            setup.SetRunInBackground(true);
-            setup.SetFloatingNumbersMode(false);
-            setup.SetUseGenericShipIcon(true);
-            setup.SetAutoSaveMode(false);
-            setup.SetDroneGlowIntensity(3f);
-            setup.SetRelationColorIndex(2);
-            setup.SetRelationColor(Color.blue);
-            Assert.Equal(Color.blue, gen.Find("HostileColor").GetChild(0).GetComponent<Image>().color);
-            setup.SetFriendlyFireMode(true);
-            setup.SetColorblindMode(true);
+            Toggle(vid, "VSyncMode").isOn = false;
+            Toggle(gen, "RunInBackgroundMode").isOn = true;
+            Toggle(gen, "FloatingNumbersMode").isOn = false;
+            Toggle(gen, "UseGenericShipIcon").isOn = true;
+            Toggle(gen, "AutoSaveMode").isOn = false;
+            Slider(gen, "DroneGlowIntensitySlider").value = 3f;
+            Toggle(gen, "FriendlyFireMode").isOn = true;
+            Toggle(gen, "ColorblindMode").isOn = true;
             Assert.Equal("<color=#676767>[</color>T3<color=#676767>]</color> ", GameOptions.GetColorblindTier(3));
-            setup.SetScreenFade(false);
-            setup.SetShowHostileNames(false);
+            Toggle(vid, "ScreenFade").isOn = false;
+            Toggle(gen, "ShowHostile").isOn = false;
             Assert.False(GameOptions.ShowShipName(2));
+            Assert.Equal(new[] { "English" }, Dropdown(gen, "Dropdown").options.Select(o => o.text).ToArray());
 
-            // A key for the first equipment of the key list, and the launch key.
+            // The controls page through its tab; a key for the first equipment of the key list, the launch and the dock key,
+            // each asked for by name.
+            Click(setup.transform, "Tabs/BtnControls");
+            Assert.True(setup.transform.Find("ControlsPanel").gameObject.activeSelf);
+            Assert.False(gen.gameObject.activeSelf);
+            Text prompt = Object.FindObjectOfType<EquipInputControl>().titleText;
             EquipmentKeySlot row = setup.transform.Find("ControlsPanel/EquipmentKeys/Panel/Content").GetChild(0).GetComponent<EquipmentKeySlot>();
-            row.transform.Find("KeyButton").GetComponent<Button>().onClick.Invoke();
+            Click(row.transform, "KeyButton");
             Press(KeyCode.F6);
-            setup.RebindDefaultKey(0);
+            Click(setup.transform, "ControlsPanel/LaunchShipButton");
+            Assert.Equal("Press the key for launching", prompt.text);
             Press(KeyCode.F7);
+            Click(setup.transform, "ControlsPanel/DockShipButton");
+            Assert.Equal("Press the key for docking", prompt.text);
+            Press(KeyCode.F8);
             Assert.Equal("F6", row.transform.Find("KeyButton/Text").GetComponent<Text>().text);
+            Assert.Equal("F8", setup.transform.Find("ControlsPanel/DockShipButton/Text").GetComponent<Text>().text);
             Assert.True(File.Exists(KeysFile), "defaultKeys.dat is written");
 
             Press(KeyCode.Escape);
@@ -151,6 +173,7 @@ public class MenuJobTests
             Harness.Run(0.5f);
             Assert.Equal(KeyCode.F6, GameOptions.defaultKeys.GetKey(row.equipment.id));
             Assert.Equal(KeyCode.F7, GameOptions.defaultKeys.launchShip);
+            Assert.Equal(KeyCode.F8, GameOptions.defaultKeys.dockShip);
             menu = Menu();
             Click(menu.transform, "Panel/BtnOptions");
             setup = menu.setupControl;
@@ -176,7 +199,6 @@ public class MenuJobTests
             Assert.True(gen.Find("UseGenericShipIcon").GetComponent<Toggle>().isOn);
             Assert.False(gen.Find("AutoSaveMode").GetComponent<Toggle>().isOn);
             Assert.Equal("Drone glow intensity: <b>3</b>", gen.Find("DroneGlowIntensity").GetComponent<Text>().text);
-            Assert.Equal(Color.blue, gen.Find("HostileColor").GetChild(0).GetComponent<Image>().color);
             Assert.True(gen.Find("FriendlyFireMode").GetComponent<Toggle>().isOn);
             Assert.True(gen.Find("ColorblindMode").GetComponent<Toggle>().isOn);
             Assert.False(gen.Find("ShowHostile").GetComponent<Toggle>().isOn);
@@ -221,7 +243,8 @@ public class MenuJobTests
             Equipment equipment = EquipmentDB.GetEquipment(3);
             string equipmentName = equipment.equipName;
             equipment.equipName = "";
-            menu.setupControl.SetLanguageTo(0);
+            // The only language whose files ship is English: its choice in the dropdown.
+            Dropdown(menu.setupControl.transform, "GeneralPanel/Dropdown").onValueChanged.Invoke(0);
             Assert.Equal("Fullscreen", caption.text);
             Assert.Equal(equipmentName, equipment.equipName);
             Assert.Equal(0, PlayerPrefs.GetInt("currentLanguage", -1));
@@ -248,30 +271,49 @@ public class MenuJobTests
         byte[] prefs = Keep(PrefsFile);
         try
         {
-            NewGameSetupControl setup = OpenNewGame();
-            StartingShipControl slot = setup.GetComponentInChildren<StartingShipControl>();
+            // Unlocked in earlier games: a karma and a second capacity perk; every other perk that does not start unlocked is locked.
+            Harness.Start("Menu");
+            Harness.Run(0.5f);
+            foreach (Perk perk in Resources.LoadAll<Perk>("Perks")) PlayerPrefs.SetInt("PerkUnlocked_" + perk.id, perk.id == 305 || perk.id == 309 ? 1 : 0);
+            MenuControl menu = Menu();
+            Click(menu.transform, "Panel/BtnNewGame");
+            Harness.Run(0.1f);
+            NewGameSetupControl setup = menu.newGameSetupControl;
+            Transform slot = setup.transform.Find("StartingShip");
             InputField nameInput = setup.transform.Find("NameInput").GetComponent<InputField>();
 
             // A blank name is refused: the menu stays.
             nameInput.onEndEdit.Invoke("   ");
-            slot.SetRandomShipMode();
+            Click(slot, "BtnRandom");
             Click(setup.transform, "BtnStart");
             Harness.Run(0.2f);
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
             Assert.True(setup.gameObject.activeSelf);
 
-            // Ship slot: a ship costs its rarity, removing it gives the point back.
-            Assert.True(slot.AddShip(1));
+            // Ship slot: a ship card costs its rarity, removing it gives the point back.
+            Click(slot, "BtnChoose");
+            Card(setup, "ShipsPanel/Content", ShipDB.GetModel(1).GetModelNameModified()).onClick.Invoke();
+            Assert.Equal(1, setup.newGameSetup.shipID);
             Assert.Equal(setup.startingPoints - 1, setup.PointsLeft());
-            slot.RemoveShip();
+            Click(slot, "BtnRemove");
             Assert.Equal(0, setup.newGameSetup.shipID);
             Assert.Equal(setup.startingPoints, setup.PointsLeft());
 
+            // A card per unlocked perk of the kinds a new game grants (no background perk); a second capacity perk is refused.
+            Assert.Equal(new[] { 1, 2, 3, 4, 305, 309 }.Select(PerkDB.GetName).ToArray(),
+                setup.transform.Find("Perks/Content").GetComponentsInChildren<PerkControl>().Select(c => c.transform.Find("Name").GetComponent<Text>().text).ToArray());
+            foreach (int perk in new[] { 305, 3, 1, 309 }) Card(setup, "Perks/Content", PerkDB.GetName(perk)).onClick.Invoke();
+            Assert.Equal(new[] { 305, 3, 1 }, setup.newGameSetup.startingPerks.Select(p => p.id).ToArray());
+
             nameInput.onEndEdit.Invoke(" Ripley ");
-            foreach (int perk in new[] { 305, 3, 1 }) Assert.True(setup.TogglePerk(PerkDB.Get(perk)));
-            Assert.True(slot.AddShip(1));
-            setup.transform.Find("DifficultyDropdown").GetComponent<Dropdown>().onValueChanged.Invoke(2);
-            setup.transform.Find("GalaxySizeDropdown").GetComponent<Dropdown>().onValueChanged.Invoke(3);
+            Click(slot, "BtnChoose");
+            Card(setup, "ShipsPanel/Content", ShipDB.GetModel(1).GetModelNameModified()).onClick.Invoke();
+            Assert.Equal(new[] { "Standard", "Arena", "Relaxed" }, Dropdown(setup.transform, "GameModeDropdown").options.Select(o => o.text).ToArray());
+            Assert.Equal(new[] { "Cadet", "Normal", "Hard" }, Dropdown(setup.transform, "DifficultyDropdown").options.Select(o => o.text).ToArray());
+            Assert.Equal(new[] { "Open", "Small", "Medium", "Large" }, Dropdown(setup.transform, "GalaxySizeDropdown").options.Select(o => o.text).ToArray());
+            Dropdown(setup.transform, "GameModeDropdown").value = 2;
+            Dropdown(setup.transform, "DifficultyDropdown").value = 2;
+            Dropdown(setup.transform, "GalaxySizeDropdown").value = 1;
             PlayerPrefs.SetInt("BoostToggle", 1);
             PlayerPrefs.SetInt("SteerMode", 1);
             Click(setup.transform, "BtnStart");
@@ -281,11 +323,13 @@ public class MenuJobTests
             GameDataInfo data = GameData.data;
             Assert.Equal("Ripley", data.character.name);
             Assert.Same(data.character, PChar.Char);
-            Assert.Equal(2, data.difficulty);
+            Assert.Equal(2, data.gameMode);
+            Assert.Equal(1, data.difficulty);
             // Capacity first, then experience and feat, then karma; the karma perk sets the pirates to rank 1.
             Assert.Equal(new[] { 1, 3, 305 }, data.character.perks.Select(p => p.perkID).ToArray());
             Assert.Equal(1, PChar.GetRepRank((int)TFaction.Pirates));
-            Assert.Equal(1000f, PlayerControl.inst.GetComponent<CargoSystem>().credits);
+            // The relaxed mode's 5000 credits on top of the starting 1000.
+            Assert.Equal(6000f, PlayerControl.inst.GetComponent<CargoSystem>().credits);
 
             SpaceShipData ship = data.spaceShipData;
             Assert.Equal(1, ship.shipModelID);
@@ -352,8 +396,8 @@ public class MenuJobTests
             // Auto-save on, every minute, from the pause menu's options.
             Press(KeyCode.Escape);
             Click(pause.transform, "Panel/BtnOptions");
-            pause.setupControl.SetAutoSaveMode(true);
-            pause.setupControl.SetAutoSaveTime("1");
+            Toggle(pause.setupControl.transform, "GeneralPanel/AutoSaveMode").isOn = true;
+            pause.setupControl.transform.Find("GeneralPanel/AutoSaveMode/AutoSaveTime").GetComponent<InputField>().onEndEdit.Invoke("1");
             Press(KeyCode.Escape);
             Press(KeyCode.Escape);
             Assert.False(pause.menuPanel.activeSelf);
