@@ -333,6 +333,8 @@ public static class Scenes
         Btn(panel, "BtnHelp", "Help", menu.OpenHelp);
         Btn(panel, "BtnQuit", "Quit", menu.Quit);
         Options(m);
+        // The tutorial switch is the character's (PChar.Char, which ShowData reads only in the game): not shown in the menu scene.
+        if (mode == 1) Hide(m.Find("Setup/GeneralPanel/TutorialMode").gameObject);
         Add<HelpControl>(m, "Help");
         Node(m, "ControlMapper");
         return menu;

@@ -109,6 +109,9 @@ public class MenuJobTests
             Assert.Equal("Music volume: <b>25%</b>", aud.Find("MusicVolume").GetComponent<Text>().text);
             Slider(aud, "SFXSlider").value = 0.5f;
             Assert.Equal(0.5f, SoundSys.SFXvolume);
+            Toggle(aud, "AlarmSounds").isOn = false;
+            Toggle(aud, "SafeMusic").isOn = true;
+            Toggle(vid, "ProjectileLights").isOn = false;
             Slider(gen, "UIAlphaSlider").value = 0.3f;
             Slider(gen, "UIScaleSlider").value = 1.2f;
             Assert.Equal("Interface scale: <b>120%</b>", gen.Find("UIScale").GetComponent<Text>().text);
@@ -180,6 +183,9 @@ public class MenuJobTests
             gen = setup.transform.Find("GeneralPanel"); vid = setup.transform.Find("VideoPanel"); aud = setup.transform.Find("AudioPanel");
             Assert.Equal(0.25f, aud.Find("MusicSlider").GetComponent<Slider>().value);
             Assert.Equal(0.5f, aud.Find("SFXSlider").GetComponent<Slider>().value);
+            Assert.False(Toggle(aud, "AlarmSounds").isOn);
+            Assert.True(Toggle(aud, "SafeMusic").isOn);
+            Assert.False(Toggle(vid, "ProjectileLights").isOn);
             Assert.Equal(0.3f, gen.Find("UIAlphaSlider").GetComponent<Slider>().value);
             Assert.Equal(1.2f, gen.Find("UIScaleSlider").GetComponent<Slider>().value);
             Assert.Equal(1.1f, gen.Find("TooltipScaleSlider").GetComponent<Slider>().value);
@@ -393,9 +399,11 @@ public class MenuJobTests
             slot = GameData.gameFileIndex;
             MenuControl pause = Menu();
 
-            // Auto-save on, every minute, from the pause menu's options.
+            // Tutorials off; auto-save on, every minute; from the pause menu's options.
             Press(KeyCode.Escape);
             Click(pause.transform, "Panel/BtnOptions");
+            Toggle(pause.setupControl.transform, "GeneralPanel/TutorialMode").isOn = false;
+            Assert.False(PChar.Char.showTutorial);
             Toggle(pause.setupControl.transform, "GeneralPanel/AutoSaveMode").isOn = true;
             pause.setupControl.transform.Find("GeneralPanel/AutoSaveMode/AutoSaveTime").GetComponent<InputField>().onEndEdit.Invoke("1");
             Press(KeyCode.Escape);
