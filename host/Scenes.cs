@@ -4,6 +4,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.PostProcessing;
 using UnityEngine.UI;
 
@@ -77,7 +78,8 @@ public static class Scenes
     static void Game()
     {
         Manager();
-        MainCamera(true);
+        // The camera looks down onto the plane the ships fly in (CameraControl keeps it above the ship).
+        MainCamera(true).transform.rotation = Quaternion.Euler(90, 0, 0);
         GameObject map = new GameObject("GalaxyMap") { tag = "GalaxyMap" };
         Node(map.transform, "Camera").AddComponent<Camera>();
         Node(map.transform, "Tiles");
@@ -106,13 +108,23 @@ public static class Scenes
 
         Docking(canvas);
 
+        // The market's offer rows (the market lists them while the player is docked).
+        Market market = canvas.Find("StationDocking/MarketPanel").GetComponent<Market>();
+        market.content = Node(market.transform, "Content").transform;
+        market.slotPrefab = Prefab("UI/MarketSlot");
+
+        // The inventory: a row per cargo stack carried and per stack stored at the docked station.
         Transform inv = Node(canvas, "Inventory").transform;
         foreach (string text in new[] { "CargoText", "StationText", "CreditsText" }) Label(inv, "Panel/" + text);
         Hide(inv.Find("Panel").gameObject);
-        inv.gameObject.AddComponent<Inventory>();
+        Inventory inventory = inv.gameObject.AddComponent<Inventory>();
+        inventory.cargoContent = Node(inv, "Panel/Cargo").transform;
+        inventory.stationContent = Node(inv, "Panel/Station").transform;
+        inventory.slotPrefab = Prefab("UI/CargoSlot");
 
+        // The quantity field is an integer field: it takes digits only.
         Transform dialog = Node(canvas, "InputDialog").transform;
-        Add<InputField>(dialog, "Panel/NumberInput");
+        Add<InputField>(dialog, "Panel/NumberInput").contentType = InputField.ContentType.IntegerNumber;
         Add<InputField>(dialog, "Panel/TextInput");
         Label(dialog, "Panel/Text");
         Button execute = Btn(dialog, "Panel/BtnExecute", "OK", null);
@@ -122,7 +134,7 @@ public static class Scenes
         Transform quests = Node(canvas, "QuestControl").transform;
         Label(quests, "MainPanel/Text");
         Hide(quests.Find("MainPanel").gameObject);
-        quests.gameObject.AddComponent<QuestControl>();
+        QuestControl questControl = quests.gameObject.AddComponent<QuestControl>();
 
         Label(canvas, "InfoPanel/Text");
         Add<InfoPanelControl>(canvas, "InfoPanel");
@@ -155,8 +167,16 @@ public static class Scenes
             Add<Image>(skillSlot, "Sprite");
             Add<Image>(skillSlot, "Points");
             Label(skillSlot, "Points/Text");
-            skillSlot.gameObject.AddComponent<SkillSlot>().skillReference = skill;
+            SkillSlot slot = skillSlot.gameObject.AddComponent<SkillSlot>();
+            slot.skillReference = skill;
+            Pointer(skillSlot.gameObject, slot.SlotMouseEnter, slot.SlotMouseExit, slot.SlotMouseClick);
         }
+        // The player's ship turning on the character screen: Model (ModelRotator), CameraBase/Camera/Light.
+        Transform shipImage = Node(charPanel, "ShipImage").transform;
+        Node(shipImage, "Model").AddComponent<ModelRotator>();
+        Node(shipImage, "CameraBase/Camera/Light").AddComponent<Light>();
+        shipImage.Find("CameraBase/Camera").gameObject.AddComponent<Camera>();
+        ShipImageControl shipImageControl = shipImage.gameObject.AddComponent<ShipImageControl>();
         Hide(charPanel.gameObject);
         Add<Image>(canvas, "UICover/Panel");
         Add<UICoverControl>(canvas, "UICover");
@@ -166,14 +186,31 @@ public static class Scenes
         fleet.rowPrefab = Prefab("UI/FleetRow");
         fleet.background = Add<Image>(fleet.transform, "BG");
 
+        // The HUD's buttons open and close the inventory, the quest log, the character screen and the fleet panel.
+        Btn(ui, "BtnInventory", "Inventory", () => { if (inv.Find("Panel").gameObject.activeSelf) inventory.Close(); else inventory.Open(); });
+        Btn(ui, "BtnQuests", "Quests", () => { if (questControl.mainPanel.activeSelf) questControl.Close(); else questControl.Open(); });
+        Btn(ui, "BtnCharacter", "Character", () =>
+        {
+            charPanel.gameObject.SetActive(!charPanel.gameObject.activeSelf);
+            if (charPanel.gameObject.activeSelf) shipImageControl.Setup(player.GetComponent<SpaceShip>());
+        });
+        Btn(ui, "BtnFleet", "Fleet", () => { if (fleet.gameObject.activeSelf) fleet.gameObject.SetActive(false); else fleet.Refresh(); });
+
         // Seat buttons three levels under the crew dialog, captain rows five (the slots look their dialog up so).
         CrewAssignDialog crewDialog = Add<CrewAssignDialog>(canvas, "CrewAssignDialog");
         foreach (CrewPosition position in Enum.GetValues(typeof(CrewPosition)))
-            Add<CrewPositionSlot>(crewDialog.transform, "Panel/Positions/" + position).crewPosition = position;
+        {
+            CrewPositionSlot seat = Add<CrewPositionSlot>(crewDialog.transform, "Panel/Positions/" + position);
+            seat.crewPosition = position;
+            Btn(crewDialog.transform, "Panel/Positions/" + position, position.ToString(), seat.SlotClick);
+            Pointer(seat.gameObject, seat.SlotMouseEnter, seat.SlotMouseExit, null);
+        }
+        Btn(crewDialog.transform, "Panel/BtnClose", "Close", () => { crewDialog.DeactivateTooltip(); crewDialog.gameObject.SetActive(false); });
         Hide(crewDialog.gameObject);
         AssignCaptainDialog captain = Add<AssignCaptainDialog>(canvas, "AssignCaptainDialog");
         captain.content = Node(captain.transform, "Panel/ScrollView/Viewport/Content").transform;
         captain.slotPrefab = Prefab("UI/CrewAssignSlot");
+        Btn(captain.transform, "Panel/BtnClose", "Close", () => { captain.DeactivateTooltip(); captain.gameObject.SetActive(false); });
         Hide(captain.gameObject);
 
         MainMenu(canvas, 2);
@@ -254,14 +291,15 @@ public static class Scenes
         return gm;
     }
 
-    static void MainCamera(bool control)
+    static GameObject MainCamera(bool control)
     {
         GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
         cam.AddComponent<Camera>();
         cam.AddComponent<AudioListener>();
-        if (!control) return;
+        if (!control) return cam;
         Node(cam.transform, "Background");
         cam.AddComponent<CameraControl>();
+        return cam;
     }
 
     static Transform NewCanvas()
@@ -421,6 +459,20 @@ public static class Scenes
     }
 
     static void Hide(GameObject go) { go.SetActive(false); }
+
+    // The pointer joins of an object (EventTrigger): hover enter and exit, and a click when given.
+    static void Pointer(GameObject go, UnityAction enter, UnityAction exit, UnityAction click)
+    {
+        EventTrigger trigger = go.AddComponent<EventTrigger>();
+        foreach (var join in new[] { Tuple.Create(EventTriggerType.PointerEnter, enter), Tuple.Create(EventTriggerType.PointerExit, exit), Tuple.Create(EventTriggerType.PointerClick, click) })
+        {
+            if (join.Item2 == null) continue;
+            EventTrigger.Entry entry = new EventTrigger.Entry { eventID = join.Item1 };
+            UnityAction call = join.Item2;
+            entry.callback.AddListener(data => call());
+            trigger.triggers.Add(entry);
+        }
+    }
 
     static void Labels(Transform p, params string[] paths) { foreach (string s in paths) Label(p, s); }
     static void Toggles(Transform p, params string[] paths) { foreach (string s in paths) Add<Toggle>(p, s); }

@@ -42,6 +42,7 @@ public class FleetControl : MonoBehaviour {
             }
             Transform r = listParent.GetChild(row);
             r.gameObject.SetActive(true);
+            r.GetComponent<FleetRow>().Setup(merc);
             string text = merc.Name() + " [" + merc.level + "]";
             if (merc.shipData != null && merc.shipData.HPbase > 0) {
                 text += "  " + (merc.shipData.HPstatus / merc.shipData.HPbase * 100f).ToString("0") + "%";

@@ -5,20 +5,30 @@ using UnityEngine.UI;
 /// <summary>
 /// The inventory panel: the ship's cargo and, while docked, the stock kept at that station.
 /// Selling, loading, unloading and jettisoning are confirmed through the input dialog, which
-/// holds the chosen cargo index in var1. The panel shows while its "Panel" child is active.
+/// holds the chosen cargo index in var1. The panel shows while its "Panel" child is active; its
+/// rows' buttons open that dialog.
 /// </summary>
 public class Inventory : MonoBehaviour {
 
     public static Inventory instance;
 
     /// <summary>
-    /// The station the player is docked at, set by the docking screen; null in space.
+    /// The station the player is docked at, set by the docking screen; null in space. The open
+    /// panel's rows follow it.
     /// </summary>
-    [System.NonSerialized] public Station currStation;
+    public Station currStation {
+        get { return dockedStation; }
+        set { dockedStation = value; RefreshIfOpen(null, true, true); }
+    }
+    private Station dockedStation;
 
     public bool inStation {
         get { return currStation != null; }
     }
+
+    public Transform cargoContent;
+    public Transform stationContent;
+    public GameObject slotPrefab;
 
     private GameObject panel;
     private Text cargoText;
@@ -72,6 +82,8 @@ public class Inventory : MonoBehaviour {
         // Offered again at the station's price, or at the plain value when it had no offer.
         MarketSystem.AddOffer(currStation.market, ci.itemType, ci.itemID, ci.rarity, qnt, MarketSystem.GetBaseValue(ci.itemType, ci.itemID, ci.rarity));
         MarketSystem.SortMarket(currStation.market);
+        Market market = FindObjectOfType<Market>();
+        if (market != null) market.Refresh();
 
         SoundSys.PlaySound(21, true); // cash
         RefreshIfOpen(null, true, true);
@@ -124,7 +136,21 @@ public class Inventory : MonoBehaviour {
     }
 
     /// <summary>
-    /// Rewrites the shown lists when the panel is open. selectItem, when given, is marked as the
+    /// Shows the panel with the current lists.
+    /// </summary>
+    public void Open() {
+        panel.SetActive(true);
+        RefreshIfOpen(null, true, true);
+    }
+
+    public void Close() {
+        HideItemTooltip();
+        panel.SetActive(false);
+    }
+
+    /// <summary>
+    /// Rewrites the shown lists when the panel is open: one row (CargoSlot) per stack carried and,
+    /// while docked, per stack stored at this station. selectItem, when given, is marked as the
     /// chosen entry.
     /// </summary>
     public void RefreshIfOpen(CargoItem selectItem, bool refreshShip, bool refreshStation) {
@@ -135,24 +161,50 @@ public class Inventory : MonoBehaviour {
         SpaceShip ss = cargoSys.GetComponent<SpaceShip>();
 
         if (refreshShip) {
-            string text = cargoSys.GetUsedCargoSpace().ToString("0.##") + " / " + cargoSys.cargoSpace;
-            text += ListStacks(cargoSys.cargo, -1, ss);
-            cargoText.text = text;
+            cargoText.text = cargoSys.GetUsedCargoSpace().ToString("0.##") + " / " + cargoSys.cargoSpace;
+            ListStacks(cargoSys.cargo, -1, ss, cargoContent);
         }
         if (refreshStation) {
-            stationText.text = inStation ? currStation.stationName + ListStacks(cargoSys.cargo, currStation.id, ss) : string.Empty;
+            stationText.text = inStation ? currStation.stationName : string.Empty;
+            ListStacks(cargoSys.cargo, inStation ? currStation.id : -2, ss, stationContent);
         }
         creditsText.text = MarketSystem.GetSimplePriceString(cargoSys.credits, false);
     }
 
-    private string ListStacks(List<CargoItem> cargo, int stockStationID, SpaceShip ss) {
-        string text = string.Empty;
+    private void ListStacks(List<CargoItem> cargo, int stockStationID, SpaceShip ss, Transform content) {
+        for (int i = content.childCount - 1; i >= 0; i--) {
+            GameObject row = content.GetChild(i).gameObject;
+            row.transform.SetParent(null);
+            Destroy(row);
+        }
         for (int i = 0; i < cargo.Count; i++) {
             CargoItem c = cargo[i];
             if (c.stockStationID != stockStationID) continue;
             GenericCargoItem gci = new GenericCargoItem(c.itemType, c.itemID, c.rarity, ss, c, currStation, c.extraData);
-            text += "\n" + (c == selectedItem ? "> " : "") + (c.qnt > 1 ? "(" + c.qnt + ") " : "") + gci.name;
+            string text = (c == selectedItem ? "> " : "") + (c.qnt > 1 ? "(" + c.qnt + ") " : "") + gci.name;
+            Instantiate(slotPrefab, content).GetComponent<CargoSlot>().Setup(i, c, gci, text, inStation);
         }
-        return text;
+    }
+
+    /// <summary>
+    /// The item's tooltip, beside the installed equipment of its kind or the current ship.
+    /// </summary>
+    public static void ShowItemTooltip(GenericCargoItem gci) {
+        Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
+        SpaceShip ss = GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
+        GenericCargoItem installed = null;
+        if (gci.itemType == 2) {
+            EquipmentType type = EquipmentDB.GetEquipment(gci.itemID).type;
+            InstalledEquipment ie = ss.shipData.equipments.Find(e => EquipmentDB.GetEquipment(e.equipmentID).type == type);
+            if (ie != null) installed = new GenericCargoItem(2, ie.equipmentID, ie.rarity);
+        }
+        if (gci.itemType == ItemEntry.ENTRY_SHIP) installed = new GenericCargoItem(ItemEntry.ENTRY_SHIP, ss.shipData.shipModelID, 0);
+        Tooltip.ShowTooltipGlobal(gci, installed, canvas.Find("Tooltip").GetComponent<Tooltip>(), canvas.Find("Tooltip2").GetComponent<Tooltip>());
+    }
+
+    public static void HideItemTooltip() {
+        Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
+        canvas.Find("Tooltip").gameObject.SetActive(false);
+        canvas.Find("Tooltip2").gameObject.SetActive(false);
     }
 }

@@ -2,16 +2,51 @@ using UnityEngine;
 
 /// <summary>
 /// The market panel of the docked station (on StationDocking/MarketPanel). Buying is confirmed
-/// through the input dialog, which holds the chosen offer index in var1.
+/// through the input dialog, which holds the chosen offer index in var1. While the player is
+/// docked it lists one row (MarketSlot) per offer under content; a row's button opens the dialog.
 /// </summary>
 public class Market : MonoBehaviour {
 
+    public Transform content;
+    public GameObject slotPrefab;
+
     private CargoSystem cs;
+    private DockingUI dockingUI;
+    private Station shownStation;
 
     private CargoSystem PlayerCargo {
         get {
             if (cs == null) cs = GameObject.FindGameObjectWithTag("Player").GetComponent<CargoSystem>();
             return cs;
+        }
+    }
+
+    void Start() {
+        dockingUI = GetComponentInParent<DockingUI>();
+    }
+
+    // The rows follow the station the player docks at and are cleared on launch.
+    void Update() {
+        Station station = dockingUI.playerDocked ? dockingUI.station : null;
+        if (station != shownStation) {
+            shownStation = station;
+            Refresh();
+        }
+    }
+
+    public void Refresh() {
+        for (int i = content.childCount - 1; i >= 0; i--) {
+            GameObject row = content.GetChild(i).gameObject;
+            row.transform.SetParent(null);
+            Destroy(row);
+        }
+        if (shownStation == null || shownStation.market == null) return;
+        SpaceShip ss = PlayerCargo.GetComponent<SpaceShip>();
+        for (int i = 0; i < shownStation.market.Count; i++) {
+            MarketItem mi = shownStation.market[i];
+            GenericCargoItem gci = new GenericCargoItem(mi.itemType, mi.itemID, mi.rarity, ss, null, shownStation, null);
+            string text = "(" + mi.qnt + ") " + gci.name + "  " + MarketSystem.GetSimplePriceString(MarketSystem.GetBuyPrice(mi, ss), true);
+            Instantiate(slotPrefab, content).GetComponent<MarketSlot>().Setup(i, gci, text);
         }
     }
 
@@ -45,6 +80,7 @@ public class Market : MonoBehaviour {
         if (mi.qnt <= 0) station.market.RemoveAt(index);
 
         SoundSys.PlaySound(21, true); // cash
+        Refresh();
         if (Inventory.instance != null) Inventory.instance.RefreshIfOpen(null, true, true);
     }
 }

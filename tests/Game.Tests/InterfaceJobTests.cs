@@ -1,6 +1,8 @@
 // Interface jobs (issue 11): tooltips (J29), the input dialog (J31) and the small UI helpers (J32), run in
 // Scene_1 after a new game from the menu.
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -88,12 +90,26 @@ public class InterfaceJobTests
         Harness.Run(Harness.Frame);
     }
 
-    // Opens the dialog as the panels do, types the quantity and presses OK.
-    static void Confirm(int mode, int index, string qnt)
+    // A button of the scene or of a row, pressed.
+    static void Click(Transform parent, string path)
     {
-        InputDialog.inst.Open(mode, index);
+        parent.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    // The inventory row of the cargo stack at this index (carried stacks under Cargo, stored ones under Station).
+    static Transform Row(SpaceShip ship, int index)
+    {
+        CargoItem c = ship.cs.cargo[index];
+        int n = ship.cs.cargo.Take(index).Count(x => x.stockStationID == c.stockStationID);
+        return Canvas().Find("Inventory/Panel/" + (c.stockStationID == -1 ? "Cargo" : "Station")).GetChild(n);
+    }
+
+    // Presses a row's button, types the quantity and presses OK.
+    static void Confirm(Transform row, string button, string qnt)
+    {
+        Click(row, button);
         Canvas().Find("InputDialog/Panel/NumberInput").GetComponent<InputField>().text = qnt;
-        Canvas().Find("InputDialog/Panel/BtnExecute").GetComponent<Button>().onClick.Invoke();
+        Click(Canvas(), "InputDialog/Panel/BtnExecute");
     }
 
     static int Stack(SpaceShip ship, int itemID, int stockStationID)
@@ -102,60 +118,67 @@ public class InterfaceJobTests
     }
 
     [Fact]
-    public void DialogBuysSellsUnloadsLoadsAndJettisonsGoodsAndBlocksTheShipKeysWhileOpen()
+    public void RowsBuySellUnloadLoadAndJettisonGoodsThroughTheDialogWhichBlocksTheShipKeysWhileOpen()
     {
         try
         {
             SpaceShip ship = Harness.NewGame();
             Station st = Dock(ship);
-            Transform inv = Canvas().Find("Inventory/Panel");
-            inv.gameObject.SetActive(true);
+            Click(Canvas(), "PlayerUI/BtnInventory");
             Transform panel = Canvas().Find("InputDialog/Panel");
+            Transform offers = Canvas().Find("StationDocking/MarketPanel/Content");
+            Assert.Equal(st.market.Count, offers.childCount);
             int offer = st.market.FindIndex(m => m.itemType == 3 && m.qnt >= 3);
             MarketItem goods = st.market[offer];
             int id = goods.itemID, offered = goods.qnt;
             float credits = ship.cs.credits;
 
             // Buy: the number field with "Buy"; the launch key does nothing while the dialog is open.
-            InputDialog.inst.Open(0, offer);
+            Click(offers.GetChild(offer), "BtnBuy");
             Assert.True(panel.gameObject.activeSelf);
             Assert.True(panel.Find("NumberInput").gameObject.activeSelf);
             Assert.False(panel.Find("TextInput").gameObject.activeSelf);
             Assert.Equal("Buy", panel.Find("Text").GetComponent<Text>().text);
             Press(GameOptions.defaultKeys.launchShip);
             Assert.True(Canvas().Find("StationDocking").GetComponent<DockingUI>().playerDocked, "still docked");
-            Confirm(0, offer, "2");
+            Confirm(offers.GetChild(offer), "BtnBuy", "2x");          // an integer field: the letter is not taken
             Assert.False(panel.gameObject.activeSelf);
             Assert.Equal(offered - 2, goods.qnt);
             Assert.True(ship.cs.credits < credits, "credits paid");
             Assert.Equal(2, ship.cs.cargo[Stack(ship, id, -1)].qnt);
             string name = new GenericCargoItem(3, id, goods.rarity).name;
-            Assert.Contains("(2) " + name, inv.Find("CargoText").GetComponent<Text>().text);
+            Assert.Equal("(2) " + name, Row(ship, Stack(ship, id, -1)).Find("Name").GetComponent<Text>().text);
+            Assert.StartsWith("(" + (offered - 2) + ") ", offers.GetChild(offer).Find("Name").GetComponent<Text>().text);
 
             // Unload one into the station's stock, load it back, sell one.
-            Confirm(3, Stack(ship, id, -1), "1");
+            Confirm(Row(ship, Stack(ship, id, -1)), "BtnLoad", "1");
             Assert.Equal(1, ship.cs.cargo[Stack(ship, id, st.id)].qnt);
-            Assert.Contains(name, inv.Find("StationText").GetComponent<Text>().text);
-            Confirm(2, Stack(ship, id, st.id), "1");
+            Assert.Contains(name, Row(ship, Stack(ship, id, st.id)).Find("Name").GetComponent<Text>().text);
+            Confirm(Row(ship, Stack(ship, id, st.id)), "BtnLoad", "1");
             Assert.Equal(-1, Stack(ship, id, st.id));
             Assert.Equal(2, ship.cs.cargo[Stack(ship, id, -1)].qnt);
             float paid = ship.cs.credits;
-            Confirm(1, Stack(ship, id, -1), "1");
+            Confirm(Row(ship, Stack(ship, id, -1)), "BtnSell", "1");
             Assert.True(ship.cs.credits > paid, "sold");
             Assert.Equal(1, ship.cs.cargo[Stack(ship, id, -1)].qnt);
+            Assert.Equal(st.market.Count, offers.childCount);
 
-            // Jettison the last one in space: it leaves the hold and floats as loot.
+            // Jettison the last one in space: it leaves the hold and floats as loot; the station's rows are gone.
             Press(GameOptions.defaultKeys.launchShip);
-            Confirm(4, Stack(ship, id, -1), "1");
+            Assert.Equal(0, offers.childCount);
+            Assert.False(Row(ship, Stack(ship, id, -1)).Find("BtnSell").gameObject.activeSelf);
+            Confirm(Row(ship, Stack(ship, id, -1)), "BtnJettison", "1");
             Assert.Equal(-1, Stack(ship, id, -1));
             Harness.Run(0.2f);
             Assert.Contains(Object.FindObjectsOfType<Collectible>(), c => c.itemID == id);
+            Click(Canvas(), "PlayerUI/BtnInventory");
+            Assert.False(Canvas().Find("Inventory/Panel").gameObject.activeSelf);
         }
         finally { Harness.End(); }
     }
 
     [Fact]
-    public void DialogRenamesAWeaponAndACrewMemberIgnoresZeroOrEmptyAndCancelCloses()
+    public void RowsRenameAWeaponAndACrewMemberTheDialogIgnoresZeroLettersOrEmptyAndCancelCloses()
     {
         try
         {
@@ -163,29 +186,31 @@ public class InterfaceJobTests
             Station st = Dock(ship);
             Transform panel = Canvas().Find("InputDialog/Panel");
             InputField text = panel.Find("TextInput").GetComponent<InputField>();
-            Button ok = panel.Find("BtnExecute").GetComponent<Button>();
+            CrewMember crew = CrewDB.GetCrewMember(st.crewForHireIDs[0]);
+            ship.cs.StoreItem(1, 0, 1);
+            ship.cs.StoreItem(ItemEntry.ENTRY_CREW, crew.id, crew.rarity);
+            Click(Canvas(), "PlayerUI/BtnInventory");
 
             string oldName = GameData.data.weaponList[0].name;
-            InputDialog.inst.Open(10, 0);
+            Click(Row(ship, ship.cs.cargo.FindIndex(c => c.itemType == 1 && c.itemID == 0)), "BtnRename");
             Assert.False(panel.Find("NumberInput").gameObject.activeSelf);
             Assert.Equal(oldName, text.text);
             Assert.Equal("Rename <b>" + oldName + "</b>", panel.Find("Text").GetComponent<Text>().text);
             text.text = "Zapper";
-            ok.onClick.Invoke();
+            Click(panel, "BtnExecute");
             Assert.Equal("Zapper", GameData.data.weaponList[0].name);
             Assert.False(panel.gameObject.activeSelf);
 
-            CrewMember crew = CrewDB.GetCrewMember(st.crewForHireIDs[0]);
-            InputDialog.inst.Open(12, crew.id);
+            Click(Row(ship, ship.cs.cargo.FindIndex(c => c.itemType == ItemEntry.ENTRY_CREW && c.itemID == crew.id)), "BtnRename");
             text.text = "Ace";
-            ok.onClick.Invoke();
+            Click(panel, "BtnExecute");
             Assert.Equal("Ace", crew.aiChar.nickname);
 
-            // A quantity of 0 or an empty field leaves the dialog open and the credits as they were.
+            // A quantity of 0, letters or an empty field leave the dialog open and the credits as they were.
             float credits = ship.cs.credits;
-            foreach (string qnt in new[] { "0", "" })
+            foreach (string qnt in new[] { "0", "abc", "" })
             {
-                Confirm(0, 0, qnt);
+                Confirm(Canvas().Find("StationDocking/MarketPanel/Content").GetChild(0), "BtnBuy", qnt);
                 Assert.True(panel.gameObject.activeSelf);
                 Assert.Equal(credits, ship.cs.credits);
             }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.UI.InputField): text with limit and line rules, caret positions,
-// focus through the event system selection, onValueChanged and onEndEdit. No keyboard typing is simulated.
+// focus through the event system selection, onValueChanged and onEndEdit, the content type's character rule
+// (an integer field keeps digits and a leading minus, as the engine's validation does). No keyboard typing is simulated.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -9,6 +10,7 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public enum ContentType { Standard = 0, IntegerNumber = 2 }
 
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
@@ -17,6 +19,7 @@ namespace UnityEngine.UI
         [SerializeField] Graphic m_Placeholder;
         [SerializeField] int m_CharacterLimit;
         [SerializeField] LineType m_LineType = LineType.SingleLine;
+        [SerializeField] ContentType m_ContentType = ContentType.Standard;
         [SerializeField] bool m_ReadOnly;
         [SerializeField] string m_Text = string.Empty;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
@@ -29,6 +32,7 @@ namespace UnityEngine.UI
         public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
         public LineType lineType { get { return m_LineType; } set { m_LineType = value; } }
+        public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
         public bool multiLine { get { return m_LineType != LineType.SingleLine; } }
         public bool readOnly { get { return m_ReadOnly; } set { m_ReadOnly = value; } }
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
@@ -55,6 +59,12 @@ namespace UnityEngine.UI
                 if (value == null) value = "";
                 value = value.Replace("\0", string.Empty);
                 if (m_LineType == LineType.SingleLine) value = value.Replace("\n", "").Replace("\t", "");
+                if (m_ContentType == ContentType.IntegerNumber)
+                {
+                    string digits = "";
+                    foreach (char c in value) if (c >= '0' && c <= '9' || c == '-' && digits.Length == 0) digits += c;
+                    value = digits;
+                }
                 m_Text = m_CharacterLimit > 0 && value.Length > m_CharacterLimit ? value.Substring(0, m_CharacterLimit) : value;
                 if (m_CaretPosition > m_Text.Length) m_CaretPosition = m_CaretSelectPosition = m_Text.Length;
                 else if (m_CaretSelectPosition > m_Text.Length) m_CaretSelectPosition = m_Text.Length;
