@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -283,13 +284,17 @@ public class CharacterJobTests
             skill.bonuses[0] = new SkillShipBonus(2, 1);
             pilot.skills = new List<CrewSkill> { skill };
             ship.cs.StoreItem(ItemEntry.ENTRY_CREW, pilot.id, pilot.rarity, 1, 0, -1, -1);
+            void Press(Transform parent, string path) { parent.Find(path).GetComponent<Button>().onClick.Invoke(); }
+            // The inventory's row of the hired pilot opens the crew dialog; its seat buttons seat him.
+            Press(Canvas(""), "PlayerUI/BtnInventory");
+            Transform pilotRow = Canvas("Inventory/Panel/Cargo").GetComponentsInChildren<CargoSlot>().Single(r => r.transform.Find("BtnAssign").gameObject.activeSelf).transform;
+            Press(pilotRow, "BtnAssign");
             CrewAssignDialog dialog = Canvas("CrewAssignDialog").GetComponent<CrewAssignDialog>();
-            dialog.Open(pilot);
+            Assert.True(dialog.gameObject.activeSelf);
             Harness.Run(0.1f);
-            CrewPositionSlot pilotSeat = dialog.GetComponentsInChildren<CrewPositionSlot>().First(s => s.crewPosition == CrewPosition.Pilot);
             // The start ship's pilot seat is taken by the starting crew: refused with a warning.
             Assert.Equal(ship.crew.GetCapacity(CrewPosition.Pilot), ship.shipData.members.Count(m => m.position == CrewPosition.Pilot));
-            pilotSeat.SlotClick();
+            Press(Canvas(""), "CrewAssignDialog/Panel/Positions/Pilot");
             Assert.True(dialog.gameObject.activeSelf);
             Assert.Equal(Lang.Get(SkillDB.LangSection, 230, CrewDB.GetPositionName(CrewPosition.Pilot)), Canvas("InfoPanel/Text").GetComponent<Text>().text);
             Assert.DoesNotContain(ship.shipData.members, m => m.crewMemberID == pilot.id);
@@ -297,7 +302,7 @@ public class CharacterJobTests
             ship.shipData.members.RemoveAll(m => m.position == CrewPosition.Pilot);
             pc.CalculateShip(true);
             float accel = ship.stats.acceleration;
-            pilotSeat.SlotClick();
+            Press(Canvas(""), "CrewAssignDialog/Panel/Positions/Pilot");
             Assert.False(dialog.gameObject.activeSelf);
             Assert.Contains(ship.shipData.members, m => m.crewMemberID == pilot.id && m.position == CrewPosition.Pilot);
             Assert.DoesNotContain(ship.cs.cargo, c => c.itemType == ItemEntry.ENTRY_CREW && c.itemID == pilot.id);
@@ -318,15 +323,19 @@ public class CharacterJobTests
             pc.mercenaries.Add(wing.gameObject);
             Harness.Run(0.5f);
             float wingTurn = wing.stats.turnSpeed;
+            // The HUD's fleet button shows the fleet; the wing's captain button opens the dialog.
+            Press(Canvas(""), "PlayerUI/BtnFleet");
+            Transform fleetRow = Canvas("Fleet/List").GetComponentsInChildren<FleetRow>().Single().transform;
+            Press(fleetRow, "BtnCaptain");
             AssignCaptainDialog acd = Canvas("AssignCaptainDialog").GetComponent<AssignCaptainDialog>();
-            acd.Open(member);
+            Assert.True(acd.gameObject.activeSelf);
             Harness.Run(0.1f);
             CrewAssignSlot row = acd.GetComponentsInChildren<CrewAssignSlot>().Single();
             Assert.Contains(captain.aiChar.name, row.transform.Find("Button/CrewName").GetComponent<Text>().text);
-            row.SlotMouseEnter();
+            row.transform.Find("Button").GetComponent<EventTrigger>().OnPointerEnter(null);
             Assert.True(Canvas("Tooltip").gameObject.activeSelf);
             Assert.Contains(captain.aiChar.name, Canvas("Tooltip/Text").GetComponent<Text>().text);
-            row.SlotClick();
+            Press(row.transform, "Button");
             Assert.Equal(captain.id, member.crewMemberID);
             Assert.True(wing.stats.turnSpeed > wingTurn, "the flying fleet ship carries its captain's bonus");
             Assert.False(acd.gameObject.activeSelf);

@@ -25,26 +25,32 @@ public class InterfaceJobTests
             Tooltip tip2 = Canvas().Find("Tooltip2").GetComponent<Tooltip>();
             RectTransform rect = tip.GetComponent<RectTransform>();
 
-            // Equipment compared with the installed one, mouse on the lower left.
+            // Equipment in the hold, hovered in the inventory: compared with the installed one of its kind, mouse on the lower left.
+            InstalledEquipment installed = ship.shipData.equipments[0];
+            ship.cs.StoreItem(2, installed.equipmentID, installed.rarity);
+            Canvas().Find("PlayerUI/BtnInventory").GetComponent<Button>().onClick.Invoke();
             Input.mousePosition = new Vector3(300, 200, 0);
-            GenericCargoItem a = new GenericCargoItem(2, 1, 0), b = new GenericCargoItem(2, 2, 0);
-            Tooltip.ShowTooltipGlobal(a, b, tip, tip2);
+            CargoItem stored = ship.cs.cargo.Find(c => c.itemType == 2 && c.itemID == installed.equipmentID);
+            Transform row = Row(ship, ship.cs.cargo.IndexOf(stored));
+            row.GetComponent<EventTrigger>().OnPointerEnter(null);
             Assert.True(tip.gameObject.activeSelf && tip2.gameObject.activeSelf);
             Harness.Run(0.2f);
             Assert.Equal(Vector3.zero, tip.transform.localScale);
             Harness.Run(0.2f);
             Assert.Equal(0.95f, tip.transform.localScale.x, 3);
-            Assert.Contains(a.str, tip.transform.Find("Text").GetComponent<Text>().text);
-            Assert.Contains(b.str, tip2.transform.Find("Text").GetComponent<Text>().text);
+            Assert.Contains(new GenericCargoItem(2, stored.itemID, stored.rarity, ship, stored, null, null).str, tip.transform.Find("Text").GetComponent<Text>().text);
+            Assert.Contains(new GenericCargoItem(2, installed.equipmentID, installed.rarity).str, tip2.transform.Find("Text").GetComponent<Text>().text);
             Assert.Equal("Installed", tip2.transform.Find("TopText/Text").GetComponent<Text>().text);
             Assert.Equal(Input.mousePosition, tip.transform.position);
             Assert.Equal(new Vector2(-0.1f, -0.1f), rect.pivot);
             Assert.Equal(-1.1f, tip2.GetComponent<RectTransform>().pivot.x, 3);   // one width further right
 
-            // On the upper right the tooltips flip to the mouse's left and hang down.
+            // On the upper right the tooltips flip to the mouse's left and hang down; leaving the row hides them.
             Input.mousePosition = new Vector3(1500, 900, 0);
             Harness.Run(0.1f);
             Assert.Equal(new Vector2(1.05f, 1.1f), rect.pivot);
+            row.GetComponent<EventTrigger>().OnPointerExit(null);
+            Assert.False(tip.gameObject.activeSelf || tip2.gameObject.activeSelf);
 
             // A ship: Shift shows its image and weapon-slot markers; the second is the current ship.
             GenericCargoItem model = new GenericCargoItem(4, ship.shipData.shipModelID, 0);
@@ -223,10 +229,28 @@ public class InterfaceJobTests
         finally { Harness.End(); }
     }
 
+    // ---------- Scene_1 camera ----------
+
+    [Fact]
+    public void TheCameraLooksDownOnTheShipSoTheMouseAimsBehindItAndTurnsItAround()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Assert.True(Vector3.Dot(Camera.main.transform.forward, Vector3.down) > 0.99f, "looks down");
+            ship.transform.rotation = Quaternion.identity;
+            Input.mousePosition = new Vector3(Screen.width * 0.5f, Screen.height * 0.1f, 0);
+            Assert.True(PlayerControl.inst.AimPoint().z < ship.transform.position.z - 1f, "the mouse low on the screen aims behind");
+            for (int i = 0; i < 40 && ship.transform.forward.z > -0.9f; i++) Harness.Run(0.5f);   // it turns at its turn rate
+            Assert.True(ship.transform.forward.z < -0.9f, "turned around: " + ship.transform.forward);
+        }
+        finally { Harness.End(); }
+    }
+
     // ---------- J32 UI helpers ----------
 
     [Fact]
-    public void CoverDimsBehindTheQuestLogWhileDockedAndTheHelpOpensAndClosesWithEscape()
+    public void CoverDimsBehindTheQuestLogTheHudOpensWhileDockedAndTheHelpOpensAndClosesWithEscape()
     {
         try
         {
@@ -234,21 +258,23 @@ public class InterfaceJobTests
             Dock(ship);
             Transform cover = Canvas().Find("UICover/Panel");
             Image dim = cover.GetComponent<Image>();
-            QuestControl quests = Canvas().Find("QuestControl").GetComponent<QuestControl>();
-            quests.Open();
+            Button quests = Canvas().Find("PlayerUI/BtnQuests").GetComponent<Button>();
+            quests.onClick.Invoke();
+            Assert.True(Canvas().Find("QuestControl/MainPanel").gameObject.activeSelf);
             Harness.Run(0.15f);
             Assert.True(cover.gameObject.activeSelf);
             Assert.InRange(dim.color.a, 0.1f, 0.8f);
             Harness.Run(0.5f);
             Assert.Equal(0.9f, dim.color.a, 3);
 
-            quests.Close();                      // docking still open: the cover fades out
+            quests.onClick.Invoke();             // closed; docking still open: the cover fades out
+            Assert.False(Canvas().Find("QuestControl/MainPanel").gameObject.activeSelf);
             Harness.Run(0.5f);
             Assert.False(cover.gameObject.activeSelf);
-            quests.Open();
+            quests.onClick.Invoke();
             Harness.Run(0.1f);
             Assert.True(cover.gameObject.activeSelf);
-            quests.Close();
+            quests.onClick.Invoke();
             Press(GameOptions.defaultKeys.launchShip);
             Harness.Run(0.1f);
             Assert.False(cover.gameObject.activeSelf);
@@ -304,36 +330,42 @@ public class InterfaceJobTests
         {
             SpaceShip ship = Harness.NewGame();
 
-            // Minimap icon of an object shows only inside scanner range.
-            GameObject wreck = new GameObject("Wreck");
-            GameObject icon = new GameObject("MinimapIcon");
-            icon.transform.SetParent(wreck.transform, false);
-            wreck.AddComponent<HideShowObject>();
-            wreck.transform.position = ship.transform.position + new Vector3(0, 0, ship.stats.scannerPower + 50);
+            // A station's minimap icon shows only inside scanner range; a light of the station flickers.
+            Transform station = GameObject.FindGameObjectWithTag("Station").transform;
+            GameObject icon = station.Find("MinimapIcon").gameObject;
+            ship.transform.position = station.position + new Vector3(0, 0, ship.stats.scannerPower + 50);
             Harness.Run(0.2f);
             Assert.False(icon.activeSelf);
-            wreck.transform.position = ship.transform.position + new Vector3(0, 0, ship.stats.scannerPower - 50);
+            ship.transform.position = station.position + new Vector3(0, 0, ship.stats.scannerPower - 50);
             Harness.Run(0.2f);
             Assert.True(icon.activeSelf);
+            Light lamp = station.Find("Light").GetComponent<Light>();
+            float first = lamp.intensity;
+            Harness.Run(0.15f);
+            Assert.InRange(lamp.intensity, 1f, 3f);
+            Assert.NotEqual(first, lamp.intensity);
 
-            // The rotating preview of the player's ship.
-            GameObject preview = new GameObject("ShipImage");
-            GameObject model = new GameObject("Model");
-            model.transform.SetParent(preview.transform, false);
-            ModelRotator rotator = model.AddComponent<ModelRotator>();
-            GameObject cam = new GameObject("Camera");
-            cam.transform.SetParent(new GameObject("CameraBase").transform, false);
-            cam.transform.parent.SetParent(preview.transform, false);
-            new GameObject("Light").transform.SetParent(cam.transform, false);
-            cam.transform.GetChild(0).gameObject.AddComponent<Light>();
-            ShipImageControl image = preview.AddComponent<ShipImageControl>();
-            image.Setup(ship);
+            // The HUD's character button opens the character screen with the rotating preview of the player's ship;
+            // a click on a skill of its tree spends a point.
+            Canvas().Find("PlayerUI/BtnCharacter").GetComponent<Button>().onClick.Invoke();
+            Transform charPanel = Canvas().Find("Character/MainPanel");
+            Assert.True(charPanel.gameObject.activeSelf);
             Harness.Run(0.5f);
-            Transform copy = model.transform.GetChild(0);
+            ShipImageControl image = charPanel.Find("ShipImage").GetComponent<ShipImageControl>();
+            Transform model = image.transform.Find("Model");
+            Transform copy = model.GetChild(0);
             Assert.Null(copy.GetComponent<SpaceShip>());
             Assert.Equal(ship.shipData.shipModelID, image.currModelID);
             Assert.True(model.transform.localEulerAngles.y > 1f, "the model turns");
             Assert.Equal(EquipmentDB.GetThrusterExhaustMat(ship.thrusterMatIndex), copy.Find("Thrusters").GetChild(0).GetComponent<Renderer>().material);
+            PChar.Char.skillPoints = 1;
+            Input.SetMouseButton(0, true);
+            Harness.Run(Harness.Frame);
+            Input.SetMouseButton(0, false);
+            charPanel.GetComponentsInChildren<SkillSlot>().First(x => x.skillReference.id == 3).GetComponent<EventTrigger>().OnPointerClick(null);
+            Assert.Equal(1, PChar.Char.SK[3]);
+            Canvas().Find("PlayerUI/BtnCharacter").GetComponent<Button>().onClick.Invoke();
+            Assert.False(charPanel.gameObject.activeSelf);
 
             // Galaxy map: a colour swatch notes the selected sector; a label follows its tile.
             GalaxyMap map = GalaxyMap.instance;
@@ -363,14 +395,7 @@ public class InterfaceJobTests
             Harness.Run(1f);
             Assert.True(label == null, "the label goes with its owner");
 
-            // A flickering light and a link button.
-            Light lamp = new GameObject("Lamp").AddComponent<Light>();
-            lamp.gameObject.AddComponent<LightFlicker>();
-            Harness.Run(0.15f);
-            float first = lamp.intensity;
-            Harness.Run(0.15f);
-            Assert.InRange(lamp.intensity, 1f, 3f);
-            Assert.NotEqual(first, lamp.intensity);
+            // A link button.
             URLIntegration link = new GameObject("Link").AddComponent<URLIntegration>();
             link.url = "https://example.org/";
             link.OpenURL();
