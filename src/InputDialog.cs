@@ -68,7 +68,7 @@ public class InputDialog : MonoBehaviour
 	
 	/// <summary>
 	/// In the quantity modes an empty field or a quantity below 1 leaves the dialog open and does
-	/// nothing; int.Parse throws on non-numeric text. The rename modes (10 and above) skip the field.
+	/// nothing; the number field is an integer field (digits only). The rename modes (10 and above) skip the field.
 	/// </summary>
 	public void Execute()
 	{
