@@ -1,6 +1,8 @@
 // Interface jobs (issue 11): tooltips (J29), the input dialog (J31) and the small UI helpers (J32), run in
 // Scene_1 after a new game from the menu.
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -23,26 +25,32 @@ public class InterfaceJobTests
             Tooltip tip2 = Canvas().Find("Tooltip2").GetComponent<Tooltip>();
             RectTransform rect = tip.GetComponent<RectTransform>();
 
-            // Equipment compared with the installed one, mouse on the lower left.
+            // Equipment in the hold, hovered in the inventory: compared with the installed one of its kind, mouse on the lower left.
+            InstalledEquipment installed = ship.shipData.equipments[0];
+            ship.cs.StoreItem(2, installed.equipmentID, installed.rarity);
+            Canvas().Find("PlayerUI/BtnInventory").GetComponent<Button>().onClick.Invoke();
             Input.mousePosition = new Vector3(300, 200, 0);
-            GenericCargoItem a = new GenericCargoItem(2, 1, 0), b = new GenericCargoItem(2, 2, 0);
-            Tooltip.ShowTooltipGlobal(a, b, tip, tip2);
+            CargoItem stored = ship.cs.cargo.Find(c => c.itemType == 2 && c.itemID == installed.equipmentID);
+            Transform row = Row(ship, ship.cs.cargo.IndexOf(stored));
+            row.GetComponent<EventTrigger>().OnPointerEnter(null);
             Assert.True(tip.gameObject.activeSelf && tip2.gameObject.activeSelf);
             Harness.Run(0.2f);
             Assert.Equal(Vector3.zero, tip.transform.localScale);
             Harness.Run(0.2f);
             Assert.Equal(0.95f, tip.transform.localScale.x, 3);
-            Assert.Contains(a.str, tip.transform.Find("Text").GetComponent<Text>().text);
-            Assert.Contains(b.str, tip2.transform.Find("Text").GetComponent<Text>().text);
+            Assert.Contains(new GenericCargoItem(2, stored.itemID, stored.rarity, ship, stored, null, null).str, tip.transform.Find("Text").GetComponent<Text>().text);
+            Assert.Contains(new GenericCargoItem(2, installed.equipmentID, installed.rarity).str, tip2.transform.Find("Text").GetComponent<Text>().text);
             Assert.Equal("Installed", tip2.transform.Find("TopText/Text").GetComponent<Text>().text);
             Assert.Equal(Input.mousePosition, tip.transform.position);
             Assert.Equal(new Vector2(-0.1f, -0.1f), rect.pivot);
             Assert.Equal(-1.1f, tip2.GetComponent<RectTransform>().pivot.x, 3);   // one width further right
 
-            // On the upper right the tooltips flip to the mouse's left and hang down.
+            // On the upper right the tooltips flip to the mouse's left and hang down; leaving the row hides them.
             Input.mousePosition = new Vector3(1500, 900, 0);
             Harness.Run(0.1f);
             Assert.Equal(new Vector2(1.05f, 1.1f), rect.pivot);
+            row.GetComponent<EventTrigger>().OnPointerExit(null);
+            Assert.False(tip.gameObject.activeSelf || tip2.gameObject.activeSelf);
 
             // A ship: Shift shows its image and weapon-slot markers; the second is the current ship.
             GenericCargoItem model = new GenericCargoItem(4, ship.shipData.shipModelID, 0);
@@ -88,12 +96,26 @@ public class InterfaceJobTests
         Harness.Run(Harness.Frame);
     }
 
-    // Opens the dialog as the panels do, types the quantity and presses OK.
-    static void Confirm(int mode, int index, string qnt)
+    // A button of the scene or of a row, pressed.
+    static void Click(Transform parent, string path)
     {
-        InputDialog.inst.Open(mode, index);
+        parent.Find(path).GetComponent<Button>().onClick.Invoke();
+    }
+
+    // The inventory row of the cargo stack at this index (carried stacks under Cargo, stored ones under Station).
+    static Transform Row(SpaceShip ship, int index)
+    {
+        CargoItem c = ship.cs.cargo[index];
+        int n = ship.cs.cargo.Take(index).Count(x => x.stockStationID == c.stockStationID);
+        return Canvas().Find("Inventory/Panel/" + (c.stockStationID == -1 ? "Cargo" : "Station")).GetChild(n);
+    }
+
+    // Presses a row's button, types the quantity and presses OK.
+    static void Confirm(Transform row, string button, string qnt)
+    {
+        Click(row, button);
         Canvas().Find("InputDialog/Panel/NumberInput").GetComponent<InputField>().text = qnt;
-        Canvas().Find("InputDialog/Panel/BtnExecute").GetComponent<Button>().onClick.Invoke();
+        Click(Canvas(), "InputDialog/Panel/BtnExecute");
     }
 
     static int Stack(SpaceShip ship, int itemID, int stockStationID)
@@ -102,60 +124,67 @@ public class InterfaceJobTests
     }
 
     [Fact]
-    public void DialogBuysSellsUnloadsLoadsAndJettisonsGoodsAndBlocksTheShipKeysWhileOpen()
+    public void RowsBuySellUnloadLoadAndJettisonGoodsThroughTheDialogWhichBlocksTheShipKeysWhileOpen()
     {
         try
         {
             SpaceShip ship = Harness.NewGame();
             Station st = Dock(ship);
-            Transform inv = Canvas().Find("Inventory/Panel");
-            inv.gameObject.SetActive(true);
+            Click(Canvas(), "PlayerUI/BtnInventory");
             Transform panel = Canvas().Find("InputDialog/Panel");
+            Transform offers = Canvas().Find("StationDocking/MarketPanel/Content");
+            Assert.Equal(st.market.Count, offers.childCount);
             int offer = st.market.FindIndex(m => m.itemType == 3 && m.qnt >= 3);
             MarketItem goods = st.market[offer];
             int id = goods.itemID, offered = goods.qnt;
             float credits = ship.cs.credits;
 
             // Buy: the number field with "Buy"; the launch key does nothing while the dialog is open.
-            InputDialog.inst.Open(0, offer);
+            Click(offers.GetChild(offer), "BtnBuy");
             Assert.True(panel.gameObject.activeSelf);
             Assert.True(panel.Find("NumberInput").gameObject.activeSelf);
             Assert.False(panel.Find("TextInput").gameObject.activeSelf);
             Assert.Equal("Buy", panel.Find("Text").GetComponent<Text>().text);
             Press(GameOptions.defaultKeys.launchShip);
             Assert.True(Canvas().Find("StationDocking").GetComponent<DockingUI>().playerDocked, "still docked");
-            Confirm(0, offer, "2");
+            Confirm(offers.GetChild(offer), "BtnBuy", "2x");          // an integer field: the letter is not taken
             Assert.False(panel.gameObject.activeSelf);
             Assert.Equal(offered - 2, goods.qnt);
             Assert.True(ship.cs.credits < credits, "credits paid");
             Assert.Equal(2, ship.cs.cargo[Stack(ship, id, -1)].qnt);
             string name = new GenericCargoItem(3, id, goods.rarity).name;
-            Assert.Contains("(2) " + name, inv.Find("CargoText").GetComponent<Text>().text);
+            Assert.Equal("(2) " + name, Row(ship, Stack(ship, id, -1)).Find("Name").GetComponent<Text>().text);
+            Assert.StartsWith("(" + (offered - 2) + ") ", offers.GetChild(offer).Find("Name").GetComponent<Text>().text);
 
             // Unload one into the station's stock, load it back, sell one.
-            Confirm(3, Stack(ship, id, -1), "1");
+            Confirm(Row(ship, Stack(ship, id, -1)), "BtnLoad", "1");
             Assert.Equal(1, ship.cs.cargo[Stack(ship, id, st.id)].qnt);
-            Assert.Contains(name, inv.Find("StationText").GetComponent<Text>().text);
-            Confirm(2, Stack(ship, id, st.id), "1");
+            Assert.Contains(name, Row(ship, Stack(ship, id, st.id)).Find("Name").GetComponent<Text>().text);
+            Confirm(Row(ship, Stack(ship, id, st.id)), "BtnLoad", "1");
             Assert.Equal(-1, Stack(ship, id, st.id));
             Assert.Equal(2, ship.cs.cargo[Stack(ship, id, -1)].qnt);
             float paid = ship.cs.credits;
-            Confirm(1, Stack(ship, id, -1), "1");
+            Confirm(Row(ship, Stack(ship, id, -1)), "BtnSell", "1");
             Assert.True(ship.cs.credits > paid, "sold");
             Assert.Equal(1, ship.cs.cargo[Stack(ship, id, -1)].qnt);
+            Assert.Equal(st.market.Count, offers.childCount);
 
-            // Jettison the last one in space: it leaves the hold and floats as loot.
+            // Jettison the last one in space: it leaves the hold and floats as loot; the station's rows are gone.
             Press(GameOptions.defaultKeys.launchShip);
-            Confirm(4, Stack(ship, id, -1), "1");
+            Assert.Equal(0, offers.childCount);
+            Assert.False(Row(ship, Stack(ship, id, -1)).Find("BtnSell").gameObject.activeSelf);
+            Confirm(Row(ship, Stack(ship, id, -1)), "BtnJettison", "1");
             Assert.Equal(-1, Stack(ship, id, -1));
             Harness.Run(0.2f);
             Assert.Contains(Object.FindObjectsOfType<Collectible>(), c => c.itemID == id);
+            Click(Canvas(), "PlayerUI/BtnInventory");
+            Assert.False(Canvas().Find("Inventory/Panel").gameObject.activeSelf);
         }
         finally { Harness.End(); }
     }
 
     [Fact]
-    public void DialogRenamesAWeaponAndACrewMemberIgnoresZeroOrEmptyAndCancelCloses()
+    public void RowsRenameAWeaponAndACrewMemberTheDialogIgnoresZeroLettersOrEmptyAndCancelCloses()
     {
         try
         {
@@ -163,29 +192,31 @@ public class InterfaceJobTests
             Station st = Dock(ship);
             Transform panel = Canvas().Find("InputDialog/Panel");
             InputField text = panel.Find("TextInput").GetComponent<InputField>();
-            Button ok = panel.Find("BtnExecute").GetComponent<Button>();
+            CrewMember crew = CrewDB.GetCrewMember(st.crewForHireIDs[0]);
+            ship.cs.StoreItem(1, 0, 1);
+            ship.cs.StoreItem(ItemEntry.ENTRY_CREW, crew.id, crew.rarity);
+            Click(Canvas(), "PlayerUI/BtnInventory");
 
             string oldName = GameData.data.weaponList[0].name;
-            InputDialog.inst.Open(10, 0);
+            Click(Row(ship, ship.cs.cargo.FindIndex(c => c.itemType == 1 && c.itemID == 0)), "BtnRename");
             Assert.False(panel.Find("NumberInput").gameObject.activeSelf);
             Assert.Equal(oldName, text.text);
             Assert.Equal("Rename <b>" + oldName + "</b>", panel.Find("Text").GetComponent<Text>().text);
             text.text = "Zapper";
-            ok.onClick.Invoke();
+            Click(panel, "BtnExecute");
             Assert.Equal("Zapper", GameData.data.weaponList[0].name);
             Assert.False(panel.gameObject.activeSelf);
 
-            CrewMember crew = CrewDB.GetCrewMember(st.crewForHireIDs[0]);
-            InputDialog.inst.Open(12, crew.id);
+            Click(Row(ship, ship.cs.cargo.FindIndex(c => c.itemType == ItemEntry.ENTRY_CREW && c.itemID == crew.id)), "BtnRename");
             text.text = "Ace";
-            ok.onClick.Invoke();
+            Click(panel, "BtnExecute");
             Assert.Equal("Ace", crew.aiChar.nickname);
 
-            // A quantity of 0 or an empty field leaves the dialog open and the credits as they were.
+            // A quantity of 0, letters or an empty field leave the dialog open and the credits as they were.
             float credits = ship.cs.credits;
-            foreach (string qnt in new[] { "0", "" })
+            foreach (string qnt in new[] { "0", "abc", "" })
             {
-                Confirm(0, 0, qnt);
+                Confirm(Canvas().Find("StationDocking/MarketPanel/Content").GetChild(0), "BtnBuy", qnt);
                 Assert.True(panel.gameObject.activeSelf);
                 Assert.Equal(credits, ship.cs.credits);
             }
@@ -198,10 +229,28 @@ public class InterfaceJobTests
         finally { Harness.End(); }
     }
 
+    // ---------- Scene_1 camera ----------
+
+    [Fact]
+    public void TheCameraLooksDownOnTheShipSoTheMouseAimsBehindItAndTurnsItAround()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Assert.True(Vector3.Dot(Camera.main.transform.forward, Vector3.down) > 0.99f, "looks down");
+            ship.transform.rotation = Quaternion.identity;
+            Input.mousePosition = new Vector3(Screen.width * 0.5f, Screen.height * 0.1f, 0);
+            Assert.True(PlayerControl.inst.AimPoint().z < ship.transform.position.z - 1f, "the mouse low on the screen aims behind");
+            for (int i = 0; i < 40 && ship.transform.forward.z > -0.9f; i++) Harness.Run(0.5f);   // it turns at its turn rate
+            Assert.True(ship.transform.forward.z < -0.9f, "turned around: " + ship.transform.forward);
+        }
+        finally { Harness.End(); }
+    }
+
     // ---------- J32 UI helpers ----------
 
     [Fact]
-    public void CoverDimsBehindTheQuestLogWhileDockedAndTheHelpOpensAndClosesWithEscape()
+    public void CoverDimsBehindTheQuestLogTheHudOpensWhileDockedAndTheHelpOpensAndClosesWithEscape()
     {
         try
         {
@@ -209,21 +258,23 @@ public class InterfaceJobTests
             Dock(ship);
             Transform cover = Canvas().Find("UICover/Panel");
             Image dim = cover.GetComponent<Image>();
-            QuestControl quests = Canvas().Find("QuestControl").GetComponent<QuestControl>();
-            quests.Open();
+            Button quests = Canvas().Find("PlayerUI/BtnQuests").GetComponent<Button>();
+            quests.onClick.Invoke();
+            Assert.True(Canvas().Find("QuestControl/MainPanel").gameObject.activeSelf);
             Harness.Run(0.15f);
             Assert.True(cover.gameObject.activeSelf);
             Assert.InRange(dim.color.a, 0.1f, 0.8f);
             Harness.Run(0.5f);
             Assert.Equal(0.9f, dim.color.a, 3);
 
-            quests.Close();                      // docking still open: the cover fades out
+            quests.onClick.Invoke();             // closed; docking still open: the cover fades out
+            Assert.False(Canvas().Find("QuestControl/MainPanel").gameObject.activeSelf);
             Harness.Run(0.5f);
             Assert.False(cover.gameObject.activeSelf);
-            quests.Open();
+            quests.onClick.Invoke();
             Harness.Run(0.1f);
             Assert.True(cover.gameObject.activeSelf);
-            quests.Close();
+            quests.onClick.Invoke();
             Press(GameOptions.defaultKeys.launchShip);
             Harness.Run(0.1f);
             Assert.False(cover.gameObject.activeSelf);
@@ -279,36 +330,42 @@ public class InterfaceJobTests
         {
             SpaceShip ship = Harness.NewGame();
 
-            // Minimap icon of an object shows only inside scanner range.
-            GameObject wreck = new GameObject("Wreck");
-            GameObject icon = new GameObject("MinimapIcon");
-            icon.transform.SetParent(wreck.transform, false);
-            wreck.AddComponent<HideShowObject>();
-            wreck.transform.position = ship.transform.position + new Vector3(0, 0, ship.stats.scannerPower + 50);
+            // A station's minimap icon shows only inside scanner range; a light of the station flickers.
+            Transform station = GameObject.FindGameObjectWithTag("Station").transform;
+            GameObject icon = station.Find("MinimapIcon").gameObject;
+            ship.transform.position = station.position + new Vector3(0, 0, ship.stats.scannerPower + 50);
             Harness.Run(0.2f);
             Assert.False(icon.activeSelf);
-            wreck.transform.position = ship.transform.position + new Vector3(0, 0, ship.stats.scannerPower - 50);
+            ship.transform.position = station.position + new Vector3(0, 0, ship.stats.scannerPower - 50);
             Harness.Run(0.2f);
             Assert.True(icon.activeSelf);
+            Light lamp = station.Find("Light").GetComponent<Light>();
+            float first = lamp.intensity;
+            Harness.Run(0.15f);
+            Assert.InRange(lamp.intensity, 1f, 3f);
+            Assert.NotEqual(first, lamp.intensity);
 
-            // The rotating preview of the player's ship.
-            GameObject preview = new GameObject("ShipImage");
-            GameObject model = new GameObject("Model");
-            model.transform.SetParent(preview.transform, false);
-            ModelRotator rotator = model.AddComponent<ModelRotator>();
-            GameObject cam = new GameObject("Camera");
-            cam.transform.SetParent(new GameObject("CameraBase").transform, false);
-            cam.transform.parent.SetParent(preview.transform, false);
-            new GameObject("Light").transform.SetParent(cam.transform, false);
-            cam.transform.GetChild(0).gameObject.AddComponent<Light>();
-            ShipImageControl image = preview.AddComponent<ShipImageControl>();
-            image.Setup(ship);
+            // The HUD's character button opens the character screen with the rotating preview of the player's ship;
+            // a click on a skill of its tree spends a point.
+            Canvas().Find("PlayerUI/BtnCharacter").GetComponent<Button>().onClick.Invoke();
+            Transform charPanel = Canvas().Find("Character/MainPanel");
+            Assert.True(charPanel.gameObject.activeSelf);
             Harness.Run(0.5f);
-            Transform copy = model.transform.GetChild(0);
+            ShipImageControl image = charPanel.Find("ShipImage").GetComponent<ShipImageControl>();
+            Transform model = image.transform.Find("Model");
+            Transform copy = model.GetChild(0);
             Assert.Null(copy.GetComponent<SpaceShip>());
             Assert.Equal(ship.shipData.shipModelID, image.currModelID);
             Assert.True(model.transform.localEulerAngles.y > 1f, "the model turns");
             Assert.Equal(EquipmentDB.GetThrusterExhaustMat(ship.thrusterMatIndex), copy.Find("Thrusters").GetChild(0).GetComponent<Renderer>().material);
+            PChar.Char.skillPoints = 1;
+            Input.SetMouseButton(0, true);
+            Harness.Run(Harness.Frame);
+            Input.SetMouseButton(0, false);
+            charPanel.GetComponentsInChildren<SkillSlot>().First(x => x.skillReference.id == 3).GetComponent<EventTrigger>().OnPointerClick(null);
+            Assert.Equal(1, PChar.Char.SK[3]);
+            Canvas().Find("PlayerUI/BtnCharacter").GetComponent<Button>().onClick.Invoke();
+            Assert.False(charPanel.gameObject.activeSelf);
 
             // Galaxy map: a colour swatch notes the selected sector; a label follows its tile.
             GalaxyMap map = GalaxyMap.instance;
@@ -338,14 +395,7 @@ public class InterfaceJobTests
             Harness.Run(1f);
             Assert.True(label == null, "the label goes with its owner");
 
-            // A flickering light and a link button.
-            Light lamp = new GameObject("Lamp").AddComponent<Light>();
-            lamp.gameObject.AddComponent<LightFlicker>();
-            Harness.Run(0.15f);
-            float first = lamp.intensity;
-            Harness.Run(0.15f);
-            Assert.InRange(lamp.intensity, 1f, 3f);
-            Assert.NotEqual(first, lamp.intensity);
+            // A link button.
             URLIntegration link = new GameObject("Link").AddComponent<URLIntegration>();
             link.url = "https://example.org/";
             link.OpenURL();
