@@ -79,12 +79,18 @@ public static class Scenes
         Manager();
         MainCamera(true);
         GameObject map = new GameObject("GalaxyMap") { tag = "GalaxyMap" };
-        Node(map.transform, "Camera").AddComponent<Camera>();
+        // The map camera looks down onto the galaxy plane, where the tiles lie at the sectors' places.
+        Camera mapCamera = Node(map.transform, "Camera").AddComponent<Camera>();
+        mapCamera.orthographic = true;
+        mapCamera.orthographicSize = 10f;
+        mapCamera.transform.position = new Vector3(0f, 50f, 0f);
+        mapCamera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
         Node(map.transform, "Tiles");
         GalaxyMap galaxyMap = map.AddComponent<GalaxyMap>();
         galaxyMap.sectorTilePrefab = Prefab("UI/SectorTile");
 
         Transform canvas = NewCanvas();
+        GalaxyMapPanel(canvas, galaxyMap);
         Tooltips(canvas);
         // Before the player's ship: the ship's Awake puts its equipment icons (a saved cooldown) in this row.
         BuffIcons buffs = Add<BuffIcons>(canvas, "BuffIcons");
@@ -180,6 +186,26 @@ public static class Scenes
         Fade(canvas);
     }
 
+    // The galaxy map's panel (GalaxyMap.mapPanel): the selected sector, Warp, Close, the tiles' name labels
+    // and the swatches that put a colour note on the selected sector (IconColorSelect).
+    static void GalaxyMapPanel(Transform canvas, GalaxyMap map)
+    {
+        Transform panel = Node(canvas, "GalaxyMapPanel").transform;
+        map.mapPanel = panel.gameObject;
+        map.labelsGroup = Node(panel, "Labels").transform;
+        map.sectorLabelPrefab = Prefab("UI/SectorLabel");
+        map.selectedSectorText = Label(panel, "SelectedSector");
+        Btn(panel, "BtnWarp", "Warp", map.Warp);
+        Btn(panel, "BtnClose", "Close", map.Close);
+        Color[] notes = { Color.red, Color.yellow, Color.cyan, Color.magenta };
+        for (int i = 0; i < notes.Length; i++)
+        {
+            IconColorSelect swatch = Add<IconColorSelect>(panel, "Colors/Color" + i);
+            swatch.galaxyMap = map;
+            Btn(panel, "Colors/Color" + i, "", swatch.Click).GetComponent<Image>().color = notes[i];
+        }
+    }
+
     // The message log (MainCanvas/SideInfo); in the menu it takes the reputation messages of the starting perks.
     static void SideInfoPanel(Transform canvas)
     {
@@ -205,19 +231,25 @@ public static class Scenes
         dock.crewSlotPrefab = Prefab("UI/CrewHireSlot");
         dock.questInfoPanel = Node(st, "DockingPanel/QuestInfo");
         dock.questInfoText = Label(st, "DockingPanel/QuestInfo/Text");
+        Btn(st, "DockingPanel/QuestInfo/BtnAccept", "Accept", () => dock.AcceptStationQuest());
+        Btn(st, "DockingPanel/QuestInfo/BtnClose", "Close", dock.CloseStationQuest);
+        // Full and light repair, each with the price the station asks (DockingUI writes it when docking).
+        dock.repairPriceText = Label(Btn(st, "DockingPanel/BtnRepair", "Repair", () => dock.RepairShip(true)).transform, "Price");
+        dock.lightRepairPriceText = Label(Btn(st, "DockingPanel/BtnLightRepair", "Light repair", () => dock.RepairShip(false)).transform, "Price");
+        Btn(st, "DockingPanel/BtnLaunch", "Launch", dock.Undock);
         Add<Market>(st, "MarketPanel");
 
         // The workshop's three pages: weapon design (WeaponCrafting), blueprints and ship enhancements.
         Transform ws = Node(st, "Workshop").transform;
         Transform w = Node(ws, "Weapons").transform;
-        Add<Dropdown>(w, "PresetsDropdown");
-        Btn(w, "BtnDelete", "Delete", null);
-        Node(w, "ConfirmDeletePanel");
+        Dropdown presets = Add<Dropdown>(w, "PresetsDropdown");
+        Button delete = Btn(w, "BtnDelete", "Delete", null);
+        GameObject confirmDelete = Node(w, "ConfirmDeletePanel");
         Node(w, "MenuPanel");
         foreach (string p in new[] { "Panels/Components", "Panels/Modifiers", "MixPanels/Components", "MixPanels/Modifiers" }) Node(w, p + "/ScrollView/Panel");
         Label(w, "Panels/Components/FreeBoosterText");
         foreach (string text in new[] { "Text1", "Text2", "CompareText" }) Label(w, "Result/" + text);
-        Add<Toggle>(w, "Result/ShowRawToggle");
+        Toggle showRaw = Add<Toggle>(w, "Result/ShowRawToggle");
         Add<InputField>(w, "Result/EdtWeaponName");
         Node(ws, "Blueprints/Materials");
         Label(ws, "Blueprints/Info");
@@ -228,10 +260,33 @@ public static class Scenes
         WeaponCrafting wc = ws.gameObject.AddComponent<WeaponCrafting>();
         wc.componentSlot = Prefab("UI/WeaponComponentSlot");
         wc.modifierSlot = Prefab("UI/WeaponModifierSlot");
-        ws.gameObject.AddComponent<BlueprintCrafting>().materialSlot = Prefab("UI/CraftingMaterialSlot");
-        ws.gameObject.AddComponent<ShipEnhancement>().enhancementSlot = Prefab("UI/ShipEnhancementSlot");
+        BlueprintCrafting bc = ws.gameObject.AddComponent<BlueprintCrafting>();
+        bc.materialSlot = Prefab("UI/CraftingMaterialSlot");
+        ShipEnhancement se = ws.gameObject.AddComponent<ShipEnhancement>();
+        se.enhancementSlot = Prefab("UI/ShipEnhancementSlot");
+        se.installedSlot = Prefab("UI/ShipEnhancementInstalledSlot");
         // WeaponCrafting switches the workshop off in its Start; the docking panel's button brings it up.
         Btn(st, "DockingPanel/BtnWorkshop", "Workshop", () => { ws.gameObject.SetActive(true); wc.Open(); });
+        Btn(ws, "BtnWeapons", "Weapons", wc.Open);
+        Btn(ws, "BtnBlueprints", "Blueprints", bc.Open);
+        Btn(ws, "BtnShipEnhancement", "Ship enhancements", se.Open);
+        Btn(ws, "BtnClose", "Close", () => ws.gameObject.SetActive(false));
+        // The weapon page: presets (load from the list, delete after confirming, copy and paste as text), the
+        // add and remove buttons beside the lists, the raw-stats switch and Build.
+        presets.onValueChanged.AddListener(wc.LoadWeaponPreset);
+        delete.onClick.AddListener(() => confirmDelete.SetActive(true));
+        Btn(w, "ConfirmDeletePanel/BtnYes", "Delete", wc.DeleteWeaponPreset);
+        Btn(w, "ConfirmDeletePanel/BtnNo", "Cancel", () => confirmDelete.SetActive(false));
+        Btn(w, "BtnMenu", "Menu", wc.OpenCloseMenuPanel);
+        Btn(w, "MenuPanel/BtnCopy", "Copy", wc.CopyWeaponPresetToClipboard);
+        Btn(w, "MenuPanel/BtnPaste", "Paste", wc.PasteWeaponPresetFromClipboard);
+        Btn(w, "MenuPanel/BtnReset", "New", wc.ResetWeapon);
+        Btn(w, "Panels/Components/BtnAdd", "Add", wc.AddComponent);
+        Btn(w, "Panels/Modifiers/BtnAdd", "Add", wc.AddModifier);
+        Btn(w, "MixPanels/Components/BtnRemove", "Remove", wc.RemoveComponent);
+        Btn(w, "MixPanels/Modifiers/BtnRemove", "Remove", wc.RemoveModifier);
+        Btn(w, "Result/BtnBuild", "Build", wc.BuildWeapon);
+        showRaw.onValueChanged.AddListener(wc.SetShowRawWeapon);
     }
 
     // ===================== Shared parts =====================

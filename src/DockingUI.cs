@@ -21,6 +21,8 @@ public class DockingUI : MonoBehaviour
     public GameObject crewSlotPrefab;
     public GameObject questInfoPanel;
     public Text questInfoText;
+    public Text repairPriceText;
+    public Text lightRepairPriceText;
 
     int selectedQuestIndex = -1;
 
@@ -104,6 +106,7 @@ public class DockingUI : MonoBehaviour
 
         ShowQuests();
         ShowCrewForHire();
+        ShowRepairPrices();
         SoundSys.PlaySound(SoundID.Loot, true);
         return true;
     }
@@ -198,6 +201,37 @@ public class DockingUI : MonoBehaviour
 
         SoundSys.PlaySound(SoundID.Cash, true);
         ShowCrewForHire();
+        return true;
+    }
+
+    void ShowRepairPrices()
+    {
+        SpaceShip ss = PlayerShip();
+        if (station == null || ss == null) return;
+        if (repairPriceText != null) repairPriceText.text = MarketSystem.GetSimplePriceString(station.GetRepairPrice(true, ss), true);
+        if (lightRepairPriceText != null) lightRepairPriceText.text = MarketSystem.GetSimplePriceString(station.GetRepairPrice(false, ss), true);
+    }
+
+    /// <summary>
+    /// Repairs the ship for the price the station asks (Station.GetRepairPrice): a full repair mends
+    /// all the hull, a light one a tenth of it (above 90% hull it is a full one, at the full price).
+    /// </summary>
+    public bool RepairShip(bool full)
+    {
+        SpaceShip ss = PlayerShip();
+        if (!playerDocked || station == null || ss == null || ss.currHP >= ss.baseHP) return false;
+
+        float price = station.GetRepairPrice(full, ss);
+        if (ss.cs.credits < price)
+        {
+            if (InfoPanelControl.inst != null) InfoPanelControl.inst.ShowWarning(Lang.Get(6, 34), 1, true);
+            return false;
+        }
+
+        ss.cs.credits -= price;
+        ss.Repair(full || ss.currHP > ss.baseHP * 0.9f ? ss.baseHP - ss.currHP : ss.baseHP / 10f);
+        SoundSys.PlaySound(SoundID.Cash, true);
+        ShowRepairPrices();
         return true;
     }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
@@ -18,12 +19,18 @@ public class GalaxyMap : MonoBehaviour
     public GameObject mapPanel;
     public GameObject sectorTilePrefab;
     public Transform tilesGroup;
+    /// <summary>
+    /// A sector's name label (GalaxyMapLabel) made for each tile, under labelsGroup in the map panel.
+    /// </summary>
+    public GameObject sectorLabelPrefab;
+    public Transform labelsGroup;
     public Text selectedSectorText;
     public Camera mapCamera;
     /// <summary>
-    /// Galaxy distance revealed per point of sensor power.
+    /// Galaxy distance revealed per point of sensor power: a start ship's power of about 1 shows the
+    /// sectors within its warp distance (about 3).
     /// </summary>
-    public float sensorRangePerPower = 1f;
+    public float sensorRangePerPower = 5f;
 
     public Color discoveredColor = Color.white;
     public Color spottedColor = new Color(0.5f, 0.5f, 0.5f);
@@ -192,6 +199,22 @@ public class GalaxyMap : MonoBehaviour
             tile.transform.position = new Vector3(sectors[i].realX, 0, sectors[i].realY);
             tile.name = sectors[i].name;
             tiles[i] = tile;
+
+            // A click on the tile selects its sector; its label follows the tile on the map.
+            TSector sector = sectors[i];
+            EventTrigger trigger = tile.GetComponent<EventTrigger>();
+            if (trigger != null)
+            {
+                EventTrigger.Entry click = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
+                click.callback.AddListener(data => SelectSector(sector));
+                trigger.triggers.Add(click);
+            }
+            if (sectorLabelPrefab != null && labelsGroup != null)
+            {
+                GameObject label = Instantiate(sectorLabelPrefab, labelsGroup);
+                label.GetComponent<GalaxyMapLabel>().owner = tile.transform;
+                label.GetComponent<Text>().text = sector.name;
+            }
         }
         RefreshTileColors();
     }

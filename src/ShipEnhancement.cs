@@ -9,6 +9,7 @@ using UnityEngine;
 public class ShipEnhancement : MonoBehaviour {
 
     public GameObject enhancementSlot; // prefab with a ShipEnhancementSlot
+    public GameObject installedSlot; // the same for the installed rows, whose button asks before removing
     public int maxEnhancements = 3;
 
     private GameObject mainPanel;
@@ -101,20 +102,20 @@ public class ShipEnhancement : MonoBehaviour {
         List<int> installed = PlayerShip.shipData.enhancements ?? new List<int>();
         List<int> rows = new List<int>(installed);
         while (rows.Count < maxEnhancements) rows.Add(-1);
-        FillPanel(installedPanel, rows, 0);
+        FillPanel(installedPanel, rows, 0, installedSlot);
 
         List<int> available = new List<int>();
         for (int id = 0; ShipBonusDB.Get(id) != null; id++) {
             ShipBonus b = ShipBonusDB.Get(id);
             if (b.isEnhancement && !installed.Contains(id)) available.Add(id);
         }
-        FillPanel(availablePanel, available, 1);
+        FillPanel(availablePanel, available, 1, enhancementSlot);
     }
 
-    private void FillPanel(Transform panel, List<int> ids, int mode) {
+    private void FillPanel(Transform panel, List<int> ids, int mode, GameObject slotPrefab) {
         if (panel == null) return;
         for (int i = 0; i < ids.Count; i++) {
-            if (i >= panel.childCount) Instantiate(enhancementSlot, panel);
+            if (i >= panel.childCount) Instantiate(slotPrefab, panel);
             Transform row = panel.GetChild(i);
             row.gameObject.SetActive(true);
             row.GetComponent<ShipEnhancementSlot>().Setup(ids[i], mode, this);
