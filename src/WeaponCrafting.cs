@@ -106,8 +106,8 @@ public class WeaponCrafting : MonoBehaviour {
     }
 
     public void Open() {
-        LoadItems();
         MainPanel.SetActive(true);
+        LoadItems();
         confirmDeletePanel.SetActive(false);
         menuPanel.SetActive(false);
         blueprintCrafting.Close();

@@ -41,6 +41,9 @@ public class ItemJobTests
 
     static string TextAt(Transform root, string path) { return root.Find(path).GetComponent<Text>().text; }
 
+    // Clicks the button at path under root (a row's button is its first child).
+    static void Press(Transform root, string path = "Button") { root.Find(path).GetComponent<Button>().onClick.Invoke(); }
+
     static int Carried(SpaceShip ss, int itemType, int itemID, int stockStationID = -1)
     {
         int n = 0;
@@ -175,16 +178,16 @@ public class ItemJobTests
             // Cores above the tech level are greyed out; after a core, the list is that core and the boosters.
             WeaponComponentSlot rail = System.Array.Find(comps.GetComponentsInChildren<WeaponComponentSlot>(), s => s.id == 4);
             Assert.False(rail.transform.GetChild(0).GetComponent<Button>().interactable);
-            System.Array.Find(comps.GetComponentsInChildren<WeaponComponentSlot>(), s => s.id == 0).SlotClick();
-            wc.AddComponent();
+            Press(System.Array.Find(comps.GetComponentsInChildren<WeaponComponentSlot>(), s => s.id == 0).transform);
+            Press(w, "Panels/Components/BtnAdd");
             WeaponComponentSlot[] listed = comps.GetComponentsInChildren<WeaponComponentSlot>();
             Assert.Equal("Laser Core", listed[0].transform.GetChild(0).GetComponentInChildren<Text>().text);
             Assert.All(listed, s => Assert.True(s.id == 0 || Crafting.GetWeaponComponent(s.id).isBooster > 0));
             Assert.False(System.Array.Find(listed, s => s.id == 15).transform.GetChild(0).GetComponent<Button>().interactable);
-            System.Array.Find(listed, s => s.id == 12).SlotClick();
-            wc.AddComponent();
-            mods.GetChild(5).GetComponent<WeaponModifierSlot>().SlotClick();   // Direct Fire
-            wc.AddModifier();
+            Press(System.Array.Find(listed, s => s.id == 12).transform);
+            Press(w, "Panels/Components/BtnAdd");
+            Press(mods.GetChild(5));   // Direct Fire
+            Press(w, "Panels/Modifiers/BtnAdd");
             // Its exclusive group partner (Lobbing Launcher) is greyed out; other groups stay open.
             Assert.False(mods.GetChild(6).GetChild(0).GetComponent<Button>().interactable);
             Assert.True(mods.GetChild(0).GetChild(0).GetComponent<Button>().interactable);
@@ -193,21 +196,26 @@ public class ItemJobTests
             Transform res = w.Find("Result");
             Assert.Equal("Direct Laser", res.Find("EdtWeaponName").GetComponent<InputField>().text);
             Assert.Equal("Components: 3", TextAt(res, "Text2"));
+            Press(w.Find("MixPanels/Modifiers/ScrollView/Panel").GetChild(0));
+            Press(w, "MixPanels/Modifiers/BtnRemove");
+            Assert.Equal("Components: 2", TextAt(res, "Text2"));
+            Press(w, "Panels/Modifiers/BtnAdd");
+            Assert.Equal("Components: 3", TextAt(res, "Text2"));
             Assert.Contains(ColorSys.infoNeg + "(2)" + ItemDB.GetItemNameModified(43, 1), TextAt(res, "Text1"));
             float cost = wc.currWeapon.price(1) * 0.15f + 100f;   // 100 + price x the modifier's cost
             Assert.Contains("Crafting cost: " + MarketSystem.GetSimplePriceString2(cost), TextAt(res, "Text1"));
 
             // Short of materials, then of credits: refused with a warning, nothing taken.
-            wc.BuildWeapon();
+            Press(res, "BtnBuild");
             Assert.EndsWith("You don't have the resources for this task.", Warning());
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 43, 1, 5);
             ss.cs.credits = 50;
-            wc.BuildWeapon();
+            Press(res, "BtnBuild");
             Assert.EndsWith("You don't have enough credits for this work.", Warning());
             Assert.Equal(5, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
 
             ss.cs.credits = 1000;
-            wc.BuildWeapon();
+            Press(res, "BtnBuild");
             CargoItem built = ss.cs.cargo.Find(c => c.itemType == 1);
             Assert.Equal("Direct Laser", GameData.data.weaponList[built.itemID].name);
             Assert.Equal(-1, built.stockStationID);
@@ -216,27 +224,34 @@ public class ItemJobTests
             Assert.Contains("Direct Laser</b></color></b> built.", Messages());
             Assert.True(PChar.Char.currXP > 0);
 
-            // The design became a preset: copy it as text, paste it back, load it from the dropdown, delete it.
+            // The design became a preset: copy it as text (the menu's buttons), start anew, paste it back, load it
+            // from the list, delete it after confirming.
             Dropdown presets = w.Find("PresetsDropdown").GetComponent<Dropdown>();
             Assert.Equal(2, presets.options.Count);
-            wc.CopyWeaponPresetToClipboard();
+            Press(w, "BtnMenu");
+            Assert.True(w.Find("MenuPanel").gameObject.activeSelf);
+            Press(w, "MenuPanel/BtnCopy");
             Assert.Equal("<SV_WeaponPreset:Direct Laser:LAS01DMG01:df01>", GUIUtility.systemCopyBuffer);
-            wc.ResetWeapon();
+            Press(w, "MenuPanel/BtnReset");
             Assert.Equal("Components: 0", TextAt(res, "Text2"));
-            wc.PasteWeaponPresetFromClipboard();
+            Press(w, "BtnMenu");
+            Press(w, "MenuPanel/BtnPaste");
             Assert.Equal("Components: 3", TextAt(res, "Text2"));
             Assert.EndsWith("This design matches a saved preset.", Warning());
-            wc.ResetWeapon();
+            Press(w, "BtnMenu");
+            Press(w, "MenuPanel/BtnReset");
             presets.value = 1;
-            wc.LoadWeaponPreset(presets.value);
             Assert.Contains("Direct Laser", res.Find("EdtWeaponName").GetComponent<InputField>().text);
             Assert.True(w.Find("BtnDelete").gameObject.activeSelf);
-            wc.DeleteWeaponPreset();
+            Press(w, "BtnDelete");
+            Assert.True(w.Find("ConfirmDeletePanel").gameObject.activeSelf);
+            Press(w, "ConfirmDeletePanel/BtnYes");
             Assert.Equal(0, GameData.data.GetWeaponPresetsCount());
             Assert.Single(presets.options);
 
             GUIUtility.systemCopyBuffer = "<SV_WeaponPreset:Junk:XYZ01:>";
-            wc.PasteWeaponPresetFromClipboard();
+            Press(w, "BtnMenu");
+            Press(w, "MenuPanel/BtnPaste");
             Assert.EndsWith("The clipboard holds no valid weapon design.", Warning());
         }
         finally { Harness.End(); }
@@ -257,7 +272,8 @@ public class ItemJobTests
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 43, 1, 2);
             PChar.Char.AddBlueprint(ItemEntry.ENTRY_ITEM, 44, 1f);
             PChar.Char.AddBlueprint(ItemEntry.ENTRY_ITEM, 43, 1f);
-            bc.Open();
+            Press(wc.transform, "BtnBlueprints");
+            Assert.True(bc.isActive && !wc.isActive, "the blueprints page shows");
             bc.SelectBlueprint(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 44, 1), true);
             CraftingMaterialSlot[] rows = wc.transform.Find("Blueprints/Materials").GetComponentsInChildren<CraftingMaterialSlot>();
             Assert.Equal(2, rows.Length);
@@ -265,13 +281,18 @@ public class ItemJobTests
             Assert.Equal(ColorSys.silver + "<b>2</b></color>", TextAt(rows[0].transform, "Button/Quantity"));
             Assert.Equal(ColorSys.infoNeg + "<b>1</b></color>", TextAt(rows[1].transform, "Button/Quantity"));
             Assert.Same(ItemDB.GetItem(9).sprite, rows[1].transform.Find("Button/Image").GetComponent<Image>().sprite);
-            // Nanites are craftable and known: clicking the row opens their blueprint.
-            rows[0].SlotClick();
+            // Hovering a row shows the item; Nanites are craftable and known: clicking the row opens their blueprint.
+            Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
+            rows[0].transform.Find("Button").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
+            Assert.True(canvas.Find("Tooltip").gameObject.activeSelf, "the material's tooltip shows");
+            rows[0].transform.Find("Button").GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerExit(null);
+            Assert.False(canvas.Find("Tooltip").gameObject.activeSelf);
+            Press(rows[0].transform);
             Assert.StartsWith("<size=14>" + ItemDB.GetItemNameModified(ItemDB.GetItem(43), constants.Item_Name_Bold), TextAt(wc.transform, "Blueprints/Info"));
 
             // Ship enhancements: three free slots; a rank 1 enhancement costs 3 Nanites, 1 Circuit Board, 2 gear charges.
-            ShipEnhancement se = wc.GetComponent<ShipEnhancement>();
-            se.Open();
+            Press(wc.transform, "BtnShipEnhancement");
+            Assert.True(wc.transform.Find("ShipEnhancement").gameObject.activeSelf && !bc.isActive, "the enhancements page shows");
             Transform installed = wc.transform.Find("ShipEnhancement/Installed");
             Assert.All(installed.GetComponentsInChildren<ShipEnhancementSlot>(), s => Assert.Contains("Free Slot", TextAt(s.transform, "Text")));
             ShipBonus velocity = ShipBonusDB.Get(15);
@@ -282,19 +303,24 @@ public class ItemJobTests
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 44, 1, 1);
             ss.shipData.gearChargeCount = 2;
             ShipEnhancementSlot offer = System.Array.Find(wc.transform.Find("ShipEnhancement/Available").GetComponentsInChildren<ShipEnhancementSlot>(), s => s.shipBonusID == 15);
-            offer.SlotClick();
+            Press(offer.transform);
             Assert.Equal(new List<int> { 15 }, ss.shipData.enhancements);
             Assert.Equal(0, ss.shipData.gearChargeCount);
             Assert.Equal(0, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
             ShipEnhancementSlot slot = installed.GetChild(0).GetComponent<ShipEnhancementSlot>();
             float scale = 1f + ss.stats.enhancementModBonus;
             Assert.Equal(ItemDB.GetRarityColor(1, false) + "<b>[Rarity 1]</b></color> " + velocity.GetStr(1, scale, ColorSys.infoText3), TextAt(slot.transform, "Text"));
-            slot.RemoveEnhancement();
+            Press(slot.transform);
+            Assert.True(slot.transform.Find("ConfirmDeletePanel").gameObject.activeSelf, "removing asks first");
+            Press(slot.transform, "ConfirmDeletePanel/BtnYes");
             Assert.Empty(ss.shipData.enhancements);
             Assert.Contains("Free Slot", TextAt(installed.GetChild(0), "Text"));
+            Press(wc.transform, "BtnWeapons");
+            Assert.True(wc.isActive && !installed.gameObject.activeInHierarchy, "back on the weapons page");
 
             // A workshop station shows its crafting bonuses on the docking panel.
-            dock.Undock();
+            Press(Docking(), "DockingPanel/BtnLaunch");
+            Assert.False(dock.playerDocked);
             Workshop workshop = new Workshop(5, new Coordenates(0, 0), st.factionIndex);
             workshop.sectorIndex = st.sectorIndex;
             Dock(workshop);

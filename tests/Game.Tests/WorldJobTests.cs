@@ -13,8 +13,10 @@ public class WorldJobTests
     // The engine's random numbers are seeded (other random sources still vary the galaxy a little).
     static SpaceShip NewGame(int seed = 7) { return Harness.NewGame(seed); }
 
-    // J6: the galaxy map's warp takes the player to the selected sector: its data is generated, Scene_1 loads
-    // again with the player where the warp drops him and the sector's stations in the scene.
+    // J6: the map key opens the galaxy map, with the sectors in the drive's reach shown and labelled; a tile's
+    // click selects its sector (a swatch puts a colour note on it) and the map's Warp button takes the player
+    // there: its data is generated, Scene_1 loads again with the player where the warp drops him and the
+    // sector's stations in the scene.
     [Fact]
     public void WarpFromTheGalaxyMapLoadsTheTargetSector()
     {
@@ -38,9 +40,31 @@ public class WorldJobTests
             Assert.False(target.generated);
 
             Harness.Run(ship.warpCooldown + 0.5f);   // the drive cools down from the start first
-            GalaxyMap.instance.Open();
-            GalaxyMap.instance.SelectSector(target);
-            GalaxyMap.instance.Warp();
+            KeyCode mapKey = GameManager.instance.GetControlKey(GameManager.KEY_GALAXY_MAP);
+            Input.SetKey(mapKey, true);
+            Harness.Run(Harness.Frame);
+            Input.SetKey(mapKey, false);
+            Harness.Run(Harness.Frame);
+            GalaxyMap map = GalaxyMap.instance;
+            Assert.True(map.IsOpen, "the map key opens the map");
+            Transform tiles = map.tilesGroup;
+            float reach = ship.stats.warpDistance;
+            Assert.All(GameData.data.sectors.FindAll(s => Vector2.Distance(start.realPosV2, s.realPosV2) <= reach), s => Assert.True(s.spotted));
+            Assert.Equal(GameData.data.sectors.Count(s => s.spotted), tiles.childCount);
+            GalaxyMapLabel[] labels = map.labelsGroup.GetComponentsInChildren<GalaxyMapLabel>();
+            Assert.Equal(tiles.childCount, labels.Length);
+            System.Func<TSector, GalaxyMapLabel> labelOf = s => labels.Single(l => l.owner.position == new Vector3(s.realX, 0f, s.realY));
+            Assert.Equal(target.name, labelOf(target).GetComponent<Text>().text);
+            Assert.True(Vector3.Distance(new Vector3(Screen.width / 2f, Screen.height / 2f, 50f), labelOf(start).transform.position) < 0.01f, "the map is centred on the player");
+            System.Action<TSector> click = s => labelOf(s).owner.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(null);
+            Transform panel = map.mapPanel.transform;
+            click(target);
+            Assert.Same(target, map.GetSelectedSector());
+            panel.Find("Colors/Color0").GetComponent<Button>().onClick.Invoke();
+            click(start);
+            Assert.Equal(Color.red, labelOf(target).owner.GetComponent<Renderer>().material.color);
+            click(target);
+            panel.Find("BtnWarp").GetComponent<Button>().onClick.Invoke();
             Harness.Run(1f);
 
             Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
@@ -247,8 +271,9 @@ public class WorldJobTests
         finally { Harness.End(); }
     }
 
-    // J14: docking at the station lists its quest board and crew for hire; a quest row opens the quest, a
-    // crew row shows the crew member's info on hover and hires him at the price shown.
+    // J14: docking at the station lists its quest board and crew for hire; a quest row opens the quest and
+    // Accept takes it, a crew row shows the crew member's info on hover and hires him at the price shown
+    // when clicked; the repair buttons mend the hull for the prices they show.
     [Fact]
     public void DockedStationListsQuestsAndHiresCrew()
     {
@@ -256,6 +281,8 @@ public class WorldJobTests
         {
             SpaceShip ship = NewGame();
             Station st = StationSystem.GetStation(GameData.data.GetCurrentSector().stationIDs[0], false);
+            ship.currHP = ship.baseHP * 0.5f;
+            PChar.Char.rep.value[st.factionIndex] = 10000;   // the rank any board quest asks for
             ship.transform.position = st.posV3 + new Vector3(5f, 0f, 5f);
             Harness.Run(0.2f);
             DockingUI dock = Object.FindObjectOfType<DockingUI>();
@@ -272,13 +299,19 @@ public class WorldJobTests
             Quest q = st.quests[1].quest;
             Transform row = questRows[1].transform.Find("Button");
             Assert.Equal(QuestDB.NameFull(q, false, false), row.Find("QuestName").GetComponent<Text>().text);
+            Assert.True(row.Find("QuestName").gameObject.activeInHierarchy, "the row shows the quest's name");
             Assert.StartsWith(QuestDB.GetKnowledgeRequirementString(q), row.Find("Requirement").GetComponent<Text>().text);
             Assert.Equal(q.level.ToString(), row.Find("LevelText").GetComponent<Text>().text);
             Assert.Equal(q.rank == 1, row.Find("ImageRank1").gameObject.activeSelf);
             Assert.Equal(q.rank == 2, row.Find("ImageRank2").gameObject.activeSelf);
-            questRows[1].SlotClick();
+            row.GetComponent<Button>().onClick.Invoke();
             Assert.True(dock.questInfoPanel.activeSelf);
             Assert.StartsWith(QuestDB.NameFull(q, false, false), dock.questInfoText.text);
+            dock.questInfoPanel.transform.Find("BtnAccept").GetComponent<Button>().onClick.Invoke();
+            Assert.Contains(q, PChar.Char.activeQuests);
+            Assert.DoesNotContain(st.quests, sq => sq.quest == q);
+            Assert.False(dock.questInfoPanel.activeSelf);
+            Assert.Equal(st.quests.Count, dock.questContent.GetComponentsInChildren<StationQuestSlot>().Length);
 
             CrewHireSlot[] crewRows = dock.crewContent.GetComponentsInChildren<CrewHireSlot>();
             Assert.Equal(st.crewForHireIDs.Count, crewRows.Length);
@@ -288,18 +321,33 @@ public class WorldJobTests
             Assert.Equal(MarketSystem.GetSimplePriceString(member.GetHirePrice(), true), hire.transform.Find("Price").GetComponent<Text>().text);
             Assert.Contains(member.aiChar.level.ToString(), hire.transform.Find("Name").GetComponent<Text>().text);
             Assert.Equal(member.GetRequirementString(), hire.transform.Find("Requirement").GetComponent<Text>().text);
-            hire.ShowCrewInfo();
+            UnityEngine.EventSystems.EventTrigger hover = hire.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            hover.OnPointerEnter(null);
             Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
             Assert.True(canvas.Find("Tooltip").gameObject.activeSelf, "the crew info shows");
-            hire.HideCrewInfo();
+            hover.OnPointerExit(null);
             Assert.False(canvas.Find("Tooltip").gameObject.activeSelf);
 
             ship.cs.credits = member.GetHirePrice() + 100f;
-            hire.HireCrew();
+            hire.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(100f, ship.cs.credits, 2);
             Assert.DoesNotContain(member.id, st.crewForHireIDs);
             Assert.Contains(ship.shipData.cargo, c => c.itemType == ItemEntry.ENTRY_CREW && c.itemID == member.id);
             Assert.Equal(st.crewForHireIDs.Count, dock.crewContent.GetComponentsInChildren<CrewHireSlot>().Length);
+
+            // Repair: a light one mends a tenth of the hull, a full one the rest, each for the price its button shows.
+            Transform panel = dock.dockingPanel.transform;
+            float light = st.GetRepairPrice(false, ship);
+            Assert.Equal(MarketSystem.GetSimplePriceString(light, true), panel.Find("BtnLightRepair/Price").GetComponent<Text>().text);
+            ship.cs.credits = 100000f;
+            panel.Find("BtnLightRepair").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(ship.baseHP * 0.6f, ship.currHP, 2);
+            Assert.Equal(100000f - light, ship.cs.credits, 2);
+            float full = st.GetRepairPrice(true, ship);
+            Assert.Equal(MarketSystem.GetSimplePriceString(full, true), panel.Find("BtnRepair/Price").GetComponent<Text>().text);
+            panel.Find("BtnRepair").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(ship.baseHP, ship.currHP);
+            Assert.Equal(100000f - light - full, ship.cs.credits, 2);
         }
         finally { Harness.End(); }
     }
