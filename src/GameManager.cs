@@ -67,6 +67,9 @@ public class GameManager : MonoBehaviour
     public GameObject playerShipPrefab;
     public GameObject npcShipPrefab;
     public GameObject mercenaryShipPrefab;
+    public GameObject asteroidPrefab;
+    public GameObject debrisFieldPrefab;
+    public GameObject jumpGatePrefab;
     public StationModelSet[] stationModel;
     /// <summary>
     /// Drone prefabs by ship manufacturer index.
@@ -106,6 +109,7 @@ public class GameManager : MonoBehaviour
 
     readonly Dictionary<int, GameObject> stationObjects = new Dictionary<int, GameObject>();
     readonly List<GameObject> driftingObjects = new List<GameObject>();
+    readonly List<GameObject> jumpGateObjects = new List<GameObject>();
 
     void Awake()
     {
@@ -120,6 +124,9 @@ public class GameManager : MonoBehaviour
         if (playerShipPrefab == null) playerShipPrefab = ObjManager.GetObj("Ships/PlayerShip");
         if (npcShipPrefab == null) npcShipPrefab = ObjManager.GetObj("Ships/NPCShip");
         if (mercenaryShipPrefab == null) mercenaryShipPrefab = ObjManager.GetObj("Ships/MercenaryShip");
+        if (asteroidPrefab == null) asteroidPrefab = ObjManager.GetObj("Sector/Asteroid");
+        if (debrisFieldPrefab == null) debrisFieldPrefab = ObjManager.GetObj("Sector/DebrisField");
+        if (jumpGatePrefab == null) jumpGatePrefab = ObjManager.GetObj("Sector/JumpGate");
         if (hpBarPrefab == null) hpBarPrefab = ObjManager.GetObj("UI/HPBar");
         if (labelBarPrefab == null) labelBarPrefab = ObjManager.GetObj("UI/LabelBar");
         if (floatingTextPrefab == null) floatingTextPrefab = ObjManager.GetObj("UI/FloatingText");
@@ -199,6 +206,8 @@ public class GameManager : MonoBehaviour
 
         SpawnStations(sector);
         GameObject player = SpawnPlayer();
+        SpawnFields(sector);
+        if (player != null) MakeSafePosition(player.transform.position, 4 * player.transform.localScale.x);
         SpawnMercenaries(player);
         SpawnSectorNPCs(sector, player);
         SpawnDriftingObjects(sector);
@@ -210,6 +219,7 @@ public class GameManager : MonoBehaviour
         spawnEnemyCount = spawnEnemyTime;
 
         UpdateStationNames();
+        UpdateJumpgates();
         if (GalaxyMap.instance != null)
         {
             GalaxyMap.instance.ApplyCharacterChanges();
@@ -260,6 +270,55 @@ public class GameManager : MonoBehaviour
             go.SetActive(true);
             stationObjects[st.id] = go;
         }
+    }
+
+    /// <summary>
+    /// The sector's asteroid fields (each asteroid whose crystal was not taken yet, holding ore of about
+    /// the sector's level), debris fields and jump gates.
+    /// </summary>
+    void SpawnFields(TSector sector)
+    {
+        jumpGateObjects.Clear();
+        for (int f = 0; asteroidPrefab != null && f < sector.asteroidFields.Count; f++)
+        {
+            AsteroidField field = sector.asteroidFields[f];
+            for (int i = 0; i < field.asteroidCount; i++)
+            {
+                if (field.collectedCrystals != null && field.collectedCrystals.Contains(i)) continue;
+                Vector2 p = new Vector2(field.x, field.y) + UnityEngine.Random.insideUnitCircle * field.radius;
+                GameObject go = Instantiate(asteroidPrefab, new Vector3(p.x, 0, p.y), UnityEngine.Random.rotation);
+                Asteroid a = go.GetComponent<Asteroid>();
+                a.asteroidFieldIndex = f;
+                a.crystalID = i;
+                a.requiredGeology = field.requiredGeology;
+                a.loots = new List<LootStruct> { new LootStruct(ItemEntry.ENTRY_ITEM, RandomOre(sector.level), 1) };
+                a.VerifyRequisite(PChar.Char != null ? PChar.Geology(true) : 0);
+            }
+        }
+        for (int i = 0; debrisFieldPrefab != null && i < sector.debrisFields.Count; i++)
+        {
+            DebrisField field = sector.debrisFields[i];
+            GameObject go = Instantiate(debrisFieldPrefab, new Vector3(field.x, 0, field.y), Quaternion.identity);
+            go.GetComponent<SphereCollider>().radius = field.radius;
+        }
+        for (int i = 0; jumpGatePrefab != null && i < sector.jumpGates.Count; i++)
+        {
+            JumpGate gate = sector.jumpGates[i];
+            GameObject go = Instantiate(jumpGatePrefab, new Vector3(gate.x, 0, gate.y), Quaternion.identity);
+            go.GetComponent<JumpGateControl>().gate = gate;
+            jumpGateObjects.Add(go);
+        }
+    }
+
+    static int RandomOre(int level)
+    {
+        List<int> ores = new List<int>();
+        for (int i = 0; i < ItemDB.count; i++)
+        {
+            Item item = ItemDB.GetItemByIndex(i);
+            if (item.type == ItemType.Ore && item.itemLevel <= level + 5) ores.Add(item.id);
+        }
+        return ores.Count > 0 ? ores[UnityEngine.Random.Range(0, ores.Count)] : ItemDB.GetItemByIndex(1).id;
     }
 
     GameObject SpawnPlayer()
@@ -464,6 +523,7 @@ public class GameManager : MonoBehaviour
     void EverySecond()
     {
         if (PChar.Char == null || GameData.data == null) return;
+        UpdateJumpgates();
         PChar.VerifyTimedUpdates();
         GameData.data.VerifyQuestTriggers();
         if (QuestControl.instance != null)
@@ -786,17 +846,19 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Jump gates in the scene show when they are inside the player's sensor reach.
+    /// Jump gates in the scene show when they are inside the player's sensor reach, widened by the
+    /// scanner's jump gate bonus (checked every second as the player flies).
     /// </summary>
     public void UpdateJumpgates()
     {
         if (PlayerControl.inst == null || PlayerControl.inst.GetSpaceShip == null) return;
-        float reach = 500f * PlayerControl.inst.GetSpaceShip.stats.sensorPower;
+        ShipStats stats = PlayerControl.inst.GetSpaceShip.stats;
+        float reach = 500f * stats.sensorPower + stats.scannerJumpGateBonus;
         Vector3 pos = PlayerControl.inst.transform.position;
-        GameObject[] gates = GameObject.FindGameObjectsWithTag("JumpGate");
-        for (int i = 0; i < gates.Length; i++)
+        for (int i = 0; i < jumpGateObjects.Count; i++)
         {
-            gates[i].SetActive(Vector3.Distance(pos, gates[i].transform.position) <= reach);
+            if (jumpGateObjects[i] == null) continue;
+            jumpGateObjects[i].SetActive(Vector3.Distance(pos, jumpGateObjects[i].transform.position) <= reach);
         }
     }
 

@@ -87,7 +87,8 @@ public class LootSystem : MonoBehaviour {
     }
 
     /// <summary>
-    /// Jettisoned loot waits before a station nearby can take it in (Collectible).
+    /// Jettisoned loot keeps the prefab's lifetime and waits before a station nearby can take it in
+    /// (Collectible); loot and derelicts stay until taken. A container gets the Entity its HP bar needs.
     /// </summary>
     internal Collectible Spawn(int itemType, int itemID, int rarity, Vector3 position, int qnt, float pricePaid, Vector3 velocity, int shipLoadoutID, CI_Data extraData, bool jettisoned) {
         if (collectiblePrefab == null || qnt <= 0) return null;
@@ -102,6 +103,12 @@ public class LootSystem : MonoBehaviour {
         c.shipLoadoutID = shipLoadoutID;
         c.extraData = extraData;
         c.wasJattisoned = jettisoned;
+        if (!jettisoned) c.timeToDestroy = -1f;
+        if (c.isContainer && go.GetComponent<Entity>() == null) {
+            Entity e = go.AddComponent<Entity>();
+            e.currHP = e.baseHP;
+            e.ffSys = new FriendlyFireSystem(null, null, null);
+        }
 
         Rigidbody rb = go.GetComponent<Rigidbody>();
         if (rb != null) rb.velocity = velocity;

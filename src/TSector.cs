@@ -277,6 +277,24 @@ public class TSector
             }
         }
 
+        // Drifting loot about the sector, a wreck in each debris field and now and then an escape pod.
+        int loot = UnityEngine.Random.Range(1, 4);
+        for (int i = 0; i < loot; i++)
+        {
+            Item item = ItemDB.GetRandomDriftingItem(level);
+            AddDriftingObject(ItemEntry.ENTRY_ITEM, item.id, item.rarity, UnityEngine.Random.Range(1, 4), RandomPoint(radius * 0.2f, radius));
+        }
+        for (int i = 0; i < debrisFields.Count; i++)
+        {
+            ShipModelData wreck = ShipDB.GetRandomModel(1, 3, factionControl, Mathf.Max(1, level), true, false, true, GameData.rand ?? new System.Random());
+            Vector2 p = new Vector2(debrisFields[i].x, debrisFields[i].y) + UnityEngine.Random.insideUnitCircle * debrisFields[i].radius * 0.5f;
+            if (wreck != null) AddDriftingObject(ItemEntry.ENTRY_SHIP, wreck.id, 1, 1, p);
+        }
+        if (UnityEngine.Random.Range(0, 100) < 20)
+        {
+            AddDriftingObject(ItemEntry.ENTRY_CREW, -1, 1, 1, RandomPoint(radius * 0.2f, radius));
+        }
+
         for (int i = 0; i < stationIDs.Count; i++)
         {
             Station s = StationSystem.GetStation(stationIDs[i], false);
@@ -286,6 +304,11 @@ public class TSector
             s.GenerateCrewForHire();
             s.GenerateQuests(-1, 0);
         }
+    }
+
+    private void AddDriftingObject(int itemType, int itemID, int rarity, int qnt, Vector2 p)
+    {
+        driftingObjects.Add(new DriftingObject { itemType = itemType, itemID = itemID, rarity = rarity, qnt = qnt, posX = p.x, posZ = p.y });
     }
     #endregion
 
