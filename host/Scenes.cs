@@ -249,8 +249,13 @@ public static class Scenes
         GameObject station = Prefab("Stations/Station");
         gm.stationModel = new StationModelSet[Enum.GetValues(typeof(TFaction)).Length];
         for (int i = 0; i < gm.stationModel.Length; i++) gm.stationModel[i] = new StationModelSet { model = new[] { station, station } };
-        gm.repairDroneBaseObj = new[] { Prefab("Drones/RepairDrone") };
-        gm.attackDroneBaseObj = new[] { Prefab("Drones/AttackDrone") };
+        gm.repairDroneBaseObj = new GameObject[gm.stationModel.Length];
+        gm.attackDroneBaseObj = new GameObject[gm.stationModel.Length];
+        for (int i = 0; i < gm.stationModel.Length; i++)
+        {
+            gm.repairDroneBaseObj[i] = Prefab("Drones/RepairDrone");
+            gm.attackDroneBaseObj[i] = Prefab("Drones/AttackDrone");
+        }
         return gm;
     }
 

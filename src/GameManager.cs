@@ -584,7 +584,9 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A ship of the faction not above the level, with one weapon that fits it.
+    /// A ship of the faction not above the level, with one weapon that fits it, gear fitted as the
+    /// faction's, class's and level's piece of each kind (EquipmentDB.GetEquipmentByType: generator,
+    /// drive, hull, shield, auto repair) and armour of its level, and a few goods in its hold.
     /// </summary>
     SpaceShipData PatrolShip(int faction, int level)
     {
@@ -596,8 +598,21 @@ public class GameManager : MonoBehaviour
         sd.shipModelID = model.id;
         sd.weaponSpace = model.weaponSpace;
         sd.equipmentSpace = model.equipSpace;
+        AICharacter pilot = new AICharacter { factionIndex = faction, level = level };
+        int[] kinds = { 9, 3, 5, 17, 16 };
+        for (int i = 0; i < kinds.Length; i++)
+        {
+            Fit(sd, model, EquipmentDB.GetEquipmentByType(kinds[i], (ShipClassLevel)model.shipClass, pilot));
+        }
+        Fit(sd, model, EquipmentDB.GetRandomArmor(level - 3, level + 3, faction, DropLevel.Normal, 0, rand));
         // A generator and an impulse drive, as every ship needs to fly (and to power its weapon).
         ShipLoadout.AddBasicShipEquipment(sd, (int)model.shipClass);
+        int goods = rand.Next(1, 4);
+        for (int i = 0; i < goods; i++)
+        {
+            Item item = ItemDB.GetRandomItem(level, false, rand, 5, true);
+            sd.cargo.Add(new CargoItem { itemType = ItemEntry.ENTRY_ITEM, itemID = item.id, rarity = item.rarity, qnt = rand.Next(1, 6) });
+        }
         TWeapon w = GameData.data.GetRandomWeaponForAI(model.weaponSpace, 0, level, false, false, false, false, false, false, faction);
         if (w != null)
         {
@@ -608,6 +623,13 @@ public class GameManager : MonoBehaviour
             sd.weapons.Add(ew);
         }
         return sd;
+    }
+
+    static void Fit(SpaceShipData sd, ShipModelData model, Equipment e)
+    {
+        if (e == null || (int)e.minShipClass > (int)model.shipClass) return;
+        if (sd.CheckEquipmentSpaceOcupied(model) + e.space > model.equipSpace) return;
+        sd.equipments.Add(new InstalledEquipment { equipmentID = e.id, rarity = 1, qnt = 1, buttonCode = e.defaultKey });
     }
 
     /// <summary>

@@ -108,15 +108,16 @@ public class ItemJobTests
             SpaceShip ss = Harness.NewGame();
             Vector3 p = ss.transform.position;
 
-            // Drifting loot inside the scanner range: icon, label, waypoint and the detection message.
+            // Dropped loot inside the scanner range stays until taken: icon, label, waypoint and the detection message.
+            int arrows = GameObject.Find("MinimapTemp").GetComponentsInChildren<WaypointArrowControl>().Length;
             Collectible copper = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_ITEM, 9, 1, p + new Vector3(0, 0, 60), 2);
-            copper.timeToDestroy = -1f;
             Harness.Run(0.5f);
+            Assert.Equal(-1f, copper.timeToDestroy);
             Assert.True(copper.transform.Find("MinimapIcon").gameObject.activeSelf);
             Assert.True(copper.detected);
             Assert.Contains("Copper</color> detected", Messages());
             Assert.Contains(Object.FindObjectsOfType<Text>(), t => t.name == "TextName" && t.text == "(2) " + ItemDB.GetItemNameModified(ItemDB.GetItem(9), 0));
-            Assert.Single(GameObject.Find("MinimapTemp").GetComponentsInChildren<WaypointArrowControl>());
+            Assert.Equal(arrows + 1, GameObject.Find("MinimapTemp").GetComponentsInChildren<WaypointArrowControl>().Length);
 
             // Flying into it puts it into the cargo.
             copper.transform.position = ss.transform.position;

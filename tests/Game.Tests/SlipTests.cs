@@ -201,6 +201,7 @@ public class SlipTests
         {
             SpaceShip ss = Harness.NewGame();
             SpaceShip enemy = Enemy(ss);
+            enemy.armor = 0;   // no armour plate fitted, so the hit lands in full
             enemy.stats.currShield = 10;
             enemy.dmgByPlayer = 0;
             float hp = enemy.currHP;
