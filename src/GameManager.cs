@@ -398,17 +398,55 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (sector.NPCs != null && GameData.data.NPCs != null)
+        if (GameData.data.NPCs == null) return;
+        // The sector's predefined characters, and the one a DefeatNPC quest step sends the player to
+        // here, who carries that step's NPCDefeatVerify.
+        List<int> npcs = new List<int>(sector.NPCs ?? new List<int>());
+        List<Quest> quests = PChar.Char != null ? PChar.Char.activeQuests : new List<Quest>();
+        for (int q = 0; q < quests.Count; q++)
         {
-            for (int i = 0; i < sector.NPCs.Count; i++)
+            for (int j = 0; quests[q].objectives != null && j < quests[q].objectives.Length; j++)
             {
-                int index = sector.NPCs[i];
-                if (index < 0 || index >= GameData.data.NPCs.Count) continue;
-                AICharacter c = GameData.data.NPCs[index] as AICharacter;
-                if (c == null || !c.alive) continue;
-                SpawnShip(c, RandomSectorPosition(center));
+                QuestObjective o = quests[q].objectives[j];
+                if (o.type == QuestObjectiveType.DefeatNPC && o.par3 == GameData.data.currentSectorIndex && !npcs.Contains(o.par1)) npcs.Add(o.par1);
             }
         }
+        for (int i = 0; i < npcs.Count; i++)
+        {
+            int index = npcs[i];
+            if (index < 0 || index >= GameData.data.NPCs.Count) continue;
+            AICharacter c = GameData.data.NPCs[index] as AICharacter;
+            if (c == null || !c.alive) continue;
+            GameObject go = SpawnShip(c, RandomSectorPosition(center));
+            Quest quest = DefeatQuest(quests, index);
+            if (go == null || quest == null) continue;
+            NPCDefeatVerify verify = go.AddComponent<NPCDefeatVerify>();
+            verify.actionWhenDefeated = NPCDefeatedAction.WarpAway;
+            verify.questIDtoComplete = quest.refCode;
+            verify.deedToAddOnDefeat = "DefeatedNPC" + index;
+            if (c.shipData != null && c.shipData.weapons.Count > 0)
+            {
+                EquipedWeapon w = c.shipData.weapons[0];
+                verify.drop = new LootStruct(1, w.weaponIndex, w.rarity);
+                verify.dropSpecialLootQnt = 1;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The active quest with a step to defeat that predefined character in the current sector.
+    /// </summary>
+    static Quest DefeatQuest(List<Quest> quests, int npcIndex)
+    {
+        for (int q = 0; q < quests.Count; q++)
+        {
+            for (int j = 0; quests[q].objectives != null && j < quests[q].objectives.Length; j++)
+            {
+                QuestObjective o = quests[q].objectives[j];
+                if (o.type == QuestObjectiveType.DefeatNPC && o.par1 == npcIndex && o.par3 == GameData.data.currentSectorIndex) return quests[q];
+            }
+        }
+        return null;
     }
 
     /// <summary>
