@@ -220,6 +220,7 @@ public static class Scenes
         Add<Toggle>(w, "Result/ShowRawToggle");
         Add<InputField>(w, "Result/EdtWeaponName");
         Node(ws, "Blueprints/Materials");
+        Btn(ws, "Blueprints/BtnCraft", "Craft", () => ws.GetComponent<BlueprintCrafting>().Craft());
         Label(ws, "Blueprints/Info");
         Hide(ws.Find("Blueprints").gameObject);
         Node(ws, "ShipEnhancement/Installed");

@@ -84,6 +84,37 @@ public class BlueprintCrafting : MonoBehaviour {
         ShowMaterials(GetMaterials(genItem, tier));
     }
 
+    /// <summary>
+    /// Crafts the chosen blueprint at the shown tier: the materials are taken from the ship and the
+    /// stock kept at this station, the item is stored (multi-level blueprints make the tier's
+    /// rarity; ones whose level affects yield make a unit per level) and the blueprint progresses.
+    /// </summary>
+    public void Craft() {
+        Setup();
+        Blueprint bp = selected != null ? PChar.Char.GetBlueprint(selected.itemType, selected.itemID, true) : null;
+        if (bp == null) return;
+        int stationID = inventory != null && inventory.currStation != null ? inventory.currStation.id : -1;
+        List<CraftMaterial> mats = GetMaterials(selected, tier);
+        for (int i = 0; i < mats.Count; i++) {
+            if (cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, mats[i].itemID, stationID, stationID >= 0) < mats[i].quantity) {
+                SoundSys.PlaySound(SoundID.Error, true);
+                return;
+            }
+        }
+        for (int i = 0; i < mats.Count; i++) {
+            cs.ConsumeItem(ItemEntry.ENTRY_ITEM, mats[i].itemID, mats[i].quantity, stationID);
+        }
+
+        int rarity = bp.hasMultiLevel ? tier : selected.rarity;
+        int units = bp.levelAffectsYield ? bp.level : 1;
+        int stock = cs.UnitsThatFit(selected.itemType, selected.itemID) >= units ? -1 : stationID;
+        cs.StoreItem(selected.itemType, selected.itemID, rarity, units, 0, stock);
+        PChar.Char.AddBlueprint(selected.itemType, selected.itemID, 0.1f);
+        SoundSys.PlaySound(SoundID.Loot, true);
+        SelectBlueprint(selected, false);
+        if (inventory != null) inventory.RefreshIfOpen(null, true, true);
+    }
+
     private List<CraftMaterial> GetMaterials(GenericCargoItem genItem, int craftTier) {
         List<CraftMaterial> mats = new List<CraftMaterial>();
         List<CraftMaterial> recipe = null;

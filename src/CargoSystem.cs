@@ -32,6 +32,13 @@ public class CargoSystem : MonoBehaviour {
     /// </summary>
     public void StoreItem(int itemType, int itemID, int rarity, int qnt = 1, float pricePaid = 0, int stockStationID = -1, int shipLoadoutID = -1, CI_Data extraData = null) {
         if (qnt <= 0) return;
+        // A blueprint (item 54) entering the player's hold teaches the player its blueprint.
+        CI_Data_Blueprint bpData = extraData as CI_Data_Blueprint;
+        if (itemType == ItemEntry.ENTRY_ITEM && itemID == 54 && bpData != null && stockStationID == -1 && CompareTag("Player")) {
+            PChar.Char.AddBlueprint(bpData.itemType, bpData.itemID, qnt);
+            SideInfo.AddMsg(Lang.Get(3, 108) + ": " + bpData.genItem.name);
+            return;
+        }
 
         bool stackable = itemType <= ItemEntry.ENTRY_ITEM && extraData == null && shipLoadoutID == -1;
         if (stackable) {
@@ -251,6 +258,8 @@ public class CargoSystem : MonoBehaviour {
             SoundSys.PlaySound(11, true);
             string itemName = c.itemType == ItemEntry.ENTRY_CREW ? Lang.Get(23, 80) : new GenericCargoItem(c.itemType, c.itemID, c.rarity, Ship, null, null, c.extraData).name;
             SideInfo.AddMsg(Lang.Get(6, 9, itemName)); // {0} has been moved into the cargo hold.
+            // A crew member rescued from an escape pod is now available: his card shows.
+            if (c.itemType == ItemEntry.ENTRY_CREW) SidePanel.ShowCrewmanUnlock(c.itemID);
         }
 
         if (fit < c.qnt) {

@@ -224,6 +224,8 @@ public class Entity : MonoBehaviour {
 		// Loot drops only when the player's side dealt at least 20% of base HP; with baseHP 100
 		// that is 20 damage.
 		if (dmgByPlayer >= baseHP * 0.2f) {
+			// A wreck in space (a Collectible with HP) is salvaged.
+			if (GetComponent<Collectible>()) LootSystem.instance.Salvage(this);
 			DropLoot();
 		}
 		if (GetComponent<DriftingObjectControl>()) {

@@ -124,7 +124,7 @@ public class GalaxyMap : MonoBehaviour
         TSector current = GameData.data.GetCurrentSector();
         if (current == null) return;
 
-        current.discovered = true;
+        // Discovered when the player arrives (GameManager.StartGame, which gives the discovery gains).
         current.spotted = true;
 
         float range = 0f;

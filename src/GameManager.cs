@@ -193,6 +193,7 @@ public class GameManager : MonoBehaviour
             bool startSector = sector.x == GameData.startSectorX && sector.y == GameData.startSectorY;
             sector.GenerateSectorData(startSector ? 1 : 2);
         }
+        bool newSector = !sector.discovered;
         sector.discovered = true;
         sector.spotted = true;
         StationSystem.stationList = GameData.data.stationList;
@@ -217,6 +218,14 @@ public class GameManager : MonoBehaviour
         if (GameOptions.screenFade && InterfaceFade.inst != null)
         {
             InterfaceFade.inst.FadeIn(0.5f);
+        }
+
+        // Discovering a sector: the deed, the explorer gain and discovery XP as for a kill there.
+        if (newSector)
+        {
+            GameData.data.AddDeed("ExploredNewSector");
+            PChar.ExplorerUp(sector.level, 0, 0f);
+            PChar.EarnXP(20 + sector.level * 10, 4, sector.level);
         }
 
         GameData.StartThreadFunctions();

@@ -35,6 +35,7 @@ public static class GenData
     {
         if (IsShipUnlocked(modelID)) return;
         tempUnlockedShips.Add(modelID);
+        SidePanel.ShowShipUnlock(modelID);
     }
 
     /// <summary>

@@ -67,6 +67,8 @@ public class Inventory : MonoBehaviour {
         float unitPrice = MarketSystem.GetSellPrice(currStation, ci.itemType, ci.itemID, ci.rarity, ss);
 
         PlayerCargo.credits += unitPrice * qnt;
+        // Trade XP: one a credit of profit over the price paid.
+        if (ci.pricePaid > 0 && unitPrice > ci.pricePaid) PChar.EarnXP((unitPrice - ci.pricePaid) * qnt, 5, -1);
         RemoveFromStack(ci, qnt);
 
         // Offered again at the station's price, or at the plain value when it had no offer.

@@ -53,6 +53,27 @@ public class LootSystem : MonoBehaviour {
     }
 
     /// <summary>
+    /// A wreck broken open by the player (Entity.Die): salvage XP as for a kill at the sector's
+    /// level, and with Scavenger's Wit its chance (the buff's base chance plus 0.4% a gear charge,
+    /// rolled on GameData's ScavengersWitRand) of one more item of the scavenge loot table.
+    /// </summary>
+    public void Salvage(Entity wreck) {
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        if (player == null) return;
+        SpaceShip ss = player.GetComponent<SpaceShip>();
+        int level = GameData.data.GetCurrentSector().level;
+        PChar.EarnXP(20 + level * 10, 6, level);
+
+        PB_ScavengersWit wit = ss.GetPassiveBuff(2) as PB_ScavengersWit;
+        if (wit == null) return;
+        System.Random rand = GameData.data.ScavengersWitRand;
+        if (rand.NextDouble() * 100 >= wit.baseChance + ss.shipData.gearChargeCount * 0.4f) return;
+        Item item = ItemDB.GetRandomItemFromList(scavengeLootTable, level, Mathf.Max(1, ItemDB.RandomizeRarity(0, false, rand)));
+        if (wreck.loots == null) wreck.loots = new List<LootStruct>();
+        wreck.loots.Add(new LootStruct(ItemEntry.ENTRY_ITEM, item.id, item.rarity));
+    }
+
+    /// <summary>
     /// Spawns a list of loot around a position; equal entries become one stack.
     /// </summary>
     public void DropLoot(Vector3 position, List<LootStruct> loots) {

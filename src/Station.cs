@@ -218,6 +218,7 @@ public class Station
                     // 5 quests allow 2 removals.
                     if (numberToRemove > numberOfQuests / 2) numberToRemove = numberOfQuests / 2;
                     GenerateQuests(numberToAdd, numberToRemove);
+                    GenerateRecursiveQuests();
                 }
             }
 
@@ -231,14 +232,23 @@ public class Station
 
             timeCountOnLastRefresh = GameData.timePlayed;
         }
+        GenerateDynamicQuests();
     }
 
     private void UpdateMarket()
     {
         if (!hasMarket) return;
+        // A fresh stock, as GenerateMarket gives it: offers it shares with the market are restocked
+        // to its quantity, and its other offers (sold out ones among them) come back.
+        List<MarketItem> stock = MarketSystem.GenerateMarket(Mathf.Max(5, GenRand.Next(level, level + 2)), GameData.data.weaponList, factionIndex, GenRand);
         for (int i = 0; i < market.Count; i++)
         {
+            MarketItem fresh = stock.Find(m => m.itemType == market[i].itemType && m.itemID == market[i].itemID && m.rarity == market[i].rarity);
+            if (fresh == null) continue;
+            if (market[i].qnt < fresh.qnt) market[i].qnt = fresh.qnt;
+            stock.Remove(fresh);
         }
+        market.AddRange(stock);
     }
 
     /// <summary>

@@ -285,6 +285,7 @@ public class TSector
             s.GenerateContacts(this);
             s.GenerateCrewForHire();
             s.GenerateQuests(-1, 0);
+            s.GenerateRecursiveQuests();
         }
     }
     #endregion

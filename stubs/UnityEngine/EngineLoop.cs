@@ -306,13 +306,14 @@ namespace UnityEngine
                     MonoBehaviour mb = c as MonoBehaviour;
                     if (mb != null && mb.lifeAwake && !mb.destroyed) CallMessage(mb, "OnDestroy");
                 }
+            // Detached first: a destroyed transform equals no list entry any more (Object.Equals), so Remove would miss it.
+            Transform p = root.transform.parentTf;
+            if (p != null) { p.children.Remove(root.transform); root.transform.parentTf = null; }
             foreach (GameObject g in tree)
             {
                 g.destroyed = true;
                 foreach (Component c in g.components) c.destroyed = true;
             }
-            Transform p = root.transform.parentTf;
-            if (p != null) { p.children.Remove(root.transform); root.transform.parentTf = null; }
         }
 
         static void DestroyComponent(Component c)

@@ -1,0 +1,240 @@
+// Progress, stations and crafting (issue 20): J8 XP sources, J11 unlock cards, J13 market restock and
+// quest boards, J21 scavenger's wit, J28 blueprint crafting.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class ProgressJobTests
+{
+    static Transform Canvas() { return GameObject.FindGameObjectWithTag("MainCanvas").transform; }
+
+    static void Press(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Harness.Run(Harness.Frame);
+        Input.SetKey(key, false);
+        Harness.Run(Harness.Frame);
+    }
+
+    // Flies into the docking range of a station in the scene and presses the dock key.
+    static Station Dock(SpaceShip ship)
+    {
+        GameObject stGO = GameObject.FindGameObjectWithTag("Station");
+        ship.transform.position = stGO.transform.position + new Vector3(0, 0, 30);
+        Harness.Run(0.2f);
+        Press(GameOptions.defaultKeys.dockShip);
+        DockingUI dock = Canvas().Find("StationDocking").GetComponent<DockingUI>();
+        Assert.True(dock.playerDocked, "docked");
+        return dock.station;
+    }
+
+    // The input dialog as the panels open it: the quantity typed, OK pressed.
+    static void Confirm(int mode, int index, string qnt)
+    {
+        InputDialog.inst.Open(mode, index);
+        Canvas().Find("InputDialog/Panel/NumberInput").GetComponent<InputField>().text = qnt;
+        Canvas().Find("InputDialog/Panel/BtnExecute").GetComponent<Button>().onClick.Invoke();
+    }
+
+    // A derelict wreck spawned as loot, shot to pieces by the player.
+    static Vector3 BreakWreck(SpaceShip ship)
+    {
+        Vector3 at = ship.transform.position + new Vector3(0, 0, 200);
+        Collectible wreck = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_SHIP, 1, 1, at, 1, 0, 0.01f);
+        Harness.Run(0.3f);
+        Entity e = wreck.GetComponent<Entity>();
+        e.Apply_Damage(e.baseHP * 10, TDamage.baseNone, DamageType.IgnoreShields, wreck.transform.position, ship, new WeaponImpact((int)ImpactMode.SingleHit, (int)ImpactTextMode.Normal));
+        Harness.Run(0.3f);
+        Assert.True(wreck == null, "the wreck broke");
+        return at;
+    }
+
+    static int ItemsNear(Vector3 at)
+    {
+        return Object.FindObjectsOfType<Collectible>().Count(c => c.itemType == ItemEntry.ENTRY_ITEM && Vector3.Distance(c.transform.position, at) < 40);
+    }
+
+    // Gap 1: the galaxy map's warp to a new sector gives discovery XP, the explorer gain and its deed; selling
+    // goods above the price paid gives trade XP; breaking a wreck gives salvage XP.
+    [Fact]
+    public void DiscoveryTradeAndSalvageGiveTheirXp()
+    {
+        try
+        {
+            SpaceShip ship = null;
+            TSector target = null;
+            for (int tries = 0; tries < 15 && target == null; tries++)
+            {
+                ship = Harness.NewGame(7 + tries);
+                TSector start = GameData.data.GetCurrentSector();
+                target = GameData.data.sectors.Where(s => s != start && Vector2.Distance(start.realPosV2, s.realPosV2) <= ship.stats.warpDistance)
+                    .OrderBy(s => Vector2.Distance(start.realPosV2, s.realPosV2)).FirstOrDefault();
+            }
+            Assert.NotNull(target);
+            Assert.False(target.discovered);
+            Harness.Run(ship.warpCooldown + 0.5f);
+            GalaxyMap.instance.Open();
+            GalaxyMap.instance.SelectSector(target);
+            GalaxyMap.instance.Warp();
+            Harness.Run(1f);
+            Assert.Same(target, GameData.data.GetCurrentSector());
+            Assert.True(PChar.Char.xpCount[4] > 0, "discovery XP " + GameData.data.GetDeedCount("ExploredNewSector") + " " + PChar.Char.currXP + " " + PChar.Char.level);
+            Assert.Equal(1, GameData.data.GetDeedCount("ExploredNewSector"));
+            Assert.True(PChar.Char.explorer > 0 || PChar.Char.GetKnowledgeProgressWithPoints(5, 0) > 0, "explorer gain");
+
+            ship = GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
+            BreakWreck(ship);
+            Assert.True(PChar.Char.xpCount[6] > 0, "salvage XP");
+
+            if (GameObject.FindGameObjectWithTag("Station") == null) return; // a sector without stations: no trade here
+            Station st = Dock(ship);
+            int offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM && m.qnt >= 2);
+            int id = st.market[offer].itemID;
+            Confirm(0, offer, "2");
+            int stack = ship.cs.cargo.FindIndex(c => c.itemType == ItemEntry.ENTRY_ITEM && c.itemID == id);
+            ship.cs.cargo[stack].pricePaid = 0.5f; // bought cheaply elsewhere
+            Assert.Equal(0f, PChar.Char.xpCount[5]);
+            Confirm(1, stack, "2");
+            Assert.True(PChar.Char.xpCount[5] > 0, "trade XP");
+        }
+        finally { Harness.End(); }
+    }
+
+    // Gap 2: a ship model flown for the first time shows its card, a rescued crew member his; the cards go.
+    [Fact]
+    public void NewShipAndCrewCardsShowAndGo()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Transform side = Canvas().Find("SidePanel");
+            PlayerPrefs.SetString("UnlockedShips", "");
+            GenData.ResetTempStuff();
+            int cards = side.childCount;
+            ship.GetComponent<PlayerControl>().CalculateShip(true);
+            Assert.Equal(cards + 1, side.childCount);
+            Assert.Contains(ShipDB.GetModel(ship.shipData.shipModelID).modelName, side.GetChild(cards).Find("Title").GetComponent<Text>().text);
+            ship.GetComponent<PlayerControl>().CalculateShip(true);
+            Assert.Equal(cards + 1, side.childCount);
+
+            Collectible pod = LootSystem.instance.InstantiateDrop(ItemEntry.ENTRY_CREW, -1, 1, ship.transform.position, 1);
+            Harness.Run(0.5f);
+            pod.transform.position = ship.transform.position;
+            Harness.Run(0.5f);
+            CargoItem crew = ship.cs.cargo.Find(c => c.itemType == ItemEntry.ENTRY_CREW);
+            Assert.Contains(CrewDB.GetCrewMember(crew.itemID).aiChar.name, side.GetChild(side.childCount - 1).Find("Title").GetComponent<Text>().text);
+            Harness.Run(10f);
+            Assert.Equal(cards, side.childCount);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Gap 3: goods bought out come back on the market once its refresh time has passed.
+    [Fact]
+    public void StationMarketRestocksOverTheRefresh()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Station st = Dock(ship);
+            ship.cs.credits = 10000000f;
+            int offer;
+            while ((offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM)) >= 0) Confirm(0, offer, st.market[offer].qnt.ToString());
+            Canvas().Find("StationDocking").GetComponent<DockingUI>().Undock();
+
+            GameData.data.totalTimePlayed += 1000f; // the game's clock: 1000 s later
+            Harness.Run(Harness.Frame);
+            Dock(ship);
+            Assert.Contains(st.market, m => m.itemType == ItemEntry.ENTRY_ITEM && m.qnt > 0);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Gap 4: a low-level station's board offers the tutorial quest when the player docks, and the boards of
+    // faction 1 carry their three repeating quests.
+    [Fact]
+    public void StationBoardsOfferDynamicAndRepeatingQuests()
+    {
+        try
+        {
+            Harness.NewGame();
+            DockingUI dock = Canvas().Find("StationDocking").GetComponent<DockingUI>();
+            Station low = StationSystem.stationList.First(s => s.hasQuests && s.quests != null && s.level >= 2 && s.level < 6);
+            Assert.DoesNotContain(low.quests, q => q.quest.refCode == 1600);
+            dock.EnterStationRange(low);
+            Assert.True(dock.Dock());
+            Assert.Contains(low.quests, q => q.quest.refCode == 1600);
+            Assert.Contains(dock.questContent.GetComponentsInChildren<StationQuestSlot>(), r => r.transform.Find("Button/QuestName").GetComponent<Text>().text.Length > 0);
+
+            foreach (Station s in StationSystem.stationList.Where(s => s.factionIndex == 1 && s.quests != null))
+                Assert.Equal(new[] { 2, 3, 4 }, s.quests.Where(q => q.quest.refCode == 10).Select(q => q.quest.objectives[0].par2).OrderBy(p => p));
+        }
+        finally { Harness.End(); }
+    }
+
+    // Gap 6: with Scavenger's Wit (and gear charges enough for a certain find) a broken wreck gives an extra
+    // item of the scavenge loot; without it, none.
+    [Fact]
+    public void ScavengersWitFindsExtraLootInWrecks()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Assert.Equal(0, ItemsNear(BreakWreck(ship)));
+
+            ship.shipData.enhancements = new List<int> { 19 };
+            ship.shipData.gearChargeCount = 200;
+            ship.changePassiveBuffs = true;
+            ship.GetComponent<PlayerControl>().CalculateShip(true);
+            Harness.Run(0.2f);
+            Vector3 at = BreakWreck(ship);
+            Assert.Equal(1, ItemsNear(at));
+            Collectible found = Object.FindObjectsOfType<Collectible>().First(c => c.itemType == ItemEntry.ENTRY_ITEM && Vector3.Distance(c.transform.position, at) < 40);
+            Assert.Contains(LootSystem.instance.scavengeLootTable, i => i.id == found.itemID);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Gap 7: blueprints taught by the blueprint item; the workshop's craft button makes Nanites and rockets from
+    // the materials in the hold, and the rockets' blueprint progresses; without materials nothing is made.
+    [Fact]
+    public void BlueprintIsCraftedFromMaterialsInTheHold()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            Dock(ss);
+            Transform docking = Canvas().Find("StationDocking");
+            docking.Find("DockingPanel/BtnWorkshop").GetComponent<Button>().onClick.Invoke();
+            BlueprintCrafting bc = docking.Find("Workshop").GetComponent<BlueprintCrafting>();
+            Button craft = docking.Find("Workshop/Blueprints/BtnCraft").GetComponent<Button>();
+
+            ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 54, 1, 1, 0, -1, -1, new CI_Data_Blueprint { itemType = ItemEntry.ENTRY_ITEM, itemID = 43 });
+            ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 54, 1, 1, 0, -1, -1, new CI_Data_Blueprint { itemType = ItemEntry.ENTRY_ITEM, itemID = 13 });
+            Assert.DoesNotContain(ss.cs.cargo, c => c.itemID == 54 && c.itemType == ItemEntry.ENTRY_ITEM);
+            ss.cs.cargo.RemoveAll(c => c.itemType == ItemEntry.ENTRY_ITEM && (c.itemID == 3 || c.itemID == 8 || c.itemID == 13 || c.itemID == 43));
+            ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 8, 1, 3);
+            ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 3, 1, 2);
+
+            bc.Open();
+            bc.SelectBlueprint(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 43, 1), true);
+            craft.onClick.Invoke();
+            Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 43, -1, false));
+            Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 8, -1, false));
+            Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 3, -1, false));
+
+            bc.SelectBlueprint(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 13, 1), true);
+            craft.onClick.Invoke();
+            Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 13, -1, false));
+            Assert.Equal(1.1f, PChar.Char.GetBlueprint(ItemEntry.ENTRY_ITEM, 13, true).progress, 3);
+            Assert.Contains("10%", bc.transform.Find("Blueprints/Info").GetComponent<Text>().text);
+
+            craft.onClick.Invoke(); // no iron and electronics left
+            Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 13, -1, false));
+            Assert.Equal(1.1f, PChar.Char.GetBlueprint(ItemEntry.ENTRY_ITEM, 13, true).progress, 3);
+        }
+        finally { Harness.End(); }
+    }
+}
