@@ -152,8 +152,16 @@ public class ProgressJobTests
         finally { Harness.End(); }
     }
 
-    // Gap 4: a low-level station's board offers the tutorial quest when the player docks, and the boards of
-    // faction 1 carry their three repeating quests.
+    // The first sector not yet visited holding a station that matches, generated as on arrival; that station.
+    static Station StationOfNewSector(System.Func<Station, bool> match)
+    {
+        TSector sector = GameData.data.sectors.First(s => !s.generated && s.stationIDs.Any(id => match(StationSystem.GetStation(id, false))));
+        sector.GenerateSectorData(2);
+        return sector.stationIDs.Select(id => StationSystem.GetStation(id, false)).First(match);
+    }
+
+    // Gap 4: a low-level station's board offers the tutorial quest when the player docks, and a board of
+    // faction 1 carries its three repeating quests.
     [Fact]
     public void StationBoardsOfferDynamicAndRepeatingQuests()
     {
@@ -161,15 +169,15 @@ public class ProgressJobTests
         {
             Harness.NewGame();
             DockingUI dock = Canvas().Find("StationDocking").GetComponent<DockingUI>();
-            Station low = StationSystem.stationList.First(s => s.hasQuests && s.quests != null && s.level >= 2 && s.level < 6);
+            Station low = StationOfNewSector(s => s.hasQuests && s.level >= 2 && s.level < 6);
             Assert.DoesNotContain(low.quests, q => q.quest.refCode == 1600);
             dock.EnterStationRange(low);
             Assert.True(dock.Dock());
             Assert.Contains(low.quests, q => q.quest.refCode == 1600);
-            Assert.Contains(dock.questContent.GetComponentsInChildren<StationQuestSlot>(), r => r.transform.Find("Button/QuestName").GetComponent<Text>().text.Length > 0);
+            Assert.Equal(low.quests.Count, dock.questContent.GetComponentsInChildren<StationQuestSlot>().Length);
 
-            foreach (Station s in StationSystem.stationList.Where(s => s.factionIndex == 1 && s.quests != null))
-                Assert.Equal(new[] { 2, 3, 4 }, s.quests.Where(q => q.quest.refCode == 10).Select(q => q.quest.objectives[0].par2).OrderBy(p => p));
+            Station rep = StationOfNewSector(s => s.hasQuests && s.factionIndex == 1);
+            Assert.Equal(new[] { 2, 3, 4 }, rep.quests.Where(q => q.quest.refCode == 10).Select(q => q.quest.objectives[0].par2).OrderBy(p => p));
         }
         finally { Harness.End(); }
     }
