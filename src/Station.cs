@@ -232,7 +232,7 @@ public class Station
 
             timeCountOnLastRefresh = GameData.timePlayed;
         }
-        GenerateDynamicQuests();
+        if (quests != null) GenerateDynamicQuests();
     }
 
     private void UpdateMarket()

@@ -51,9 +51,11 @@ public class ProgressJobTests
         return at;
     }
 
-    static int ItemsNear(Vector3 at)
+    // Goods loose in space and in the hold (a supply crate comes aboard at once).
+    static int Goods(SpaceShip ship)
     {
-        return Object.FindObjectsOfType<Collectible>().Count(c => c.itemType == ItemEntry.ENTRY_ITEM && Vector3.Distance(c.transform.position, at) < 40);
+        return Object.FindObjectsOfType<Collectible>().Where(c => c.itemType == ItemEntry.ENTRY_ITEM).Sum(c => c.qnt)
+            + ship.cs.cargo.Where(c => c.itemType == ItemEntry.ENTRY_ITEM).Sum(c => c.qnt);
     }
 
     // Gap 1: the galaxy map's warp to a new sector gives discovery XP, the explorer gain and its deed; selling
@@ -74,21 +76,8 @@ public class ProgressJobTests
             }
             Assert.NotNull(target);
             Assert.False(target.discovered);
-            Harness.Run(ship.warpCooldown + 0.5f);
-            GalaxyMap.instance.Open();
-            GalaxyMap.instance.SelectSector(target);
-            GalaxyMap.instance.Warp();
-            Harness.Run(1f);
-            Assert.Same(target, GameData.data.GetCurrentSector());
-            Assert.True(PChar.Char.xpCount[4] > 0, "discovery XP " + GameData.data.GetDeedCount("ExploredNewSector") + " " + PChar.Char.currXP + " " + PChar.Char.level);
-            Assert.Equal(1, GameData.data.GetDeedCount("ExploredNewSector"));
-            Assert.True(PChar.Char.explorer > 0 || PChar.Char.GetKnowledgeProgressWithPoints(5, 0) > 0, "explorer gain");
 
-            ship = GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
-            BreakWreck(ship);
-            Assert.True(PChar.Char.xpCount[6] > 0, "salvage XP");
-
-            if (GameObject.FindGameObjectWithTag("Station") == null) return; // a sector without stations: no trade here
+            // Trade at the start station: goods sold above the price paid.
             Station st = Dock(ship);
             int offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM && m.qnt >= 2);
             int id = st.market[offer].itemID;
@@ -98,6 +87,22 @@ public class ProgressJobTests
             Assert.Equal(0f, PChar.Char.xpCount[5]);
             Confirm(1, stack, "2");
             Assert.True(PChar.Char.xpCount[5] > 0, "trade XP");
+            Press(GameOptions.defaultKeys.launchShip);
+
+            Harness.Run(ship.warpCooldown + 0.5f);
+            GalaxyMap.instance.Open();
+            GalaxyMap.instance.SelectSector(target);
+            GalaxyMap.instance.Warp();
+            Harness.Run(1f);
+            Assert.Same(target, GameData.data.GetCurrentSector());
+            Assert.True(PChar.Char.xpCount[4] > 0, "discovery XP");
+            Assert.Equal(1, GameData.data.GetDeedCount("ExploredNewSector"));
+            Assert.True(PChar.Char.explorer > 0 || PChar.Char.GetKnowledgeProgressWithPoints(5, 0) > 0, "explorer gain");
+
+            ship = GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
+            BreakWreck(ship);
+            Assert.True(PChar.Char.xpCount[6] > 0, "salvage XP");
+
         }
         finally { Harness.End(); }
     }
@@ -155,7 +160,8 @@ public class ProgressJobTests
     // The first sector not yet visited holding a station that matches, generated as on arrival; that station.
     static Station StationOfNewSector(System.Func<Station, bool> match)
     {
-        TSector sector = GameData.data.sectors.First(s => !s.generated && s.stationIDs.Any(id => match(StationSystem.GetStation(id, false))));
+        TSector sector = GameData.data.sectors.FirstOrDefault(s => !s.generated && s.stationIDs.Any(id => match(StationSystem.GetStation(id, false))));
+        if (sector == null) return null;
         sector.GenerateSectorData(2);
         return sector.stationIDs.Select(id => StationSystem.GetStation(id, false)).First(match);
     }
@@ -167,9 +173,13 @@ public class ProgressJobTests
     {
         try
         {
-            Harness.NewGame();
+            Station low = null;
+            for (int seed = 1; seed < 10 && low == null; seed++)
+            {
+                Harness.NewGame(seed);
+                low = StationOfNewSector(s => s.hasQuests && s.level >= 2 && s.level < 6);
+            }
             DockingUI dock = Canvas().Find("StationDocking").GetComponent<DockingUI>();
-            Station low = StationOfNewSector(s => s.hasQuests && s.level >= 2 && s.level < 6);
             Assert.DoesNotContain(low.quests, q => q.quest.refCode == 1600);
             dock.EnterStationRange(low);
             Assert.True(dock.Dock());
@@ -190,17 +200,20 @@ public class ProgressJobTests
         try
         {
             SpaceShip ship = Harness.NewGame();
-            Assert.Equal(0, ItemsNear(BreakWreck(ship)));
+            int goods = Goods(ship);
+            BreakWreck(ship);
+            Assert.Equal(goods, Goods(ship));
 
             ship.shipData.enhancements = new List<int> { 19 };
             ship.shipData.gearChargeCount = 200;
             ship.changePassiveBuffs = true;
             ship.GetComponent<PlayerControl>().CalculateShip(true);
             Harness.Run(0.2f);
-            Vector3 at = BreakWreck(ship);
-            Assert.Equal(1, ItemsNear(at));
-            Collectible found = Object.FindObjectsOfType<Collectible>().First(c => c.itemType == ItemEntry.ENTRY_ITEM && Vector3.Distance(c.transform.position, at) < 40);
-            Assert.Contains(LootSystem.instance.scavengeLootTable, i => i.id == found.itemID);
+            List<Collectible> before = Object.FindObjectsOfType<Collectible>().ToList();
+            BreakWreck(ship);
+            Assert.Equal(goods + 1, Goods(ship));
+            Collectible found = Object.FindObjectsOfType<Collectible>().FirstOrDefault(c => c.itemType == ItemEntry.ENTRY_ITEM && !before.Contains(c));
+            Assert.True(found == null || LootSystem.instance.scavengeLootTable.Any(i => i.id == found.itemID), "an item of the scavenge loot");
         }
         finally { Harness.End(); }
     }
