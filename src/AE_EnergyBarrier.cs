@@ -19,6 +19,7 @@ public class AE_EnergyBarrier : AE_BuffBased
         this.barrierPoints = newBarrierPoints * (0.7f + ss.shipClass * 0.3f);
         this.duration = newDuration;
         this.cooldownTime = newCooldown;
+        this.timeDeactivated = -newCooldown; // ready from the start of play
     }
 
     public override void ActivateDeactivate(bool shiftPressed, Transform target)

@@ -57,7 +57,7 @@ public class AssignCaptainDialog : MonoBehaviour
         int required = crewMember.GetRequirement(true);
         if (PChar.SpacePilot() < required && PChar.FleetCommander(true) < required)
         {
-            InfoPanelControl.inst.ShowWarning(crewMember.GetRequirementString(), 1, true);
+            InfoPanelControl.inst.ShowWarning(ColorSys.infoNeg + Lang.Get(5, 117) + " " + Lang.Get(0, 90) + " / " + Lang.Get(0, 93) + ": <b>" + required + "</b></color>", 1, true);
             return;
         }
         CargoSystem cs = GameObject.FindGameObjectWithTag("Player").GetComponent<CargoSystem>();

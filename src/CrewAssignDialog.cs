@@ -58,9 +58,9 @@ public class CrewAssignDialog : MonoBehaviour
         {
             ss.shipData.members.Remove(current);
         }
-        else
+        else if (!CrewDB.TakeFromCargo(player.GetComponent<CargoSystem>(), crewMember.id))
         {
-            CrewDB.TakeFromCargo(player.GetComponent<CargoSystem>(), crewMember.id);
+            return;
         }
         AssignedCrewMember seat = new AssignedCrewMember();
         seat.crewMemberID = crewMember.id;

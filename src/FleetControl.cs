@@ -49,7 +49,7 @@ public class FleetControl : MonoBehaviour {
             if (merc.hangarDocked) {
                 text = ColorSys.gray + text + "</color>";
             }
-            Text label = r.GetComponentInChildren<Text>();
+            Text label = r.GetComponentInChildren<Text>(true);
             if (label != null) label.text = text;
             row++;
         }

@@ -285,12 +285,15 @@ public class GameManager : MonoBehaviour
             player.transform.position = pos;
             player.transform.rotation = rot;
         }
-        // The hull as GameData.GetGameData kept it (save, warp); a new game or a dead ship starts full.
+        // Hull, shield, energy and warp cooldown as GameData.GetGameData kept them (save, warp); a new game or a dead ship starts full.
         SpaceShip ship = player.GetComponent<SpaceShip>();
         SpaceShipData shipData = GameData.data.spaceShipData;
         if (ship != null && shipData.HPbase > 0 && shipData.HPstatus > 0)
         {
             ship.currHP = Mathf.Min(shipData.HPstatus, ship.baseHP);
+            ship.stats.currShield = shipData.shieldStatus;
+            ship.stats.currEnergy = shipData.energyStatus;
+            ship.warpCooldown = shipData.warpCooldown;
         }
         MakeSafePosition(player.transform.position, 4 * player.transform.localScale.x);
         return player;

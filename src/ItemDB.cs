@@ -92,7 +92,7 @@ public class ItemDB
     }
 
     /// <summary>
-    /// Linear search by id. An unknown id shows a warning and returns the item at index 1 instead
+    /// Linear search by id. An unknown id shows a warning and returns Iron (id 8) instead
     /// of null, so callers never get null back from here.
     /// </summary>
     public static Item GetItem(int id)
@@ -107,7 +107,7 @@ public class ItemDB
         if (InfoPanelControl.inst)
             InfoPanelControl.inst.ShowWarning("ERROR: No <b>item</b> found for ID <b>" + id + "</b>. Returning Iron instead.", 1, false);
 
-        return items[1];
+        return items.Find(x => x.id == 8);
     }
 
     /// <summary>

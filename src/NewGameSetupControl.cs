@@ -172,7 +172,7 @@ public class NewGameSetupControl : MonoBehaviour
         {
             if (!GameData.ExistsAnySaveFile(i)) return i;
         }
-        return 1;
+        return 0;
     }
 
     /// <summary>
@@ -181,7 +181,7 @@ public class NewGameSetupControl : MonoBehaviour
     /// </summary>
     public bool StartGame()
     {
-        if (string.IsNullOrEmpty(newGameSetup.charName) || newGameSetup.shipID == 0 || PointsLeft() < 0)
+        if (string.IsNullOrEmpty(newGameSetup.charName) || newGameSetup.shipID == 0 || PointsLeft() < 0 || FreeSaveSlot() == 0)
         {
             SoundSys.PlaySound(SoundID.Error, true);
             return false;

@@ -600,14 +600,14 @@ public static class PChar
         PChar.ss.hpBarControl.ShowFloatingText("<size=16>" + Lang.Get(5, 6) + "</size>", 5, 1.5f);
         SoundSys.PlaySound(12, true);
         PChar.Char.LevelUP();
-        // Refreshes currLevelXP and nextLevelXP, which the recursion check below relies on.
-        PChar.UpdateChar();
-        if (PChar.Char.currXP >= PChar.nextLevelXP)
+        // Pending level-ups come before UpdateChar, which clamps currXP below the next level.
+        if (PChar.Char.level < PChar.maxLevel && PChar.Char.currXP >= PChar.Char.GetlevelEXP(PChar.Char.level + 1))
         {
             PChar.LevelUp();
         }
         else
         {
+            PChar.UpdateChar();
             GameObject.FindGameObjectWithTag("GalaxyMap").GetComponent<GalaxyMap>().ApplyCharacterChanges();
             GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("QuestControl").GetComponent<QuestControl>().VerifyLevelReachQuests();
             int currData;

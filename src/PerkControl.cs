@@ -106,7 +106,11 @@ public class PerkControl : MonoBehaviour
         else if (shipModel != null && tooltip2 != null)
         {
             GenericCargoItem item = new GenericCargoItem(ItemEntry.ENTRY_SHIP, shipModel.id, shipModel.rarity);
-            Tooltip.ShowTooltipGlobal(item, item, tooltip, tooltip2);
+            // Compared with the ship chosen in the setup (the hovered one while none is) or the ship flown.
+            NewGameSetupControl setup = GetComponentInParent<NewGameSetupControl>();
+            int current = setup != null ? setup.newGameSetup.shipID : GameData.data.spaceShipData.shipModelID;
+            ShipModelData now = current > 0 ? ShipDB.GetModel(current) : shipModel;
+            Tooltip.ShowTooltipGlobal(item, new GenericCargoItem(ItemEntry.ENTRY_SHIP, now.id, now.rarity), tooltip, tooltip2);
         }
         else if (crewMember != null && tooltip2 != null)
         {

@@ -444,8 +444,8 @@ public class SetupControl : MonoBehaviour
         GameOptions.SetAutoSave(mode);
         PlayClickSound();
 
-        // Turning autosave off also deletes the existing autosave game.
-        if (!mode)
+        // Turning autosave off in a game also deletes that game's autosave.
+        if (!mode && menuControl.menuMode == 2)
         {
             menuControl.DeleteAutoSaveGame();
         }

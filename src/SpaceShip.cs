@@ -770,8 +770,8 @@ public class SpaceShip : Entity {
             VerifyAggro(dmgDealer.transform, dmg);
         }
         
-        // The barrier soaks damage before shields and hull.
-        dmg = damageBarrier.Apply(dmg);
+        // The barrier soaks damage before shields and hull; repairs go past it.
+        if (dmgType != DamageType.Repair) dmg = damageBarrier.Apply(dmg);
 
         // The && binds tighter than the ||: damage goes straight to the hull when it ignores
         // shields or no shield is up, unless it is shields-only; repairs always go to the hull.
