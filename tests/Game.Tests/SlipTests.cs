@@ -394,4 +394,324 @@ public class SlipTests
         }
         finally { Harness.End(); }
     }
+
+    // ---------- slips and data seen in use (issue 21) ----------
+
+    static void Press(KeyCode key, bool shift = false)
+    {
+        Input.SetKey(KeyCode.LeftShift, shift);
+        Input.SetKey(key, true);
+        Harness.Run(Harness.Frame);
+        Input.SetKey(key, false);
+        Input.SetKey(KeyCode.LeftShift, false);
+        Harness.Run(Harness.Frame);
+    }
+
+    static void Click(Transform parent, string path) { parent.Find(path).GetComponent<Button>().onClick.Invoke(); }
+
+    static Transform Canvas(string path) { return GameObject.FindGameObjectWithTag("MainCanvas").transform.Find(path); }
+
+    static ActiveEquipment Install(SpaceShip ss, int equipmentID, KeyCode key)
+    {
+        Assert.True(GameData.data.InstallEquipment(EquipmentDB.GetEquipment(equipmentID), 1, key));
+        ss.changeActiveEquipment = true;
+        ss.GetComponent<PlayerControl>().CalculateShip(true);
+        return ss.activeEquips.Last(a => a.id == equipmentID);
+    }
+
+    static KeyCode Key(int index) { return GameManager.instance.GetControlKey(index); }
+
+    // Items 1 and 2: the start ship's drive reaches a sector in every new game, and its energy allows a roll.
+    [Fact]
+    public void TheStartShipReachesASectorAndCanRoll()
+    {
+        try
+        {
+            for (int seed = 0; seed < 6; seed++)
+            {
+                SpaceShip ss = Harness.NewGame(seed);
+                TSector cur = GameData.data.GetCurrentSector();
+                float nearest = GameData.data.sectors.Where(s => s != cur).Min(s => Vector2.Distance(cur.realPosV2, s.realPosV2));
+                Assert.True(nearest <= ss.stats.warpDistance, "seed " + seed + ": nearest sector " + nearest + ", drive " + ss.stats.warpDistance);
+            }
+            SpaceShip ship = PlayerControl.inst.GetSpaceShip;
+            Harness.Run(3f);
+            float energy = ship.stats.currEnergy;
+            Press(Key(GameManager.KEY_ROLL_LEFT));
+            Assert.True(ship.stats.currEnergy < energy - 7f, "the roll spends its 8 energy: " + energy + " to " + ship.stats.currEnergy);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Item 3: a fitted spotlight is dark and costs nothing until its key lights it.
+    [Fact]
+    public void TheSpotlightIsOffUntilItsKeyIsPressed()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            GameData.data.lightsOn = false;
+            float expend = ss.stats.energyExpend;
+            Install(ss, 30, KeyCode.L);
+            GameObject light = ss.spotlightObj.transform.GetChild(0).gameObject;
+            Assert.False(light.activeSelf);
+            Assert.Equal(expend, ss.stats.energyExpend, 3);
+            Press(KeyCode.L);
+            Assert.True(light.activeSelf);
+            Assert.True(ss.stats.energyExpend > expend);
+            Press(KeyCode.L);
+            Assert.False(light.activeSelf);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Items 4 and 5: the devices' effects have their tooltip lines; the Warp Drive Activator's shift press warps
+    // to the nearest sector.
+    [Fact]
+    public void DeviceEffectsShowTheirLinesAndTheActivatorWarpsToTheNearestSector()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame(3);
+            int[] types = { 14, 16, 43, 46, 48, 52, 53, 54, 55, 56, 57, 60, 64 };
+            int lines = 0;
+            for (int n = 0; n < EquipmentDB.count; n++)
+            {
+                Equipment eq = EquipmentDB.GetEquipmentByIndex(n);
+                foreach (Effect e in eq.effects.Where(e => types.Contains(e.type)))
+                {
+                    Assert.True(eq.GetEffectString(e, 1, eq.rarityMod, 1) != "", eq.equipName + ": effect " + e.type);
+                    lines++;
+                }
+            }
+            Assert.True(lines >= types.Length);
+
+            TSector start = GameData.data.GetCurrentSector();
+            Install(ss, 51, KeyCode.J);
+            Harness.Run(ss.warpCooldown + 0.5f);
+            ss.stats.currEnergy = ss.stats.baseEnergy;
+            TSector nearest = GameData.data.GetNearestSector();
+            Assert.NotNull(nearest);
+            Press(KeyCode.J, true);
+            Harness.Run(1f);
+            Assert.Same(nearest, GameData.data.GetCurrentSector());
+            Assert.NotSame(start, nearest);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Item 6: a large XP gain gives every level it reaches and keeps the XP past them.
+    [Fact]
+    public void ALargeXPGainGivesEveryLevelItReaches()
+    {
+        try
+        {
+            Harness.NewGame();
+            PlayerCharacter c = PChar.Char;
+            Assert.Equal(1, c.level);
+            float gained = PChar.EarnXP(10000, 0, 1);
+            Assert.True(gained >= c.GetlevelEXP(4), "gained " + gained);
+            Assert.True(c.level >= 4, "level " + c.level);
+            Assert.InRange(c.currXP, c.GetlevelEXP(c.level), c.GetlevelEXP(c.level + 1));
+            Assert.Equal(gained, c.currXP, 0);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Items 7 and 8: an energy barrier is ready at the start of play, and repairs under it go to the hull.
+    [Fact]
+    public void TheBarrierIsReadyAtOnceAndLetsRepairsThrough()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            GameData.data.InstallEquipment(EquipmentDB.GetEquipment(2), 1, KeyCode.None); // capacitor bank: room for the start costs
+            Install(ss, 36, KeyCode.G);
+            ActiveEquipment repair = Install(ss, 16, KeyCode.Alpha3);
+            ActiveEquipment barrier = ss.activeEquips.Last(a => a.id == 36);
+            ss.stats.currEnergy = ss.stats.baseEnergy;
+            Press(KeyCode.G);
+            Assert.True(barrier.active, "barrier up: " + InfoPanelControl.inst.warningText.text);
+            float points = ss.damageBarrier.amount;
+            Assert.True(points > 0);
+            ss.currHP = ss.baseHP * 0.5f;
+            float hp = ss.currHP;
+            Press(KeyCode.Alpha3);
+            Assert.True(repair.active);
+            Harness.Run(2.5f);
+            Assert.True(ss.currHP > hp, "the hull is repaired");
+            Assert.Equal(points, ss.damageBarrier.amount);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Item 9: an unknown item id gives Iron, as the warning says.
+    [Fact]
+    public void AnUnknownItemIdGivesIron()
+    {
+        Harness.Start("Menu");
+        Assert.Equal(8, ItemDB.GetItem(99999).id);
+    }
+
+    // Item 10: a loaded game has the shield, energy and warp cooldown it was saved with.
+    [Fact]
+    public void LoadingRestoresShieldEnergyAndWarpCooldown()
+    {
+        Directory.SetCurrentDirectory(Harness.RepoRoot());
+        string[] kept = { GameData.lastSaveGameBackupPath, GameData.lastSaveGameInfoBackupPath };
+        byte[][] bytes = kept.Select(f => File.Exists(f) ? File.ReadAllBytes(f) : null).ToArray();
+        int slot = -1;
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            slot = GameData.gameFileIndex;
+            ss.stats.currShield = ss.stats.baseShield * 0.5f;
+            ss.stats.currEnergy = ss.stats.baseEnergy * 0.5f;
+            ss.warpCooldown = 0;
+            float shield = ss.stats.currShield, energy = ss.stats.currEnergy;
+            MenuControl pause = Object.FindObjectsOfType<MenuControl>().First();
+            Press(KeyCode.Escape);
+            Click(pause.transform, "Panel/BtnSave");
+            Click(pause.transform, "Panel/BtnExit");
+            Harness.Run(0.5f);
+            MenuControl menu = Object.FindObjectsOfType<MenuControl>().First();
+            Click(menu.transform, "Panel/BtnLoadGame");
+            int row = Enumerable.Range(1, slot - 1).Count(GameData.ExistsAnySaveFile);
+            menu.loadSlotsContent.GetComponentsInChildren<Text>()[row].GetComponentInParent<Button>().onClick.Invoke();
+            Harness.Run(0.1f);
+            ss = PlayerControl.inst.GetSpaceShip;
+            Assert.True(ss.stats.currShield > shield * 0.9f, "shield " + ss.stats.currShield + ", saved " + shield);
+            Assert.True(ss.stats.currEnergy > energy * 0.9f, "energy " + ss.stats.currEnergy + ", saved " + energy);
+            Assert.True(ss.warpCooldown < 1f, "warp cooldown " + ss.warpCooldown);
+        }
+        finally
+        {
+            Harness.End();
+            for (int i = 0; i < kept.Length; i++)
+                if (bytes[i] != null) File.WriteAllBytes(kept[i], bytes[i]);
+                else if (File.Exists(kept[i])) File.Delete(kept[i]);
+            if (slot > 0)
+                foreach (string f in Directory.GetFiles(Path.GetDirectoryName(GameData.fullSaveGamePath), "SaveGameData_" + slot.ToString("00") + "*"))
+                    File.Delete(f);
+        }
+    }
+
+    // Items 11 and 12: in the main menu, auto-save off keeps the last game's auto-save; with every slot used, a
+    // new game does not start (over slot 1).
+    [Fact]
+    public void TheMainMenuLeavesSavedSlotsAlone()
+    {
+        Directory.SetCurrentDirectory(Harness.RepoRoot());
+        List<string> made = new List<string>();
+        bool autoSave = true;
+        try
+        {
+            Harness.Start("Menu");
+            autoSave = GameOptions.AutoSave();
+            Harness.Run(0.5f);
+            Directory.CreateDirectory(Path.GetDirectoryName(GameData.fullSaveGamePath));
+            for (int i = 1; i <= 10; i++)
+            {
+                string f = GameData.shortSaveGamePath + i.ToString("00") + (i == GameData.gameFileIndex ? "_Auto" : "") + ".dat";
+                if (!GameData.ExistsAnySaveFile(i) || (i == GameData.gameFileIndex && !File.Exists(f))) { File.WriteAllText(f, "kept"); made.Add(f); }
+            }
+            string auto = GameData.shortSaveGamePath + GameData.gameFileIndex.ToString("00") + "_Auto.dat";
+            byte[] before = File.ReadAllBytes(auto);
+            MenuControl menu = Object.FindObjectsOfType<MenuControl>().First();
+            Click(menu.transform, "Panel/BtnOptions");
+            Harness.Run(0.1f);
+            menu.setupControl.SetAutoSaveMode(false);
+            Assert.True(File.Exists(auto), "the last game's auto-save stays");
+            Press(KeyCode.Escape);
+
+            Click(menu.transform, "Panel/BtnNewGame");
+            Harness.Run(0.1f);
+            NewGameSetupControl setup = menu.newGameSetupControl;
+            setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Crowded");
+            setup.GetComponentInChildren<StartingShipControl>().AddShip(1);
+            Click(setup.transform, "BtnStart");
+            Harness.Run(1f);
+            Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(before, File.ReadAllBytes(auto));
+        }
+        finally
+        {
+            GameOptions.SetAutoSave(autoSave);
+            Harness.End();
+            foreach (string f in made) if (File.Exists(f)) File.Delete(f);
+        }
+    }
+
+    // Items 13 and 14: the seat dialog seats only hired crew; the captain dialog refuses with the captain requirement.
+    [Fact]
+    public void CrewDialogsSeatOnlyHiredCrewAndNameTheCaptainRequirement()
+    {
+        try
+        {
+            SpaceShip ss = Harness.NewGame();
+            PlayerControl pc = ss.GetComponent<PlayerControl>();
+            ss.shipData.members.RemoveAll(m => m.position == CrewPosition.Pilot);
+            pc.CalculateShip(true);
+            CrewMember notHired = CrewDB.CreateCrewMember(1, 1, 1, PersonalityType.Greedy, false);
+            CrewAssignDialog dialog = Canvas("CrewAssignDialog").GetComponent<CrewAssignDialog>();
+            dialog.Open(notHired);
+            Harness.Run(0.1f);
+            dialog.GetComponentsInChildren<CrewPositionSlot>().First(s => s.crewPosition == CrewPosition.Pilot).SlotClick();
+            Assert.DoesNotContain(ss.shipData.members, m => m.crewMemberID == notHired.id);
+            dialog.gameObject.SetActive(false);
+
+            CrewMember captain = CrewDB.CreateCrewMember(1, 1, 1, PersonalityType.Cautious, false);
+            ss.cs.StoreItem(ItemEntry.ENTRY_CREW, captain.id, captain.rarity, 1, 0, -1, -1);
+            PChar.Char.fighterPilot = 0;
+            PChar.Char.fleetCommander = 0;
+            PlayerFleetMember member = new PlayerFleetMember { name = "Wing", level = 1 };
+            PChar.Char.mercenaries.Add(member);
+            AssignCaptainDialog acd = Canvas("AssignCaptainDialog").GetComponent<AssignCaptainDialog>();
+            acd.Open(member);
+            Harness.Run(0.1f);
+            acd.GetComponentsInChildren<CrewAssignSlot>().Single().SlotClick();
+            Assert.Equal(-1, member.crewMemberID);
+            Assert.Contains("<b>" + captain.GetRequirement(true) + "</b>", InfoPanelControl.inst.warningText.text);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Item 15: the fleet panel, hidden while the player has no fleet, names the first ship that joins.
+    [Fact]
+    public void TheFleetPanelsFirstRowNamesTheShip()
+    {
+        try
+        {
+            Harness.NewGame();
+            Assert.False(FleetControl.instance.gameObject.activeSelf);
+            PChar.Char.mercenaries.Add(new PlayerFleetMember { name = "Wing", level = 1 });
+            FleetControl.instance.Refresh();
+            Assert.StartsWith("Wing", FleetControl.instance.listParent.GetChild(0).GetComponentInChildren<Text>().text);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Item 16: a ship card in the new-game setup compares with the ship chosen there.
+    [Fact]
+    public void AShipCardComparesWithTheChosenShip()
+    {
+        try
+        {
+            Harness.Start("Menu");
+            Harness.Run(0.5f);
+            MenuControl menu = Object.FindObjectsOfType<MenuControl>().First();
+            menu.OpenNewGame();
+            NewGameSetupControl setup = menu.newGameSetupControl;
+            setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
+            PerkControl[] cards = setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<PerkControl>();
+            cards[0].Click();
+            int chosen = setup.newGameSetup.shipID;
+            Assert.True(chosen > 0);
+            setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
+            PerkControl other = cards.First(c => c.transform.Find("Name").GetComponent<Text>().text != ShipDB.GetModel(chosen).GetModelNameModified());
+            other.MouseEnter();
+            Assert.Contains(ShipDB.GetModel(chosen).GetModelNameModified(), Canvas("Tooltip2/Text").GetComponent<Text>().text);
+        }
+        finally { Harness.End(); }
+    }
 }
