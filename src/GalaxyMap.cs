@@ -28,9 +28,9 @@ public class GalaxyMap : MonoBehaviour
     public Camera mapCamera;
     /// <summary>
     /// Galaxy distance revealed per point of sensor power: a start ship's power of about 1 shows the
-    /// sectors within its warp distance (about 3).
+    /// sectors within its warp distance (about 8).
     /// </summary>
-    public float sensorRangePerPower = 5f;
+    public float sensorRangePerPower = 10f;
 
     public Color discoveredColor = Color.white;
     public Color spottedColor = new Color(0.5f, 0.5f, 0.5f);
