@@ -299,6 +299,7 @@ public static class Scenes
         Toggle showRaw = Add<Toggle>(w, "Result/ShowRawToggle");
         Add<InputField>(w, "Result/EdtWeaponName");
         Node(ws, "Blueprints/Materials");
+        Node(ws, "Blueprints/Known");
         Btn(ws, "Blueprints/BtnCraft", "Craft", () => ws.GetComponent<BlueprintCrafting>().Craft());
         Label(ws, "Blueprints/Info");
         Hide(ws.Find("Blueprints").gameObject);

@@ -22,6 +22,7 @@ public class BlueprintCrafting : MonoBehaviour {
 
     private GameObject mainPanel;
     private Transform materialsPanel;
+    private Transform knownPanel;
     private Text infoText;
     private Tooltip tooltip, tooltip2;
     private GenericCargoItem selected;
@@ -36,6 +37,7 @@ public class BlueprintCrafting : MonoBehaviour {
 
         mainPanel = transform.Find("Blueprints").gameObject;
         materialsPanel = mainPanel.transform.Find("Materials");
+        knownPanel = mainPanel.transform.Find("Known");
         infoText = mainPanel.transform.Find("Info").GetComponent<Text>();
 
         Transform ui = transform.parent.parent;
@@ -54,6 +56,9 @@ public class BlueprintCrafting : MonoBehaviour {
         ShipEnhancement shipEnhancement = GetComponent<ShipEnhancement>();
         if (shipEnhancement != null) shipEnhancement.Close();
 
+        // One row per item blueprint the pilot has learned; a row's click (CraftingMaterialSlot.SlotClick) chooses it.
+        List<Blueprint> known = PChar.Char.blueprints.FindAll(b => b.itemType == ItemEntry.ENTRY_ITEM && b.level >= 1);
+        ShowRows(knownPanel, known.ConvertAll(b => new CraftMaterial(b.itemID, 1)));
         if (selected != null) SelectBlueprint(selected, false);
     }
 
@@ -81,7 +86,7 @@ public class BlueprintCrafting : MonoBehaviour {
         if (bp != null) text += "\n\n" + bp.GetProgress();
         infoText.text = text;
 
-        ShowMaterials(GetMaterials(genItem, tier));
+        ShowRows(materialsPanel, GetMaterials(genItem, tier));
     }
 
     /// <summary>
@@ -132,20 +137,20 @@ public class BlueprintCrafting : MonoBehaviour {
         return mats;
     }
 
-    private void ShowMaterials(List<CraftMaterial> mats) {
+    private void ShowRows(Transform panel, List<CraftMaterial> mats) {
         int i = 0;
         for (; i < mats.Count; i++) {
             GameObject row;
-            if (i < materialsPanel.childCount) {
-                row = materialsPanel.GetChild(i).gameObject;
+            if (i < panel.childCount) {
+                row = panel.GetChild(i).gameObject;
             } else {
-                row = Instantiate(materialSlot, materialsPanel);
+                row = Instantiate(materialSlot, panel);
             }
             row.SetActive(true);
             row.GetComponent<CraftingMaterialSlot>().Setup(ItemDB.GetItem(mats[i].itemID), mats[i].quantity, this);
         }
-        for (; i < materialsPanel.childCount; i++) {
-            materialsPanel.GetChild(i).gameObject.SetActive(false);
+        for (; i < panel.childCount; i++) {
+            panel.GetChild(i).gameObject.SetActive(false);
         }
     }
 

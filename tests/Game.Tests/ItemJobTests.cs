@@ -275,7 +275,8 @@ public class ItemJobTests
             PChar.Char.AddBlueprint(ItemEntry.ENTRY_ITEM, 43, 1f);
             Press(wc.transform, "BtnBlueprints");
             Assert.True(bc.isActive && !wc.isActive, "the blueprints page shows");
-            bc.SelectBlueprint(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 44, 1), true);
+            // The page lists the learned blueprints; clicking Circuit Boards' row chooses it.
+            Press(System.Array.Find(wc.transform.Find("Blueprints/Known").GetComponentsInChildren<CraftingMaterialSlot>(), r => r.item.id == 44).transform);
             CraftingMaterialSlot[] rows = wc.transform.Find("Blueprints/Materials").GetComponentsInChildren<CraftingMaterialSlot>();
             Assert.Equal(2, rows.Length);
             Assert.Equal(ItemDB.GetItemNameModified(43), TextAt(rows[0].transform, "Button/ItemName"));

@@ -239,14 +239,17 @@ public class ProgressJobTests
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 8, 1, 3);
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 3, 1, 2);
 
-            bc.Open();
-            bc.SelectBlueprint(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 43, 1), true);
+            docking.Find("Workshop/BtnBlueprints").GetComponent<Button>().onClick.Invoke();
+            Transform known = docking.Find("Workshop/Blueprints/Known");
+            System.Action<int> choose = id => System.Array.Find(known.GetComponentsInChildren<CraftingMaterialSlot>(), r => r.item.id == id)
+                .transform.Find("Button").GetComponent<Button>().onClick.Invoke();
+            choose(43);
             craft.onClick.Invoke();
             Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 43, -1, false));
             Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 8, -1, false));
             Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 3, -1, false));
 
-            bc.SelectBlueprint(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 13, 1), true);
+            choose(13);
             craft.onClick.Invoke();
             Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 13, -1, false));
             Assert.Equal(1.1f, PChar.Char.GetBlueprint(ItemEntry.ENTRY_ITEM, 13, true).progress, 3);
