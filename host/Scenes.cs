@@ -516,6 +516,9 @@ public static class Scenes
             int index = i;
             Add<Button>(gen, colors[i]).onClick.AddListener(() => setup.SetRelationColorIndex(index));
         }
+        // The colour picker: its red, green and blue channels give SetRelationColor the picked row's colour.
+        Slider[] rgb = Array.ConvertAll(new[] { "R", "G", "B" }, c => Add<Slider>(gen, "ColorPicker/" + c));
+        foreach (Slider channel in rgb) channel.onValueChanged.AddListener(v => setup.SetRelationColor(new Color(rgb[0].value, rgb[1].value, rgb[2].value)));
         launchKey.onClick.AddListener(() => setup.RebindDefaultKey(0));
         dockKey.onClick.AddListener(() => setup.RebindDefaultKey(1));
         mapper.onClick.AddListener(setup.OpenControlMapper);

@@ -141,6 +141,10 @@ public class MenuJobTests
             Slider(gen, "DroneGlowIntensitySlider").value = 3f;
             Toggle(gen, "FriendlyFireMode").isOn = true;
             Toggle(gen, "ColorblindMode").isOn = true;
+            // The hostile colour row, then the picker's channels: blue.
+            gen.Find("HostileColor").GetComponent<Button>().onClick.Invoke();
+            Slider(gen, "ColorPicker/B").value = 1f;
+            Assert.Equal(Color.blue, gen.Find("HostileColor/Color").GetComponent<Image>().color);
             Assert.Equal("<color=#676767>[</color>T3<color=#676767>]</color> ", GameOptions.GetColorblindTier(3));
             Toggle(vid, "ScreenFade").isOn = false;
             Toggle(gen, "ShowHostile").isOn = false;
@@ -208,6 +212,7 @@ public class MenuJobTests
             Assert.True(gen.Find("FriendlyFireMode").GetComponent<Toggle>().isOn);
             Assert.True(gen.Find("ColorblindMode").GetComponent<Toggle>().isOn);
             Assert.False(gen.Find("ShowHostile").GetComponent<Toggle>().isOn);
+            Assert.Equal(Color.blue, GameOptions.hostileColor);
             Assert.True(gen.Find("ShowFriendly").GetComponent<Toggle>().isOn);
             Assert.Equal("F7", setup.transform.Find("ControlsPanel/LaunchShipButton/Text").GetComponent<Text>().text);
         }
