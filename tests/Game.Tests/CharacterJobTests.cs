@@ -37,7 +37,7 @@ public class CharacterJobTests
         Input.SetMouseButton(0, true);
         Harness.Run(Harness.Frame);
         Input.SetMouseButton(0, false);
-        slot.SlotMouseClick();
+        slot.GetComponent<EventTrigger>().OnPointerClick(null);
         Harness.Run(Harness.Frame);
     }
 
@@ -63,15 +63,15 @@ public class CharacterJobTests
             Assert.Equal(0, stat);
 
             // The skill tree: skill 4 needs a point in skill 3.
-            Canvas("Character/MainPanel").gameObject.SetActive(true);
+            Canvas("PlayerUI/BtnCharacter").GetComponent<Button>().onClick.Invoke();   // the HUD button opens the character screen
             Harness.Run(0.1f);
             SkillSlot[] slots = Object.FindObjectsOfType<SkillSlot>();
             SkillSlot s3 = slots.First(s => s.skillReference.id == 3), s4 = slots.First(s => s.skillReference.id == 4);
             SkillSlot s0 = slots.First(s => s.skillReference.id == 0);
-            s4.SlotMouseEnter();                                          // hover: the skill's tooltip
+            s4.GetComponent<EventTrigger>().OnPointerEnter(null);   // hover: the skill's tooltip
             Assert.True(Canvas("Tooltip").gameObject.activeSelf);
             Assert.Contains(SkillDB.GetSkill(4).skillName, Canvas("Tooltip/Text").GetComponent<Text>().text);
-            s4.SlotMouseExit();
+            s4.GetComponent<EventTrigger>().OnPointerExit(null);
             ch.skillPoints = 2;
             Assert.NotEqual(s0.GetComponent<Image>().color, s4.GetComponent<Image>().color);   // skill 4 dimmed
             ClickSkill(s4);

@@ -25,13 +25,13 @@ public class ShipJobTests
         Application.logMessageReceived += OnLog;
         Harness.Run(0.5f);
         MenuControl menu = Object.FindObjectOfType<MenuControl>();
-        menu.OpenNewGame();
+        menu.transform.Find("Panel/BtnNewGame").GetComponent<Button>().onClick.Invoke();
         NewGameSetupControl setup = menu.newGameSetupControl;
-        setup.SetCharName("Tester");
-        setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
-        foreach (PerkControl card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<PerkControl>())
+        setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Tester");
+        setup.transform.Find("StartingShip/BtnChoose").GetComponent<Button>().onClick.Invoke();
+        foreach (Button card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<Button>())
         {
-            card.Click();
+            card.onClick.Invoke();
             if (setup.newGameSetup.shipID != 0) break;
         }
         setup.newGameSetup.steerMode = 1; // keys turn the ship, the mouse does not

@@ -621,7 +621,9 @@ public class SlipTests
             MenuControl menu = Object.FindObjectsOfType<MenuControl>().First();
             Click(menu.transform, "Panel/BtnOptions");
             Harness.Run(0.1f);
-            menu.setupControl.SetAutoSaveMode(false);
+            Toggle autoSaveToggle = menu.setupControl.transform.Find("GeneralPanel/AutoSaveMode").GetComponent<Toggle>();
+            autoSaveToggle.isOn = true;
+            autoSaveToggle.isOn = false;
             Assert.True(File.Exists(auto), "the last game's auto-save stays");
             Press(KeyCode.Escape);
 
@@ -629,7 +631,9 @@ public class SlipTests
             Harness.Run(0.1f);
             NewGameSetupControl setup = menu.newGameSetupControl;
             setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Crowded");
-            setup.GetComponentInChildren<StartingShipControl>().AddShip(1);
+            Click(setup.transform, "StartingShip/BtnChoose");
+            foreach (Button card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<Button>())
+                if (setup.newGameSetup.shipID == 0) card.onClick.Invoke();
             Click(setup.transform, "BtnStart");
             Harness.Run(1f);
             Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
@@ -657,7 +661,7 @@ public class SlipTests
             CrewAssignDialog dialog = Canvas("CrewAssignDialog").GetComponent<CrewAssignDialog>();
             dialog.Open(notHired);
             Harness.Run(0.1f);
-            dialog.GetComponentsInChildren<CrewPositionSlot>().First(s => s.crewPosition == CrewPosition.Pilot).SlotClick();
+            dialog.GetComponentsInChildren<CrewPositionSlot>().First(s => s.crewPosition == CrewPosition.Pilot).GetComponent<Button>().onClick.Invoke();
             Assert.DoesNotContain(ss.shipData.members, m => m.crewMemberID == notHired.id);
             dialog.gameObject.SetActive(false);
 
@@ -670,7 +674,7 @@ public class SlipTests
             AssignCaptainDialog acd = Canvas("AssignCaptainDialog").GetComponent<AssignCaptainDialog>();
             acd.Open(member);
             Harness.Run(0.1f);
-            acd.GetComponentsInChildren<CrewAssignSlot>().Single().SlotClick();
+            Click(acd.GetComponentsInChildren<CrewAssignSlot>().Single().transform, "Button");
             Assert.Equal(-1, member.crewMemberID);
             Assert.Contains("<b>" + captain.GetRequirement(true) + "</b>", InfoPanelControl.inst.warningText.text);
         }
@@ -701,16 +705,17 @@ public class SlipTests
             Harness.Start("Menu");
             Harness.Run(0.5f);
             MenuControl menu = Object.FindObjectsOfType<MenuControl>().First();
-            menu.OpenNewGame();
+            menu.transform.Find("Panel/BtnNewGame").GetComponent<Button>().onClick.Invoke();
             NewGameSetupControl setup = menu.newGameSetupControl;
-            setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
+            Button choose = setup.transform.Find("StartingShip/BtnChoose").GetComponent<Button>();
+            choose.onClick.Invoke();
             PerkControl[] cards = setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<PerkControl>();
-            cards[0].Click();
+            cards[0].GetComponent<Button>().onClick.Invoke();
             int chosen = setup.newGameSetup.shipID;
             Assert.True(chosen > 0);
-            setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
+            choose.onClick.Invoke();
             PerkControl other = cards.First(c => c.transform.Find("Name").GetComponent<Text>().text != ShipDB.GetModel(chosen).GetModelNameModified());
-            other.MouseEnter();
+            other.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
             Assert.Contains(ShipDB.GetModel(chosen).GetModelNameModified(), Canvas("Tooltip2/Text").GetComponent<Text>().text);
         }
         finally { Harness.End(); }

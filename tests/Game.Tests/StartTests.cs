@@ -51,14 +51,14 @@ public class StartTests
             Harness.Start("Menu");
             Harness.Run(0.5f);
             MenuControl menu = Object.FindObjectOfType<MenuControl>();
-            menu.OpenNewGame();
+            menu.transform.Find("Panel/BtnNewGame").GetComponent<Button>().onClick.Invoke();
             NewGameSetupControl setup = menu.newGameSetupControl;
-            setup.SetCharName("Tester");
+            setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Tester");
             // The ship picker: the first ship card the setup accepts.
-            setup.GetComponentInChildren<StartingShipControl>().CallOpenShipsPanel();
-            foreach (PerkControl card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<PerkControl>())
+            setup.transform.Find("StartingShip/BtnChoose").GetComponent<Button>().onClick.Invoke();
+            foreach (Button card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<Button>())
             {
-                card.Click();
+                card.onClick.Invoke();
                 if (setup.newGameSetup.shipID != 0) break;
             }
             int shipID = setup.newGameSetup.shipID;
