@@ -367,25 +367,14 @@ public class InterfaceJobTests
             Canvas().Find("PlayerUI/BtnCharacter").GetComponent<Button>().onClick.Invoke();
             Assert.False(charPanel.gameObject.activeSelf);
 
-            // Galaxy map: a colour swatch notes the selected sector; a label follows its tile.
+            // Galaxy map: a tile's label follows it and scales with the map camera's zoom (the swatches are in J6).
             GalaxyMap map = GalaxyMap.instance;
             TSector other = GameData.data.sectors.Find(x => x != GameData.data.GetCurrentSector());
             other.spotted = true;                // a sector the player has spotted
             map.Open();
             Harness.Run(0.1f);
-            int index = GameData.data.sectors.IndexOf(other);
-            map.SelectSector(other);
-            GameObject swatch = new GameObject("Red", typeof(RectTransform));
-            swatch.AddComponent<Image>().color = Color.red;
-            swatch.AddComponent<IconColorSelect>().galaxyMap = map;
-            swatch.GetComponent<IconColorSelect>().Click();
-            map.SelectSector(null);
             Transform tile = map.transform.Find("Tiles/" + other.name);
-            Assert.Equal(Color.red, tile.GetComponent<Renderer>().material.color);
-
-            GameObject label = new GameObject("Label", typeof(RectTransform));
-            label.transform.SetParent(Canvas(), false);
-            label.AddComponent<GalaxyMapLabel>().owner = tile;
+            GameObject label = map.labelsGroup.GetComponentsInChildren<GalaxyMapLabel>().Single(l => l.owner == tile).gameObject;
             Camera mapCam = map.transform.Find("Camera").GetComponent<Camera>();
             mapCam.orthographicSize = 30f;
             Harness.Run(0.1f);
