@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Harness;
 
 public class EquipmentJobTests
 {
@@ -14,16 +15,6 @@ public class EquipmentJobTests
         ship.changeActiveEquipment = true;
         ship.GetComponent<PlayerControl>().CalculateShip(true);
         return ship.activeEquips.Last(a => a.id == equipmentID);
-    }
-
-    static void Press(KeyCode key, bool shift = false)
-    {
-        if (shift) Input.SetKey(KeyCode.LeftShift, true);
-        Input.SetKey(key, true);
-        Harness.Run(Harness.Frame);
-        Input.SetKey(key, false);
-        if (shift) Input.SetKey(KeyCode.LeftShift, false);
-        Harness.Run(Harness.Frame);
     }
 
     static string Warning() { return InfoPanelControl.inst.warningText.text; }

@@ -66,6 +66,29 @@ public static class Harness
         return GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
     }
 
+    /// <summary>A key pressed for one frame (with shift held when asked), then released.</summary>
+    public static void Press(KeyCode key, bool shift = false)
+    {
+        Input.SetKey(KeyCode.LeftShift, shift);
+        Input.SetKey(key, true);
+        Run(Frame);
+        Input.SetKey(key, false);
+        Input.SetKey(KeyCode.LeftShift, false);
+        Run(Frame);
+    }
+
+    /// <summary>Flies the player into the docking range of the sector's station and presses the dock key.</summary>
+    public static Station Dock(SpaceShip ship)
+    {
+        GameObject stGO = GameObject.FindGameObjectWithTag("Station");
+        ship.transform.position = stGO.transform.position + new Vector3(0, 0, 30);
+        Run(0.2f);
+        Press(GameOptions.defaultKeys.dockShip);
+        DockingUI dock = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("StationDocking").GetComponent<DockingUI>();
+        Assert.True(dock.playerDocked, "docked");
+        return dock.station;
+    }
+
     /// <summary>Runs frames for that many seconds, delivering store callbacks each frame as the host does.</summary>
     public static void Run(float seconds)
     {

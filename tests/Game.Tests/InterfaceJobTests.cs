@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 public class InterfaceJobTests
 {
@@ -75,26 +76,6 @@ public class InterfaceJobTests
     }
 
     // ---------- J31 input dialog ----------
-
-    // Flies the player into the docking range of the sector's station and presses the dock key.
-    static Station Dock(SpaceShip ship)
-    {
-        GameObject stGO = GameObject.FindGameObjectWithTag("Station");
-        ship.transform.position = stGO.transform.position + new Vector3(0, 0, 30);
-        Harness.Run(0.2f);
-        Press(GameOptions.defaultKeys.dockShip);
-        DockingUI dock = Canvas().Find("StationDocking").GetComponent<DockingUI>();
-        Assert.True(dock.playerDocked, "docked");
-        return dock.station;
-    }
-
-    static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        Harness.Run(Harness.Frame);
-        Input.SetKey(key, false);
-        Harness.Run(Harness.Frame);
-    }
 
     // A button of the scene or of a row, pressed.
     static void Click(Transform parent, string path)

@@ -7,18 +7,11 @@ using UnityEngine.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 public class MenuJobTests
 {
     // ---------- helpers ----------
-
-    static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        Harness.Run(Harness.Frame);
-        Input.SetKey(key, false);
-        Harness.Run(Harness.Frame);
-    }
 
     static void Click(Transform parent, string path)
     {

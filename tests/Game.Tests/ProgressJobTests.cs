@@ -5,30 +5,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 public class ProgressJobTests
 {
     static Transform Canvas() { return GameObject.FindGameObjectWithTag("MainCanvas").transform; }
-
-    static void Press(KeyCode key)
-    {
-        Input.SetKey(key, true);
-        Harness.Run(Harness.Frame);
-        Input.SetKey(key, false);
-        Harness.Run(Harness.Frame);
-    }
-
-    // Flies into the docking range of a station in the scene and presses the dock key.
-    static Station Dock(SpaceShip ship)
-    {
-        GameObject stGO = GameObject.FindGameObjectWithTag("Station");
-        ship.transform.position = stGO.transform.position + new Vector3(0, 0, 30);
-        Harness.Run(0.2f);
-        Press(GameOptions.defaultKeys.dockShip);
-        DockingUI dock = Canvas().Find("StationDocking").GetComponent<DockingUI>();
-        Assert.True(dock.playerDocked, "docked");
-        return dock.station;
-    }
 
     // The input dialog as the panels open it: the quantity typed, OK pressed.
     static void Confirm(int mode, int index, string qnt)

@@ -6,6 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Harness;
 
 public class SlipTests
 {
@@ -397,16 +398,6 @@ public class SlipTests
     }
 
     // ---------- slips and data seen in use (issue 21) ----------
-
-    static void Press(KeyCode key, bool shift = false)
-    {
-        Input.SetKey(KeyCode.LeftShift, shift);
-        Input.SetKey(key, true);
-        Harness.Run(Harness.Frame);
-        Input.SetKey(key, false);
-        Input.SetKey(KeyCode.LeftShift, false);
-        Harness.Run(Harness.Frame);
-    }
 
     static void Click(Transform parent, string path) { parent.Find(path).GetComponent<Button>().onClick.Invoke(); }
 
