@@ -261,7 +261,10 @@ public class SectorJobTests
             npc.transform.position = ship.transform.position + new Vector3(0, 0, 60);
             int loot = Object.FindObjectsOfType<Collectible>().Count(c => c.itemType == 1);
 
-            Hit(npc, npc.currHP - npc.baseHP * 0.2f, ship);
+            Hit(npc, npc.currHP - npc.baseHP * 0.5f, ship);
+            Harness.Run(1f);
+            Assert.False(verify.executed, "above 30% nothing happens");
+            Hit(npc, npc.baseHP * 0.3f, ship);
             Harness.Run(0.6f);
             Assert.True(verify.executed);
             Assert.Equal(1, GameData.data.GetDeedCount("DefeatedNPC" + pirate));

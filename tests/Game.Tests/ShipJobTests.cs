@@ -465,39 +465,4 @@ public class ShipJobTests
         }
         finally { Harness.End(); }
     }
-
-    // ---------- J33 scripted NPC defeat ----------
-
-    [Fact]
-    public void AScriptedNpcBeatenBelow30PercentDropsItsLootWarpsAwayAndCompletesTheQuest()
-    {
-        try
-        {
-            SpaceShip player = NewGame();
-            SpaceShip boss = Pirate(player.transform.position + new Vector3(0, 0, 60));
-            NPCDefeatVerify verify = boss.gameObject.AddComponent<NPCDefeatVerify>();
-            verify.actionWhenDefeated = NPCDefeatedAction.WarpAway;
-            verify.deedToAddOnDefeat = "BeatTheBoss";
-            verify.dropSpecialLootQnt = 2;
-            verify.drop = new LootStruct { itemType = ItemEntry.ENTRY_ITEM, itemID = 3, rarity = 1 };
-            verify.questIDtoComplete = 9001;
-            QuestControl.instance.AddQuest(new Quest { refCode = 9001, level = 1 });
-            float credits = player.cs.credits;
-            int loot = Object.FindObjectsOfType<Collectible>().Length;
-
-            boss.Apply_Damage(boss.baseHP * 0.5f, TDamage.baseNone, DamageType.IgnoreShields, boss.transform.position, player, Hit());
-            Harness.Run(1f);
-            Assert.False(verify.executed, "above 30% nothing happens");
-            boss.Apply_Damage(boss.baseHP * 0.25f, TDamage.baseNone, DamageType.IgnoreShields, boss.transform.position, player, Hit());
-            Harness.Run(0.6f);
-            Assert.True(verify.executed);
-            Assert.Equal(1, GameData.data.deeds.Get("BeatTheBoss").count);
-            Assert.Equal(loot + 1, Object.FindObjectsOfType<Collectible>().Length);
-            Assert.False(QuestControl.instance.CompleteQuestIfActive(9001), "the quest step is done");
-            Harness.Run(4f);
-            Assert.True(boss == null, "the NPC warped away");
-            Assert.Equal(1, GameData.data.deeds.Get("BeatTheBoss").count);
-        }
-        finally { Harness.End(); }
-    }
 }
