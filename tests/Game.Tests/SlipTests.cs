@@ -27,6 +27,8 @@ public class SlipTests
     // A hostile patrol ship of the sector, as GameManager sends one.
     static SpaceShip Enemy(SpaceShip player)
     {
+        // The start sector's stations stand at random places: moved far off, their guns do not join in.
+        foreach (GameObject station in GameObject.FindGameObjectsWithTag("Station")) station.transform.position += new Vector3(5000, 0, 5000);
         typeof(GameManager).GetMethod("SpawnHostilePatrol", Private).Invoke(GameManager.instance, new object[] { GameData.data.GetCurrentSector() });
         Harness.Run(0.2f);
         return Object.FindObjectsOfType<SpaceShip>().First(s => s != player && s.GetComponent<AIControl>() != null && s.GetComponent<AIStationControl>() == null);
