@@ -230,15 +230,21 @@ public class GameManager : MonoBehaviour
             InterfaceFade.inst.FadeIn(0.5f);
         }
 
-        // Discovering a sector: the deed, the explorer gain and discovery XP as for a kill there.
-        if (newSector)
-        {
-            GameData.data.AddDeed("ExploredNewSector");
-            PChar.ExplorerUp(sector.level, 0, 0f);
-            PChar.EarnXP(20 + sector.level * 10, 4, sector.level);
-        }
+        // Its gains once the player's ship has started (EarnXP shows them on its HP bar).
+        if (newSector) Invoke("DiscoverSector", 0.1f);
 
         GameData.StartThreadFunctions();
+    }
+
+    /// <summary>
+    /// Discovering a sector: the deed, the explorer gain and discovery XP as for a kill there.
+    /// </summary>
+    void DiscoverSector()
+    {
+        TSector sector = GameData.data.GetCurrentSector();
+        GameData.data.AddDeed("ExploredNewSector");
+        PChar.ExplorerUp(sector.level, 0, 0f);
+        PChar.EarnXP(20 + sector.level * 10, 4, sector.level);
     }
 
     GameObject InstantiateInactive(GameObject prefab, Vector3 position, Quaternion rotation)

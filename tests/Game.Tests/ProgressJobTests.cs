@@ -71,10 +71,15 @@ public class ProgressJobTests
             Press(GameOptions.defaultKeys.launchShip);
 
             Harness.Run(ship.warpCooldown + 0.5f);
+            List<string> errors = new List<string>();
+            Application.LogCallback log = (m, trace, t) => { if (t == LogType.Exception) errors.Add(m + trace); };
+            Application.logMessageReceived += log;
             GalaxyMap.instance.Open();
             GalaxyMap.instance.SelectSector(target);
             GalaxyMap.instance.Warp();
             Harness.Run(1f);
+            Application.logMessageReceived -= log;
+            Assert.Empty(errors);   // the arrival runs to its end
             Assert.Same(target, GameData.data.GetCurrentSector());
             Assert.True(PChar.Char.xpCount[4] > 0, "discovery XP");
             Assert.Equal(1, GameData.data.GetDeedCount("ExploredNewSector"));
