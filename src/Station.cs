@@ -238,17 +238,16 @@ public class Station
     private void UpdateMarket()
     {
         if (!hasMarket) return;
-        // A fresh stock, as GenerateMarket gives it: offers it shares with the market are restocked
-        // to its quantity, and its other offers (sold out ones among them) come back.
+        // A fresh stock, as GenerateMarket gives it, takes the market's place: offers it shares with
+        // the market keep the larger quantity, and its other offers (sold out ones among them) come
+        // back, so the market keeps the size of a fresh one.
         List<MarketItem> stock = MarketSystem.GenerateMarket(Mathf.Max(5, GenRand.Next(level, level + 2)), GameData.data.weaponList, factionIndex, GenRand);
         for (int i = 0; i < market.Count; i++)
         {
             MarketItem fresh = stock.Find(m => m.itemType == market[i].itemType && m.itemID == market[i].itemID && m.rarity == market[i].rarity);
-            if (fresh == null) continue;
-            if (market[i].qnt < fresh.qnt) market[i].qnt = fresh.qnt;
-            stock.Remove(fresh);
+            if (fresh != null && market[i].qnt > fresh.qnt) fresh.qnt = market[i].qnt;
         }
-        market.AddRange(stock);
+        market = stock;
     }
 
     /// <summary>

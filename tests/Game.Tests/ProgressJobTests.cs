@@ -122,7 +122,7 @@ public class ProgressJobTests
         finally { Harness.End(); }
     }
 
-    // Gap 3: goods bought out come back on the market once its refresh time has passed.
+    // Gap 3: goods bought out come back on the market once its refresh time has passed; the market keeps its size.
     [Fact]
     public void StationMarketRestocksOverTheRefresh()
     {
@@ -135,10 +135,11 @@ public class ProgressJobTests
             while ((offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM)) >= 0) Confirm(0, offer, st.market[offer].qnt.ToString());
             Canvas().Find("StationDocking").GetComponent<DockingUI>().Undock();
 
-            GameData.data.totalTimePlayed += 1000f; // the game's clock: 1000 s later
+            GameData.data.totalTimePlayed += 4500f; // the game's clock: five refreshes later
             Harness.Run(Harness.Frame);
             Dock(ship);
             Assert.Contains(st.market, m => m.itemType == ItemEntry.ENTRY_ITEM && m.qnt > 0);
+            Assert.True(st.market.Count <= Mathf.Max(5, st.level + 1), "no bigger than a fresh market");
         }
         finally { Harness.End(); }
     }
