@@ -35,7 +35,7 @@ public class ShipJobTests
             if (setup.newGameSetup.shipID != 0) break;
         }
         setup.newGameSetup.steerMode = 1; // keys turn the ship, the mouse does not
-        Assert.True(setup.StartGame());
+        setup.transform.Find("BtnStart").GetComponent<Button>().onClick.Invoke();
         PChar.Char.showTutorial = false; // tutorials off (the tutorial panel's toggle), so none pauses the game
         Harness.Run(1f);
         // The start sector's stations stand at random places; moved far off, none is rammed or joins a fight here.

@@ -343,8 +343,9 @@ public class SlipTests
             Harness.Run(2f);
             loot.CheckEnableStationCollect();
             typeof(Collectible).GetMethod("OnTriggerEnter", Private).Invoke(loot, new object[] { dock.GetComponent<Collider>() });
-            string msg = GameObject.Find("SideInfo").GetComponentsInChildren<Text>(true).Select(t => t.text).First(t => t.Contains(Lang.Get(6, 9, "").Trim()));
-            Assert.Contains(GameData.data.weaponList[0].name, msg);
+            // The ship may take up drifting loot of the sector too (the same message): the towed weapon's is among them.
+            Assert.Contains(GameObject.Find("SideInfo").GetComponentsInChildren<Text>(true).Select(t => t.text),
+                t => t.Contains(Lang.Get(6, 9, "").Trim()) && t.Contains(GameData.data.weaponList[0].name));
         }
         finally { Harness.End(); }
     }

@@ -63,7 +63,7 @@ public class StartTests
             }
             int shipID = setup.newGameSetup.shipID;
             Assert.NotEqual(0, shipID);
-            Assert.True(setup.StartGame(), "the new game starts");
+            setup.transform.Find("BtnStart").GetComponent<Button>().onClick.Invoke();
             Harness.Run(1f);
 
             Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
