@@ -468,8 +468,8 @@ public class SetupControl : MonoBehaviour
             ShowData();
         }
 
-        // Leaving the field gives keyboard input back to the player controls.
-        ExitInputLabel();
+        // Leaving the field gives keyboard input back to the player controls (in the game; the main menu has none).
+        if (menuControl.menuMode == 2) ExitInputLabel();
     }
 
     public void SetDroneGlowIntensity(float newIntensity)

@@ -142,6 +142,11 @@ public class MenuJobTests
             Toggle(vid, "ScreenFade").isOn = false;
             Toggle(gen, "ShowHostile").isOn = false;
             Assert.False(GameOptions.ShowShipName(2));
+            Toggle(gen, "ShowNeutral").isOn = false;
+            Toggle(gen, "ShowAllied").isOn = false;
+            gen.Find("AutoSaveMode/AutoSaveTime").GetComponent<InputField>().onEndEdit.Invoke("7");
+            Dropdown(vid, "ResolutionDropdown").value = 0;
+            Assert.Equal(Screen.resolutions[0].width, Screen.width);
             Assert.Equal(new[] { "English" }, Dropdown(gen, "Dropdown").options.Select(o => o.text).ToArray());
 
             // The controls page through its tab; a key for the first equipment of the key list, the launch and the dock key,
@@ -205,6 +210,9 @@ public class MenuJobTests
             Assert.True(gen.Find("FriendlyFireMode").GetComponent<Toggle>().isOn);
             Assert.True(gen.Find("ColorblindMode").GetComponent<Toggle>().isOn);
             Assert.False(gen.Find("ShowHostile").GetComponent<Toggle>().isOn);
+            Assert.False(gen.Find("ShowNeutral").GetComponent<Toggle>().isOn);
+            Assert.False(gen.Find("ShowAllied").GetComponent<Toggle>().isOn);
+            Assert.Equal("7", gen.Find("AutoSaveMode/AutoSaveTime").GetComponent<InputField>().text);
             Assert.Equal(Color.blue, GameOptions.hostileColor);
             Assert.True(gen.Find("ShowFriendly").GetComponent<Toggle>().isOn);
             Assert.Equal("F7", setup.transform.Find("ControlsPanel/LaunchShipButton/Text").GetComponent<Text>().text);
