@@ -38,9 +38,14 @@ public class ShipJobTests
         setup.transform.Find("BtnStart").GetComponent<Button>().onClick.Invoke();
         PChar.Char.showTutorial = false; // tutorials off (the tutorial panel's toggle), so none pauses the game
         Harness.Run(1f);
-        // The start sector's stations stand at random places; moved far off, none is rammed or joins a fight here.
+        // The start sector's stations, asteroids, loot and ships stand at random places; moved far off, none is rammed,
+        // hit or joins a fight here.
+        SpaceShip own = GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
         foreach (GameObject station in GameObject.FindGameObjectsWithTag("Station")) station.transform.position += new Vector3(5000, 0, 5000);
-        return GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
+        foreach (GameObject rock in GameObject.FindGameObjectsWithTag("Asteroid")) rock.transform.position += new Vector3(5000, 0, 5000);
+        foreach (Collectible loot in Object.FindObjectsOfType<Collectible>()) loot.transform.position += new Vector3(5000, 0, 5000);
+        foreach (SpaceShip ship in Object.FindObjectsOfType<SpaceShip>()) if (ship != own) ship.transform.position += new Vector3(5000, 0, 5000);
+        return own;
     }
 
     // A pirate of the given level in a patrol ship, spawned by the game manager at the given point.
