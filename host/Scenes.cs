@@ -336,6 +336,8 @@ public static class Scenes
         Btn(w, "MixPanels/Modifiers/BtnRemove", "Remove", wc.RemoveModifier);
         Btn(w, "Result/BtnBuild", "Build", wc.BuildWeapon);
         showRaw.onValueChanged.AddListener(wc.SetShowRawWeapon);
+        // The ship's keys rest while the pointer is on the weapon's name field (its letters are typed, not flown).
+        Pointer(w.Find("Result/EdtWeaponName").gameObject, wc.EnterWeaponNameLabel, wc.ExitWeaponNameLabel, null);
     }
 
     // ===================== Shared parts =====================

@@ -119,6 +119,8 @@ public class DockingUI : MonoBehaviour
         if (Inventory.instance != null) Inventory.instance.currStation = null;
         CloseStationQuest();
         if (dockingPanel != null) dockingPanel.SetActive(false);
+        // The workshop works for the docked station only: it closes with the launch.
+        if (transform.Find("Workshop") != null) transform.Find("Workshop").gameObject.SetActive(false);
 
         SpaceShip ss = PlayerShip();
         if (ss != null)

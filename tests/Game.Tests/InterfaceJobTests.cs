@@ -352,7 +352,8 @@ public class InterfaceJobTests
             GalaxyMap map = GalaxyMap.instance;
             TSector other = GameData.data.sectors.Find(x => x != GameData.data.GetCurrentSector());
             other.spotted = true;                // a sector the player has spotted
-            map.Open();
+            Press(GameManager.instance.GetControlKey(GameManager.KEY_GALAXY_MAP));
+            Assert.True(map.IsOpen);
             Harness.Run(0.1f);
             Transform tile = map.transform.Find("Tiles/" + other.name);
             GameObject label = map.labelsGroup.GetComponentsInChildren<GalaxyMapLabel>().Single(l => l.owner == tile).gameObject;

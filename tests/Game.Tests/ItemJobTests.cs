@@ -167,8 +167,7 @@ public class ItemJobTests
         try
         {
             SpaceShip ss = Harness.NewGame();
-            Station st = FirstStation();
-            Dock(st);
+            Harness.Dock(ss);
             PChar.Char.techLevel = 4;
             WeaponCrafting wc = OpenWorkshop();
             Assert.True(wc.gameObject.activeSelf && wc.isActive);
@@ -196,6 +195,12 @@ public class ItemJobTests
 
             Transform res = w.Find("Result");
             Assert.Equal("Direct Laser", res.Find("EdtWeaponName").GetComponent<InputField>().text);
+            // On the name field the ship's keys rest: a name typed with the launch key's digit does not launch.
+            UnityEngine.EventSystems.EventTrigger nameField = res.Find("EdtWeaponName").GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            nameField.OnPointerEnter(null);
+            Harness.Press(GameOptions.defaultKeys.launchShip);
+            Assert.True(Docking().GetComponent<DockingUI>().playerDocked, "still docked");
+            nameField.OnPointerExit(null);
             Assert.Equal("Components: 3", TextAt(res, "Text2"));
             Press(w.Find("MixPanels/Modifiers/ScrollView/Panel").GetChild(0));
             Press(w, "MixPanels/Modifiers/BtnRemove");
@@ -264,8 +269,8 @@ public class ItemJobTests
         try
         {
             SpaceShip ss = Harness.NewGame();
-            Station st = FirstStation();
-            DockingUI dock = Dock(st);
+            Station st = Harness.Dock(ss);
+            DockingUI dock = Docking().GetComponent<DockingUI>();
             WeaponCrafting wc = OpenWorkshop();
             BlueprintCrafting bc = wc.GetComponent<BlueprintCrafting>();
 
@@ -323,6 +328,7 @@ public class ItemJobTests
             // A workshop station shows its crafting bonuses on the docking panel.
             Press(Docking(), "DockingPanel/BtnLaunch");
             Assert.False(dock.playerDocked);
+            Assert.False(wc.gameObject.activeSelf, "the workshop closes with the launch");
             Workshop workshop = new Workshop(5, new Coordenates(0, 0), st.factionIndex);
             workshop.sectorIndex = st.sectorIndex;
             Dock(workshop);
