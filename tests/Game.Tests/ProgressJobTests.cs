@@ -11,10 +11,10 @@ public class ProgressJobTests
 {
     static Transform Canvas() { return GameObject.FindGameObjectWithTag("MainCanvas").transform; }
 
-    // The input dialog as the panels open it: the quantity typed, OK pressed.
-    static void Confirm(int mode, int index, string qnt)
+    // A row's button opens the input dialog: the quantity typed, OK pressed.
+    static void Confirm(Transform row, string button, string qnt)
     {
-        InputDialog.inst.Open(mode, index);
+        row.Find(button).GetComponent<Button>().onClick.Invoke();
         Canvas().Find("InputDialog/Panel/NumberInput").GetComponent<InputField>().text = qnt;
         Canvas().Find("InputDialog/Panel/BtnExecute").GetComponent<Button>().onClick.Invoke();
     }
@@ -62,18 +62,21 @@ public class ProgressJobTests
             Station st = Dock(ship);
             int offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM && m.qnt >= 2);
             int id = st.market[offer].itemID;
-            Confirm(0, offer, "2");
+            Confirm(Canvas().Find("StationDocking/MarketPanel/Content").GetChild(offer), "BtnBuy", "2");
             int stack = ship.cs.cargo.FindIndex(c => c.itemType == ItemEntry.ENTRY_ITEM && c.itemID == id);
             ship.cs.cargo[stack].pricePaid = 0.5f; // bought cheaply elsewhere
             Assert.Equal(0f, PChar.Char.xpCount[5]);
-            Confirm(1, stack, "2");
+            Canvas().Find("PlayerUI/BtnInventory").GetComponent<Button>().onClick.Invoke();
+            Confirm(Canvas().Find("Inventory/Panel/Cargo").GetChild(ship.cs.cargo.Take(stack).Count(c => c.stockStationID == -1)), "BtnSell", "2");
             Assert.True(PChar.Char.xpCount[5] > 0, "trade XP");
             Press(GameOptions.defaultKeys.launchShip);
 
+            // The map key, the target's tile, Warp.
             Harness.Run(ship.warpCooldown + 0.5f);
-            GalaxyMap.instance.Open();
-            GalaxyMap.instance.SelectSector(target);
-            GalaxyMap.instance.Warp();
+            Press(GameManager.instance.GetControlKey(GameManager.KEY_GALAXY_MAP));
+            foreach (Transform tile in GalaxyMap.instance.tilesGroup)
+                if (tile.position == new Vector3(target.realX, 0f, target.realY)) tile.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerClick(null);
+            GalaxyMap.instance.mapPanel.transform.Find("BtnWarp").GetComponent<Button>().onClick.Invoke();
             Harness.Run(1f);
             Assert.Same(target, GameData.data.GetCurrentSector());
             Assert.True(PChar.Char.xpCount[4] > 0, "discovery XP");
@@ -127,8 +130,8 @@ public class ProgressJobTests
             Station st = Dock(ship);
             ship.cs.credits = 10000000f;
             int offer;
-            while ((offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM)) >= 0) Confirm(0, offer, st.market[offer].qnt.ToString());
-            Canvas().Find("StationDocking").GetComponent<DockingUI>().Undock();
+            while ((offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM)) >= 0) Confirm(Canvas().Find("StationDocking/MarketPanel/Content").GetChild(offer), "BtnBuy", st.market[offer].qnt.ToString());
+            Press(GameOptions.defaultKeys.launchShip);
 
             GameData.data.totalTimePlayed += 1000f; // the game's clock: 1000 s later
             Harness.Run(Harness.Frame);

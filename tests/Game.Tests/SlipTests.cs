@@ -354,18 +354,25 @@ public class SlipTests
     {
         try
         {
-            Harness.NewGame();
-            InputDialog dialog = InputDialog.inst;
-            Transform panel = dialog.transform.Find("Panel");
+            SpaceShip ship = Harness.NewGame();
+            Transform panel = Canvas("InputDialog/Panel");
             InputField quantity = panel.Find("NumberInput").GetComponent<InputField>();
             InputField text = panel.Find("TextInput").GetComponent<InputField>();
+            ship.cs.StoreItem(1, 0, 1);
+            Click(Canvas("PlayerUI"), "BtnInventory");
+            int stack = ship.cs.cargo.FindIndex(c => c.itemType == 1 && c.itemID == 0);
+            Transform row = Canvas("Inventory/Panel/Cargo").GetChild(ship.cs.cargo.Take(stack).Count(c => c.stockStationID == -1));
 
-            dialog.Open(1, 0);
+            // The weapon row's jettison: the quantity emptied, the dialog cancelled; then its rename.
+            Click(row, "BtnJettison");
             quantity.text = "";
-            dialog.Close();
-            dialog.Open(10, 0);
+            Input.SetButton("Cancel", true);
+            Harness.Run(Harness.Frame);
+            Input.SetButton("Cancel", false);
+            Assert.False(panel.gameObject.activeSelf);
+            Click(row, "BtnRename");
             text.text = "Renamed Gun";
-            dialog.Execute();
+            Click(panel, "BtnExecute");
             Assert.Equal("Renamed Gun", GameData.data.weaponList[0].name);
             Assert.False(panel.gameObject.activeSelf);
         }
@@ -378,21 +385,17 @@ public class SlipTests
         try
         {
             SpaceShip ss = Harness.NewGame();
-            DockingUI docking = Object.FindObjectOfType<DockingUI>();
-            docking.station = GameData.data.stationList[0];
-            WeaponCrafting workshop = docking.transform.Find("Workshop").GetComponent<WeaponCrafting>();
-            workshop.gameObject.SetActive(true);
-            EngineLoop.Step(Harness.Frame);
-            workshop.gameObject.SetActive(true);
-            workshop.Open();
+            Harness.Dock(ss);
+            Click(Canvas("StationDocking"), "DockingPanel/BtnWorkshop");
+            Transform w = Canvas("StationDocking/Workshop/Weapons");
             CargoSystem cs = ss.GetComponent<CargoSystem>();
             cs.credits = 1000000;
             cs.StoreItem(3, 43, 1, 20);
-            workshop.SelectComponent(0, 0);
-            workshop.AddComponent();
-            workshop.transform.Find("Weapons/Result/EdtWeaponName").GetComponent<InputField>().text = "123456789012345678901234567890ABCDE";
+            Click(w.Find("Panels/Components/ScrollView/Panel").GetComponentsInChildren<WeaponComponentSlot>().First(c => c.id == 0).transform, "Button");
+            Click(w, "Panels/Components/BtnAdd");
+            w.Find("Result/EdtWeaponName").GetComponent<InputField>().text = "123456789012345678901234567890ABCDE";
             int count = GameData.data.weaponList.Count;
-            workshop.BuildWeapon();
+            Click(w, "Result/BtnBuild");
             Assert.Equal(count + 1, GameData.data.weaponList.Count);
             Assert.Equal("123456789012345678901234567890ABCD", GameData.data.weaponList[count].name);
         }
@@ -665,7 +668,8 @@ public class SlipTests
             PlayerFleetMember member = new PlayerFleetMember { name = "Wing", level = 1 };
             PChar.Char.mercenaries.Add(member);
             AssignCaptainDialog acd = Canvas("AssignCaptainDialog").GetComponent<AssignCaptainDialog>();
-            acd.Open(member);
+            Click(Canvas("PlayerUI"), "BtnFleet");
+            Click(Canvas("Fleet/List").GetComponentsInChildren<FleetRow>().Single().transform, "BtnCaptain");
             Harness.Run(0.1f);
             Click(acd.GetComponentsInChildren<CrewAssignSlot>().Single().transform, "Button");
             Assert.Equal(-1, member.crewMemberID);
@@ -683,7 +687,7 @@ public class SlipTests
             Harness.NewGame();
             Assert.False(FleetControl.instance.gameObject.activeSelf);
             PChar.Char.mercenaries.Add(new PlayerFleetMember { name = "Wing", level = 1 });
-            FleetControl.instance.Refresh();
+            Click(Canvas("PlayerUI"), "BtnFleet");
             Assert.StartsWith("Wing", FleetControl.instance.listParent.GetChild(0).GetComponentInChildren<Text>().text);
         }
         finally { Harness.End(); }
