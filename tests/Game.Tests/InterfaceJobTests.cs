@@ -21,7 +21,7 @@ public class InterfaceJobTests
         try
         {
             SpaceShip ship = Harness.NewGame();
-            Canvas().Find("MainMenu/Setup").GetComponent<SetupControl>().SetTooltipDelay(6f);   // the options' slider: 0.3 s
+            Canvas().Find("MainMenu/Setup/GeneralPanel/TooltipDelaySlider").GetComponent<Slider>().value = 6f;   // the options' slider: 0.3 s
             Tooltip tip = Canvas().Find("Tooltip").GetComponent<Tooltip>();
             Tooltip tip2 = Canvas().Find("Tooltip2").GetComponent<Tooltip>();
             RectTransform rect = tip.GetComponent<RectTransform>();
@@ -53,9 +53,12 @@ public class InterfaceJobTests
             row.GetComponent<EventTrigger>().OnPointerExit(null);
             Assert.False(tip.gameObject.activeSelf || tip2.gameObject.activeSelf);
 
-            // A ship: Shift shows its image and weapon-slot markers; the second is the current ship.
+            // A ship in the hold, hovered: Shift shows its image and weapon-slot markers; the second is the current ship.
             GenericCargoItem model = new GenericCargoItem(4, ship.shipData.shipModelID, 0);
-            Tooltip.ShowTooltipGlobal(model, model, tip, tip2);
+            ship.cs.StoreItem(4, ship.shipData.shipModelID, 0);
+            Canvas().Find("PlayerUI/BtnInventory").GetComponent<Button>().onClick.Invoke();   // closed and opened: its row
+            Canvas().Find("PlayerUI/BtnInventory").GetComponent<Button>().onClick.Invoke();
+            Row(ship, ship.cs.cargo.FindIndex(c => c.itemType == 4)).GetComponent<EventTrigger>().OnPointerEnter(null);
             Input.SetButton("Shift", true);
             Harness.Run(0.5f);
             Transform extras = tip.transform.Find("Extras");
