@@ -200,6 +200,7 @@ public class DockingUI : MonoBehaviour
         ss.cs.credits -= price;
         ss.cs.StoreItem(ItemEntry.ENTRY_CREW, crew.id, crew.rarity, 1, 0, -1, -1);
         station.crewForHireIDs.Remove(crewID);
+        if (Inventory.instance != null) Inventory.instance.RefreshIfOpen(null, true, false);
 
         SoundSys.PlaySound(SoundID.Cash, true);
         ShowCrewForHire();

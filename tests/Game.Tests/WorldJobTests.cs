@@ -329,10 +329,13 @@ public class WorldJobTests
             Assert.False(canvas.Find("Tooltip").gameObject.activeSelf);
 
             ship.cs.credits = member.GetHirePrice() + 100f;
+            canvas.Find("PlayerUI/BtnInventory").GetComponent<Button>().onClick.Invoke();
             hire.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(100f, ship.cs.credits, 2);
             Assert.DoesNotContain(member.id, st.crewForHireIDs);
             Assert.Contains(ship.shipData.cargo, c => c.itemType == ItemEntry.ENTRY_CREW && c.itemID == member.id);
+            // The open inventory lists the hire at once, with his seat button.
+            Assert.Single(canvas.Find("Inventory/Panel/Cargo").GetComponentsInChildren<CargoSlot>(), r => r.transform.Find("BtnAssign").gameObject.activeSelf && r.transform.Find("Name").GetComponent<Text>().text.Contains(member.aiChar.name));
             Assert.Equal(st.crewForHireIDs.Count, dock.crewContent.GetComponentsInChildren<CrewHireSlot>().Length);
 
             // Repair: a light one mends a tenth of the hull, a full one the rest, each for the price its button shows.
