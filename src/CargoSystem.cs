@@ -189,6 +189,8 @@ public class CargoSystem : MonoBehaviour {
             removed += take;
             if (c.qnt <= 0) cargo.RemoveAt(i);
         }
+        // The open inventory's rows hold indices into the cargo: they follow a stack that went.
+        if (removed > 0 && Inventory.instance != null && CompareTag("Player")) Inventory.instance.RefreshIfOpen(null, true, true);
         return removed;
     }
 

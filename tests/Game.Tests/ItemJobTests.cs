@@ -310,8 +310,11 @@ public class ItemJobTests
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 44, 1, 1);
             ss.shipData.gearChargeCount = 2;
             ShipEnhancementSlot offer = System.Array.Find(wc.transform.Find("ShipEnhancement/Available").GetComponentsInChildren<ShipEnhancementSlot>(), s => s.shipBonusID == 15);
+            Press(canvas, "PlayerUI/BtnInventory");
             Press(offer.transform);
             Assert.Equal(new List<int> { 15 }, ss.shipData.enhancements);
+            // The open inventory's rows follow the stacks the work used up (a row's buttons act on its stack's index).
+            Assert.Equal(ss.cs.cargo.FindAll(c => c.stockStationID == -1).Count, canvas.Find("Inventory/Panel/Cargo").childCount);
             Assert.Equal(0, ss.shipData.gearChargeCount);
             Assert.Equal(0, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
             ShipEnhancementSlot slot = installed.GetChild(0).GetComponent<ShipEnhancementSlot>();
