@@ -9,18 +9,13 @@ public class ItemJobTests
 {
     static Transform Docking() { return GameObject.Find("StationDocking").transform; }
 
-    // Docks at the station: in its docking range, the dock key's handler.
+    // Docks at a station that is not in the scene (a workshop made by the test): in its docking range, the dock key's handler.
     static DockingUI Dock(Station station)
     {
         DockingUI dock = Docking().GetComponent<DockingUI>();
         dock.EnterStationRange(station);
         Assert.True(dock.Dock());
         return dock;
-    }
-
-    static Station FirstStation()
-    {
-        return GameObject.FindGameObjectWithTag("Station").GetComponent<AIStationControl>().station;
     }
 
     // The docking panel's workshop button.
@@ -62,13 +57,15 @@ public class ItemJobTests
             ss.GetShipModel();
             Assert.Equal(3, PChar.Char.GetTradeCodex());
 
-            Station st = FirstStation();
-            Dock(st);
+            Station st = Harness.Dock(ss);
             int offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM);
             MarketItem mi = st.market[offer];
             float price = mi.price;
-            InputDialog.inst.var1 = offer;
-            Docking().GetComponentInChildren<Market>().BuyMarketItem(1);
+            // One bought through the offer's row and the input dialog.
+            Press(Docking().Find("MarketPanel/Content").GetChild(offer), "BtnBuy");
+            Transform dialog = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("InputDialog/Panel");
+            dialog.Find("NumberInput").GetComponent<InputField>().text = "1";
+            Press(dialog, "BtnExecute");
             CargoItem bought = ss.cs.cargo.Find(c => c.itemType == ItemEntry.ENTRY_ITEM && c.itemID == mi.itemID);
             Item item = ItemDB.GetItem(mi.itemID);
 
