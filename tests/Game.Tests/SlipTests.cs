@@ -343,8 +343,8 @@ public class SlipTests
             Harness.Run(2f);
             loot.CheckEnableStationCollect();
             typeof(Collectible).GetMethod("OnTriggerEnter", Private).Invoke(loot, new object[] { dock.GetComponent<Collider>() });
-            string msg = GameObject.Find("SideInfo").GetComponentsInChildren<Text>(true).Select(t => t.text).First(t => t.Contains(Lang.Get(6, 9, "").Trim()));
-            Assert.Contains(GameData.data.weaponList[0].name, msg);
+            // Loot drifting in the sector may be towed in too: the weapon's own message names it.
+            Assert.Contains(GameObject.Find("SideInfo").GetComponentsInChildren<Text>(true), t => t.text.Contains(Lang.Get(6, 9, "").Trim()) && t.text.Contains(GameData.data.weaponList[0].name));
         }
         finally { Harness.End(); }
     }
