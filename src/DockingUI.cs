@@ -119,6 +119,8 @@ public class DockingUI : MonoBehaviour
         if (Inventory.instance != null) Inventory.instance.currStation = null;
         CloseStationQuest();
         if (dockingPanel != null) dockingPanel.SetActive(false);
+        // The workshop works for the docked station only: it closes with the launch.
+        if (transform.Find("Workshop") != null) transform.Find("Workshop").gameObject.SetActive(false);
 
         SpaceShip ss = PlayerShip();
         if (ss != null)
@@ -198,6 +200,7 @@ public class DockingUI : MonoBehaviour
         ss.cs.credits -= price;
         ss.cs.StoreItem(ItemEntry.ENTRY_CREW, crew.id, crew.rarity, 1, 0, -1, -1);
         station.crewForHireIDs.Remove(crewID);
+        if (Inventory.instance != null) Inventory.instance.RefreshIfOpen(null, true, false);
 
         SoundSys.PlaySound(SoundID.Cash, true);
         ShowCrewForHire();

@@ -9,18 +9,13 @@ public class ItemJobTests
 {
     static Transform Docking() { return GameObject.Find("StationDocking").transform; }
 
-    // Docks at the station: in its docking range, the dock key's handler.
+    // Docks at a station that is not in the scene (a workshop made by the test): in its docking range, the dock key's handler.
     static DockingUI Dock(Station station)
     {
         DockingUI dock = Docking().GetComponent<DockingUI>();
         dock.EnterStationRange(station);
         Assert.True(dock.Dock());
         return dock;
-    }
-
-    static Station FirstStation()
-    {
-        return GameObject.FindGameObjectWithTag("Station").GetComponent<AIStationControl>().station;
     }
 
     // The docking panel's workshop button.
@@ -62,13 +57,15 @@ public class ItemJobTests
             ss.GetShipModel();
             Assert.Equal(3, PChar.Char.GetTradeCodex());
 
-            Station st = FirstStation();
-            Dock(st);
+            Station st = Harness.Dock(ss);
             int offer = st.market.FindIndex(m => m.itemType == ItemEntry.ENTRY_ITEM);
             MarketItem mi = st.market[offer];
             float price = mi.price;
-            InputDialog.inst.var1 = offer;
-            Docking().GetComponentInChildren<Market>().BuyMarketItem(1);
+            // One bought through the offer's row and the input dialog.
+            Press(Docking().Find("MarketPanel/Content").GetChild(offer), "BtnBuy");
+            Transform dialog = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("InputDialog/Panel");
+            dialog.Find("NumberInput").GetComponent<InputField>().text = "1";
+            Press(dialog, "BtnExecute");
             CargoItem bought = ss.cs.cargo.Find(c => c.itemType == ItemEntry.ENTRY_ITEM && c.itemID == mi.itemID);
             Item item = ItemDB.GetItem(mi.itemID);
 
@@ -167,8 +164,7 @@ public class ItemJobTests
         try
         {
             SpaceShip ss = Harness.NewGame();
-            Station st = FirstStation();
-            Dock(st);
+            Harness.Dock(ss);
             PChar.Char.techLevel = 4;
             WeaponCrafting wc = OpenWorkshop();
             Assert.True(wc.gameObject.activeSelf && wc.isActive);
@@ -196,6 +192,12 @@ public class ItemJobTests
 
             Transform res = w.Find("Result");
             Assert.Equal("Direct Laser", res.Find("EdtWeaponName").GetComponent<InputField>().text);
+            // On the name field the ship's keys rest: a name typed with the launch key's digit does not launch.
+            UnityEngine.EventSystems.EventTrigger nameField = res.Find("EdtWeaponName").GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            nameField.OnPointerEnter(null);
+            Harness.Press(GameOptions.defaultKeys.launchShip);
+            Assert.True(Docking().GetComponent<DockingUI>().playerDocked, "still docked");
+            nameField.OnPointerExit(null);
             Assert.Equal("Components: 3", TextAt(res, "Text2"));
             Press(w.Find("MixPanels/Modifiers/ScrollView/Panel").GetChild(0));
             Press(w, "MixPanels/Modifiers/BtnRemove");
@@ -264,8 +266,8 @@ public class ItemJobTests
         try
         {
             SpaceShip ss = Harness.NewGame();
-            Station st = FirstStation();
-            DockingUI dock = Dock(st);
+            Station st = Harness.Dock(ss);
+            DockingUI dock = Docking().GetComponent<DockingUI>();
             WeaponCrafting wc = OpenWorkshop();
             BlueprintCrafting bc = wc.GetComponent<BlueprintCrafting>();
 
@@ -305,8 +307,11 @@ public class ItemJobTests
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 44, 1, 1);
             ss.shipData.gearChargeCount = 2;
             ShipEnhancementSlot offer = System.Array.Find(wc.transform.Find("ShipEnhancement/Available").GetComponentsInChildren<ShipEnhancementSlot>(), s => s.shipBonusID == 15);
+            Press(canvas, "PlayerUI/BtnInventory");
             Press(offer.transform);
             Assert.Equal(new List<int> { 15 }, ss.shipData.enhancements);
+            // The open inventory's rows follow the stacks the work used up (a row's buttons act on its stack's index).
+            Assert.Equal(ss.cs.cargo.FindAll(c => c.stockStationID == -1).Count, canvas.Find("Inventory/Panel/Cargo").childCount);
             Assert.Equal(0, ss.shipData.gearChargeCount);
             Assert.Equal(0, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
             ShipEnhancementSlot slot = installed.GetChild(0).GetComponent<ShipEnhancementSlot>();
@@ -323,6 +328,7 @@ public class ItemJobTests
             // A workshop station shows its crafting bonuses on the docking panel.
             Press(Docking(), "DockingPanel/BtnLaunch");
             Assert.False(dock.playerDocked);
+            Assert.False(wc.gameObject.activeSelf, "the workshop closes with the launch");
             Workshop workshop = new Workshop(5, new Coordenates(0, 0), st.factionIndex);
             workshop.sectorIndex = st.sectorIndex;
             Dock(workshop);
