@@ -420,13 +420,16 @@ public class GameManager : MonoBehaviour
         // The sector's predefined characters, and the one a DefeatNPC quest step sends the player to
         // here, who carries that step's NPCDefeatVerify.
         List<int> npcs = new List<int>(sector.NPCs ?? new List<int>());
+        Dictionary<int, Quest> defeatQuests = new Dictionary<int, Quest>();
         List<Quest> quests = PChar.Char != null ? PChar.Char.activeQuests : new List<Quest>();
         for (int q = 0; q < quests.Count; q++)
         {
             for (int j = 0; quests[q].objectives != null && j < quests[q].objectives.Length; j++)
             {
                 QuestObjective o = quests[q].objectives[j];
-                if (o.type == QuestObjectiveType.DefeatNPC && o.par3 == GameData.data.currentSectorIndex && !npcs.Contains(o.par1)) npcs.Add(o.par1);
+                if (o.type != QuestObjectiveType.DefeatNPC || o.par3 != GameData.data.currentSectorIndex || defeatQuests.ContainsKey(o.par1)) continue;
+                defeatQuests[o.par1] = quests[q];
+                if (!npcs.Contains(o.par1)) npcs.Add(o.par1);
             }
         }
         for (int i = 0; i < npcs.Count; i++)
@@ -436,8 +439,8 @@ public class GameManager : MonoBehaviour
             AICharacter c = GameData.data.NPCs[index] as AICharacter;
             if (c == null || !c.alive) continue;
             GameObject go = SpawnShip(c, RandomSectorPosition(center));
-            Quest quest = DefeatQuest(quests, index);
-            if (go == null || quest == null) continue;
+            Quest quest;
+            if (go == null || !defeatQuests.TryGetValue(index, out quest)) continue;
             NPCDefeatVerify verify = go.AddComponent<NPCDefeatVerify>();
             verify.actionWhenDefeated = NPCDefeatedAction.WarpAway;
             verify.questIDtoComplete = quest.refCode;
@@ -449,22 +452,6 @@ public class GameManager : MonoBehaviour
                 verify.dropSpecialLootQnt = 1;
             }
         }
-    }
-
-    /// <summary>
-    /// The active quest with a step to defeat that predefined character in the current sector.
-    /// </summary>
-    static Quest DefeatQuest(List<Quest> quests, int npcIndex)
-    {
-        for (int q = 0; q < quests.Count; q++)
-        {
-            for (int j = 0; quests[q].objectives != null && j < quests[q].objectives.Length; j++)
-            {
-                QuestObjective o = quests[q].objectives[j];
-                if (o.type == QuestObjectiveType.DefeatNPC && o.par1 == npcIndex && o.par3 == GameData.data.currentSectorIndex) return quests[q];
-            }
-        }
-        return null;
     }
 
     /// <summary>
