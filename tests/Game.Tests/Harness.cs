@@ -49,21 +49,28 @@ public static class Harness
     {
         Start("Menu");
         if (seed >= 0) Random.InitState(seed); // the engine's random numbers (other sources still vary)
-        Run(0.5f);
-        MenuControl menu = Object.FindObjectOfType<MenuControl>();
-        menu.transform.Find("Panel/BtnNewGame").GetComponent<Button>().onClick.Invoke();
-        Transform setup = menu.newGameSetupControl.transform;
-        setup.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Tester");
-        setup.Find("StartingShip/BtnChoose").GetComponent<Button>().onClick.Invoke();
-        foreach (Button card in setup.Find("ShipsPanel/Content").GetComponentsInChildren<Button>())
-        {
-            card.onClick.Invoke();
-            if (menu.newGameSetupControl.newGameSetup.shipID != 0) break;
-        }
-        setup.Find("BtnStart").GetComponent<Button>().onClick.Invoke();
+        NewGameSetup().transform.Find("BtnStart").GetComponent<Button>().onClick.Invoke();
         Run(1f);
         Assert.Equal("Scene_1", SceneManager.GetActiveScene().name);
         return GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
+    }
+
+    /// <summary>In the Menu scene: the new-game setup opened through its button, the name typed and the first ship
+    /// card the setup accepts clicked, as a player sets it up; Start is left to the caller.</summary>
+    public static NewGameSetupControl NewGameSetup()
+    {
+        Run(0.5f);
+        MenuControl menu = Object.FindObjectOfType<MenuControl>();
+        menu.transform.Find("Panel/BtnNewGame").GetComponent<Button>().onClick.Invoke();
+        NewGameSetupControl setup = menu.newGameSetupControl;
+        setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Tester");
+        setup.transform.Find("StartingShip/BtnChoose").GetComponent<Button>().onClick.Invoke();
+        foreach (Button card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<Button>())
+        {
+            card.onClick.Invoke();
+            if (setup.newGameSetup.shipID != 0) break;
+        }
+        return setup;
     }
 
     /// <summary>A key pressed for one frame (with shift held when asked), then released.</summary>

@@ -23,17 +23,7 @@ public class ShipJobTests
         errors.Clear();
         Application.logMessageReceived -= OnLog;
         Application.logMessageReceived += OnLog;
-        Harness.Run(0.5f);
-        MenuControl menu = Object.FindObjectOfType<MenuControl>();
-        menu.transform.Find("Panel/BtnNewGame").GetComponent<Button>().onClick.Invoke();
-        NewGameSetupControl setup = menu.newGameSetupControl;
-        setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Tester");
-        setup.transform.Find("StartingShip/BtnChoose").GetComponent<Button>().onClick.Invoke();
-        foreach (Button card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<Button>())
-        {
-            card.onClick.Invoke();
-            if (setup.newGameSetup.shipID != 0) break;
-        }
+        NewGameSetupControl setup = Harness.NewGameSetup();
         setup.newGameSetup.steerMode = 1; // keys turn the ship, the mouse does not
         setup.transform.Find("BtnStart").GetComponent<Button>().onClick.Invoke();
         PChar.Char.showTutorial = false; // tutorials off (the tutorial panel's toggle), so none pauses the game

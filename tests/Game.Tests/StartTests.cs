@@ -49,18 +49,8 @@ public class StartTests
         try
         {
             Harness.Start("Menu");
-            Harness.Run(0.5f);
-            MenuControl menu = Object.FindObjectOfType<MenuControl>();
-            menu.transform.Find("Panel/BtnNewGame").GetComponent<Button>().onClick.Invoke();
-            NewGameSetupControl setup = menu.newGameSetupControl;
-            setup.transform.Find("NameInput").GetComponent<InputField>().onEndEdit.Invoke("Tester");
-            // The ship picker: the first ship card the setup accepts.
-            setup.transform.Find("StartingShip/BtnChoose").GetComponent<Button>().onClick.Invoke();
-            foreach (Button card in setup.transform.Find("ShipsPanel/Content").GetComponentsInChildren<Button>())
-            {
-                card.onClick.Invoke();
-                if (setup.newGameSetup.shipID != 0) break;
-            }
+            // The name and the ship picker's first ship card the setup accepts.
+            NewGameSetupControl setup = Harness.NewGameSetup();
             int shipID = setup.newGameSetup.shipID;
             Assert.NotEqual(0, shipID);
             setup.transform.Find("BtnStart").GetComponent<Button>().onClick.Invoke();
