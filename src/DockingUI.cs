@@ -88,6 +88,7 @@ public class DockingUI : MonoBehaviour
 
         station.UpdateData();
         if (Inventory.instance != null) Inventory.instance.currStation = station;
+        GetComponentInChildren<Market>(true).Show(station);
         // The trade codex remembers the item prices of this market.
         if (station.market != null)
         {
@@ -117,6 +118,7 @@ public class DockingUI : MonoBehaviour
 
         playerDocked = false;
         if (Inventory.instance != null) Inventory.instance.currStation = null;
+        GetComponentInChildren<Market>(true).Show(null);
         CloseStationQuest();
         if (dockingPanel != null) dockingPanel.SetActive(false);
         // The workshop works for the docked station only: it closes with the launch.

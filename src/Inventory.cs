@@ -174,17 +174,24 @@ public class Inventory : MonoBehaviour {
     }
 
     private void ListStacks(List<CargoItem> cargo, int stockStationID, SpaceShip ss, Transform content) {
-        for (int i = content.childCount - 1; i >= 0; i--) {
-            GameObject row = content.GetChild(i).gameObject;
-            row.transform.SetParent(null);
-            Destroy(row);
-        }
+        ClearRows(content);
         for (int i = 0; i < cargo.Count; i++) {
             CargoItem c = cargo[i];
             if (c.stockStationID != stockStationID) continue;
             GenericCargoItem gci = new GenericCargoItem(c.itemType, c.itemID, c.rarity, ss, c, currStation, c.extraData);
             string text = (c == selectedItem ? "> " : "") + (c.qnt > 1 ? "(" + c.qnt + ") " : "") + gci.name;
             Instantiate(slotPrefab, content).GetComponent<CargoSlot>().Setup(i, c, gci, text, inStation);
+        }
+    }
+
+    /// <summary>
+    /// Takes a list's rows away at once (Destroy only ends them with the frame), so it can be filled anew.
+    /// </summary>
+    public static void ClearRows(Transform content) {
+        for (int i = content.childCount - 1; i >= 0; i--) {
+            GameObject row = content.GetChild(i).gameObject;
+            row.transform.SetParent(null);
+            Destroy(row);
         }
     }
 

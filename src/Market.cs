@@ -11,7 +11,6 @@ public class Market : MonoBehaviour {
     public GameObject slotPrefab;
 
     private CargoSystem cs;
-    private DockingUI dockingUI;
     private Station shownStation;
 
     private CargoSystem PlayerCargo {
@@ -21,25 +20,16 @@ public class Market : MonoBehaviour {
         }
     }
 
-    void Start() {
-        dockingUI = GetComponentInParent<DockingUI>();
-    }
-
-    // The rows follow the station the player docks at and are cleared on launch.
-    void Update() {
-        Station station = dockingUI.playerDocked ? dockingUI.station : null;
-        if (station != shownStation) {
-            shownStation = station;
-            Refresh();
-        }
+    /// <summary>
+    /// Lists the offers of the station the player docked at (DockingUI.Dock); none after the launch.
+    /// </summary>
+    public void Show(Station station) {
+        shownStation = station;
+        Refresh();
     }
 
     public void Refresh() {
-        for (int i = content.childCount - 1; i >= 0; i--) {
-            GameObject row = content.GetChild(i).gameObject;
-            row.transform.SetParent(null);
-            Destroy(row);
-        }
+        Inventory.ClearRows(content);
         if (shownStation == null || shownStation.market == null) return;
         SpaceShip ss = PlayerCargo.GetComponent<SpaceShip>();
         for (int i = 0; i < shownStation.market.Count; i++) {
