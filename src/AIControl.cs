@@ -234,9 +234,17 @@ public class AIControl : MonoBehaviour {
     /// <summary>
     /// Base XP for destroying the ship, before the player's share and rank bonus.
     /// </summary>
+    /// <summary>
+    /// The XP a kill of that level is worth before ship class and boss bonuses; discovering a sector and
+    /// salvaging a wreck there are worth the same.
+    /// </summary>
+    public static float BaseXPValue(int level) {
+        return 20 + level * 10;
+    }
+
     public float GetXPValue() {
         if (Char == null) return 0;
-        float xp = 20 + Char.level * 10;
+        float xp = BaseXPValue(Char.level);
         xp *= 1f + (GetSS() != null ? (ss.shipClass - 1) * 0.5f : 0);
         if (Char.AIType == (sbyte)AIType.Boss) xp *= 4;
         return xp;

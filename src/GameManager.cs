@@ -244,7 +244,7 @@ public class GameManager : MonoBehaviour
         TSector sector = GameData.data.GetCurrentSector();
         GameData.data.AddDeed("ExploredNewSector");
         PChar.ExplorerUp(sector.level, 0, 0f);
-        PChar.EarnXP(20 + sector.level * 10, 4, sector.level);
+        PChar.EarnXP(AIControl.BaseXPValue(sector.level), 4, sector.level);
     }
 
     GameObject InstantiateInactive(GameObject prefab, Vector3 position, Quaternion rotation)

@@ -62,7 +62,7 @@ public class LootSystem : MonoBehaviour {
         if (player == null) return;
         SpaceShip ss = player.GetComponent<SpaceShip>();
         int level = GameData.data.GetCurrentSector().level;
-        PChar.EarnXP(20 + level * 10, 6, level);
+        PChar.EarnXP(AIControl.BaseXPValue(level), 6, level);
 
         PB_ScavengersWit wit = ss.GetPassiveBuff(2) as PB_ScavengersWit;
         if (wit == null) return;
