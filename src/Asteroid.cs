@@ -27,6 +27,7 @@ public class Asteroid : Entity
     {
         base.Start();
         currHP = baseHP;
+        ffSys = new FriendlyFireSystem(null, null, null); // no side: a ship that rams it hits it (Entity.OnCollisionEnter)
     }
 
     public void VerifyRequisite(int geology)

@@ -116,7 +116,7 @@ public class BlueprintCrafting : MonoBehaviour {
         cs.StoreItem(selected.itemType, selected.itemID, rarity, units, 0, stock);
         PChar.Char.AddBlueprint(selected.itemType, selected.itemID, 0.1f);
         SoundSys.PlaySound(SoundID.Loot, true);
-        SelectBlueprint(selected, false);
+        SelectBlueprint(new GenericCargoItem(selected.itemType, selected.itemID, selected.rarity), false); // its text with the new progress
         if (inventory != null) inventory.RefreshIfOpen(null, true, true);
     }
 

@@ -455,13 +455,13 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// A place in the sector at least 150 units away from the given point.
+    /// A place in the sector 150 units to farthest away from the given point.
     /// </summary>
-    Vector3 RandomSectorPosition(Vector3 awayFrom)
+    Vector3 RandomSectorPosition(Vector3 awayFrom, float farthest = 400f)
     {
         Vector2 dir = UnityEngine.Random.insideUnitCircle.normalized;
         if (dir == Vector2.zero) dir = Vector2.up;
-        float dist = UnityEngine.Random.Range(150f, 400f);
+        float dist = UnityEngine.Random.Range(150f, farthest);
         return awayFrom + new Vector3(dir.x, 0, dir.y) * dist;
     }
 
@@ -619,7 +619,8 @@ public class GameManager : MonoBehaviour
         c.name = FactionDB.GetFaction(c.factionIndex).namePrefix + (model != null ? " " + model.modelName : "");
         if (sector.aiChars != null) sector.aiChars.Add(c);
 
-        GameObject go = SpawnShip(c, RandomSectorPosition(PlayerControl.inst.transform.position));
+        // Within the 300 units that even the smallest ship chases a target (AIControl.HasValidTarget), with room to spare.
+        GameObject go = SpawnShip(c, RandomSectorPosition(PlayerControl.inst.transform.position, 250f));
         if (go != null)
         {
             go.GetComponent<AIControl>().SetNewTarget(PlayerControl.inst.transform, true);

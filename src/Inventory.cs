@@ -196,15 +196,16 @@ public class Inventory : MonoBehaviour {
     }
 
     /// <summary>
-    /// The item's tooltip, beside the installed equipment of its kind or the current ship.
+    /// The item's tooltip, beside the installed equipment of its kind (none when there is none) or the current ship.
     /// </summary>
     public static void ShowItemTooltip(GenericCargoItem gci) {
         Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform;
         SpaceShip ss = GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
         GenericCargoItem installed = null;
         if (gci.itemType == 2) {
-            EquipmentType type = EquipmentDB.GetEquipment(gci.itemID).type;
-            InstalledEquipment ie = ss.shipData.equipments.Find(e => EquipmentDB.GetEquipment(e.equipmentID).type == type);
+            // Of the same kind: the same main effect (the type is Equipment for nearly every device).
+            int kind = EquipmentDB.GetEquipment(gci.itemID).effects[0].type;
+            InstalledEquipment ie = ss.shipData.equipments.Find(e => EquipmentDB.GetEquipment(e.equipmentID).effects[0].type == kind);
             if (ie != null) installed = new GenericCargoItem(2, ie.equipmentID, ie.rarity);
         }
         if (gci.itemType == ItemEntry.ENTRY_SHIP) installed = new GenericCargoItem(ItemEntry.ENTRY_SHIP, ss.shipData.shipModelID, 0);

@@ -18,7 +18,7 @@ public class NewGameSetup
     public int startQuestCode = 1;
     public int galaxySize = 31;
     public float startingCredits = 1000f;
-    public int startingGearCharges;
+    public int startingGearCharges = 10;
     /// <summary>Ship model id; 0 none chosen, -1 random.</summary>
     public int shipID;
     /// <summary>Special crew member taken as co-pilot, -1 for none.</summary>

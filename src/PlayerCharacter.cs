@@ -278,11 +278,11 @@ public class PlayerCharacter : BaseCharacter
     }
 
     /// <summary>
-    /// The rank as an index of the rank names (1 to 6).
+    /// The rank (1 to 6) as an index from the first rank name (0 to 5).
     /// </summary>
     public int GetRelevantLevelRankClamped(int rank)
     {
-        return Mathf.Clamp(rank, 1, MaxRelevantRank);
+        return Mathf.Clamp(rank, 1, MaxRelevantRank) - 1;
     }
     #endregion
 

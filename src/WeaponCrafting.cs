@@ -673,6 +673,7 @@ public class WeaponCrafting : MonoBehaviour {
             int wp = GameData.data.AddWeaponPreset(new WeaponPreset(newID, currComponents, currModifiers));
             // The dropdown index is offset by 1 because option 0 is the global entry.
             ShowWeaponPresets(wp + 1);
+            currWeapon = GameData.data.GetWeaponPreset(wp).Weapon; // the dropdown's preset load rebuilt it under the default name
         }
 
         cargoSystem.StoreItem(1, newID, rarity, 1, 0, inventoryID);

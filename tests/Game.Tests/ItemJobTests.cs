@@ -218,13 +218,14 @@ public class ItemJobTests
             Assert.Equal(5, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
 
             ss.cs.credits = 1000;
+            res.Find("EdtWeaponName").GetComponent<InputField>().text = "Sunburst";   // typed
             Press(res, "BtnBuild");
             CargoItem built = ss.cs.cargo.Find(c => c.itemType == 1);
-            Assert.Equal("Direct Laser", GameData.data.weaponList[built.itemID].name);
+            Assert.Equal("Sunburst", GameData.data.weaponList[built.itemID].name);
             Assert.Equal(-1, built.stockStationID);
             Assert.Equal(3, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
             Assert.Equal(1000 - cost, ss.cs.credits, 2);
-            Assert.Contains("Direct Laser</b></color></b> built.", Messages());
+            Assert.Contains("Sunburst</b></color></b> built.", Messages());
             Assert.True(PChar.Char.currXP > 0);
 
             // The design became a preset: copy it as text (the menu's buttons), start anew, paste it back, load it
@@ -234,7 +235,7 @@ public class ItemJobTests
             Press(w, "BtnMenu");
             Assert.True(w.Find("MenuPanel").gameObject.activeSelf);
             Press(w, "MenuPanel/BtnCopy");
-            Assert.Equal("<SV_WeaponPreset:Direct Laser:LAS01DMG01:df01>", GUIUtility.systemCopyBuffer);
+            Assert.Equal("<SV_WeaponPreset:Sunburst:LAS01DMG01:df01>", GUIUtility.systemCopyBuffer);
             Press(w, "MenuPanel/BtnReset");
             Assert.Equal("Components: 0", TextAt(res, "Text2"));
             Press(w, "BtnMenu");
@@ -244,7 +245,7 @@ public class ItemJobTests
             Press(w, "BtnMenu");
             Press(w, "MenuPanel/BtnReset");
             presets.value = 1;
-            Assert.Contains("Direct Laser", res.Find("EdtWeaponName").GetComponent<InputField>().text);
+            Assert.Contains("Sunburst", res.Find("EdtWeaponName").GetComponent<InputField>().text);
             Assert.True(w.Find("BtnDelete").gameObject.activeSelf);
             Press(w, "BtnDelete");
             Assert.True(w.Find("ConfirmDeletePanel").gameObject.activeSelf);
@@ -305,14 +306,13 @@ public class ItemJobTests
             Assert.Equal(2, Crafting.GetShipBonusCraftingCostWithGearCharges(velocity));
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 43, 1, 1);
             ss.cs.StoreItem(ItemEntry.ENTRY_ITEM, 44, 1, 1);
-            ss.shipData.gearChargeCount = 2;
             ShipEnhancementSlot offer = System.Array.Find(wc.transform.Find("ShipEnhancement/Available").GetComponentsInChildren<ShipEnhancementSlot>(), s => s.shipBonusID == 15);
             Press(canvas, "PlayerUI/BtnInventory");
             Press(offer.transform);
             Assert.Equal(new List<int> { 15 }, ss.shipData.enhancements);
             // The open inventory's rows follow the stacks the work used up (a row's buttons act on its stack's index).
             Assert.Equal(ss.cs.cargo.FindAll(c => c.stockStationID == -1).Count, canvas.Find("Inventory/Panel/Cargo").childCount);
-            Assert.Equal(0, ss.shipData.gearChargeCount);
+            Assert.Equal(8, ss.shipData.gearChargeCount);   // of the new game's 10
             Assert.Equal(0, Carried(ss, ItemEntry.ENTRY_ITEM, 43));
             ShipEnhancementSlot slot = installed.GetChild(0).GetComponent<ShipEnhancementSlot>();
             float scale = 1f + ss.stats.enhancementModBonus;

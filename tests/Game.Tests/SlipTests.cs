@@ -717,4 +717,78 @@ public class SlipTests
         }
         finally { Harness.End(); }
     }
+
+    // ---------- issue 27 ----------
+
+    // Items 1, 2: a hold row's tooltip compares with the installed part of the same main effect (none where none
+    // is installed) and names the knowledge rank, the highest included.
+    [Fact]
+    public void EquipmentTooltipsCompareWithTheSameKindAndNameTheRank()
+    {
+        try
+        {
+            SpaceShip ship = Harness.NewGame();
+            Text tip = Canvas("Tooltip/Text").GetComponent<Text>(), tip2 = Canvas("Tooltip2/Text").GetComponent<Text>();
+            System.Action<int> hover = id =>
+            {
+                ship.cs.StoreItem(2, id, 1);
+                if (Canvas("Inventory/Panel").gameObject.activeSelf) Canvas("PlayerUI/BtnInventory").GetComponent<Button>().onClick.Invoke();
+                Canvas("PlayerUI/BtnInventory").GetComponent<Button>().onClick.Invoke();   // opened with its rows
+                Transform row = Canvas("Inventory/Panel/Cargo").GetChild(ship.cs.cargo.FindAll(c => c.stockStationID == -1).FindIndex(c => c.itemType == 2 && c.itemID == id));
+                row.GetComponent<UnityEngine.EventSystems.EventTrigger>().OnPointerEnter(null);
+            };
+            int reactor = ship.shipData.equipments[0].equipmentID;
+            InstalledEquipment drive = ship.shipData.equipments.Find(e => EquipmentDB.GetEquipment(e.equipmentID).effects[0].type == 3);
+            Assert.Equal(0, EquipmentDB.GetEquipment(reactor).effects[0].type);
+            hover(1);   // Ion Impulse Drive
+            Assert.Contains(new GenericCargoItem(2, drive.equipmentID, drive.rarity).str, tip2.text);
+            Assert.DoesNotContain(new GenericCargoItem(2, reactor, 1).str, tip2.text);
+
+            // A kind not installed: no comparison; a piece three tech levels up names the top rank.
+            int other = Enumerable.Range(0, 66).First(id => EquipmentDB.GetEquipment(id).TechLevel(1) >= PChar.techLevel + 3
+                && !ship.shipData.equipments.Exists(e => EquipmentDB.GetEquipment(e.equipmentID).effects[0].type == EquipmentDB.GetEquipment(id).effects[0].type));
+            hover(other);
+            Assert.False(tip2.gameObject.activeInHierarchy, "nothing to compare");
+            Assert.Contains("at rank <b>" + Lang.Get(5, 306) + "(", tip.text);
+        }
+        finally { Harness.End(); }
+    }
+
+    // Item 4: a patrol sent after the player comes within the range it chases, and keeps its target.
+    [Fact]
+    public void PatrolsArePlacedWithinTheRangeTheyChase()
+    {
+        try
+        {
+            SpaceShip player = Harness.NewGame();
+            for (int i = 0; i < 8; i++)
+            {
+                SpaceShip e = Enemy(player);
+                Assert.InRange(Vector3.Distance(e.transform.position, player.transform.position), 150f, 300f);
+                Assert.Equal(player.transform, e.GetComponent<AIControl>().target);
+                e.gameObject.SetActive(false);
+            }
+        }
+        finally { Harness.End(); }
+    }
+
+    // Item 5: a ship that rams an asteroid damages it, without an exception.
+    [Fact]
+    public void RammingAnAsteroidDamagesIt()
+    {
+        List<string> errors = new List<string>();
+        Application.LogCallback log = (m, trace, t) => { if (t == LogType.Exception) errors.Add(m + trace); };
+        try
+        {
+            SpaceShip ship = Harness.NewGame(3);
+            Asteroid rock = Object.FindObjectsOfType<Asteroid>().First();
+            Application.logMessageReceived += log;
+            ship.transform.position = rock.transform.position + new Vector3(0, 0, -20);
+            ship.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, 40);
+            Harness.Run(1f);
+            Assert.Empty(errors);
+            Assert.True(rock == null || rock.currHP < rock.baseHP, "the asteroid is damaged");
+        }
+        finally { Application.logMessageReceived -= log; Harness.End(); }
+    }
 }
