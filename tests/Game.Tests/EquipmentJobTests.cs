@@ -230,7 +230,7 @@ public class EquipmentJobTests
                 Uninstall(ship, eq.id);
                 Assert.DoesNotContain(ship.activeEquips, a => a.id == eq.id);
                 Harness.Run(0.5f);
-                Assert.Null(ship.GetComponentInChildren<BuffControl>()); // its buff ended with it
+                Assert.DoesNotContain(ship.GetComponentsInChildren<BuffControl>(), b => !b.name.StartsWith("GearCharges")); // its buff ended with it (the start's gear charges stay)
             }
 
             // The warp drive activator warps to the galaxy map's selected sector.
