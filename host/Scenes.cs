@@ -129,13 +129,14 @@ public static class Scenes
         market.content = Node(market.transform, "Content").transform;
         market.slotPrefab = Prefab("UI/MarketSlot");
 
-        // The inventory: a row per cargo stack carried and per stack stored at the docked station.
+        // The inventory: a row per cargo stack carried, per stack stored at the docked station and per weapon and device installed.
         Transform inv = Node(canvas, "Inventory").transform;
         foreach (string text in new[] { "CargoText", "StationText", "CreditsText" }) Label(inv, "Panel/" + text);
         Hide(inv.Find("Panel").gameObject);
         Inventory inventory = inv.gameObject.AddComponent<Inventory>();
         inventory.cargoContent = Node(inv, "Panel/Cargo").transform;
         inventory.stationContent = Node(inv, "Panel/Station").transform;
+        inventory.installedContent = Node(inv, "Panel/Installed").transform;
         inventory.slotPrefab = Prefab("UI/CargoSlot");
 
         // The quantity field is an integer field: it takes digits only.

@@ -2,9 +2,10 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// One row of the inventory: a cargo stack carried or stored at the docked station. Its buttons
-/// open the input dialog (sell, load or unload, jettison, rename) or, for a crew member, the crew
-/// assign dialog; hovering shows the item's tooltip.
+/// One row of the inventory: a cargo stack carried or stored at the docked station, or a weapon or
+/// device installed on the ship. Its buttons open the input dialog (sell, load or unload, jettison,
+/// rename) or, for a crew member, the crew assign dialog; while docked they install a carried weapon
+/// or device, or remove an installed one; hovering shows the item's tooltip.
 /// </summary>
 public class CargoSlot : MonoBehaviour {
 
@@ -23,6 +24,28 @@ public class CargoSlot : MonoBehaviour {
         transform.Find("BtnJettison").gameObject.SetActive(carried);
         transform.Find("BtnRename").gameObject.SetActive(item.itemType == 1 || item.itemType == ItemEntry.ENTRY_CREW);
         transform.Find("BtnAssign").gameObject.SetActive(carried && item.itemType == ItemEntry.ENTRY_CREW);
+        transform.Find("BtnInstall").gameObject.SetActive(docked && carried && (item.itemType == 1 || item.itemType == 2));
+        transform.Find("BtnRemove").gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// An installed weapon or device, at index in the ship's list: only Remove, when removable.
+    /// </summary>
+    public void SetupInstalled(int index, GenericCargoItem gci, string text, bool removable) {
+        this.index = index;
+        this.gci = gci;
+        transform.Find("Name").GetComponent<Text>().text = text;
+        foreach (Transform child in transform) {
+            if (child.name.StartsWith("Btn")) child.gameObject.SetActive(child.name == "BtnRemove" && removable);
+        }
+    }
+
+    public void Install() {
+        Inventory.instance.Install(item);
+    }
+
+    public void Remove() {
+        Inventory.instance.Uninstall(gci.itemType, index);
     }
 
     public void Sell() {

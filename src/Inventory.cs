@@ -6,7 +6,8 @@ using UnityEngine.UI;
 /// The inventory panel: the ship's cargo and, while docked, the stock kept at that station.
 /// Selling, loading, unloading and jettisoning are confirmed through the input dialog, which
 /// holds the chosen cargo index in var1. The panel shows while its "Panel" child is active; its
-/// rows' buttons open that dialog.
+/// rows' buttons open that dialog. While docked a carried weapon or device is installed on the ship
+/// and an installed one (listed under installedContent) removed into the hold.
 /// </summary>
 public class Inventory : MonoBehaviour {
 
@@ -28,6 +29,7 @@ public class Inventory : MonoBehaviour {
 
     public Transform cargoContent;
     public Transform stationContent;
+    public Transform installedContent;
     public GameObject slotPrefab;
 
     private GameObject panel;
@@ -132,6 +134,71 @@ public class Inventory : MonoBehaviour {
         RefreshIfOpen(null, true, true);
     }
 
+    /// <summary>
+    /// Installs one weapon or device of a carried stack on the ship when the ship's rules allow it:
+    /// room on the least used weapon slot or in the equipment space (a drone bay counts the hangar),
+    /// the ship class, the reputation, and no unique effect installed unless the device replaces it
+    /// (the replaced one goes to the hold). A refusal shows why.
+    /// </summary>
+    public void Install(CargoItem ci) {
+        SpaceShip ss = PlayerCargo.GetComponent<SpaceShip>();
+        GameDataInfo data = GameData.data;
+        string refusal = null;
+        if (ci.itemType == 1) {
+            float space = data.weaponList[ci.itemID].space;
+            sbyte slot = ss.GetLeastUsedWeaponSlot(space, ss.shipData.GetShipModelData(), -1);
+            // A new weapon takes the primary fire key, or the secondary when a weapon already has it.
+            KeyCode key = ss.shipData.weapons.Exists(w => w.key == KeyCode.Mouse0) ? KeyCode.Mouse1 : KeyCode.Mouse0;
+            if (ss.shipData.GetFreeSpaceOnWeaponsOnSlot(slot) < space) refusal = Lang.Get(6, 98, Lang.Get(5, 151)); // Weapon space is full.
+            else data.EquipWeapon(ci.itemID, slot, key, ci.rarity);
+        } else {
+            Equipment e = EquipmentDB.GetEquipment(ci.itemID);
+            InstalledEquipment unique = e.effects.Exists(f => f.uniqueLevel > 0) ? ss.shipData.GetUniqueEquipmentInstalled(e) : null;
+            if (ss.shipClass < (int)e.minShipClass) refusal = Lang.Get(5, 178, e.minShipClass.ToString());
+            else if (!e.CheckReputationRequisite()) refusal = Lang.Get(5, 117) + " " + FactionDB.GetFaction(e.repReq.factionIndex).factionName + ": " + (TFactionRelation)e.repReq.repNeeded;
+            else if (unique != null && !e.uniqueReplacement) refusal = Lang.Get(5, 176);
+            else if (data.CheckEquipmentSpace(unique, ss.stats.modelData, e.IsDrone) < e.space) refusal = Lang.Get(6, 98, Lang.Get(5, 334)); // Equipment space is full.
+            else {
+                if (unique != null) TakeOff(2, ss.shipData.equipments.IndexOf(unique));
+                data.InstallEquipment(e, ci.rarity, GameOptions.defaultKeys.GetKey(e.id));
+            }
+        }
+        if (refusal != null) {
+            InfoPanelControl.inst.ShowWarning(refusal, 1, true);
+            return;
+        }
+        RemoveFromStack(ci, 1);
+        RebuildShip(ss);
+    }
+
+    /// <summary>
+    /// Takes one installed weapon (itemType 1) or device (2), at index in the ship's list, back into the hold.
+    /// </summary>
+    public void Uninstall(int itemType, int index) {
+        TakeOff(itemType, index);
+        RebuildShip(PlayerCargo.GetComponent<SpaceShip>());
+    }
+
+    private void TakeOff(int itemType, int index) {
+        SpaceShipData sd = GameData.data.spaceShipData;
+        if (itemType == 1) {
+            PlayerCargo.StoreItem(1, sd.weapons[index].weaponIndex, sd.weapons[index].rarity);
+            sd.weapons.RemoveAt(index);
+            return;
+        }
+        InstalledEquipment ie = sd.equipments[index];
+        PlayerCargo.StoreItem(2, ie.equipmentID, ie.rarity);
+        if (--ie.qnt <= 0) sd.equipments.Remove(ie);
+    }
+
+    // The ship rebuilt from its data at once (stats, weapons, active devices); what no longer fits goes to the hold.
+    private void RebuildShip(SpaceShip ss) {
+        ss.changeActiveEquipment = true;
+        ss.GetComponent<PlayerControl>().CalculateShip(true);
+        ss.VerifyShipCargoAndEquipment();
+        RefreshIfOpen(null, true, true);
+    }
+
     private void RemoveFromStack(CargoItem ci, int qnt) {
         ci.qnt -= qnt;
         if (ci.qnt <= 0) PlayerCargo.cargo.Remove(ci);
@@ -151,9 +218,9 @@ public class Inventory : MonoBehaviour {
     }
 
     /// <summary>
-    /// Rewrites the shown lists when the panel is open: one row (CargoSlot) per stack carried and,
-    /// while docked, per stack stored at this station. selectItem, when given, is marked as the
-    /// chosen entry.
+    /// Rewrites the shown lists when the panel is open: one row (CargoSlot) per stack carried, per
+    /// weapon and device installed and, while docked, per stack stored at this station. selectItem,
+    /// when given, is marked as the chosen entry.
     /// </summary>
     public void RefreshIfOpen(CargoItem selectItem, bool refreshShip, bool refreshStation) {
         if (selectItem != null) selectedItem = selectItem;
@@ -165,6 +232,7 @@ public class Inventory : MonoBehaviour {
         if (refreshShip) {
             cargoText.text = cargoSys.GetUsedCargoSpace().ToString("0.##") + " / " + cargoSys.cargoSpace;
             ListStacks(cargoSys.cargo, -1, ss, cargoContent);
+            ListInstalled(ss.shipData);
         }
         if (refreshStation) {
             stationText.text = inStation ? currStation.stationName : string.Empty;
@@ -182,6 +250,24 @@ public class Inventory : MonoBehaviour {
             string text = (c == selectedItem ? "> " : "") + (c.qnt > 1 ? "(" + c.qnt + ") " : "") + gci.name;
             Instantiate(slotPrefab, content).GetComponent<CargoSlot>().Setup(i, c, gci, text, inStation);
         }
+    }
+
+    // Installed rows name the key; Remove shows while docked, not for a permanent device.
+    private void ListInstalled(SpaceShipData sd) {
+        ClearRows(installedContent);
+        for (int i = 0; i < sd.weapons.Count; i++) {
+            AddInstalledRow(1, i, sd.weapons[i].weaponIndex, sd.weapons[i].rarity, 1, sd.weapons[i].key, inStation);
+        }
+        for (int i = 0; i < sd.equipments.Count; i++) {
+            InstalledEquipment ie = sd.equipments[i];
+            AddInstalledRow(2, i, ie.equipmentID, ie.rarity, ie.qnt, ie.buttonCode, inStation && !EquipmentDB.GetEquipment(ie.equipmentID).permanent);
+        }
+    }
+
+    private void AddInstalledRow(int itemType, int index, int itemID, int rarity, int qnt, KeyCode key, bool removable) {
+        GenericCargoItem gci = new GenericCargoItem(itemType, itemID, rarity);
+        string text = (qnt > 1 ? "(" + qnt + ") " : "") + gci.name + (key != KeyCode.None ? " [" + PChar.ModifyKey(key) + "]" : "");
+        Instantiate(slotPrefab, installedContent).GetComponent<CargoSlot>().SetupInstalled(index, gci, text, removable);
     }
 
     /// <summary>
