@@ -149,7 +149,7 @@ public class Inventory : MonoBehaviour {
             sbyte slot = ss.GetLeastUsedWeaponSlot(space, ss.shipData.GetShipModelData(), -1);
             // A new weapon takes the primary fire key, or the secondary when a weapon already has it.
             KeyCode key = ss.shipData.weapons.Exists(w => w.key == KeyCode.Mouse0) ? KeyCode.Mouse1 : KeyCode.Mouse0;
-            if (ss.shipData.GetFreeSpaceOnWeaponsOnSlot(slot) < space) refusal = Lang.Get(6, 98, Lang.Get(5, 151)); // Weapon space is full.
+            if (data.CheckWeaponSpace() < space || ss.shipData.GetFreeSpaceOnWeaponsOnSlot(slot) < space) refusal = Lang.Get(6, 98, Lang.Get(5, 151)); // Weapon space is full.
             else data.EquipWeapon(ci.itemID, slot, key, ci.rarity);
         } else {
             Equipment e = EquipmentDB.GetEquipment(ci.itemID);
