@@ -193,6 +193,9 @@ public static class Scenes
         Node(shipImage, "CameraBase/Camera/Light").AddComponent<Light>();
         shipImage.Find("CameraBase/Camera").gameObject.AddComponent<Camera>();
         ShipImageControl shipImageControl = shipImage.gameObject.AddComponent<ShipImageControl>();
+        // The pilot's progress: the level bar, XP by kind, the deeds and the explorer, fleet commander and space pilot bonuses.
+        Image levelBar = Add<Image>(charPanel, "LevelBar");
+        Text[] charTexts = Array.ConvertAll(new[] { "XPStats", "GeneralStats", "ExplorerBonus", "FleetCommanderBonus", "SpacePilotBonus" }, t => Label(charPanel, t));
         Hide(charPanel.gameObject);
         Add<Image>(canvas, "UICover/Panel");
         Add<UICoverControl>(canvas, "UICover");
@@ -208,7 +211,11 @@ public static class Scenes
         Btn(ui, "BtnCharacter", "Character", () =>
         {
             charPanel.gameObject.SetActive(!charPanel.gameObject.activeSelf);
-            if (charPanel.gameObject.activeSelf) shipImageControl.Setup(player.GetComponent<SpaceShip>());
+            if (!charPanel.gameObject.activeSelf) return;
+            shipImageControl.Setup(player.GetComponent<SpaceShip>());
+            levelBar.fillAmount = PChar.GetXPProgress();
+            string[] texts = { PChar.GetXpStats(), PChar.GetGeneralStats(), PChar.GetExplorerBonus(), PChar.GetFleetCommanderBonus(), PChar.GetSpacePilotBonus() };
+            for (int i = 0; i < texts.Length; i++) charTexts[i].text = texts[i];
         });
         Btn(ui, "BtnFleet", "Fleet", () => { if (fleet.gameObject.activeSelf) fleet.gameObject.SetActive(false); else fleet.Refresh(); });
 
@@ -437,7 +444,9 @@ public static class Scenes
         Options(m);
         // The tutorial switch is the character's (PChar.Char, which ShowData reads only in the game): not shown in the menu scene.
         if (mode == 1) Hide(m.Find("Setup/GeneralPanel/TutorialMode").gameObject);
-        Add<HelpControl>(m, "Help");
+        // The help screen's lore lines (Language/english_lore.txt, lines 0 to 2).
+        Transform help = Add<HelpControl>(m, "Help").transform;
+        for (int i = 0; i < 3; i++) Label(help, "Lore" + i).gameObject.AddComponent<LoreText>().textIndex = i;
         Node(m, "ControlMapper");
         return menu;
     }
@@ -511,6 +520,8 @@ public static class Scenes
         Tick(gen, "ShowHostile", setup.SetShowHostileNames); Tick(gen, "ShowAllied", setup.SetShowAlliedNames);
         Tick(gen, "ColorblindMode", setup.SetColorblindMode);
         gen.Find("AutoSaveMode/AutoSaveTime").GetComponent<InputField>().onEndEdit.AddListener(setup.SetAutoSaveTime);
+        // In the game the ship's keys rest while the field is selected (what is typed there is not flown); SetAutoSaveTime gives them back.
+        if (menu.GetComponent<MenuControl>().menuMode == 2) Pointer(gen.Find("AutoSaveMode/AutoSaveTime").gameObject, null, null, null, setup.EnterInputLabel);
         // A colour row picks which colour SetRelationColor changes (0 friendly ... 5 attack drones).
         string[] colors = { "FriendlyColor", "NeutralColor", "HostileColor", "AlliedColor", "RepairDroneColor", "AttackDroneColor" };
         for (int i = 0; i < colors.Length; i++)
@@ -592,11 +603,11 @@ public static class Scenes
 
     static void Hide(GameObject go) { go.SetActive(false); }
 
-    // The pointer joins of an object (EventTrigger): hover enter and exit, and a click when given.
-    static void Pointer(GameObject go, UnityAction enter, UnityAction exit, UnityAction click)
+    // The pointer joins of an object (EventTrigger): hover enter and exit, a click and a selection, each when given.
+    static void Pointer(GameObject go, UnityAction enter, UnityAction exit, UnityAction click, UnityAction select = null)
     {
         EventTrigger trigger = go.AddComponent<EventTrigger>();
-        foreach (var join in new[] { Tuple.Create(EventTriggerType.PointerEnter, enter), Tuple.Create(EventTriggerType.PointerExit, exit), Tuple.Create(EventTriggerType.PointerClick, click) })
+        foreach (var join in new[] { Tuple.Create(EventTriggerType.PointerEnter, enter), Tuple.Create(EventTriggerType.PointerExit, exit), Tuple.Create(EventTriggerType.PointerClick, click), Tuple.Create(EventTriggerType.Select, select) })
         {
             if (join.Item2 == null) continue;
             EventTrigger.Entry entry = new EventTrigger.Entry { eventID = join.Item1 };

@@ -136,7 +136,11 @@ public class GenericCargoItem
                 if (cm == null) {
                     return "CREW ERROR";
                 }
-                return "<size=14><b>" + name + "</b></size> [" + cm.aiChar.level + "]\n\n" + cm.GetRequirementString();
+                // Then each bonus the member brings, the fleet-ship and drone headers once in the list.
+                string text = "<size=14><b>" + name + "</b></size> [" + cm.aiChar.level + "]\n\n" + cm.GetRequirementString();
+                ShipBonus.hideFleetShipGainText = ShipBonus.hideDronesGainText = false;
+                foreach (SkillShipBonus b in cm.GetAllSkillShipBonus()) text += b.GetString(ColorSys.infoText3, ss, false, false);
+                return text;
             }
         }
         return string.Empty;

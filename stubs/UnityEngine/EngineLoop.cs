@@ -53,6 +53,7 @@ namespace UnityEngine
             }
 
             RunStarts();
+            Physics.SendMouseEvents();
             foreach (MonoBehaviour mb in behaviours.ToArray()) if (mb.lifeOn && mb.lifeStarted && !mb.destroyed) CallMessage(mb, "Update");
             RunInvokes();
             ResumeCoroutines(WaitKind.Frame);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Physics, RaycastHit, Collision, LayerMask...): plain distance tests on
-// collider bounds; each fixed step integrates rigidbodies and sends trigger/collision messages for overlapping pairs.
+// collider bounds; each fixed step integrates rigidbodies and sends trigger/collision messages for overlapping pairs;
+// each frame the mouse messages go to the object under the pointer.
 using System;
 using System.Collections.Generic;
 
@@ -72,6 +73,7 @@ namespace UnityEngine
 
         static readonly HashSet<long> ignored = new HashSet<long>();
         static Dictionary<long, Pair> touching = new Dictionary<long, Pair>();
+        static GameObject hovered;
 
         class Pair { public Collider a, b; public bool trigger; }
 
@@ -82,7 +84,7 @@ namespace UnityEngine
             return ((long)x << 32) ^ (uint)y;
         }
 
-        internal static void Reset() { ignored.Clear(); touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); queriesHitTriggers = true; }
+        internal static void Reset() { ignored.Clear(); touching.Clear(); hovered = null; gravity = new Vector3(0f, -9.81f, 0f); queriesHitTriggers = true; }
 
         public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
 
@@ -148,6 +150,26 @@ namespace UnityEngine
             }
             hits.Sort((x, y) => x.distance.CompareTo(y.distance));
             return hits.ToArray();
+        }
+
+        // ---------------- the mouse messages, each frame before Update ----------------
+        // OnMouseEnter/OnMouseOver/OnMouseExit to the object under the pointer: a ray from the main camera through
+        // Input.mousePosition; the hit collider's rigidbody object gets them, else the collider's own object.
+        internal static void SendMouseEvents()
+        {
+            Camera cam = Camera.main;
+            GameObject now = null;
+            RaycastHit hit;
+            if (cam != null)
+            {
+                Vector3 m = Input.mousePosition, near = cam.ScreenToWorldPoint(new Vector3(m.x, m.y, cam.nearClipPlane));
+                Vector3 ray = cam.ScreenToWorldPoint(new Vector3(m.x, m.y, cam.farClipPlane)) - near;
+                if (Raycast(near, ray, out hit, ray.magnitude)) now = hit.rigidbody != null ? hit.rigidbody.gameObject : hit.collider.gameObject;
+            }
+            if (hovered != now && hovered) DeliverTo(hovered, "OnMouseExit", null);
+            if (hovered != now && now != null) DeliverTo(now, "OnMouseEnter", null);
+            hovered = now;
+            if (now != null) DeliverTo(now, "OnMouseOver", null);
         }
 
         // ---------------- the fixed step ----------------

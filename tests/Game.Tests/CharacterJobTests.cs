@@ -345,6 +345,22 @@ public class CharacterJobTests
     }
 
     [Fact]
+    public void ACrewRowsTooltipListsEachOfTheMembersBonuses()
+    {
+        try
+        {
+            Harness.Dock(Harness.NewGame());
+            CrewHireSlot row = Canvas("StationDocking/DockingPanel/Crew/Content").GetComponentInChildren<CrewHireSlot>();
+            row.GetComponent<EventTrigger>().OnPointerEnter(null);
+            string tip = Canvas("Tooltip/Text").GetComponent<Text>().text;
+            List<SkillShipBonus> bonuses = row.crewMember.GetAllSkillShipBonus();
+            Assert.NotEmpty(bonuses);
+            foreach (SkillShipBonus b in bonuses) Assert.Contains("[T" + b.level + "] </b></color>" + b.GetShipBonus().GetStr(b.level, b.modifier, ColorSys.infoText3, true), tip);
+        }
+        finally { Harness.End(); }
+    }
+
+    [Fact]
     public void EveryCrewBonusRaisesItsStatByLevelAndModifierAndShowsItsLine()
     {
         try

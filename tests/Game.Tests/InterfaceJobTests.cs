@@ -268,6 +268,7 @@ public class InterfaceJobTests
             menu.Find("Panel/BtnHelp").GetComponent<Button>().onClick.Invoke();
             Assert.True(menu.Find("Help").gameObject.activeSelf);
             Press(KeyCode.Escape);
+            Assert.Equal("Independent pilots trade, mine and fight to make a name for themselves.", menu.Find("Help/Lore2").GetComponent<Text>().text);
             Assert.False(menu.Find("Help").gameObject.activeSelf);
             Assert.True(menu.Find("Panel").gameObject.activeSelf);
         }

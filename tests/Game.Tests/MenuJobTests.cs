@@ -225,6 +225,34 @@ public class MenuJobTests
             NewProgramStart();
         }
     }
+    // In the game the auto-save time field, once selected, takes the keys typed: the map key stays in it until it is left.
+    [Fact]
+    public void KeysTypedInTheAutoSaveTimeFieldStayInTheField()
+    {
+        byte[] prefs = Keep(PrefsFile);
+        try
+        {
+            Harness.NewGame();
+            MenuControl pause = Menu();
+            Press(KeyCode.Escape);
+            Click(pause.transform, "Panel/BtnOptions");
+            GameObject field = pause.setupControl.transform.Find("GeneralPanel/AutoSaveMode/AutoSaveTime").gameObject;
+            KeyCode map = GameManager.instance.GetControlKey(GameManager.KEY_GALAXY_MAP);
+            foreach (UnityEngine.EventSystems.ISelectHandler h in field.GetComponents<UnityEngine.EventSystems.ISelectHandler>()) h.OnSelect(null);
+            Press(map);
+            Assert.False(GalaxyMap.instance.IsOpen);
+            foreach (UnityEngine.EventSystems.IDeselectHandler h in field.GetComponents<UnityEngine.EventSystems.IDeselectHandler>()) h.OnDeselect(null);
+            Press(map);
+            Assert.True(GalaxyMap.instance.IsOpen);
+        }
+        finally
+        {
+            Harness.End();
+            PutBack(PrefsFile, prefs);
+            NewProgramStart();
+        }
+    }
+
     // ---------- J3 language ----------
 
     [Fact]

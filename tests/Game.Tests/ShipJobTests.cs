@@ -168,7 +168,7 @@ public class ShipJobTests
     static WeaponImpact Hit() { return new WeaponImpact((int)ImpactMode.SingleHit, (int)ImpactTextMode.Normal); }
 
     [Fact]
-    public void HitsTakeTheShieldThenTheHullAndTheKillPaysXpReputationAndLoot()
+    public void HitsTakeTheShieldThenTheHullAndTheKillPaysXpReputationAndLootShownOnTheCharacterScreen()
     {
         try
         {
@@ -206,6 +206,18 @@ public class ShipJobTests
             Assert.True(PChar.Char.currXP > xp, "XP earned");
             Assert.True(PChar.GetRep((int)TFaction.Pirates) < rep, "reputation with the pirates drops");
             Assert.True(Object.FindObjectsOfType<Collectible>().Length > loot, "loot dropped");
+
+            // The character screen, opened after the kill: the level bar, the XP by kind, the deeds and the three bonuses.
+            Transform canvas = GameObject.FindGameObjectWithTag("MainCanvas").transform, panel = canvas.Find("Character/MainPanel");
+            canvas.Find("PlayerUI/BtnCharacter").GetComponent<Button>().onClick.Invoke();
+            float bar = panel.Find("LevelBar").GetComponent<Image>().fillAmount;
+            Assert.True(bar > 0f, "the kill's XP fills the level bar");
+            Assert.Equal(PChar.GetXPProgress(), bar);
+            Assert.Contains(Lang.Get(SkillDB.LangSection, 217) + ": <b>" + PChar.Char.xpCount.Sum().ToString("N0") + "</b>", panel.Find("XPStats").GetComponent<Text>().text);
+            Assert.Equal(PChar.GetGeneralStats(), panel.Find("GeneralStats").GetComponent<Text>().text);
+            Assert.Contains(Lang.Get(5, 395), panel.Find("ExplorerBonus").GetComponent<Text>().text);
+            Assert.Contains(Lang.Get(5, 400), panel.Find("FleetCommanderBonus").GetComponent<Text>().text);
+            Assert.Contains(Lang.Get(0, 350), panel.Find("SpacePilotBonus").GetComponent<Text>().text);
         }
         finally { Harness.End(); }
     }
@@ -399,6 +411,24 @@ public class ShipJobTests
             Assert.Equal(hp, e.currHP);
             Assert.False(saw.GetComponent<AudioSource>().isPlaying);
             Assert.False(saw.transform.Find("Particles").GetComponent<ParticleSystem>().isPlaying);
+        }
+        finally { Harness.End(); }
+    }
+
+    // The pointer resting on a pirate for a quarter second makes it the target.
+    [Fact]
+    public void AHoveredPirateBecomesTheTarget()
+    {
+        try
+        {
+            SpaceShip player = NewGame();
+            SpaceShip pirate = Pirate(player.transform.position + new Vector3(10, 0, 20));
+            PlayerControl pc = player.GetComponent<PlayerControl>();
+            Input.mousePosition = Camera.main.WorldToScreenPoint(pirate.transform.position);
+            Harness.Run(0.1f);
+            Assert.Null(pc.target);
+            Harness.Run(0.2f);
+            Assert.Same(pirate.transform, pc.target);
         }
         finally { Harness.End(); }
     }
