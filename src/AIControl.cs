@@ -275,6 +275,7 @@ public class AIControl : MonoBehaviour {
     /// </summary>
     public virtual void Die(float hpRatioDealt) {
         dead = true;
+        if (GameManager.instance != null) GameManager.instance.HideoutShipDestroyed(this);
         HoldFireAll();
         if (hpRatioDealt >= 0.2f && PlayerControl.inst != null && !isPlayerFleet) {
             BroadcastSignal("UnderAttack", PlayerControl.inst.transform);

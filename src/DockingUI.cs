@@ -87,6 +87,7 @@ public class DockingUI : MonoBehaviour
         ss.HideShip();
 
         station.UpdateData();
+        QuestControl.instance.VerifyQuestsByType(QuestObjectiveType.GoToStation, station.id);
         if (Inventory.instance != null) Inventory.instance.currStation = station;
         GetComponentInChildren<Market>(true).Show(station);
         // The trade codex remembers the item prices of this market.
@@ -277,6 +278,7 @@ public class DockingUI : MonoBehaviour
             return false;
         }
 
+        sq.quest.chainQuests = sq.chainQuests;
         QuestControl.instance.AddQuest(sq.quest);
         station.quests.RemoveAt(selectedQuestIndex);
         CloseStationQuest();

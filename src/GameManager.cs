@@ -7,9 +7,9 @@ using UnityEngine.SceneManagement;
 /// The scene's game manager (object tagged "GameManager", with GameData, LootSystem and the sound
 /// AudioSources). It exists in the menu and in the game scene. In the game scene (gameSceneName)
 /// it builds the current sector from GameData.data: stations, the player's ship, its escorts,
-/// the sector's NPC ships and drifting objects. It also owns the effect, HP bar, label, floating
-/// text and projectile pools, the control key table, and the timers for auto-save, level-up
-/// checks and hostile patrols.
+/// the sector's NPC ships, its Marauder hideouts' ships and drifting objects. It also owns the
+/// effect, HP bar, label, floating text and projectile pools, the control key table, and the
+/// timers for auto-save, level-up checks and hostile patrols.
 /// </summary>
 public class GameManager : MonoBehaviour
 {
@@ -110,6 +110,8 @@ public class GameManager : MonoBehaviour
     readonly Dictionary<int, GameObject> stationObjects = new Dictionary<int, GameObject>();
     readonly List<GameObject> driftingObjects = new List<GameObject>();
     readonly List<GameObject> jumpGateObjects = new List<GameObject>();
+    /// <summary>The ships of the sector's Marauder hideouts, by hideout index (TSector.hideouts).</summary>
+    readonly Dictionary<AIControl, int> hideoutShips = new Dictionary<AIControl, int>();
 
     void Awake()
     {
@@ -211,6 +213,7 @@ public class GameManager : MonoBehaviour
         if (player != null) MakeSafePosition(player.transform.position, 4 * player.transform.localScale.x);
         SpawnMercenaries(player);
         SpawnSectorNPCs(sector, player);
+        SpawnHideouts(sector);
         SpawnDriftingObjects(sector);
 
         inGame = true;
@@ -455,6 +458,44 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Each Marauder hideout not cleared yet has three pirate ships of its level about it.
+    /// </summary>
+    void SpawnHideouts(TSector sector)
+    {
+        hideoutShips.Clear();
+        for (int h = 0; h < sector.hideouts.Count; h++)
+        {
+            Hideout hideout = sector.hideouts[h];
+            for (int i = 0; hideout.type == HideoutType.Marauder && !hideout.cleared && i < 3; i++)
+            {
+                AICharacter c = NewShipChar(3, hideout.level);
+                c.AIType = (sbyte)AIType.Pirate;
+                Vector2 p = new Vector2(hideout.x, hideout.y) + UnityEngine.Random.insideUnitCircle * 40f;
+                GameObject go = SpawnShip(c, new Vector3(p.x, 0, p.y));
+                if (go != null) hideoutShips[go.GetComponent<AIControl>()] = h;
+            }
+        }
+    }
+
+    /// <summary>
+    /// A hideout's ship is destroyed: with the last of them the hideout is cleared, and the step of
+    /// the clear-out quest aimed at it (code 5, par3 the hideout) is met.
+    /// </summary>
+    public void HideoutShipDestroyed(AIControl ship)
+    {
+        int h;
+        if (!hideoutShips.TryGetValue(ship, out h)) return;
+        hideoutShips.Remove(ship);
+        if (hideoutShips.ContainsValue(h)) return;
+        GameData.data.GetCurrentSector().hideouts[h].cleared = true;
+        int q = PChar.Char.GetActiveQuestWithObjective(5, QuestObjectiveType.Clear_Eliminate, h);
+        if (q < 0) return;
+        Quest quest = PChar.Char.activeQuests[q];
+        quest.objectives[QuestDB.GetQuestObjectiveIndex(quest, QuestObjectiveType.Clear_Eliminate)].par4 = 0;
+        QuestControl.instance.VerifyQuestsByType(QuestObjectiveType.Clear_Eliminate);
+    }
+
+    /// <summary>
     /// A place in the sector at least 150 units away from the given point.
     /// </summary>
     Vector3 RandomSectorPosition(Vector3 awayFrom)
@@ -610,13 +651,7 @@ public class GameManager : MonoBehaviour
     {
         if (PlayerControl.inst == null) return;
 
-        AICharacter c = new AICharacter();
-        c.factionIndex = sector.factionControl;
-        c.level = Mathf.Max(1, sector.level);
-        c.shipData = PatrolShip(c.factionIndex, c.level);
-        // Named after its faction and ship, e.g. "Pirate Reaver", for its label.
-        ShipModelData model = ShipDB.GetModel(c.shipData.shipModelID);
-        c.name = FactionDB.GetFaction(c.factionIndex).namePrefix + (model != null ? " " + model.modelName : "");
+        AICharacter c = NewShipChar(sector.factionControl, sector.level);
         if (sector.aiChars != null) sector.aiChars.Add(c);
 
         GameObject go = SpawnShip(c, RandomSectorPosition(PlayerControl.inst.transform.position));
@@ -624,6 +659,21 @@ public class GameManager : MonoBehaviour
         {
             go.GetComponent<AIControl>().SetNewTarget(PlayerControl.inst.transform, true);
         }
+    }
+
+    /// <summary>
+    /// The pilot of a patrol ship (PatrolShip) of the faction and level (at least 1), named after
+    /// its faction and ship, e.g. "Pirate Reaver", for its label.
+    /// </summary>
+    public AICharacter NewShipChar(int faction, int level)
+    {
+        AICharacter c = new AICharacter();
+        c.factionIndex = faction;
+        c.level = Mathf.Max(1, level);
+        c.shipData = PatrolShip(c.factionIndex, c.level);
+        ShipModelData model = ShipDB.GetModel(c.shipData.shipModelID);
+        c.name = FactionDB.GetFaction(c.factionIndex).namePrefix + (model != null ? " " + model.modelName : "");
+        return c;
     }
 
     /// <summary>

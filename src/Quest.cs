@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 /// <summary>
 /// A quest: a template of the QuestDB asset, or a copy of one offered at a station or taken by the
@@ -41,6 +42,8 @@ public class Quest
     public QuestObjective[] objectives = new QuestObjective[0];
     public QuestReward[] rewards = new QuestReward[0];
     public QuestEvent[] generateEvents = new QuestEvent[0];
+    /// <summary>Quests given to the player when this one is completed (a board's StationQuest.chainQuests).</summary>
+    public List<Quest> chainQuests;
 
     /// <summary>
     /// A copy with its own objective, reward and event arrays.

@@ -4,10 +4,13 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The player's quest log (MainCanvas/QuestControl, its "MainPanel" the log window). It takes
-/// quests, checks the "reach" objectives when the character changes, completes quests (rewards
-/// paid into the player's ship and character) and drops quests that no longer apply.
+/// quests (a delivery's package goes in the hold, a hunt's target is made), checks the objectives
+/// when the character changes, a hideout is cleared or the player docks, completes quests (package
+/// and goods handed over, rewards paid into the player's ship and character, chain quests given)
+/// and drops quests that no longer apply.
 /// Reach objectives: ReachKnowledge par1 knowledge type (PlayerCharacter.KnowledgeUp index),
 /// par2 level; ReachLevel par1 character level; ReachReputation par1 faction, par2 rank.
+/// NoObjective is met after par4 hours of play; Clear_Eliminate when par4 (left to eliminate) is 0.
 /// </summary>
 public class QuestControl : MonoBehaviour
 {
@@ -37,6 +40,21 @@ public class QuestControl : MonoBehaviour
     List<Quest> Active
     {
         get { return PChar.Char != null ? PChar.Char.activeQuests : null; }
+    }
+
+    CargoSystem Hold
+    {
+        get
+        {
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            return player != null ? player.GetComponent<CargoSystem>() : null;
+        }
+    }
+
+    static bool IsPackage(CargoItem c, int packageID)
+    {
+        CI_Data_Package p = c.extraData as CI_Data_Package;
+        return p != null && p.packageID == packageID && c.stockStationID == -1;
     }
 
     // ----- Log window -----
@@ -74,13 +92,30 @@ public class QuestControl : MonoBehaviour
 
     /// <summary>
     /// The player takes the quest (from a station board): timed from now, then its reach
-    /// objectives are checked at once.
+    /// objectives are checked at once. A delivery's package (LoadPackage par2, numbered par1) goes
+    /// in the hold; a hunt's generate event makes its target, a ship of the quest's faction (par1)
+    /// in the sector at par1/par2, and the step becomes DefeatNPC (par1 the NPC, par3 the sector).
     /// </summary>
     public void AddQuest(Quest quest)
     {
         if (quest == null || Active == null) return;
         if (quest.id == 0) quest.id = QuestDB.NewQuestID();
         quest.timeStarted = GameData.timePlayed;
+        for (int j = 0; j < quest.objectives.Length; j++)
+        {
+            QuestObjective o = quest.objectives[j];
+            if (o.type == QuestObjectiveType.LoadPackage)
+            {
+                Hold.StoreItem(ItemEntry.ENTRY_ITEM, o.par2, ItemDB.GetItem(o.par2).rarity, 1, 0, -1, -1, new CI_Data_Package { packageID = o.par1 });
+            }
+            if (o.type == QuestObjectiveType.Generate && quest.generateEvents.Length > 0)
+            {
+                TSector sector = GameData.data.GetExistingSector(o.par1, o.par2);
+                GameData.data.NPCs.Add(GameManager.instance.NewShipChar(quest.par1, quest.level));
+                sector.NPCs.Add(GameData.data.NPCs.Count - 1);
+                quest.objectives[j] = new QuestObjective { type = QuestObjectiveType.DefeatNPC, par1 = GameData.data.NPCs.Count - 1, par3 = GameData.data.sectors.IndexOf(sector) };
+            }
+        }
         Active.Add(quest);
         SideInfo.AddMsg(ColorSys.infoText2 + "<b>" + QuestDB.Name(quest) + "</b></color>");
         SoundSys.PlaySound(SoundID.Notification, true);
@@ -89,11 +124,6 @@ public class QuestControl : MonoBehaviour
     }
 
     // ----- Checking objectives -----
-
-    bool IsReachType(QuestObjectiveType type)
-    {
-        return type == QuestObjectiveType.ReachKnowledge || type == QuestObjectiveType.ReachLevel || type == QuestObjectiveType.ReachReputation;
-    }
 
     /// <summary>
     /// Knowledge by PlayerCharacter.KnowledgeUp index.
@@ -113,12 +143,24 @@ public class QuestControl : MonoBehaviour
         return 0;
     }
 
-    bool ObjectiveMet(QuestObjective o)
+    /// <summary>
+    /// GoToStation is met while docked at its station (stationID, -1 when not docking); the
+    /// package and the asked goods (ObtainItem par1 type, par2 item, par4 amount) in the hold.
+    /// </summary>
+    bool ObjectiveMet(Quest q, QuestObjective o, int stationID)
     {
         switch (o.type)
         {
             case QuestObjectiveType.NoObjective:
-                return true;
+                return GameData.timePlayed - q.timeStarted >= o.par4 * 3600f;
+            case QuestObjectiveType.GoToStation:
+                return o.par1 == stationID;
+            case QuestObjectiveType.LoadPackage:
+                return Hold.cargo.Exists(c => IsPackage(c, o.par1));
+            case QuestObjectiveType.ObtainItem:
+                return Hold.CheckCargoItemQuantity(o.par1, o.par2, -1, false) >= o.par4;
+            case QuestObjectiveType.Clear_Eliminate:
+                return o.par4 <= 0;
             case QuestObjectiveType.ReachKnowledge:
                 return Knowledge(o.par1) >= o.par2;
             case QuestObjectiveType.ReachLevel:
@@ -130,32 +172,18 @@ public class QuestControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Quests with an objective of this type whose objectives are all reached now are completed.
-    /// Only objectives that are states of the character (the reach types and no objective) can be
-    /// checked here.
+    /// Quests with an objective of this type whose objectives are all reached now are completed;
+    /// docking at a station (stationID) completes the quests that end there. A DefeatNPC step is
+    /// completed by its NPC's NPCDefeatVerify.
     /// </summary>
-    public void VerifyQuestsByType(QuestObjectiveType type)
+    public void VerifyQuestsByType(QuestObjectiveType type, int stationID = -1)
     {
         if (Active == null) return;
 
         for (int i = Active.Count - 1; i >= 0; i--)
         {
             Quest q = Active[i];
-            if (q.objectives == null) continue;
-
-            bool hasType = false;
-            bool allMet = true;
-            for (int j = 0; j < q.objectives.Length; j++)
-            {
-                if (q.objectives[j].type == type) hasType = true;
-                if (!IsReachType(q.objectives[j].type) && q.objectives[j].type != QuestObjectiveType.NoObjective)
-                {
-                    allMet = false;
-                    break;
-                }
-                if (!ObjectiveMet(q.objectives[j])) allMet = false;
-            }
-            if (hasType && allMet)
+            if (QuestDB.GetQuestObjectiveIndex(q, type) >= 0 && System.Array.TrueForAll(q.objectives, o => ObjectiveMet(q, o, stationID)))
             {
                 CompleteQuest(i);
             }
@@ -207,17 +235,26 @@ public class QuestControl : MonoBehaviour
     {
         Quest q = Active[index];
         Active.RemoveAt(index);
+        // The package and the asked goods are handed over.
+        foreach (QuestObjective o in q.objectives)
+        {
+            if (o.type == QuestObjectiveType.LoadPackage) Hold.cargo.RemoveAll(c => IsPackage(c, o.par1));
+            if (o.type == QuestObjectiveType.ObtainItem) Hold.ConsumeItem(o.par1, o.par2, o.par4, -1);
+        }
         GiveRewards(q);
         SideInfo.AddMsg(ColorSys.infoPos + "<b>" + QuestDB.Name(q) + "</b></color>");
         SoundSys.PlaySound(SoundID.LevelUp, true);
+        if (q.chainQuests != null) q.chainQuests.ForEach(AddQuest);
         RefreshList();
     }
 
+    /// <summary>
+    /// An Item reward of type 8 teaches the blueprint of par2 (item type) and par3 (item id).
+    /// </summary>
     void GiveRewards(Quest q)
     {
         if (q.rewards == null) return;
-        GameObject player = GameObject.FindGameObjectWithTag("Player");
-        CargoSystem cs = player != null ? player.GetComponent<CargoSystem>() : null;
+        CargoSystem cs = Hold;
 
         for (int i = 0; i < q.rewards.Length; i++)
         {
@@ -235,7 +272,8 @@ public class QuestControl : MonoBehaviour
                     PChar.AddRep(r.par1 < 0 ? (int)q.faction : r.par1, r.par2);
                     break;
                 case QuestRewardType.Item:
-                    if (cs != null) cs.StoreItem(r.par1, r.par3, r.par2, 1);
+                    if (r.par1 == 8) PChar.Char.AddBlueprint(r.par2, r.par3, 1);
+                    else if (cs != null) cs.StoreItem(r.par1, r.par3, r.par2, 1);
                     break;
                 case QuestRewardType.Weapon:
                     if (cs != null)
