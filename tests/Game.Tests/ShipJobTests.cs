@@ -424,10 +424,17 @@ public class ShipJobTests
             SpaceShip player = NewGame();
             SpaceShip pirate = Pirate(player.transform.position + new Vector3(10, 0, 20));
             PlayerControl pc = player.GetComponent<PlayerControl>();
-            Input.mousePosition = Camera.main.WorldToScreenPoint(pirate.transform.position);
-            Harness.Run(0.1f);
+            System.Action<float> follow = seconds =>   // the pointer kept on the moving pirate
+            {
+                for (float t = 0; t < seconds - 1e-5f; t += Harness.Frame)
+                {
+                    Input.mousePosition = Camera.main.WorldToScreenPoint(pirate.transform.position);
+                    Harness.Run(Harness.Frame);
+                }
+            };
+            follow(0.1f);
             Assert.Null(pc.target);
-            Harness.Run(0.2f);
+            follow(0.2f);
             Assert.Same(pirate.transform, pc.target);
         }
         finally { Harness.End(); }
