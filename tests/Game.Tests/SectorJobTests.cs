@@ -185,11 +185,14 @@ public class SectorJobTests
             Assert.True(repair.active, "the AI switches its auto repair on");
 
             List<CargoItem> goods = npc.shipData.cargo.Select(c => c.Clone()).ToList();
-            ship.transform.position = npc.transform.position + new Vector3(0, 0, -30);
+            Vector3 at = npc.transform.position;
+            ship.transform.position = at + new Vector3(0, 0, -30);
             Hit(npc, npc.baseHP * 2, ship);
             Harness.Run(0.5f);
             Assert.True(npc == null);
-            Collectible[] drops = Object.FindObjectsOfType<Collectible>().Where(c => goods.Any(g => g.itemID == c.itemID && g.qnt == c.qnt)).ToArray();
+            // Its drops (other ships of the sector may drop the same goods elsewhere).
+            Collectible[] drops = Object.FindObjectsOfType<Collectible>().Where(c => goods.Any(g => g.itemID == c.itemID && g.qnt == c.qnt)
+                && Vector3.Distance(c.transform.position, at) < 50f).ToArray();
             Assert.Equal(goods.Count, drops.Length);
             Assert.All(drops, c => Assert.True(c.timeToDestroy == -1f && c.detected));
 
