@@ -365,6 +365,7 @@ public class ShipJobTests
             pirate.weapons[0].HoldFire();
             Assert.NotNull(missile);
             pc.SetTarget(missile.transform);
+            Input.mousePosition = Camera.main.WorldToScreenPoint(player.transform.position);   // resting on the own ship, not on the pirate
             Input.SetKey(KeyCode.Alpha9, true);
             float hp = player.currHP;
             Harness.Run(3f);
