@@ -351,8 +351,10 @@ public class ShipJobTests
             float hit = 1000 - rock.currHP, blast = 1000 - rock2.currHP;
             Assert.True(hit > 0 && blast > 0 && blast < hit, "falloff: " + hit + " " + blast + " " + Errors());
 
-            // A pirate's missile at the player has 10 HP: the flak shoots it down and it goes back to its pool.
-            SpaceShip pirate = Pirate(player.transform.position + player.transform.forward * 60f);
+            // A pirate's missile at the player has 10 HP: the flak shoots it down and it goes back to its pool. Fired from
+            // beyond the flak's range (50, where its shots burst), it meets the first burst; fired from within, it could
+            // slip between bursts and hit.
+            SpaceShip pirate = Pirate(player.transform.position + player.transform.forward * 90f);
             pirate.AIControl.enabled = false;
             pirate.shipData.weapons.Clear();
             pirate.shipData.weapons.Add(new EquipedWeapon { weaponIndex = 9 });
