@@ -327,8 +327,10 @@ public class ShipJobTests
         try
         {
             SpaceShip player = NewGame();
-            // The player fits a homing missile launcher (blast radius 5) and a heavy flak that can hit shots.
+            // The player fits a homing missile launcher (blast radius 5) and two heavy flaks that can hit shots (one burst's
+            // blast falloff may leave a missile with some HP).
             player.shipData.weapons.Add(new EquipedWeapon { weaponIndex = 9, key = KeyCode.Alpha8 });
+            player.shipData.weapons.Add(new EquipedWeapon { weaponIndex = 36, key = KeyCode.Alpha9 });
             player.shipData.weapons.Add(new EquipedWeapon { weaponIndex = 36, key = KeyCode.Alpha9 });
             player.shipData.cargo.Add(new CargoItem { itemType = ItemEntry.ENTRY_ITEM, itemID = 14, qnt = 5 });
             PlayerControl pc = player.GetComponent<PlayerControl>();
