@@ -232,9 +232,6 @@ public class AIControl : MonoBehaviour {
     }
 
     /// <summary>
-    /// Base XP for destroying the ship, before the player's share and rank bonus.
-    /// </summary>
-    /// <summary>
     /// The XP a kill of that level is worth before ship class and boss bonuses; discovering a sector and
     /// salvaging a wreck there are worth the same.
     /// </summary>
@@ -242,6 +239,9 @@ public class AIControl : MonoBehaviour {
         return 20 + level * 10;
     }
 
+    /// <summary>
+    /// Base XP for destroying the ship, before the player's share and rank bonus.
+    /// </summary>
     public float GetXPValue() {
         if (Char == null) return 0;
         float xp = BaseXPValue(Char.level);

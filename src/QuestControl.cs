@@ -113,7 +113,7 @@ public class QuestControl : MonoBehaviour
                 TSector sector = GameData.data.GetExistingSector(o.par1, o.par2);
                 GameData.data.NPCs.Add(GameManager.instance.NewShipChar(quest.par1, quest.level));
                 sector.NPCs.Add(GameData.data.NPCs.Count - 1);
-                quest.objectives[j] = new QuestObjective { type = QuestObjectiveType.DefeatNPC, par1 = GameData.data.NPCs.Count - 1, par3 = GameData.data.sectors.IndexOf(sector) };
+                quest.objectives[j] = new QuestObjective { type = QuestObjectiveType.DefeatNPC, par1 = GameData.data.NPCs.Count - 1, par3 = sector.Index };
             }
         }
         Active.Add(quest);
