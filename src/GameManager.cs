@@ -446,7 +446,7 @@ public class GameManager : MonoBehaviour
             if (go == null || !defeatQuests.TryGetValue(index, out quest)) continue;
             NPCDefeatVerify verify = go.AddComponent<NPCDefeatVerify>();
             verify.actionWhenDefeated = NPCDefeatedAction.WarpAway;
-            verify.questIDtoComplete = quest.refCode;
+            verify.questIDtoComplete = quest.id;
             verify.deedToAddOnDefeat = "DefeatedNPC" + index;
             if (c.shipData != null && c.shipData.weapons.Count > 0)
             {

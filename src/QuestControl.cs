@@ -220,12 +220,12 @@ public class QuestControl : MonoBehaviour
     // ----- Completing and removing -----
 
     /// <summary>
-    /// Completes the active quest with this refCode (scripted events), if the player has it.
+    /// Completes the active quest with this id (a defeated NPC's), if the player has it.
     /// </summary>
-    public bool CompleteQuestIfActive(int refCode)
+    public bool CompleteQuestIfActive(int id)
     {
         if (Active == null) return false;
-        int index = Active.FindIndex(q => q.refCode == refCode);
+        int index = Active.FindIndex(q => q.id == id);
         if (index < 0) return false;
         CompleteQuest(index);
         return true;
