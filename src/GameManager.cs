@@ -479,7 +479,7 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// A hideout's ship is destroyed: with the last of them the hideout is cleared, and the step of
-    /// the clear-out quest aimed at it (code 5, par3 the hideout) is met.
+    /// the clear-out quest aimed at it (code 5, par1/par2 the sector's x/y, par3 the hideout) is met.
     /// </summary>
     public void HideoutShipDestroyed(AIControl ship)
     {
@@ -487,10 +487,11 @@ public class GameManager : MonoBehaviour
         if (!hideoutShips.TryGetValue(ship, out h)) return;
         hideoutShips.Remove(ship);
         if (hideoutShips.ContainsValue(h)) return;
-        GameData.data.GetCurrentSector().hideouts[h].cleared = true;
-        int q = PChar.Char.GetActiveQuestWithObjective(5, QuestObjectiveType.Clear_Eliminate, h);
-        if (q < 0) return;
-        Quest quest = PChar.Char.activeQuests[q];
+        TSector sector = GameData.data.GetCurrentSector();
+        sector.hideouts[h].cleared = true;
+        Quest quest = PChar.Char.activeQuests.Find(a => a.refCode == 5 && Array.Exists(a.objectives, o => o.type == QuestObjectiveType.Clear_Eliminate
+            && o.par1 == sector.x && o.par2 == sector.y && o.par3 == h));
+        if (quest == null) return;
         quest.objectives[QuestDB.GetQuestObjectiveIndex(quest, QuestObjectiveType.Clear_Eliminate)].par4 = 0;
         QuestControl.instance.VerifyQuestsByType(QuestObjectiveType.Clear_Eliminate);
     }
