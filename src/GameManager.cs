@@ -1075,14 +1075,17 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Registers a crystal of an asteroid field as taken, so it is gone when the player returns.
+    /// Registers a crystal of an asteroid field as taken, so it is gone when the player returns;
+    /// taking the last one clears the field (a deed).
     /// </summary>
     public void CollectCrystal(int asteroidFieldIndex, int crystalID)
     {
         TSector sector = GameData.data != null ? GameData.data.GetCurrentSector() : null;
         if (sector == null || sector.asteroidFields == null) return;
         if (asteroidFieldIndex < 0 || asteroidFieldIndex >= sector.asteroidFields.Count) return;
-        sector.asteroidFields[asteroidFieldIndex].CollectCrystal(crystalID);
+        AsteroidField field = sector.asteroidFields[asteroidFieldIndex];
+        field.CollectCrystal(crystalID);
+        if (field.collectedCrystals.Count == field.asteroidCount) GameData.data.AddDeed("ClearedAsteroidField");
     }
 
     // ===================== Key names =====================

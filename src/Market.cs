@@ -68,6 +68,7 @@ public class Market : MonoBehaviour {
         cargo.StoreItem(mi.itemType, mi.itemID, mi.rarity, qnt, unitPrice, stockStationID);
         mi.qnt -= qnt;
         if (mi.qnt <= 0) station.market.RemoveAt(index);
+        if (mi.itemType == 1 || mi.itemType == 2) GameData.data.AddDeed("BoughtEquipmentOrShip");
 
         SoundSys.PlaySound(21, true); // cash
         Refresh();

@@ -1817,6 +1817,11 @@ public class SpaceShip : Entity {
 				if (shipControlType == 1) {
 					// Deeds and combat knowledge need 50% of the HP dealt by the player.
 					if (hpRatioDealt >= .5f) {
+						GameData.data.AddDeed("DestroyedShip");
+						if (aic.Char.level > PChar.Char.level) {
+							GameData.data.AddDeed("DefeatedHigherLevelEnemy");
+							if (aic.Char.AIType == (sbyte)AIType.Boss) GameData.data.AddDeed("DefeatedHigherLevelBoss");
+						}
 						if (aic.Char.factionIndex <= 2 && !aic.aiStartedFight) {
 							if (aic.Char.AIType == (sbyte)AIType.Normal || aic.Char.AIType == (sbyte)AIType.Outlaw) {
 								GameData.data.AddDeed("DestroyedIndSyndPMCShip");
