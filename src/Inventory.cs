@@ -157,7 +157,7 @@ public class Inventory : MonoBehaviour {
             if (ss.shipClass < (int)e.minShipClass) refusal = Lang.Get(5, 178, e.minShipClass.ToString());
             else if (!e.CheckReputationRequisite()) refusal = Lang.Get(5, 117) + " " + FactionDB.GetFaction(e.repReq.factionIndex).factionName + ": " + (TFactionRelation)e.repReq.repNeeded;
             else if (unique != null && !e.uniqueReplacement) refusal = Lang.Get(5, 176);
-            else if (data.CheckEquipmentSpace(unique, ss.stats.modelData, e.IsDrone) < e.space) refusal = Lang.Get(6, 98, Lang.Get(5, 334)); // Equipment space is full.
+            else if (data.CheckEquipmentSpace(unique, ss.stats.modelData, e.IsDrone) < e.space) refusal = Lang.Get(6, 98, Lang.Get(5, 333)); // Equipment space is full.
             else {
                 if (unique != null) TakeOff(2, ss.shipData.equipments.IndexOf(unique));
                 data.InstallEquipment(e, ci.rarity, GameOptions.defaultKeys.GetKey(e.id));
