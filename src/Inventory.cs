@@ -252,7 +252,7 @@ public class Inventory : MonoBehaviour {
         }
     }
 
-    // Installed rows name the key; Remove shows while docked, not for a permanent device.
+    // Installed rows name the key of a weapon or a switched device; Remove shows while docked, not for a permanent device.
     private void ListInstalled(SpaceShipData sd) {
         ClearRows(installedContent);
         for (int i = 0; i < sd.weapons.Count; i++) {
@@ -260,7 +260,8 @@ public class Inventory : MonoBehaviour {
         }
         for (int i = 0; i < sd.equipments.Count; i++) {
             InstalledEquipment ie = sd.equipments[i];
-            AddInstalledRow(2, i, ie.equipmentID, ie.rarity, ie.qnt, ie.buttonCode, inStation && !EquipmentDB.GetEquipment(ie.equipmentID).permanent);
+            Equipment e = EquipmentDB.GetEquipment(ie.equipmentID);
+            AddInstalledRow(2, i, ie.equipmentID, ie.rarity, ie.qnt, e.activated ? ie.buttonCode : KeyCode.None, inStation && !e.permanent);
         }
     }
 
