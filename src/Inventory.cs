@@ -137,8 +137,9 @@ public class Inventory : MonoBehaviour {
     /// <summary>
     /// Installs one weapon or device of a carried stack on the ship when the ship's rules allow it:
     /// room on the least used weapon slot or in the equipment space (a drone bay counts the hangar),
-    /// the ship class, the reputation, and no unique effect installed unless the device replaces it
-    /// (the replaced one goes to the hold). A refusal shows why.
+    /// the ship class, the item and tech level (as the tooltip marks them), the reputation, and no
+    /// unique effect installed unless the device replaces it (the replaced one goes to the hold).
+    /// A refusal shows why.
     /// </summary>
     public void Install(CargoItem ci) {
         SpaceShip ss = PlayerCargo.GetComponent<SpaceShip>();
@@ -155,6 +156,7 @@ public class Inventory : MonoBehaviour {
             Equipment e = EquipmentDB.GetEquipment(ci.itemID);
             InstalledEquipment unique = e.effects.Exists(f => f.uniqueLevel > 0) ? ss.shipData.GetUniqueEquipmentInstalled(e) : null;
             if (ss.shipClass < (int)e.minShipClass) refusal = Lang.Get(5, 178, e.minShipClass.ToString());
+            else if (!PChar.CanEquipItem(e.itemLevel, e.TechLevel(ci.rarity))) refusal = Lang.Get(0, 87) + ": " + e.TechLevel(ci.rarity);
             else if (!e.CheckReputationRequisite()) refusal = Lang.Get(5, 117) + " " + FactionDB.GetFaction(e.repReq.factionIndex).factionName + ": " + (TFactionRelation)e.repReq.repNeeded;
             else if (unique != null && !e.uniqueReplacement) refusal = Lang.Get(5, 176);
             else if (data.CheckEquipmentSpace(unique, ss.stats.modelData, e.IsDrone) < e.space) refusal = Lang.Get(6, 98, Lang.Get(5, 333)); // Equipment space is full.
