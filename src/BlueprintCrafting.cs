@@ -83,7 +83,7 @@ public class BlueprintCrafting : MonoBehaviour {
         if (resetTier || tier > maxTier || tier < 1) tier = maxTier;
 
         string text = genItem.str;
-        if (bp != null) text += "\n\n" + bp.GetProgress();
+        if (bp != null && genItem.itemType == 1) text += "\n\n" + bp.GetProgress(); // items and devices show it in their info already
         infoText.text = text;
 
         ShowRows(materialsPanel, GetMaterials(genItem, tier));
