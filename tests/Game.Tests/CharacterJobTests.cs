@@ -392,6 +392,7 @@ public class CharacterJobTests
             check(6, () => st.scannerPower, (b, v) => b + Mathf.RoundToInt(v), v => "+" + v.ToString("0"));
             check(7, () => st.sensorPower, (b, v) => b + Mathf.RoundToInt(v), v => "+" + v.ToString("0"));
             check(8, () => st.warpDistance, (b, v) => b + v, v => "+" + v.ToString("0"));
+            Assert.Contains("+1", ((CrewBonus)ShipBonusDB.Get(8)).GetStr(1, 0.7f, ""));   // the least navigation bonus shows
             check(9, () => st.techLevelBonus, (b, v) => b + Mathf.RoundToInt(v), v => "+" + v.ToString("0"));
             check(10, () => st.tradeMod, (b, v) => b + v, v => "+" + (v * 100).ToString("0.#") + "%");
             check(11, () => st.specialMetalBonus, (b, v) => b + v, v => "+" + (v * 100).ToString("0") + "%");

@@ -41,8 +41,11 @@ public class FittingTests
                 Canvas("InputDialog/Panel/NumberInput").GetComponent<InputField>().text = "1";
                 Click(Canvas("InputDialog/Panel"), "BtnExecute");
             }
+            Assert.True(GameData.HasDeed("BoughtEquipmentOrShip"));
             ship.cs.StoreItem(ItemEntry.ENTRY_ITEM, 15, 1, 5);   // mines
+            PChar.Char.techLevel = 2;                             // the afterburner's
             Click(Canvas("PlayerUI"), "BtnInventory");
+            Assert.DoesNotContain("[", Row("Installed", 2, 3).Find("Name").GetComponent<Text>().text);   // the jump drive has no key
 
             // The starting weapons go to the hold to make room; the afterburner and the mine layer come out of it.
             while (ship.shipData.weapons.Count > 0) Click(Canvas("Inventory/Panel/Installed").GetChild(0), "BtnRemove");
@@ -79,7 +82,7 @@ public class FittingTests
     }
 
     [Fact]
-    public void InstallRefusesWithItsReasonWhenTheShipIsTooSmallFullHasTooLittleRepOrAUniqueAndRemoveSparesPermanentOnes()
+    public void InstallRefusesWithItsReasonWhenTheShipIsTooSmallFullHasTooLittleTechOrRepOrAUniqueAndRemoveSparesPermanentOnes()
     {
         try
         {
@@ -95,6 +98,9 @@ public class FittingTests
             Assert.Equal("Weapon space is full.", Warning());
             Click(Row("Cargo", 2, 31), "BtnInstall");
             Assert.Equal("Minimum ship class: " + EquipmentDB.GetEquipment(31).minShipClass, Warning());
+            Click(Row("Cargo", 2, 48), "BtnInstall");
+            Assert.Equal("Tech Level: 8", Warning());
+            PChar.Char.techLevel = 8;
             Click(Row("Cargo", 2, 48), "BtnInstall");
             Assert.StartsWith("Requires " + FactionDB.GetFaction(4).factionName + ": ", Warning());
             Assert.Equal(weapons, ship.shipData.weapons.Count);

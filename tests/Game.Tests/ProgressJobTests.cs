@@ -243,8 +243,8 @@ public class ProgressJobTests
             craft.onClick.Invoke();
             Assert.Equal(1, ss.cs.CheckCargoItemQuantity(ItemEntry.ENTRY_ITEM, 13, -1, false));
             Assert.Equal(1.1f, PChar.Char.GetBlueprint(ItemEntry.ENTRY_ITEM, 13, true).progress, 3);
-            // The info shows the item's text with the new progress only.
-            Assert.Equal(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 13, 1).str + "\n\n" + PChar.Char.GetBlueprint(ItemEntry.ENTRY_ITEM, 13, true).GetProgress(), bc.transform.Find("Blueprints/Info").GetComponent<Text>().text);
+            // The info shows the item's text, which holds the new progress once.
+            Assert.Equal(new GenericCargoItem(ItemEntry.ENTRY_ITEM, 13, 1).str, bc.transform.Find("Blueprints/Info").GetComponent<Text>().text);
             Assert.Contains("10%", bc.transform.Find("Blueprints/Info").GetComponent<Text>().text);
 
             craft.onClick.Invoke(); // no iron and electronics left

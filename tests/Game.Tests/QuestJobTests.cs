@@ -12,7 +12,7 @@ public class QuestJobTests
 
     static CargoSystem Hold() { return GameObject.FindGameObjectWithTag("Player").GetComponent<CargoSystem>(); }
 
-    static void Hit(SpaceShip e, float dmg)
+    internal static void Hit(SpaceShip e, float dmg)
     {
         e.Apply_Damage(dmg, TDamage.baseNone, DamageType.IgnoreShields, e.transform.position, Hold().GetComponent<SpaceShip>(), WeaponImpact.normal);
     }
@@ -36,7 +36,7 @@ public class QuestJobTests
         return dock;
     }
 
-    static DockingUI TravelAndDock(Station st)
+    internal static DockingUI TravelAndDock(Station st)
     {
         GameManager.instance.gameData.MovePlayerToStation(st);
         SceneManager.LoadScene("Scene_1");
@@ -45,7 +45,7 @@ public class QuestJobTests
     }
 
     // The board's row of the first quest that matches, then Accept.
-    static Quest Take(DockingUI dock, System.Func<Quest, bool> which)
+    internal static Quest Take(DockingUI dock, System.Func<Quest, bool> which)
     {
         int i = dock.station.quests.FindIndex(sq => which(sq.quest));
         Quest q = dock.station.quests[i].quest;
@@ -105,7 +105,7 @@ public class QuestJobTests
     }
 
     // A quest of that code put on the station's board, its steps set as the station sets them.
-    static Quest Offer(Station st, int code, System.Action<QuestObjective[]> set)
+    internal static Quest Offer(Station st, int code, System.Action<QuestObjective[]> set)
     {
         Quest q = QuestDB.GetQuestForStation(code, 1, 0, 1, st.factionIndex);
         set(q.objectives);
@@ -131,7 +131,7 @@ public class QuestJobTests
             Quest delivery = Offer(home, 3, o => { o[0].par1 = 4321; o[0].par2 = 55; o[1].par1 = home.id; });
             Quest order = Offer(home, 30, o => { o[0].par4 = 1; o[1].par1 = home.id; });
             order.rewards = new[] { new QuestReward { type = QuestRewardType.Item, par1 = 8, par2 = ItemEntry.ENTRY_SHIP, par3 = 2 } };
-            Quest clear = Offer(home, 5, o => o[0].par3 = 0);
+            Quest clear = Offer(home, 5, o => { o[0].par1 = sector.x; o[0].par2 = sector.y; o[0].par3 = 0; });
             Quest back = QuestDB.GetQuestForStation(6, 1, 0, 1, home.factionIndex);
             back.objectives[0].par1 = home.id;
             home.quests.Last().chainQuests.Add(back);

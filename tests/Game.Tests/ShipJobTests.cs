@@ -215,6 +215,7 @@ public class ShipJobTests
             Assert.Equal(PChar.GetXPProgress(), bar);
             Assert.Contains(Lang.Get(SkillDB.LangSection, 217) + ": <b>" + PChar.Char.xpCount.Sum().ToString("N0") + "</b>", panel.Find("XPStats").GetComponent<Text>().text);
             Assert.Equal(PChar.GetGeneralStats(), panel.Find("GeneralStats").GetComponent<Text>().text);
+            Assert.Contains(Lang.Get(0, 390, "<b>1</b>"), panel.Find("GeneralStats").GetComponent<Text>().text);   // ships destroyed
             Assert.Contains(Lang.Get(5, 395), panel.Find("ExplorerBonus").GetComponent<Text>().text);
             Assert.Contains(Lang.Get(5, 400), panel.Find("FleetCommanderBonus").GetComponent<Text>().text);
             Assert.Contains(Lang.Get(0, 350), panel.Find("SpacePilotBonus").GetComponent<Text>().text);

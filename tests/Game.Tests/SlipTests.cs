@@ -791,4 +791,97 @@ public class SlipTests
         }
         finally { Application.logMessageReceived -= log; Harness.End(); }
     }
+
+    // ---------- seen in use (issue 30) ----------
+
+    // Items 1, 2, 4 and 8: of two hunts, beating a target completes its own; a board's clear-out is met by its own
+    // sector's hideout, not by the same index in another sector; destroying higher-level ships and taking a field's
+    // last crystal are counted; the Space Pilot ranks name the stats they raise.
+    [Fact]
+    public void HuntsAndClearOutsAreMetByTheirOwnTargetsDeedsAreCountedAndRanksNameTheirStats()
+    {
+        try
+        {
+            Station giver = null;
+            for (int seed = 1; giver == null && seed < 20; seed++)
+            {
+                Harness.NewGame(seed);
+                giver = GameData.data.stationList.FirstOrDefault(st =>
+                {
+                    TSector t = GameData.data.sectors[st.sectorIndex];
+                    if (!t.generated) t.GenerateSectorData(2);
+                    return PChar.GetRepRank(st.factionIndex) > -3 && st.quests.Any(sq => sq.quest.refCode == 5);
+                });
+            }
+            // Two hunts in another sector, with a hideout of the clear-out's index there, its ships above the player's level.
+            TSector home = GameData.data.sectors[giver.sectorIndex], other = GameData.data.sectors.First(t => t != home && t.stationIDs.Count == 0);
+            if (!other.generated) other.GenerateSectorData(2);
+            Quest[] hunts = new Quest[2];
+            for (int i = 0; i < 2; i++)
+            {
+                hunts[i] = QuestJobTests.Offer(giver, 11, o => { o[0].par1 = other.x; o[0].par2 = other.y; });
+                hunts[i].par1 = (int)TFaction.Pirates;
+            }
+            DockingUI dock = QuestJobTests.TravelAndDock(giver);
+            Quest clear = QuestJobTests.Take(dock, q => q.refCode == 5);
+            QuestJobTests.Take(dock, q => q == hunts[0]);
+            QuestJobTests.Take(dock, q => q == hunts[1]);
+            int h = clear.objectives[0].par3;
+            other.hideouts.Clear();
+            for (int i = 0; i <= h; i++) other.hideouts.Add(new Hideout { type = HideoutType.Marauder, cleared = i < h, x = 600f, y = 0f, level = PChar.Char.level + 2 });
+            Press(GameOptions.defaultKeys.launchShip);
+            GameManager.instance.gameData.GoToSector(other.x, other.y, 0f, 0f);
+            Run(0.5f);
+            // The ships the scene placed about its hideouts, all destroyed by the player.
+            System.Action destroyHideoutShips = () =>
+            {
+                var ships = (Dictionary<AIControl, int>)typeof(GameManager).GetField("hideoutShips", Private).GetValue(GameManager.instance);
+                foreach (AIControl a in ships.Keys.ToList()) QuestJobTests.Hit(a.GetComponent<SpaceShip>(), 1e6f);
+            };
+            int higher = GameData.data.GetDeedCount("DefeatedHigherLevelEnemy");
+            destroyHideoutShips();
+            Assert.True(other.hideouts[h].cleared);
+            Assert.Equal(higher + 3, GameData.data.GetDeedCount("DefeatedHigherLevelEnemy"));
+            Assert.Contains(clear, PChar.Char.activeQuests);
+            Assert.False(home.hideouts[h].cleared);
+
+            SpaceShip npc = Object.FindObjectsOfType<AIControl>().Single(a => a.Char == GameData.data.NPCs[hunts[1].objectives[0].par1]).GetComponent<SpaceShip>();
+            for (int i = 0; i < 20 && npc.currHP >= npc.baseHP * 0.3f; i++) QuestJobTests.Hit(npc, npc.baseHP * 0.2f);
+            Run(0.6f);
+            Assert.DoesNotContain(hunts[1], PChar.Char.activeQuests);
+            Assert.Contains(hunts[0], PChar.Char.activeQuests);
+
+            QuestJobTests.TravelAndDock(giver);
+            Press(GameOptions.defaultKeys.launchShip);
+            destroyHideoutShips();
+            Assert.True(home.hideouts[h].cleared);
+            Assert.DoesNotContain(clear, PChar.Char.activeQuests);
+
+            // A field whose other crystals are taken: its last asteroid broken and its ore flown into.
+            Harness.NewGame(3);
+            PChar.Char.showTutorial = false;
+            AsteroidField field = GameData.data.GetCurrentSector().asteroidFields.Single();
+            field.collectedCrystals.AddRange(Enumerable.Range(1, field.asteroidCount - 1));
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Scene_1");
+            Run(0.5f);
+            SpaceShip ship = GameObject.FindGameObjectWithTag("Player").GetComponent<SpaceShip>();
+            Asteroid rock = Object.FindObjectsOfType<Asteroid>().Single();
+            rock.Apply_Damage(rock.baseHP, TDamage.baseNone, DamageType.IgnoreShields, rock.transform.position, ship, WeaponImpact.normal);
+            Run(0.5f);
+            Object.FindObjectsOfType<Collectible>().First(c => c.asteroidFieldIndex == 0).transform.position = ship.transform.position;
+            Run(0.5f);
+            Assert.Equal(1, GameData.data.GetDeedCount("ClearedAsteroidField"));
+
+            // Space Pilot 50: the character screen names armour for ranks 2, 8 and 11, cargo, weapon and equipment space for 3, 9 and 10.
+            PChar.Char.fighterPilot = 50;
+            GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("PlayerUI/BtnCharacter").GetComponent<Button>().onClick.Invoke();
+            string[] ranks = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("Character/MainPanel/SpacePilotBonus").GetComponent<Text>().text.Split('\n');
+            System.Func<int, string> rank = r => ranks.First(l => l.Contains("(" + (r * 5).ToString("00") + ")"));
+            Assert.Contains("Armor:", rank(2));
+            Assert.Contains("Cargo space:", rank(3));
+            Assert.Contains("Weapon space:", rank(9));
+            Assert.Contains("Equipment space:", rank(10));
+        }
+        finally { Harness.End(); }
+    }
 }
