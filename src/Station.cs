@@ -658,14 +658,14 @@ public class Station
                     && (PChar.Char.GetActiveQuestWithObjective(5, QuestObjectiveType.Clear_Eliminate, station) == -1))
                 {
                     sq = AddStationQuest(5, 0, 2, false);
-                    // The hideout (this sector's x/y and its index) is written only when the first
-                    // objective is an elimination objective. A follow-up quest (code 6) returning to
-                    // this station is chained on.
+                    // The hideout index is written only when the first objective is an elimination
+                    // objective. A follow-up quest (code 6) returning to this station is chained
+                    // on.
                     if (sq.quest.objectives[0].type == QuestObjectiveType.Clear_Eliminate)
                     {
-                        sq.quest.objectives[0].par1 = sector.x;
-                        sq.quest.objectives[0].par2 = sector.y;
                         sq.quest.objectives[0].par3 = station;
+                        sq.quest.objectives[0].par1 = sector.x; // its sector, so only that one's hideout meets it
+                        sq.quest.objectives[0].par2 = sector.y;
                     }
 
                     Quest chainQuest = QuestDB.GetQuestForStation(6, sq.quest.level, 0, 2, factionIndex, GenRand: GenRand);
