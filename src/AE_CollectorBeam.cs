@@ -25,10 +25,8 @@ public class AE_CollectorBeam : AE_BuffBased
     {
         BuffCollectorBeam b = this.buffGO.GetComponent<BuffCollectorBeam>();
         b.maxObjects = maxObjects;
-        // The compound assignment also keeps the stat bonus in the field, so each new buff object
-        // scales it again.
-        b.maxDistance = maxDistance *= 1 + ss.stats.GetVarStatValue(VariableStatType.CollectorRange);
-        b.towingSpeed = towingSpeed *= 1 + ss.stats.GetVarStatValue(VariableStatType.CollectorSpeed);        
+        b.maxDistance = maxDistance * (1 + ss.stats.GetVarStatValue(VariableStatType.CollectorRange));
+        b.towingSpeed = towingSpeed * (1 + ss.stats.GetVarStatValue(VariableStatType.CollectorSpeed));        
         this.AddEnergyChange(1);
         return true;
     }

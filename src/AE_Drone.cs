@@ -9,8 +9,12 @@ public class AE_Drone : ActiveEquipment
     public AE_Drone(int type, SpaceShip ss, Equipment equip, int qnt)
     {
         this.droneType = type;
-        // key is still its default here, since the factory sets it after construction.
-        ss.InstantiateDrones(type, qnt, (int)equip.effects[0].value, equip.energyCost, key, this);
+    }
+
+    // The drones are made once the factory has set the key.
+    public override void AfterConstructor()
+    {
+        ss.InstantiateDrones(droneType, qnt, (int)equipment.effects[0].value, equipment.energyCost, key, this);
     }
 
     public override void ActivateDeactivate(bool shiftPressed, UnityEngine.Transform target)

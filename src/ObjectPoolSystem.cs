@@ -67,7 +67,7 @@ public class ObjectPoolSystem
     public virtual void PreInstantiateObject()
     {
         //Instantiate without rotation values and inside objGroup.
-        GameObject newObj = GameObject.Instantiate(objToSpawn, Vector3.zero, new Quaternion(0, 0, 0, 0), objGroup);
+        GameObject newObj = GameObject.Instantiate(objToSpawn, Vector3.zero, Quaternion.identity, objGroup);
         //Once cloned add it to the pool queue.
         pool.Enqueue(newObj);
 

@@ -22,7 +22,7 @@ public class ProjPool : ObjectPoolSystem
     public override void PreInstantiateObject()
     {
         //Instantiate without rotation values and inside objGroup.
-        GameObject newObj = GameObject.Instantiate(objToSpawn, Vector3.zero, new Quaternion(0, 0, 0, 0), objGroup);
+        GameObject newObj = GameObject.Instantiate(objToSpawn, Vector3.zero, Quaternion.identity, objGroup);
         // Each clone is linked to this pool before queueing, on both creation paths, presumably so
         // ProjectileControl can return it.
         newObj.GetComponent<ProjectileControl>().Setup(this);

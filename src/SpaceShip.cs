@@ -625,9 +625,7 @@ public class SpaceShip : Entity {
         
         for(sbyte i = 0; i < wpSlots.childCount; i++) {
             usedSpace = shipData.GetSpaceUsedOnWeaponSlot(i);
-            // rawModelData is read here with no null check, even though the check above treats
-            // null as possible.
-            modelSpace = rawModelData.GetWeaponSlotSpace(i);
+            modelSpace = (rawModelData != null ? rawModelData : stats.modelData).GetWeaponSlotSpace(i);
 
             // A model space of 0 means the slot has no space limit.
             if(modelSpace == 0 || modelSpace >= usedSpace + spaceNeeded) {
@@ -1667,8 +1665,7 @@ public class SpaceShip : Entity {
         CalculateEnergy();
 
         if (pc) {
-            // Saves lightsOn = true only for mode 1; a toggle to on still stores false.
-            GameData.data.lightsOn = mode == 1;
+            GameData.data.lightsOn = on;
         }
     }
     
