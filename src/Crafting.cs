@@ -68,6 +68,7 @@ public class Crafting
     /// </summary>
     public static void LoadDatabaseForce ()
     {
+        databaseLoaded=true;
         ValidateDatabase ();
 
         // Load All Weapon Components

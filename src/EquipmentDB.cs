@@ -35,7 +35,6 @@ public class EquipmentDB {
         }
         if (!databaseLoaded) {
             LoadDatabase();
-            LoadEffects();
         }
     }
 
@@ -71,7 +70,9 @@ public class EquipmentDB {
     /// shifts ids and the language entries tied to them.
     /// </summary>
     public static void LoadDatabaseForce() {
+        databaseLoaded = true;
         ValidateDatabase();
+        LoadEffects();
         Equipment[] array = Resources.LoadAll<Equipment>("Equipments");
 
         for (int i = 0; i < array.Length; i++) {

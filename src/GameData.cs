@@ -463,6 +463,7 @@ public class GameData : MonoBehaviour
                 catch (Exception e)
                 {
                     success = false;
+                    if (file != null) file.Close();
                     _tries++;
                     Debug.LogError("ERROR trying to save DATA FILE. Tried " + _tries + " times. Exception: " + e);
                 }
@@ -497,6 +498,7 @@ public class GameData : MonoBehaviour
                     catch (Exception e)
                     {
                         success = false;
+                        if (file != null) file.Close();
                         _tries++;
                         Debug.LogError("ERROR trying to save INFO FILE. Tried " + _tries + " times. Exception: " + e);
                     }
@@ -546,9 +548,10 @@ public class GameData : MonoBehaviour
         {
             NewGame(new NewGameSetup());
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(fullSaveGamePath, FileMode.Open);
-            data = (GameDataInfo)bf.Deserialize(file);
-            file.Close();
+            using (FileStream file = File.Open(fullSaveGamePath, FileMode.Open))
+            {
+                data = (GameDataInfo)bf.Deserialize(file);
+            }
             SetGameData();
             return true;
         }
@@ -749,6 +752,7 @@ public class GameData : MonoBehaviour
                 _q.objectives = _qoNew;
                 questList[i] = _q;
             }
+            _q = questList[i];
             for (int j = 0; j < _q.objectives.Length; j++)
             {
                 if (_q.objectives[j].type == QuestObjectiveType.ObtainItem && _q.objectives[j].par1 == 3)
@@ -902,7 +906,7 @@ public class GameData : MonoBehaviour
             _seat = _shipModel.crewSpace[i];
             if (GetCrewPositionQuantity(_seat.position) < _seat.minRequired)
             {
-                for (int j = 0; j < _seat.minRequired; j++)
+                for (int j = GetCrewPositionQuantity(_seat.position); j < _seat.minRequired; j++)
                 {
                     _crew = CrewDB.CreateCrewMember(1, 1, 1, PersonalityType.Cheerful, false);
                     _crew.skills = new List<CrewSkill>();

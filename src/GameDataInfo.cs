@@ -167,7 +167,8 @@ public class GameDataInfo
 
     /// <summary>
     /// A live generator cannot be serialized. Each one is reduced to a new seed drawn from itself
-    /// and then rebuilt from that seed, so a reload starts from the same point as the running game.
+    /// and is rebuilt from that seed on its next use, which clears the seed again, so a reload
+    /// starts from the same point as the running game.
     /// Seeds are drawn from 1 to 99999999, so they are never 0.
     /// </summary>
     public void SaveRandomGenerationStates()
@@ -175,17 +176,17 @@ public class GameDataInfo
         if (baseRandSeed == 0)
         {
             baseRandSeed = BaseRand.Next(1, 100000000);
-            baseRand = new System.Random(baseRandSeed);
+            baseRand = null;
         }
         if (blueprintRandSeed == 0)
         {
             blueprintRandSeed = BlueprintRand.Next(1, 100000000);
-            blueprintRand = new System.Random(blueprintRandSeed);
+            blueprintRand = null;
         }
         if (scavengersWitRandSeed == 0)
         {
             scavengersWitRandSeed = ScavengersWitRand.Next(1, 100000000);
-            scavengersWitRand = new System.Random(scavengersWitRandSeed);
+            scavengersWitRand = null;
         }
 
         for (int i = 0; i < stationList.Count; i++)

@@ -452,9 +452,7 @@ public class KeyMapping {
         keyMapping.dockShip = (KeyCode) reader.ReadInt32();
 
         int count = reader.ReadInt32();
-        // The constructor has already filled in default keys; clearing them means only IDs in the
-        // file are bound afterwards.
-        keyMapping.equipmentKeys.Clear();
+        // The constructor has already filled in default keys; IDs in the file override them.
         for(int i = 0; i < count; i++) {
             int equipmentID = reader.ReadInt32();
             // Indexer rather than Add, so a repeated ID in the file keeps the last key instead of

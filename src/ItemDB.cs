@@ -68,6 +68,7 @@ public class ItemDB
     /// </summary>
     public static void LoadDatabaseForce()
     {
+        databaseLoaded = true;
         ValidateDatabase();
         Item[] itemArray = Resources.LoadAll<Item>("Items");
         Item newItem;

@@ -281,6 +281,7 @@ public class Lang {
         sr = new StreamReader("Language/" + fileName + "_lore.txt");
 
         strBuffer = sr.ReadToEnd();
+        sr.Close();
 
         stringArray = strBuffer.Split(new char[] { '|' });
 

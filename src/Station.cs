@@ -83,11 +83,11 @@ public class Station
     public void SaveRandomGenerationState()
     {
         // A zero seed means the generator is live. A fresh seed is drawn from it and the generator
-        // is restarted on that seed, so a reload continues from exactly this point.
+        // restarts on that seed at its next use, so a reload continues from exactly this point.
         if (genRandSeed == 0)
         {
             genRandSeed = GenRand.Next(1, 100000000);
-            genRand = new System.Random(genRandSeed);
+            genRand = null;
         }
     }
 

@@ -28,10 +28,10 @@ public static class Tutorial
             tc = GameObject.FindGameObjectWithTag("MainCanvas").transform.Find("Tutorial").GetComponent<TutorialControl>();
         }
 
-        // Replaces a short or missing array with a blank one, so any seen flags in it are lost.
+        // A short or missing array is grown to full size, keeping any seen flags in it.
         if (PChar.Char.tutorialSeen == null || PChar.Char.tutorialSeen.Length < tutorialSize)
         {
-            PChar.Char.tutorialSeen = new byte[tutorialSize];
+            System.Array.Resize(ref PChar.Char.tutorialSeen, tutorialSize);
         }
     }
 
@@ -42,6 +42,7 @@ public static class Tutorial
 
         StreamReader reader = new StreamReader("Language/" + lang + "_tutorial.txt");
         string file = reader.ReadToEnd();
+        reader.Close();
         // Entries are separated by '|'. Every piece after the first loses its two leading
         // characters, which are assumed to be the line break after '|'.
         string[] lines = file.Split('|');
@@ -59,12 +60,13 @@ public static class Tutorial
         // with '#' are comments and take no index.
         for (int i = 0; i < lines.Length - 1; i++)
         {
-            if (lines[i][0] != '#')
+            if (lines[i].Length > 0 && lines[i][0] != '#')
             {
                 // After dropping three leading characters, the first line is the title and the
                 // rest is the body.
-                tittle[currIndex] = lines[i].Remove(0, 3).Split('\n')[0];
-                text[currIndex] = lines[i].Remove(0, 3).Replace(tittle[currIndex] + "\n", "");
+                string entry = lines[i].Remove(0, 3);
+                tittle[currIndex] = entry.Split('\n')[0];
+                text[currIndex] = entry.Substring(entry.IndexOf('\n') + 1);
                 int size = text[currIndex].Length;
                 if (size > 2)
                 {
