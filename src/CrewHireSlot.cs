@@ -44,10 +44,14 @@ public class CrewHireSlot : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Requires crewMember to be set; a slot showing the error text has none.
+	/// A slot showing the error text has no crew member and shows no tooltip.
 	/// </summary>
 	public void ShowCrewInfo()
 	{
+		if (crewMember == null)
+		{
+			return;
+		}
 		Tooltip.ShowTooltipGlobal(new GenericCargoItem(ItemEntry.ENTRY_CREW, crewMember.id, crewMember.rarity), null, tooltip, tooltip2);
 	}
 
@@ -66,7 +70,10 @@ public class CrewHireSlot : MonoBehaviour
 
 	public void HireCrew()
 	{
-		dockingUI.HireCrew(crewMember.id);
+		if (crewMember != null)
+		{
+			dockingUI.HireCrew(crewMember.id);
+		}
 
 		// Closes the tooltip, since hiring may remove this slot while it is shown.
 		HideCrewInfo();

@@ -20,7 +20,7 @@ public class FloatingTextPool : ObjectPoolSystem
         {
             // A fresh clone is created directly under the requested parent at the given world
             // point.
-            newObj = GameObject.Instantiate(objToSpawn, point, new Quaternion(0, 0, 0, 0), parent);
+            newObj = GameObject.Instantiate(objToSpawn, point, Quaternion.identity, parent);
         }
         else // we dequeue
         {
@@ -31,10 +31,9 @@ public class FloatingTextPool : ObjectPoolSystem
                 return null;
             }
 
-            // Position is set before reparenting with worldPositionStays false, so the world point
-            // is not kept; it stays as a local position under the new parent.
-            newObj.transform.position = point;
+            // Reparented first, so the clone sits at the world point under the new parent.
             newObj.transform.SetParent(parent, false);
+            newObj.transform.position = point;
         }
 
         return newObj;

@@ -849,7 +849,6 @@ public class GameManager : MonoBehaviour
         if (go == null) return null;
         FloatingText ft = go.GetComponent<FloatingText>();
         if (ft != null) ft.pool = floatingTextPool;
-        go.transform.localPosition = Vector3.zero;
         return go;
     }
 

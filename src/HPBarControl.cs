@@ -34,16 +34,15 @@ public class HPBarControl : MonoBehaviour
 	
 	
 	/// <summary>
-	/// HPBar doubles as the "already set up" flag, so the name-label event is subscribed once per
-	/// instance even if Awake runs again.
+	/// HPBar doubles as the "already set up" flag, as Setup may have validated the bar already.
 	/// </summary>
 	void Awake()
 	{
 		if (HPBar == null)
 		{
 			Validate();
-			SetupControl.OnUpdateNameLabel += UpdateNameLabelScale;
 		}
+		SetupControl.OnUpdateNameLabel += UpdateNameLabelScale;
 	}
 	
 	
@@ -357,7 +356,8 @@ public class HPBarControl : MonoBehaviour
 	
 	
 	/// <summary>
-	/// One persistent text per damage dealer; the new entry's height is its list index times 20.
+	/// One persistent text per damage dealer; a new entry takes the lowest height, in steps of 20,
+	/// that no other text holds.
 	/// </summary>
 	private PersistFloatingTextBuffer GetPersistTextBuffer(Transform dealer)
 	{
@@ -375,9 +375,11 @@ public class HPBarControl : MonoBehaviour
 		GameObject newPFT = Instantiate(ObjManager.GetObj("UI/PersistFloatingText"), transform);
 		
 		newPFTB.floatingText = newPFT.GetComponent<PersistFloatingText>();
-		// Add height to the text, based on the amount of concurrent pers. texts
+		// Add height to the text, based on the heights the concurrent pers. texts hold
+		int row = 0;
+		while (floatingTextBuffer.Exists(b => b.floatingText.transform.localPosition.y == row * 20)) row++;
 		floatingTextBuffer.Add(newPFTB);
-		newPFTB.floatingText.SetY(floatingTextBuffer.IndexOf(newPFTB)*20);
+		newPFTB.floatingText.SetY(row * 20);
 		return newPFTB;
 	}
 	

@@ -237,11 +237,11 @@ public class SetupControl : MonoBehaviour
 
         if (puc)
 		{
-			puc.SetUIScale(scale);
+			puc.SetUIScale(uiScale);
 		}
 		if (FleetControl.instance)
 		{
-			FleetControl.instance.SetUIScale(scale);
+			FleetControl.instance.SetUIScale(uiScale);
 		}
 
         ShowData();

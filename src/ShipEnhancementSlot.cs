@@ -61,7 +61,7 @@ public class ShipEnhancementSlot : MonoBehaviour {
             string str = shipBonus.GetStr(1, bonus, ColorSys.infoText3);
             mainText.text = rarityColor + str;
 
-            if(mode == 1) {
+            if(mode == 1 && BtnText != null) {
                 BtnText.text = Lang.Get(0, 51);
             }
 

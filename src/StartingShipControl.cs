@@ -58,7 +58,10 @@ public class StartingShipControl : MonoBehaviour
 		}
 		this.perkGO.GetComponent<PerkControl>().SetupShip(model, null);
 		this.perkGO.gameObject.SetActive(true);
+		this.emptyPerkGO.SetActive(false);
+		this.randomModeGO.SetActive(false);
 		this.btnRemove.SetActive(true);
+		this.btnRandom.SetActive(false);
 		return true;
 	}
 
@@ -143,6 +146,7 @@ public class StartingShipControl : MonoBehaviour
 		this.imgLock.SetActive(false);
 		// Unlocking shows the remove button even when the slot is empty.
 		this.btnRemove.SetActive(true);
+		this.btnRandom.SetActive(this.newGameSC.newGameSetup.shipID == 0);
 	}
 
 	public int defaultShip = 53;

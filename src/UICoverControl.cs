@@ -73,9 +73,9 @@ public class UICoverControl : MonoBehaviour
 
     void AdjustImageAlpha()
     {
-        // Fades in only while the quest panel is open together with docking, character or block
+        // Fades in while the quest panel is open together with docking or character, or in block
         // mode.
-        if (questPanel.activeSelf && (dockingPanel.activeSelf || charPanel.activeSelf || blockEverything))
+        if ((questPanel.activeSelf && (dockingPanel.activeSelf || charPanel.activeSelf)) || blockEverything)
         {
             inc = fadeSpeed;
             imagePanel.SetActive(true);

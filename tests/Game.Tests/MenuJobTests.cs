@@ -330,11 +330,12 @@ public class MenuJobTests
             Assert.Equal("Menu", SceneManager.GetActiveScene().name);
             Assert.True(setup.gameObject.activeSelf);
 
-            // Ship slot: a ship card costs its rarity, removing it gives the point back.
+            // Ship slot: a ship card costs its rarity and takes the place of the random mark, removing it gives the point back.
             Click(slot, "BtnChoose");
             Card(setup, "ShipsPanel/Content", ShipDB.GetModel(1).GetModelNameModified()).onClick.Invoke();
             Assert.Equal(1, setup.newGameSetup.shipID);
             Assert.Equal(setup.startingPoints - 1, setup.PointsLeft());
+            Assert.Equal(new[] { "BtnRemove" }, new[] { "EmptyPerk", "RandomMode", "BtnRandom", "BtnRemove" }.Where(n => slot.Find(n).gameObject.activeSelf).ToArray());
             Click(slot, "BtnRemove");
             Assert.Equal(0, setup.newGameSetup.shipID);
             Assert.Equal(setup.startingPoints, setup.PointsLeft());

@@ -189,6 +189,10 @@ public class ShipJobTests
             Assert.Equal(0f, pirate.stats.currShield);
             Assert.Equal(pirate.baseHP - (30f * taken - (10f - 4f * taken)), pirate.currHP, 2);
             Assert.True(pirate.hpBarControl.GetComponentsInChildren<FloatingText>().Length >= 2, "damage numbers float over the bar");
+            // Faded numbers go back to the pool, which hands them out over the bar of the next hit.
+            Harness.Run(2f);
+            pirate.Apply_Damage(5f, TDamage.baseNone, DamageType.Normal, pirate.transform.position, player, Hit());
+            Assert.All(pirate.hpBarControl.GetComponentsInChildren<FloatingText>(), f => Assert.True(f.transform.localPosition.magnitude < 150f));
             // Repair heals the hull, shields-only damage leaves it.
             float hp = pirate.currHP;
             pirate.Apply_Damage(5f, TDamage.baseNone, DamageType.Repair, pirate.transform.position, null, Hit());
