@@ -187,33 +187,33 @@ public class Entity : MonoBehaviour {
 	{
 		switch ((ImpactMode)impactMode) {
 		case ImpactMode.SingleHit:
-			Transform trans = GameManager.instance.SpawnFX(ObjectType.SingleHitFX, point + new Vector3(0,2,0), soundEnabled);
-			trans.localScale = Vector3.one;
+			Transform singleHitFX = GameManager.instance.SpawnFX(ObjectType.SingleHitFX, point + new Vector3(0,2,0), soundEnabled);
+			singleHitFX.localScale = Vector3.one;
 			break;
 		case ImpactMode.BigHit:
-			Transform trans3 = GameManager.instance.SpawnFX(ObjectType.BigHitFX, point + new Vector3(0,2,0), soundEnabled);
-			trans3.localScale = Vector3.one;
+			Transform bigHitFX = GameManager.instance.SpawnFX(ObjectType.BigHitFX, point + new Vector3(0,2,0), soundEnabled);
+			bigHitFX.localScale = Vector3.one;
 			break;
 		case ImpactMode.Beam:
-			Transform trans4 = GameManager.instance.SpawnFX(ObjectType.BeamHitFX, point, soundEnabled);
-			trans4.localScale = Vector3.one;
-			trans4.LookAt(transform);
-			trans4.Translate(0, 0, 0.5f);
-			trans4.Rotate(0, 180, 0);
+			Transform beamHitFX = GameManager.instance.SpawnFX(ObjectType.BeamHitFX, point, soundEnabled);
+			beamHitFX.localScale = Vector3.one;
+			beamHitFX.LookAt(transform);
+			beamHitFX.Translate(0, 0, 0.5f);
+			beamHitFX.Rotate(0, 180, 0);
 			break;
 		case ImpactMode.Repair:
-			Transform trans5 = GameManager.instance.SpawnFX(ObjectType.RepairFX, point, soundEnabled);
-			trans5.localScale = Vector3.one;
-			trans5.LookAt(transform);
-			trans5.Translate(0, 0, 0.5f);
-			trans5.Rotate(0, 180, 0);
+			Transform repairFX = GameManager.instance.SpawnFX(ObjectType.RepairFX, point, soundEnabled);
+			repairFX.localScale = Vector3.one;
+			repairFX.LookAt(transform);
+			repairFX.Translate(0, 0, 0.5f);
+			repairFX.Rotate(0, 180, 0);
 			break;
 		case ImpactMode.beamHuge:
-			Transform t = GameManager.instance.SpawnFX(ObjectType.beamHugeFX, point, soundEnabled);
-			t.localScale = new Vector3(2,2,2);
-			t.LookAt(transform);
-			t.Translate(0, 0, 0.5f);
-			t.Rotate(0, 180, 0);
+			Transform beamHugeFX = GameManager.instance.SpawnFX(ObjectType.beamHugeFX, point, soundEnabled);
+			beamHugeFX.localScale = new Vector3(2,2,2);
+			beamHugeFX.LookAt(transform);
+			beamHugeFX.Translate(0, 0, 0.5f);
+			beamHugeFX.Rotate(0, 180, 0);
 			break;
 		}
 	}
