@@ -130,7 +130,7 @@ public class Entity : MonoBehaviour {
 			dmgString = "0";
 		}
 		if (hpBarControl != null && dmg > 0) { // Dano real
-			if (impact.textMode == 2) {
+			if (impact.textMode == (int)ImpactTextMode.Persistent) {
 				hpBarControl.ShowPersistFloatingText(dmg, dmgTextType, dmgDealer, dmgTextSize);
 			} else {
 				hpBarControl.ShowFloatingText("<size=" + dmgTextSize + ">" + dmg.ToString(dmgString) + "</size>", dmgTextType, 0);
@@ -177,7 +177,7 @@ public class Entity : MonoBehaviour {
 				hpBarControl.TurnOn(false);
 			} else {
 				hpBarControl.TurnOn(true);
-				hpBarControl.UpdateBar((float)currHP / baseHP, 0);
+				hpBarControl.UpdateBar(currHP / baseHP, 0);
 			}
 		}
 	}

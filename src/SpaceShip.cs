@@ -725,13 +725,13 @@ public class SpaceShip : Entity {
         // some steps subtract.
         if (HPBar == null) { CreateHPBar(); } // Failsafe in case the HP Bar didn't spawn last frame
 
-        dmgTextSize = 16;
+        dmgTextSize = textDmgNormal;
 
         // critChance is a percent: Range(1, 101) gives 1 to 100, so a chance of 25 crits on 25 of
         // the 100 values.
         if (tDmg.critChance > 0 && UnityEngine.Random.Range(1, 101) <= tDmg.critChance) {
             dmg *= tDmg.critDmgBonus;
-            dmgTextSize = 26;
+            dmgTextSize = textDmgBig;
         }
 
         if (tDmg.massKiller || (stats.massSupremacy && !tDmg.pointDefense)) {
@@ -840,7 +840,7 @@ public class SpaceShip : Entity {
                 dmgTextWriteType = "0";
             }
             if (hpBarControl != null) {
-                if (impact.textMode == 2) { // Persistent
+                if (impact.textMode == (int)ImpactTextMode.Persistent) {
                     hpBarControl.ShowPersistFloatingText(dmg, 2, dmgDealer, dmgTextSize);
                 } else {
                     hpBarControl.ShowFloatingText("<size=" + dmgTextSize + ">" + dmg.ToString(dmgTextWriteType) + "</size>", 2);
@@ -850,7 +850,7 @@ public class SpaceShip : Entity {
             // When the hit breaks the shield the text shows only the shield that was left; the
             // overflow to the hull shows its own text.
             if (stats.currShield > 0 && hpBarControl != null) {
-                if (impact.textMode == 2) { // Persistent
+                if (impact.textMode == (int)ImpactTextMode.Persistent) {
                     hpBarControl.ShowPersistFloatingText(stats.currShield, 2, dmgDealer, dmgTextSize);
                 } else {
                     hpBarControl.ShowFloatingText("<size=" + dmgTextSize + ">" + stats.currShield.ToString(".#") + "</size>", 2);
@@ -878,7 +878,7 @@ public class SpaceShip : Entity {
                     stats.currEnergy = 0;
                 }
                 if (hpBarControl != null) {
-                    if (impact.textMode == 2) { // Persistent
+                    if (impact.textMode == (int)ImpactTextMode.Persistent) {
                         hpBarControl.ShowPersistFloatingText(extraDmg, 8, dmgDealer, dmgTextSize);
                     } else {
                         hpBarControl.ShowFloatingText("<size=" + dmgTextSize + ">" + extraDmg.ToString(dmgTextWriteType) + "</size>", 8);
