@@ -468,8 +468,8 @@ public class SpaceShip : Entity {
 
         // Old root colliders are removed so refits do not stack them. Destroy takes effect at the
         // end of the frame, so the old ones still exist during this call.
-        Collider[] cs = GetComponents<Collider>();
-        foreach (Collider c in cs) {
+        Collider[] colliders = GetComponents<Collider>();
+        foreach (Collider c in colliders) {
             Destroy(c);
         }
 
@@ -494,47 +494,46 @@ public class SpaceShip : Entity {
             Destroy(shipDmgGO);
         }
 
-        GameObject gameObject = null;
-        gameObject = Instantiate(ObjManager.GetShip("Ship Models/ShipModel" + id.ToString("D2")), shipModelGO);
-        gameObject.name = "ShipModel" + id.ToString("D2");
+        GameObject model = Instantiate(ObjManager.GetShip("Ship Models/ShipModel" + id.ToString("D2")), shipModelGO);
+        model.name = "ShipModel" + id.ToString("D2");
 
-        gameObject.transform.localScale = new Vector3(1, 1, 1);
-        gameObject.transform.localEulerAngles = new Vector3(0, 0, 0);
+        model.transform.localScale = new Vector3(1, 1, 1);
+        model.transform.localEulerAngles = new Vector3(0, 0, 0);
         
         // Get Thruster Scale;
         
         thrusterMatIndex = -1;
 
-        thrusters = gameObject.transform.Find("Thrusters");
+        thrusters = model.transform.Find("Thrusters");
         // Only the first thruster's scale is stored as the reference. ShowThrusterFX then scales
         // the z of every thruster from it.
         thrusterScale = thrusters.childCount > 0 ? thrusters.GetChild(0).localScale : Vector3.one;
         thrusterZScale = thrusterScale.z;
         
-        int numSlots = gameObject.transform.Find("WeaponSlots").childCount;
+        int numSlots = model.transform.Find("WeaponSlots").childCount;
         // Heat arrays are rebuilt on each model change, so stored slot heat is reset to zero.
         weaponSlotHeat = new float[numSlots];
         slotHeatCap = new int[numSlots];
 
         // Setup Weapon Trans
-        Transform frontPos = gameObject.transform.Find("FrontPos");
+        Transform frontPos = model.transform.Find("FrontPos");
 
         if(frontPos) {
             weaponTrans.localPosition = frontPos.localPosition;
         } else {
             // With no FrontPos marker the weapon holder moves to the first weapon slot, so a model
             // needs at least one slot or a FrontPos.
-            weaponTrans.localPosition = gameObject.transform.Find("WeaponSlots").GetChild(0).localPosition;
+            weaponTrans.localPosition = model.transform.Find("WeaponSlots").GetChild(0).localPosition;
         }
 
         // The model's collider is copied onto the root object and the model's own copy is removed,
         // leaving a single collider on the physics body. Only mesh, capsule and box colliders are
         // handled.
-        Collider col = gameObject.GetComponent<Collider>();
+        Collider col = model.GetComponent<Collider>();
 
         if (col.GetType() == typeof(MeshCollider)) {
-            MeshCollider m = base.gameObject.AddComponent<MeshCollider>();
-            MeshCollider cm = gameObject.GetComponent<MeshCollider>();
+            MeshCollider m = gameObject.AddComponent<MeshCollider>();
+            MeshCollider cm = model.GetComponent<MeshCollider>();
             m.convex = cm.convex;
             m.sharedMesh = cm.sharedMesh;
             m.enabled = activateCollider;
@@ -542,8 +541,8 @@ public class SpaceShip : Entity {
         }
 
         if(col.GetType() == typeof(CapsuleCollider)) {
-            CapsuleCollider c = base.gameObject.AddComponent<CapsuleCollider>();
-            CapsuleCollider cc = gameObject.GetComponent<CapsuleCollider>();
+            CapsuleCollider c = gameObject.AddComponent<CapsuleCollider>();
+            CapsuleCollider cc = model.GetComponent<CapsuleCollider>();
             c.center = cc.center;
             c.radius = cc.radius;
             c.height = cc.height;
@@ -553,8 +552,8 @@ public class SpaceShip : Entity {
         }
 
         if (col.GetType() == typeof(BoxCollider)) {
-            BoxCollider c = base.gameObject.AddComponent<BoxCollider>();
-            BoxCollider cc = gameObject.GetComponent<BoxCollider>();
+            BoxCollider c = gameObject.AddComponent<BoxCollider>();
+            BoxCollider cc = model.GetComponent<BoxCollider>();
             c.center = cc.center;
             c.size = cc.size;
             c.enabled = activateCollider;
@@ -564,12 +563,12 @@ public class SpaceShip : Entity {
         // Stats are calculated after the weapon slot count and colliders are set but before
         // stats.modelWidth is measured, because CalculateShipStats replaces the model's local
         // scale.
-        CalculateShipStats(gameObject.GetComponent<ShipModel>());
+        CalculateShipStats(model.GetComponent<ShipModel>());
 
         CarrierControl carrierControl = transform.GetComponent<CarrierControl>();
         if (carrierControl) {
-            if (gameObject.transform.Find("Hangar")) {
-                carrierControl.hangar = gameObject.transform.Find("Hangar");
+            if (model.transform.Find("Hangar")) {
+                carrierControl.hangar = model.transform.Find("Hangar");
             }
         }
 
