@@ -2323,7 +2323,7 @@ public class SpaceShip : Entity {
     /// </summary>
     private void CalculateShipStats(ShipModel shipModel) {
         int i;
-        float m, XO, YO, accMod, spdMod, shield;
+        float m, massFactor, coolingBonus, accMod, spdMod, diminishFactor;
         int wpSlotsCount = weaponSlots.childCount;
         for (i = 0; i < wpSlotsCount; i++) {
             // Destroy waits until the end of the frame, so each slot is unparented right away;
@@ -2350,8 +2350,8 @@ public class SpaceShip : Entity {
         Transform melee = shipModel.transform.Find("Melee");
         meleeControls = new List<MeleeWeaponControl>();
         if (melee) {
-            for (int m2 = 0; m2 < melee.childCount; m2++) {
-                meleeControls.Add(melee.GetChild(m2).GetComponent<MeleeWeaponControl>());
+            for (int child = 0; child < melee.childCount; child++) {
+                meleeControls.Add(melee.GetChild(child).GetComponent<MeleeWeaponControl>());
             }
         }
 
@@ -2550,10 +2550,10 @@ public class SpaceShip : Entity {
             stats.mass *= 1f - PChar.SKMod((int)Skill.PilotMassReduction); // Skill mass reduction affects both ships
         }
 
-        // XO is mass / 100, floored at 1; it dampens boost and sets the minimum acceleration.
-        XO = stats.mass / 100f;
-        if (XO < 1) {
-            XO = 1f;
+        // massFactor is mass / 100, floored at 1; it dampens boost and sets the minimum acceleration.
+        massFactor = stats.mass / 100f;
+        if (massFactor < 1) {
+            massFactor = 1f;
         }
 
         if (changeActiveEquipment && builtInEquipmentIDs.Count > 0) {
@@ -2655,15 +2655,15 @@ public class SpaceShip : Entity {
 
         stats.scannerJumpGateBonus = (int)EquipmentDB.GetEffect(equips, 37);
 
-        shield = GameDefinitions.shipClassDef[shipClass - 1].diminishReturns;
+        diminishFactor = GameDefinitions.shipClassDef[shipClass - 1].diminishReturns;
 
         if (pc != null && PChar.Char.SK[(int)Skill.PilotAcceleration] == 1) {
-            m = EquipmentDB.GetDiminishingEffect(equips, 5, shield / 2f); // Half negative for the acceleration skill
+            m = EquipmentDB.GetDiminishingEffect(equips, 5, diminishFactor / 2f); // Half negative for the acceleration skill
         } else {
-            m = EquipmentDB.GetDiminishingEffect(equips, 5, shield); // Speed boosters
+            m = EquipmentDB.GetDiminishingEffect(equips, 5, diminishFactor); // Speed boosters
         }
         // Boost is weaker on heavy or already fast ships. The +10 keeps the divisor above zero.
-        stats.speedBoost = (m / XO) / (stats.maxSpeed + 10) * 0.9f; // M / XO = M to be adjusted based on ship mass. Ship Velocity + 10 to ensure maintained added speed on higher velocities
+        stats.speedBoost = (m / massFactor) / (stats.maxSpeed + 10) * 0.9f; // M / massFactor = M to be adjusted based on ship mass. Ship Velocity + 10 to ensure maintained added speed on higher velocities
         stats.speedBoostCost = (int)(EquipmentDB.GetActiveEnergyCost(equips, 5, shipClass) * (1f + m / 100f));
         
         if (pc != null && PChar.Char.SK[(int)Skill.PilotEnergyMan] == 1 && isPlayer) {
@@ -2704,16 +2704,16 @@ public class SpaceShip : Entity {
             }
         }
 
-        YO = EquipmentDB.GetEffect(equips, 19) / 100f;
+        coolingBonus = EquipmentDB.GetEffect(equips, 19) / 100f;
 
         for (i = 0; i < slotHeatCap.Length; i++) {
             slotHeatCap[i] = GameDefinitions.shipClassDef[shipClass - 1].weaponSlotHeat;
         }
 
         // Damage bonus falloff rises by class: class 1 gives 0.06 and class 3 gives 0.10.
-        shield = .04f + shipClass * 0.02f;
+        diminishFactor = .04f + shipClass * 0.02f;
 
-        dmgBonus = EquipmentDB.GetDiminishingEffect(equips, 13, shield) / 100f;
+        dmgBonus = EquipmentDB.GetDiminishingEffect(equips, 13, diminishFactor) / 100f;
 
         stats.maxFluxCharges = Mathf.RoundToInt(EquipmentDB.GetEffect(equips, 51));
 
@@ -2909,7 +2909,7 @@ public class SpaceShip : Entity {
 
         crew.UpdateEfficiency();
         
-        stats.weaponCooling *= 1f + YO;
+        stats.weaponCooling *= 1f + coolingBonus;
         
         SetCarrierControl(stats.modelData);
         energyMmt.SetModifier(this);
@@ -2970,7 +2970,7 @@ public class SpaceShip : Entity {
 
         // Remining failsafes to make sure the player can control/warp out.
         if (stats.acceleration <= 3) {
-            stats.acceleration = 3 * XO;
+            stats.acceleration = 3 * massFactor;
         }
         if (stats.maxSpeed <= 4) {
             stats.maxSpeed = 4;
