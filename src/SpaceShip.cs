@@ -1065,16 +1065,16 @@ public class SpaceShip : Entity {
             // Lean eases back toward zero at leanCorretion degrees per second.
             if (leanValue > 0) {
                 leanValue -= Time.deltaTime * leanCorretion;
-                Vector3 max = shipModelGO.eulerAngles;
-                max.z = leanValue;
-                shipModelGO.eulerAngles = max;
+                Vector3 modelAngles = shipModelGO.eulerAngles;
+                modelAngles.z = leanValue;
+                shipModelGO.eulerAngles = modelAngles;
             }
 
             if (leanValue < 0) {
                 leanValue += Time.deltaTime * leanCorretion;
-                Vector3 max = shipModelGO.eulerAngles;
-                max.z = leanValue;
-                shipModelGO.eulerAngles = max;
+                Vector3 modelAngles = shipModelGO.eulerAngles;
+                modelAngles.z = leanValue;
+                shipModelGO.eulerAngles = modelAngles;
             }
         }
 
@@ -1367,8 +1367,7 @@ public class SpaceShip : Entity {
 
     private void ShowEnergyFX(Vector3 point) {
         if (energyHitFX != null) {
-            GameObject particlesObj;
-            particlesObj = Instantiate(energyHitFX, point, new Quaternion(0f, 0f, 0f, 0f));
+            GameObject particlesObj = Instantiate(energyHitFX, point, new Quaternion(0f, 0f, 0f, 0f));
             particlesObj.transform.SetParent(tf);
             particlesObj.transform.Translate(0f, 0f, 1f);
             var main = particlesObj.GetComponent<ParticleSystem>().main;
@@ -1626,10 +1625,9 @@ public class SpaceShip : Entity {
     }
 
     private void InstantiateSpotlight(int rarity) {
-        Transform weaponsTrans = weaponTrans;
         Destroy(spotlightObj);
         spotlightObj = Instantiate<GameObject>(ObjManager.GetObj("Effects/Spotlight"), tf, false);
-        spotlightObj.transform.localPosition = weaponsTrans.localPosition;
+        spotlightObj.transform.localPosition = weaponTrans.localPosition;
         spotlightObj.transform.localEulerAngles = new Vector3(0, 0, 0);
         float mod = ItemDB.GetRarityMod(rarity, 1.8f);
         Vector3 scale = new Vector3(mod, mod, mod);
@@ -1832,7 +1830,7 @@ public class SpaceShip : Entity {
 					float xpEarning = hpRatioDealt * aic.GetXPValue();
 					if(aic.Char.rank > 0) { // Bonus XP for higher class mobs spawned
 						// Each rank adds 50% XP: rank 2 gives 2x, rounded.
-						xpEarning = Mathf.RoundToInt(xpEarning * (1 + (float)aic.Char.rank * 0.5f));
+						xpEarning = Mathf.RoundToInt(xpEarning * (1 + aic.Char.rank * 0.5f));
 					}
 					PChar.EarnXP(xpEarning, 1, aic.Char.level + aic.Char.rank);
 					
@@ -2606,7 +2604,7 @@ public class SpaceShip : Entity {
         stats.baseHP += EquipmentDB.GetEffect(equips, (int)EffectType.HullExtra);
 
         // Armor Bonus (always flat)
-        armor += Mathf.RoundToInt(EquipmentDB.GetEffect(equips, 40));
+        armor += Mathf.RoundToInt(EquipmentDB.GetEffect(equips, (int)EffectType.ArmorPower));
 
         if (stats.acceleration > 0) {
             // Acceleration scales by the mean of the agility and speed factors.
@@ -2834,7 +2832,7 @@ public class SpaceShip : Entity {
                 float minHp = stats.baseHP * (0.26f + 0.04f * shipClass);
 
                 if (stats.modelData.level > aic.Char.level) {
-                    stats.baseHP *= (float)shipLevel / (float)stats.modelData.level;
+                    stats.baseHP *= (float)shipLevel / stats.modelData.level;
                 }
 
                 if (stats.baseHP < minHp) {
