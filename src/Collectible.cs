@@ -80,7 +80,7 @@ public class Collectible : MonoBehaviour
 	{
 		get
 		{
-			if (itemType != 3)
+			if (itemType != ItemEntry.ENTRY_ITEM)
 			{
 				return null;
 			}
@@ -94,14 +94,13 @@ public class Collectible : MonoBehaviour
 	{
 		get
 		{
-			if (itemType != 3)
+			if (itemType != ItemEntry.ENTRY_ITEM)
 			{
 				return false;
 			}
 			else
 			{
-				Item item = asItem;
-				return item.type == ItemType.Ammunition;
+				return asItem.type == ItemType.Ammunition;
 			}
 		}
 	}
@@ -109,7 +108,7 @@ public class Collectible : MonoBehaviour
 	{
 		get
 		{
-			return itemType == 3 && itemID == 58;
+			return itemType == ItemEntry.ENTRY_ITEM && itemID == 58;
 		}
 	}
 
