@@ -2801,7 +2801,7 @@ public class SpaceShip : Entity {
             }
             pc.lastSensorPower = stats.sensorPower;
             if (isPlayer) {
-                stats.globalEfficiencyBonus += PChar.Char.SK[46] * 0.01f; // Outstanding Pilot
+                stats.globalEfficiencyBonus += PChar.Char.SK[(int)Skill.SkillID.OutstandingPilot] * 0.01f; // Outstanding Pilot
 
                 PChar.Char.techLevelXpMod += EquipmentDB.GetEffect(equips, 71);
                 PChar.Char.spacePilotXpMod += EquipmentDB.GetEffect(equips, 72);
@@ -2809,7 +2809,7 @@ public class SpaceShip : Entity {
                 PChar.Char.geologyXpMod += EquipmentDB.GetEffect(equips, 74);
                 PChar.Char.explorerXpMod += EquipmentDB.GetEffect(equips, 75);
             }
-            if (PChar.Char.SK[26] == 1) { // leadership
+            if (PChar.Char.SK[(int)Skill.Leadership] == 1) { // leadership
                 stats.globalEfficiencyBonus += 0.05f;
             }
         } else { // AI
@@ -3032,7 +3032,7 @@ public class SpaceShip : Entity {
                 ss.crew.ApplyTraitFleetShipBonuses(this);
             
                 if (ss.pc != null) {
-                    if (PChar.Char.SK[43] == 1) { // NavCom display in fleet view
+                    if (PChar.Char.SK[(int)Skill.SkillID.NavCom] == 1) { // NavCom display in fleet view
                         armor += 90;
                     }
 
@@ -3042,7 +3042,7 @@ public class SpaceShip : Entity {
                 }
             }
         } else if (!shipData.isPlayerCharacter) { // if fleet ship
-            if (PChar.Char.SK[43] == 1) { // NavCom display in fleet view
+            if (PChar.Char.SK[(int)Skill.SkillID.NavCom] == 1) { // NavCom display in fleet view
                 armor += 90;
             }
 
