@@ -468,8 +468,8 @@ public class SpaceShip : Entity {
 
         // Old root colliders are removed so refits do not stack them. Destroy takes effect at the
         // end of the frame, so the old ones still exist during this call.
-        Collider[] cs = GetComponents<Collider>();
-        foreach (Collider c in cs) {
+        Collider[] colliders = GetComponents<Collider>();
+        foreach (Collider c in colliders) {
             Destroy(c);
         }
 
@@ -494,47 +494,46 @@ public class SpaceShip : Entity {
             Destroy(shipDmgGO);
         }
 
-        GameObject gameObject = null;
-        gameObject = Instantiate(ObjManager.GetShip("Ship Models/ShipModel" + id.ToString("D2")), shipModelGO);
-        gameObject.name = "ShipModel" + id.ToString("D2");
+        GameObject model = Instantiate(ObjManager.GetShip("Ship Models/ShipModel" + id.ToString("D2")), shipModelGO);
+        model.name = "ShipModel" + id.ToString("D2");
 
-        gameObject.transform.localScale = new Vector3(1, 1, 1);
-        gameObject.transform.localEulerAngles = new Vector3(0, 0, 0);
+        model.transform.localScale = new Vector3(1, 1, 1);
+        model.transform.localEulerAngles = new Vector3(0, 0, 0);
         
         // Get Thruster Scale;
         
         thrusterMatIndex = -1;
 
-        thrusters = gameObject.transform.Find("Thrusters");
+        thrusters = model.transform.Find("Thrusters");
         // Only the first thruster's scale is stored as the reference. ShowThrusterFX then scales
         // the z of every thruster from it.
         thrusterScale = thrusters.childCount > 0 ? thrusters.GetChild(0).localScale : Vector3.one;
         thrusterZScale = thrusterScale.z;
         
-        int numSlots = gameObject.transform.Find("WeaponSlots").childCount;
+        int numSlots = model.transform.Find("WeaponSlots").childCount;
         // Heat arrays are rebuilt on each model change, so stored slot heat is reset to zero.
         weaponSlotHeat = new float[numSlots];
         slotHeatCap = new int[numSlots];
 
         // Setup Weapon Trans
-        Transform frontPos = gameObject.transform.Find("FrontPos");
+        Transform frontPos = model.transform.Find("FrontPos");
 
         if(frontPos) {
             weaponTrans.localPosition = frontPos.localPosition;
         } else {
             // With no FrontPos marker the weapon holder moves to the first weapon slot, so a model
             // needs at least one slot or a FrontPos.
-            weaponTrans.localPosition = gameObject.transform.Find("WeaponSlots").GetChild(0).localPosition;
+            weaponTrans.localPosition = model.transform.Find("WeaponSlots").GetChild(0).localPosition;
         }
 
         // The model's collider is copied onto the root object and the model's own copy is removed,
         // leaving a single collider on the physics body. Only mesh, capsule and box colliders are
         // handled.
-        Collider col = gameObject.GetComponent<Collider>();
+        Collider col = model.GetComponent<Collider>();
 
         if (col.GetType() == typeof(MeshCollider)) {
-            MeshCollider m = base.gameObject.AddComponent<MeshCollider>();
-            MeshCollider cm = gameObject.GetComponent<MeshCollider>();
+            MeshCollider m = gameObject.AddComponent<MeshCollider>();
+            MeshCollider cm = model.GetComponent<MeshCollider>();
             m.convex = cm.convex;
             m.sharedMesh = cm.sharedMesh;
             m.enabled = activateCollider;
@@ -542,8 +541,8 @@ public class SpaceShip : Entity {
         }
 
         if(col.GetType() == typeof(CapsuleCollider)) {
-            CapsuleCollider c = base.gameObject.AddComponent<CapsuleCollider>();
-            CapsuleCollider cc = gameObject.GetComponent<CapsuleCollider>();
+            CapsuleCollider c = gameObject.AddComponent<CapsuleCollider>();
+            CapsuleCollider cc = model.GetComponent<CapsuleCollider>();
             c.center = cc.center;
             c.radius = cc.radius;
             c.height = cc.height;
@@ -553,8 +552,8 @@ public class SpaceShip : Entity {
         }
 
         if (col.GetType() == typeof(BoxCollider)) {
-            BoxCollider c = base.gameObject.AddComponent<BoxCollider>();
-            BoxCollider cc = gameObject.GetComponent<BoxCollider>();
+            BoxCollider c = gameObject.AddComponent<BoxCollider>();
+            BoxCollider cc = model.GetComponent<BoxCollider>();
             c.center = cc.center;
             c.size = cc.size;
             c.enabled = activateCollider;
@@ -564,12 +563,12 @@ public class SpaceShip : Entity {
         // Stats are calculated after the weapon slot count and colliders are set but before
         // stats.modelWidth is measured, because CalculateShipStats replaces the model's local
         // scale.
-        CalculateShipStats(gameObject.GetComponent<ShipModel>());
+        CalculateShipStats(model.GetComponent<ShipModel>());
 
         CarrierControl carrierControl = transform.GetComponent<CarrierControl>();
         if (carrierControl) {
-            if (gameObject.transform.Find("Hangar")) {
-                carrierControl.hangar = gameObject.transform.Find("Hangar");
+            if (model.transform.Find("Hangar")) {
+                carrierControl.hangar = model.transform.Find("Hangar");
             }
         }
 
@@ -725,13 +724,13 @@ public class SpaceShip : Entity {
         // some steps subtract.
         if (HPBar == null) { CreateHPBar(); } // Failsafe in case the HP Bar didn't spawn last frame
 
-        dmgTextSize = 16;
+        dmgTextSize = textDmgNormal;
 
         // critChance is a percent: Range(1, 101) gives 1 to 100, so a chance of 25 crits on 25 of
         // the 100 values.
         if (tDmg.critChance > 0 && UnityEngine.Random.Range(1, 101) <= tDmg.critChance) {
             dmg *= tDmg.critDmgBonus;
-            dmgTextSize = 26;
+            dmgTextSize = textDmgBig;
         }
 
         if (tDmg.massKiller || (stats.massSupremacy && !tDmg.pointDefense)) {
@@ -840,7 +839,7 @@ public class SpaceShip : Entity {
                 dmgTextWriteType = "0";
             }
             if (hpBarControl != null) {
-                if (impact.textMode == 2) { // Persistent
+                if (impact.textMode == (int)ImpactTextMode.Persistent) {
                     hpBarControl.ShowPersistFloatingText(dmg, 2, dmgDealer, dmgTextSize);
                 } else {
                     hpBarControl.ShowFloatingText("<size=" + dmgTextSize + ">" + dmg.ToString(dmgTextWriteType) + "</size>", 2);
@@ -850,7 +849,7 @@ public class SpaceShip : Entity {
             // When the hit breaks the shield the text shows only the shield that was left; the
             // overflow to the hull shows its own text.
             if (stats.currShield > 0 && hpBarControl != null) {
-                if (impact.textMode == 2) { // Persistent
+                if (impact.textMode == (int)ImpactTextMode.Persistent) {
                     hpBarControl.ShowPersistFloatingText(stats.currShield, 2, dmgDealer, dmgTextSize);
                 } else {
                     hpBarControl.ShowFloatingText("<size=" + dmgTextSize + ">" + stats.currShield.ToString(".#") + "</size>", 2);
@@ -878,7 +877,7 @@ public class SpaceShip : Entity {
                     stats.currEnergy = 0;
                 }
                 if (hpBarControl != null) {
-                    if (impact.textMode == 2) { // Persistent
+                    if (impact.textMode == (int)ImpactTextMode.Persistent) {
                         hpBarControl.ShowPersistFloatingText(extraDmg, 8, dmgDealer, dmgTextSize);
                     } else {
                         hpBarControl.ShowFloatingText("<size=" + dmgTextSize + ">" + extraDmg.ToString(dmgTextWriteType) + "</size>", 8);
@@ -1066,16 +1065,16 @@ public class SpaceShip : Entity {
             // Lean eases back toward zero at leanCorretion degrees per second.
             if (leanValue > 0) {
                 leanValue -= Time.deltaTime * leanCorretion;
-                Vector3 max = shipModelGO.eulerAngles;
-                max.z = leanValue;
-                shipModelGO.eulerAngles = max;
+                Vector3 modelAngles = shipModelGO.eulerAngles;
+                modelAngles.z = leanValue;
+                shipModelGO.eulerAngles = modelAngles;
             }
 
             if (leanValue < 0) {
                 leanValue += Time.deltaTime * leanCorretion;
-                Vector3 max = shipModelGO.eulerAngles;
-                max.z = leanValue;
-                shipModelGO.eulerAngles = max;
+                Vector3 modelAngles = shipModelGO.eulerAngles;
+                modelAngles.z = leanValue;
+                shipModelGO.eulerAngles = modelAngles;
             }
         }
 
@@ -1368,8 +1367,7 @@ public class SpaceShip : Entity {
 
     private void ShowEnergyFX(Vector3 point) {
         if (energyHitFX != null) {
-            GameObject particlesObj;
-            particlesObj = Instantiate(energyHitFX, point, new Quaternion(0f, 0f, 0f, 0f));
+            GameObject particlesObj = Instantiate(energyHitFX, point, new Quaternion(0f, 0f, 0f, 0f));
             particlesObj.transform.SetParent(tf);
             particlesObj.transform.Translate(0f, 0f, 1f);
             var main = particlesObj.GetComponent<ParticleSystem>().main;
@@ -1627,10 +1625,9 @@ public class SpaceShip : Entity {
     }
 
     private void InstantiateSpotlight(int rarity) {
-        Transform weaponsTrans = weaponTrans;
         Destroy(spotlightObj);
         spotlightObj = Instantiate<GameObject>(ObjManager.GetObj("Effects/Spotlight"), tf, false);
-        spotlightObj.transform.localPosition = weaponsTrans.localPosition;
+        spotlightObj.transform.localPosition = weaponTrans.localPosition;
         spotlightObj.transform.localEulerAngles = new Vector3(0, 0, 0);
         float mod = ItemDB.GetRarityMod(rarity, 1.8f);
         Vector3 scale = new Vector3(mod, mod, mod);
@@ -1833,7 +1830,7 @@ public class SpaceShip : Entity {
 					float xpEarning = hpRatioDealt * aic.GetXPValue();
 					if(aic.Char.rank > 0) { // Bonus XP for higher class mobs spawned
 						// Each rank adds 50% XP: rank 2 gives 2x, rounded.
-						xpEarning = Mathf.RoundToInt(xpEarning * (1 + (float)aic.Char.rank * 0.5f));
+						xpEarning = Mathf.RoundToInt(xpEarning * (1 + aic.Char.rank * 0.5f));
 					}
 					PChar.EarnXP(xpEarning, 1, aic.Char.level + aic.Char.rank);
 					
@@ -2324,7 +2321,7 @@ public class SpaceShip : Entity {
     /// </summary>
     private void CalculateShipStats(ShipModel shipModel) {
         int i;
-        float m, XO, YO, accMod, spdMod, shield;
+        float m, massFactor, coolingBonus, accMod, spdMod, diminishFactor;
         int wpSlotsCount = weaponSlots.childCount;
         for (i = 0; i < wpSlotsCount; i++) {
             // Destroy waits until the end of the frame, so each slot is unparented right away;
@@ -2351,8 +2348,8 @@ public class SpaceShip : Entity {
         Transform melee = shipModel.transform.Find("Melee");
         meleeControls = new List<MeleeWeaponControl>();
         if (melee) {
-            for (int m2 = 0; m2 < melee.childCount; m2++) {
-                meleeControls.Add(melee.GetChild(m2).GetComponent<MeleeWeaponControl>());
+            for (int child = 0; child < melee.childCount; child++) {
+                meleeControls.Add(melee.GetChild(child).GetComponent<MeleeWeaponControl>());
             }
         }
 
@@ -2551,10 +2548,10 @@ public class SpaceShip : Entity {
             stats.mass *= 1f - PChar.SKMod((int)Skill.PilotMassReduction); // Skill mass reduction affects both ships
         }
 
-        // XO is mass / 100, floored at 1; it dampens boost and sets the minimum acceleration.
-        XO = stats.mass / 100f;
-        if (XO < 1) {
-            XO = 1f;
+        // massFactor is mass / 100, floored at 1; it dampens boost and sets the minimum acceleration.
+        massFactor = stats.mass / 100f;
+        if (massFactor < 1) {
+            massFactor = 1f;
         }
 
         if (changeActiveEquipment && builtInEquipmentIDs.Count > 0) {
@@ -2607,7 +2604,7 @@ public class SpaceShip : Entity {
         stats.baseHP += EquipmentDB.GetEffect(equips, (int)EffectType.HullExtra);
 
         // Armor Bonus (always flat)
-        armor += Mathf.RoundToInt(EquipmentDB.GetEffect(equips, 40));
+        armor += Mathf.RoundToInt(EquipmentDB.GetEffect(equips, (int)EffectType.ArmorPower));
 
         if (stats.acceleration > 0) {
             // Acceleration scales by the mean of the agility and speed factors.
@@ -2656,15 +2653,15 @@ public class SpaceShip : Entity {
 
         stats.scannerJumpGateBonus = (int)EquipmentDB.GetEffect(equips, 37);
 
-        shield = GameDefinitions.shipClassDef[shipClass - 1].diminishReturns;
+        diminishFactor = GameDefinitions.shipClassDef[shipClass - 1].diminishReturns;
 
         if (pc != null && PChar.Char.SK[(int)Skill.PilotAcceleration] == 1) {
-            m = EquipmentDB.GetDiminishingEffect(equips, 5, shield / 2f); // Half negative for the acceleration skill
+            m = EquipmentDB.GetDiminishingEffect(equips, 5, diminishFactor / 2f); // Half negative for the acceleration skill
         } else {
-            m = EquipmentDB.GetDiminishingEffect(equips, 5, shield); // Speed boosters
+            m = EquipmentDB.GetDiminishingEffect(equips, 5, diminishFactor); // Speed boosters
         }
         // Boost is weaker on heavy or already fast ships. The +10 keeps the divisor above zero.
-        stats.speedBoost = (m / XO) / (stats.maxSpeed + 10) * 0.9f; // M / XO = M to be adjusted based on ship mass. Ship Velocity + 10 to ensure maintained added speed on higher velocities
+        stats.speedBoost = (m / massFactor) / (stats.maxSpeed + 10) * 0.9f; // M / massFactor = M to be adjusted based on ship mass. Ship Velocity + 10 to ensure maintained added speed on higher velocities
         stats.speedBoostCost = (int)(EquipmentDB.GetActiveEnergyCost(equips, 5, shipClass) * (1f + m / 100f));
         
         if (pc != null && PChar.Char.SK[(int)Skill.PilotEnergyMan] == 1 && isPlayer) {
@@ -2705,16 +2702,16 @@ public class SpaceShip : Entity {
             }
         }
 
-        YO = EquipmentDB.GetEffect(equips, 19) / 100f;
+        coolingBonus = EquipmentDB.GetEffect(equips, 19) / 100f;
 
         for (i = 0; i < slotHeatCap.Length; i++) {
             slotHeatCap[i] = GameDefinitions.shipClassDef[shipClass - 1].weaponSlotHeat;
         }
 
         // Damage bonus falloff rises by class: class 1 gives 0.06 and class 3 gives 0.10.
-        shield = .04f + shipClass * 0.02f;
+        diminishFactor = .04f + shipClass * 0.02f;
 
-        dmgBonus = EquipmentDB.GetDiminishingEffect(equips, 13, shield) / 100f;
+        dmgBonus = EquipmentDB.GetDiminishingEffect(equips, 13, diminishFactor) / 100f;
 
         stats.maxFluxCharges = Mathf.RoundToInt(EquipmentDB.GetEffect(equips, 51));
 
@@ -2804,7 +2801,7 @@ public class SpaceShip : Entity {
             }
             pc.lastSensorPower = stats.sensorPower;
             if (isPlayer) {
-                stats.globalEfficiencyBonus += PChar.Char.SK[46] * 0.01f; // Outstanding Pilot
+                stats.globalEfficiencyBonus += PChar.Char.SK[(int)Skill.SkillID.OutstandingPilot] * 0.01f; // Outstanding Pilot
 
                 PChar.Char.techLevelXpMod += EquipmentDB.GetEffect(equips, 71);
                 PChar.Char.spacePilotXpMod += EquipmentDB.GetEffect(equips, 72);
@@ -2812,7 +2809,7 @@ public class SpaceShip : Entity {
                 PChar.Char.geologyXpMod += EquipmentDB.GetEffect(equips, 74);
                 PChar.Char.explorerXpMod += EquipmentDB.GetEffect(equips, 75);
             }
-            if (PChar.Char.SK[26] == 1) { // leadership
+            if (PChar.Char.SK[(int)Skill.Leadership] == 1) { // leadership
                 stats.globalEfficiencyBonus += 0.05f;
             }
         } else { // AI
@@ -2835,7 +2832,7 @@ public class SpaceShip : Entity {
                 float minHp = stats.baseHP * (0.26f + 0.04f * shipClass);
 
                 if (stats.modelData.level > aic.Char.level) {
-                    stats.baseHP *= (float)shipLevel / (float)stats.modelData.level;
+                    stats.baseHP *= (float)shipLevel / stats.modelData.level;
                 }
 
                 if (stats.baseHP < minHp) {
@@ -2910,7 +2907,7 @@ public class SpaceShip : Entity {
 
         crew.UpdateEfficiency();
         
-        stats.weaponCooling *= 1f + YO;
+        stats.weaponCooling *= 1f + coolingBonus;
         
         SetCarrierControl(stats.modelData);
         energyMmt.SetModifier(this);
@@ -2971,7 +2968,7 @@ public class SpaceShip : Entity {
 
         // Remining failsafes to make sure the player can control/warp out.
         if (stats.acceleration <= 3) {
-            stats.acceleration = 3 * XO;
+            stats.acceleration = 3 * massFactor;
         }
         if (stats.maxSpeed <= 4) {
             stats.maxSpeed = 4;
@@ -3035,7 +3032,7 @@ public class SpaceShip : Entity {
                 ss.crew.ApplyTraitFleetShipBonuses(this);
             
                 if (ss.pc != null) {
-                    if (PChar.Char.SK[43] == 1) { // NavCom display in fleet view
+                    if (PChar.Char.SK[(int)Skill.SkillID.NavCom] == 1) { // NavCom display in fleet view
                         armor += 90;
                     }
 
@@ -3045,7 +3042,7 @@ public class SpaceShip : Entity {
                 }
             }
         } else if (!shipData.isPlayerCharacter) { // if fleet ship
-            if (PChar.Char.SK[43] == 1) { // NavCom display in fleet view
+            if (PChar.Char.SK[(int)Skill.SkillID.NavCom] == 1) { // NavCom display in fleet view
                 armor += 90;
             }
 
