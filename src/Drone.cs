@@ -143,9 +143,9 @@ public class Drone : Entity {
         float hpTotal = d;
         // Cargo and required item, used for mining drones.
         if(equipment.requiredItemID >= 0 && equipment.addCargoSpaceForReqItem > 0) {
-            string s2 = "</color><b>+" + equipment.addCargoSpaceForReqItem.ToString("0.#") + "</b>" + ColorSys.gray;
-            string s3 = ItemDB.GetItemNameModified(equipment.requiredItemID, 1);
-            s += ColorSys.gray + "\n" + Lang.Get(5, 436, s2, "</color>" + s3 + ColorSys.gray) + "</color>";
+            string cargoSpaceStr = "</color><b>+" + equipment.addCargoSpaceForReqItem.ToString("0.#") + "</b>" + ColorSys.gray;
+            string reqItemName = ItemDB.GetItemNameModified(equipment.requiredItemID, 1);
+            s += ColorSys.gray + "\n" + Lang.Get(5, 436, cargoSpaceStr, "</color>" + reqItemName + ColorSys.gray) + "</color>";
         }
         // Mining variants (type 2, var 4 or 5) always show the auto-target line, even without the
         // modifier.
@@ -157,8 +157,8 @@ public class Drone : Entity {
             if(droneMods.explodeOnDestroyMod != 0) {
                 // Explosion damage uses total HP including bonuses, while CreateExplosion itself
                 // uses baseHP, which ApplyStats sets to that same total.
-                string s2 = "<b>" + (droneMods.explodeOnDestroyMod * hpTotal).ToString("0") + "</b>";
-                s += "\n" + ColorSys.infoText2 + Lang.Get(0, 428, s2) + "</color>";
+                string explosionDmgStr = "<b>" + (droneMods.explodeOnDestroyMod * hpTotal).ToString("0") + "</b>";
+                s += "\n" + ColorSys.infoText2 + Lang.Get(0, 428, explosionDmgStr) + "</color>";
             }
         }
 
@@ -526,8 +526,7 @@ public class Drone : Entity {
     }
 
     void InstallWeapon () {
-        int rar = ae.rarity;
-        WeaponCrafting.AddWeaponToShip(GetDroneWeapon(droneType, droneVar), 00, rar, 0, transform);
+        WeaponCrafting.AddWeaponToShip(GetDroneWeapon(droneType, droneVar), 00, ae.rarity, 0, transform);
         weapon = transform.Find("Weapons").GetChild(0).GetComponent<Weapon>();
         // Keeps the minimum standoff 5 units inside weapon range so the drone can still hit from
         // its closest spot.
@@ -564,10 +563,10 @@ public class Drone : Entity {
             PChar.EarnXP(50f, 1, level);
         }
         if(partsRecovery) {
-            LootSystem.instance.InstantiateDrop(3, 23, 1, base.transform.position);
+            LootSystem.instance.InstantiateDrop(3, 23, 1, transform.position);
         }
         if(explodeOnDestroyMod != 0) {
-            CreateExplosion(base.transform.position);
+            CreateExplosion(transform.position);
         }
         // Reset so a later Die call runs again after the drone is relaunched.
         died = false; // prevent death routine
