@@ -20,11 +20,11 @@ public class AE_ChargeGenerator : AE_BuffBased
     protected override bool showBuffIcon { get { return isPlayer; } }
     protected bool spendConstantEnergy = true;
 
-    public AE_ChargeGenerator(float value1, SpaceShip ss)
+    public AE_ChargeGenerator(float newTaskTime, SpaceShip ss)
     {
         targetIsSelf = true;
 		saveState = true;
-        taskTime = value1;
+        taskTime = newTaskTime;
     }
 
     public override void ActivateDeactivate(bool shiftPressed, Transform target)

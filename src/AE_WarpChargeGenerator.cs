@@ -7,12 +7,12 @@ public class AE_WarpChargeGenerator : AE_ChargeGenerator
 {
     public float warpChargeExpendedMod;
 
-    public AE_WarpChargeGenerator(float value1, SpaceShip ss) : base(value1, ss)
+    public AE_WarpChargeGenerator(float effectValue, SpaceShip ss) : base(effectValue, ss)
     {
         spendConstantEnergy = false;
         // Higher values make it faster and cheaper, e.g. 2 gives taskTime 8 and mod 0.8.
-        taskTime = 10 - value1;
-        warpChargeExpendedMod = 1.1f - value1 * 0.15f;
+        taskTime = 10 - effectValue;
+        warpChargeExpendedMod = 1.1f - effectValue * 0.15f;
 		this.saveState = true;
     }
 
