@@ -390,7 +390,7 @@ public class GameDataInfo
                 // starts.
                 if (GameData.timePlayed - prevTime >= 5f && GameData.data.stationList.Count > 0)
                 {
-                    int x = 0;
+                    int sectorLevel = 0;
                     for (int i = 0; i < factionsData.Count; i++)
                     {
                         if (factionsData[i].attackPressure != null)
@@ -402,19 +402,19 @@ public class GameDataInfo
                                 // costs 800.
                                 if (factionsData[i].attackPressure[j].intensity > 100)
                                 {
-                                    x = factionsData[i].attackPressure[j].sector.level;
-                                    int power = 500 + x * 10;
+                                    sectorLevel = factionsData[i].attackPressure[j].sector.level;
+                                    int power = 500 + sectorLevel * 10;
                                     // Levels below 50 are paid from attackPower and levels 50 and
                                     // up from attackPowerHighLevel. Nothing is spent unless the
                                     // matching pool already holds the full cost.
-                                    if (x < 50 && factionsData[i].attackPower >= power || x >= 50 && factionsData[i].attackPowerHighLevel >= power)
+                                    if (sectorLevel < 50 && factionsData[i].attackPower >= power || sectorLevel >= 50 && factionsData[i].attackPowerHighLevel >= power)
                                     {
-                                        factionsData[i].attackPressure[j].sector.AddAttack(i, x, power);
+                                        factionsData[i].attackPressure[j].sector.AddAttack(i, sectorLevel, power);
                                         // Setting intensity to -150 means 250 more pressure is
                                         // needed before this sector can be attacked again, which
                                         // is 25 additions of 10.
                                         factionsData[i].attackPressure[j].intensity = -150;
-                                        if (x < 50)
+                                        if (sectorLevel < 50)
                                         {
                                             factionsData[i].attackPower -= power;
                                         }
@@ -707,22 +707,22 @@ public class GameDataInfo
             return UnityEngine.Random.Range(0.4f, 1f);
         }
 
-        int i = galaxy.size;
+        int size = galaxy.size;
         float d = Vector2.Distance(new Vector2(quadX, quadY), Vector2.zero);
         float r;
 
-        if (d / i < 0.25f)
+        if (d / size < 0.25f)
         {
             r = 1f;//Core Full
         }
         else
         {
-            r = Mathf.Lerp(1f, 0.1f, d / i);
+            r = Mathf.Lerp(1f, 0.1f, d / size);
         }
 
         if (galaxy.shape == GalaxyShape.Circular)
         {
-            if (d > i)
+            if (d > size)
             {
                 return 0f;
             }
@@ -1218,8 +1218,8 @@ public class GameDataInfo
     {
         // The power window starts at -5/+10 and widens by 5 on each side per try, up to 10 tries.
         // If nothing matches, weaponList[21] is returned.
-        int x2_minPower = powerRange - 5;
-        int x2_maxPower = powerRange + 10;
+        int minPower = powerRange - 5;
+        int maxPower = powerRange + 10;
 
         int safeSys = 0;
         List<TWeapon> lst = new List<TWeapon>();
@@ -1229,7 +1229,7 @@ public class GameDataInfo
             {
                 if (weaponList[i].damageType == DamageType.Repair)
                 {
-                    if (weaponList[i].itemLevel >= x2_minPower && weaponList[i].itemLevel <= x2_maxPower)
+                    if (weaponList[i].itemLevel >= minPower && weaponList[i].itemLevel <= maxPower)
                     {
                         lst.Add(weaponList[i]);
                     }
@@ -1237,8 +1237,8 @@ public class GameDataInfo
             }
             if (lst.Count == 0)
             {
-                x2_minPower -= 5;
-                x2_maxPower += 5;
+                minPower -= 5;
+                maxPower += 5;
             }
             safeSys++;
         }
@@ -1260,8 +1260,8 @@ public class GameDataInfo
         {
             return weaponList[5];
         }
-        int x2_minPower = powerRange - 5;
-        int x2_maxPower = powerRange + 5;
+        int minPower = powerRange - 5;
+        int maxPower = powerRange + 5;
 
         int safeSys = 0;
         List<TWeapon> lst = new List<TWeapon>();
@@ -1276,7 +1276,7 @@ public class GameDataInfo
                 {
                     if (w.canHitProjectiles)
                     {
-                        if (w.itemLevel >= x2_minPower && w.itemLevel <= x2_maxPower)
+                        if (w.itemLevel >= minPower && w.itemLevel <= maxPower)
                         {
                             if (w.repReq.factionIndex <= 0 || w.repReq.factionIndex == faction)
                             {
@@ -1288,8 +1288,8 @@ public class GameDataInfo
             }
             if (lst.Count == 0)
             {
-                x2_minPower -= 5;
-                x2_maxPower += 5;
+                minPower -= 5;
+                maxPower += 5;
             }
             safeSys++;
         }
