@@ -1526,7 +1526,7 @@ public class GameDataInfo
         }
         if (secIndex < 0)//not found. Need to create one
         {
-            int l = (int)Vector2.Distance(new Vector2(25, 14), new Vector2(cX, cY));
+            int l = (int)Vector2.Distance(new Vector2(GameData.startSectorX, GameData.startSectorY), new Vector2(cX, cY));
             if (l > 50)
             {
                 l = 50;
@@ -1643,8 +1643,8 @@ public class GameDataInfo
 
         // Levels are searched within ±1 of the current level + levelPlus. A levelPlus of -1 allows
         // any level from 1 to 100.
-        int minLevel = currSector.level + levelPlus - ((int)1f - 0);
-        int maxLevel = currSector.level + levelPlus + ((int)1f + 0);
+        int minLevel = currSector.level + levelPlus - 1;
+        int maxLevel = currSector.level + levelPlus + 1;
         if (levelPlus == -1)//endgame
         {
             minLevel = 1;
@@ -1652,7 +1652,7 @@ public class GameDataInfo
         }
 
         float minDistance = distance - 0.5f;
-        float maxDistance = distance + ((int)1f + 0);
+        float maxDistance = distance + 1;
         bool onlyFromJumpGates = false;
         // A distance of -1 first looks only at sectors joined by a jump gate. After one failed
         // round it drops that limit and searches 1 to 5 units away. A distance of -2 returns the
