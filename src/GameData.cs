@@ -200,40 +200,40 @@ public class GameData : MonoBehaviour
         PChar.Char.rep = new Reputation();
         PChar.Char.perks = new List<CharPerk>();
         CharPerk _cp;
-        Perk _tmp;
+        Perk _perk;
         List<Perk> _startingPerks = gameSetup.startingPerks;
         //Capacity
         for (int i = 0; i < _startingPerks.Count; i++)
         {
-            _tmp = _startingPerks[i];
-            if (_tmp.type == PerkType.Capacity)
+            _perk = _startingPerks[i];
+            if (_perk.type == PerkType.Capacity)
             {
-                _cp = new CharPerk(_tmp.id);
+                _cp = new CharPerk(_perk.id);
                 PChar.Char.perks.Add(_cp);
-                PChar.ApplyPerkRepChanges(_tmp);
+                PChar.ApplyPerkRepChanges(_perk);
                 break;
             }
         }
         //XP and Feat
         for (int i = 0; i < _startingPerks.Count; i++)
         {
-            _tmp = _startingPerks[i];
-            if (_tmp.type == PerkType.Experience || _tmp.type == PerkType.Feat)
+            _perk = _startingPerks[i];
+            if (_perk.type == PerkType.Experience || _perk.type == PerkType.Feat)
             {
-                _cp = new CharPerk(_tmp.id);
+                _cp = new CharPerk(_perk.id);
                 PChar.Char.perks.Add(_cp);
-                PChar.ApplyPerkRepChanges(_tmp);
+                PChar.ApplyPerkRepChanges(_perk);
             }
         }
         //Karma and Volatile
         for (int i = 0; i < _startingPerks.Count; i++)
         {
-            _tmp = _startingPerks[i];
-            if (_tmp.type == PerkType.Karma || _tmp.type == PerkType.Volatile)
+            _perk = _startingPerks[i];
+            if (_perk.type == PerkType.Karma || _perk.type == PerkType.Volatile)
             {
-                _cp = new CharPerk(_tmp.id);
+                _cp = new CharPerk(_perk.id);
                 PChar.Char.perks.Add(_cp);
-                PChar.ApplyPerkRepChanges(_tmp);
+                PChar.ApplyPerkRepChanges(_perk);
             }
         }
 
@@ -1009,8 +1009,8 @@ public class GameData : MonoBehaviour
             string _v = version.ToString("0.00", _c);
             if (_v.Length > 3)
             {
-                string _bg = "." + _v[3].ToString();
-                _v = _v.Remove(3) + _bg;
+                string _patch = "." + _v[3].ToString();
+                _v = _v.Remove(3) + _patch;
             }
             if (addSubVersion) _v += subVersion;
             return _v;
