@@ -66,7 +66,7 @@ public class GameData : MonoBehaviour
     }
     public static void StartThreadFunctions()
     {
-        if (data.gameMode == 1)
+        if (data.gameMode == (int)GameMode.Arena)
         {
             return;
         }
@@ -241,13 +241,13 @@ public class GameData : MonoBehaviour
         data.difficulty = gameSetup.difficulty;
         data.permadeath = gameSetup.permadeath;
         //Override this in the arena game mode
-        if (data.gameMode == 1)
+        if (data.gameMode == (int)GameMode.Arena)
         {
             PChar.Char.showTutorial = false;
         }
 
         data.credits = gameSetup.startingCredits;
-        if (data.gameMode == 2)
+        if (data.gameMode == (int)GameMode.MotherBase)
         {
             data.credits += 5000;
         }
@@ -651,7 +651,7 @@ public class GameData : MonoBehaviour
         sfi.gameMode = data.gameMode;
         sfi.difficulty = data.difficulty;
         sfi.permadeath = data.permadeath;
-        if (data.gameMode == 1)
+        if (data.gameMode == (int)GameMode.Arena)
         {
             sfi.arenaWave = data.arenaData.waveNumber;
         }
@@ -894,7 +894,7 @@ public class GameData : MonoBehaviour
             else
             {
                 CargoItem _cargo = new CargoItem();
-                _cargo.itemType = 5;
+                _cargo.itemType = ItemEntry.ENTRY_CREW;
                 _cargo.itemID = _crew.id;
                 data.spaceShipData.cargo.Add(_cargo);
             }
