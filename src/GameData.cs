@@ -937,7 +937,7 @@ public class GameData : MonoBehaviour
         GetGameData(false);
         data.lastSector = data.GetCurrentSector();
 
-        QuestControl.instance.RemoveDistressSignalQuests(GameData.startSectorY, data.currentSectorIndex);
+        QuestControl.instance.RemoveDistressSignalQuests(14, data.currentSectorIndex);
 
         data.playerPosX = station.x + 70;
         data.playerPosZ = station.y + 40;
@@ -970,7 +970,7 @@ public class GameData : MonoBehaviour
         GetGameData(false);
         data.lastSector = data.GetCurrentSector();
 
-        QuestControl.instance.RemoveDistressSignalQuests(GameData.startSectorY, data.currentSectorIndex);
+        QuestControl.instance.RemoveDistressSignalQuests(14, data.currentSectorIndex);
 
         data.playerPosX = plrX;
         data.playerPosZ = plrY;
