@@ -104,7 +104,7 @@ public static class Tutorial
         Validate();
         string str = PrepareText(text[index]);
         tc.Open(index, tittle[index], str);
-        SoundSys.PlaySound(9, true);
+        SoundSys.PlaySound(SoundID.Tutorial, true);
     }
 
     static string PrepareText(string str)
