@@ -66,7 +66,7 @@ public class GameData : MonoBehaviour
     }
     public static void StartThreadFunctions()
     {
-        if (data.gameMode == 1)
+        if (data.gameMode == (int)GameMode.Arena)
         {
             return;
         }
@@ -200,40 +200,40 @@ public class GameData : MonoBehaviour
         PChar.Char.rep = new Reputation();
         PChar.Char.perks = new List<CharPerk>();
         CharPerk _cp;
-        Perk _tmp;
+        Perk _perk;
         List<Perk> _startingPerks = gameSetup.startingPerks;
         //Capacity
         for (int i = 0; i < _startingPerks.Count; i++)
         {
-            _tmp = _startingPerks[i];
-            if (_tmp.type == PerkType.Capacity)
+            _perk = _startingPerks[i];
+            if (_perk.type == PerkType.Capacity)
             {
-                _cp = new CharPerk(_tmp.id);
+                _cp = new CharPerk(_perk.id);
                 PChar.Char.perks.Add(_cp);
-                PChar.ApplyPerkRepChanges(_tmp);
+                PChar.ApplyPerkRepChanges(_perk);
                 break;
             }
         }
         //XP and Feat
         for (int i = 0; i < _startingPerks.Count; i++)
         {
-            _tmp = _startingPerks[i];
-            if (_tmp.type == PerkType.Experience || _tmp.type == PerkType.Feat)
+            _perk = _startingPerks[i];
+            if (_perk.type == PerkType.Experience || _perk.type == PerkType.Feat)
             {
-                _cp = new CharPerk(_tmp.id);
+                _cp = new CharPerk(_perk.id);
                 PChar.Char.perks.Add(_cp);
-                PChar.ApplyPerkRepChanges(_tmp);
+                PChar.ApplyPerkRepChanges(_perk);
             }
         }
         //Karma and Volatile
         for (int i = 0; i < _startingPerks.Count; i++)
         {
-            _tmp = _startingPerks[i];
-            if (_tmp.type == PerkType.Karma || _tmp.type == PerkType.Volatile)
+            _perk = _startingPerks[i];
+            if (_perk.type == PerkType.Karma || _perk.type == PerkType.Volatile)
             {
-                _cp = new CharPerk(_tmp.id);
+                _cp = new CharPerk(_perk.id);
                 PChar.Char.perks.Add(_cp);
-                PChar.ApplyPerkRepChanges(_tmp);
+                PChar.ApplyPerkRepChanges(_perk);
             }
         }
 
@@ -241,13 +241,13 @@ public class GameData : MonoBehaviour
         data.difficulty = gameSetup.difficulty;
         data.permadeath = gameSetup.permadeath;
         //Override this in the arena game mode
-        if (data.gameMode == 1)
+        if (data.gameMode == (int)GameMode.Arena)
         {
             PChar.Char.showTutorial = false;
         }
 
         data.credits = gameSetup.startingCredits;
-        if (data.gameMode == 2)
+        if (data.gameMode == (int)GameMode.MotherBase)
         {
             data.credits += 5000;
         }
@@ -651,7 +651,7 @@ public class GameData : MonoBehaviour
         sfi.gameMode = data.gameMode;
         sfi.difficulty = data.difficulty;
         sfi.permadeath = data.permadeath;
-        if (data.gameMode == 1)
+        if (data.gameMode == (int)GameMode.Arena)
         {
             sfi.arenaWave = data.arenaData.waveNumber;
         }
@@ -894,7 +894,7 @@ public class GameData : MonoBehaviour
             else
             {
                 CargoItem _cargo = new CargoItem();
-                _cargo.itemType = 5;
+                _cargo.itemType = ItemEntry.ENTRY_CREW;
                 _cargo.itemID = _crew.id;
                 data.spaceShipData.cargo.Add(_cargo);
             }
@@ -937,7 +937,7 @@ public class GameData : MonoBehaviour
         GetGameData(false);
         data.lastSector = data.GetCurrentSector();
 
-        QuestControl.instance.RemoveDistressSignalQuests(GameData.startSectorY, data.currentSectorIndex);
+        QuestControl.instance.RemoveDistressSignalQuests(14, data.currentSectorIndex);
 
         data.playerPosX = station.x + 70;
         data.playerPosZ = station.y + 40;
@@ -970,7 +970,7 @@ public class GameData : MonoBehaviour
         GetGameData(false);
         data.lastSector = data.GetCurrentSector();
 
-        QuestControl.instance.RemoveDistressSignalQuests(GameData.startSectorY, data.currentSectorIndex);
+        QuestControl.instance.RemoveDistressSignalQuests(14, data.currentSectorIndex);
 
         data.playerPosX = plrX;
         data.playerPosZ = plrY;
@@ -1009,8 +1009,8 @@ public class GameData : MonoBehaviour
             string _v = version.ToString("0.00", _c);
             if (_v.Length > 3)
             {
-                string _bg = "." + _v[3].ToString();
-                _v = _v.Remove(3) + _bg;
+                string _patch = "." + _v[3].ToString();
+                _v = _v.Remove(3) + _patch;
             }
             if (addSubVersion) _v += subVersion;
             return _v;
