@@ -73,22 +73,22 @@ public class EquipmentDB {
         databaseLoaded = true;
         ValidateDatabase();
         LoadEffects();
-        Equipment[] array = Resources.LoadAll<Equipment>("Equipments");
+        Equipment[] loadedEquipments = Resources.LoadAll<Equipment>("Equipments");
 
-        for (int i = 0; i < array.Length; i++) {
+        for (int i = 0; i < loadedEquipments.Length; i++) {
             // The list holds instantiated copies, so Contains compares against copies and only
             // filters an asset already added as that same object.
-            if (equipments.Contains(array[i]) == false) {
-                array[i].id = i;
+            if (equipments.Contains(loadedEquipments[i]) == false) {
+                loadedEquipments[i].id = i;
 
                 // Language
-                array[i].equipName = Lang.Get(2, array[i].id * 2);
-                array[i].description = Lang.Get(2, array[i].id * 2 + 1);
+                loadedEquipments[i].equipName = Lang.Get(2, loadedEquipments[i].id * 2);
+                loadedEquipments[i].description = Lang.Get(2, loadedEquipments[i].id * 2 + 1);
 
 
                 // The asset's id and text are set before copying so the copy carries them; the
                 // copy keeps runtime edits off the asset.
-                equipments.Add(GameObject.Instantiate(array[i]));
+                equipments.Add(GameObject.Instantiate(loadedEquipments[i]));
             }
         }
 
