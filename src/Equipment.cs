@@ -110,7 +110,7 @@ public class Equipment : ScriptableObject
     }
     public string GetNameModified(int rarity, int mode, bool allowColorblindMode)
     {
-        if (mode == 1) {
+        if (mode == constants.Item_Name_Bold) {
             return ItemDB.GetRarityColor(rarity, allowColorblindMode) + "<b>" + equipName + "</b></color>";
         } else {
             return ItemDB.GetRarityColor(rarity, allowColorblindMode) + equipName + "</color>";
@@ -349,12 +349,12 @@ public class Equipment : ScriptableObject
         if (effect.type >= 71 && effect.type <= 76) {
 
             val = posColor + (effectVal > 0 ? "+" : "") + (effectVal * 100).ToString("0.#") + "%</color>";
-            int write = 391;
+            int langIndex = 391;
 
             if (effect.type <= 74)
-                write = 309 + (effect.type - 71);
+                langIndex = 309 + (effect.type - 71);
 
-            att = "<b>" + ColorSys.silver + Lang.Get(5, write, val) + "</b>";
+            att = "<b>" + ColorSys.silver + Lang.Get(5, langIndex, val) + "</b>";
         }
 
         if (!negative && att != "")
