@@ -279,14 +279,14 @@ public class ItemDB
 
         if (pricePaid > 0)
         {
-            int id2 = -1;
+            int insightItemID = -1;
             // The item id is passed to the price formatter only with market insight level 1.
             // Otherwise -1 is passed.
             if (PChar.Char.marketInsight == 1)
             {
-                id2 = id;
+                insightItemID = id;
             }
-            baseString += "\n\n" + Lang.Get(5, 68) + ": " + MarketSystem.GetSimplePriceString2(pricePaid, id2);
+            baseString += "\n\n" + Lang.Get(5, 68) + ": " + MarketSystem.GetSimplePriceString2(pricePaid, insightItemID);
         }
         
         
