@@ -646,10 +646,8 @@ public class Crafting
         }
         // From rank 2, both special components are needed, rank-1 of each.
         if (rank > 1) {
-            int qty = rank-1;
-            mats.Add(new CraftMaterial(50, qty));
-            qty = rank-1;
-            mats.Add(new CraftMaterial(51, qty));
+            mats.Add(new CraftMaterial(50, rank-1));
+            mats.Add(new CraftMaterial(51, rank-1));
         }
 
 
