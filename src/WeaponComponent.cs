@@ -58,7 +58,7 @@ public class WeaponComponent : ScriptableObject
     {
         get
         {
-            return isBooster == 0 ? true : false;
+            return isBooster == 0;
         }
     }
 
