@@ -76,9 +76,9 @@ public class WeaponCrafting : MonoBehaviour {
         blueprintCrafting = transform.GetComponent<BlueprintCrafting>();
         shipEnhancement = transform.GetComponent<ShipEnhancement>();
 
-        var gObj1 = MainPanel.transform.Find("Panels").Find("Components");
-        componentsPanel = gObj1.Find("ScrollView").Find("Panel");
-        freeBoosterText = gObj1.Find("FreeBoosterText").GetComponent<Text>();
+        var componentsGroup = MainPanel.transform.Find("Panels").Find("Components");
+        componentsPanel = componentsGroup.Find("ScrollView").Find("Panel");
+        freeBoosterText = componentsGroup.Find("FreeBoosterText").GetComponent<Text>();
         modifiersPanel = MainPanel.transform.Find("Panels").Find("Modifiers").Find("ScrollView").Find("Panel");
 
         selComponentsPanel = MainPanel.transform.Find("MixPanels").Find("Components").Find("ScrollView").Find("Panel");
@@ -127,19 +127,19 @@ public class WeaponCrafting : MonoBehaviour {
     private void ShowWeaponPresets(int setIndex) {
         // Load Weapon Presets List:
         presetsDropdown.options.Clear();
-        Dropdown.OptionData pOD;
+        Dropdown.OptionData option;
         TWeapon weap;
 
         // Add global option:
         int count = GameData.data.GetWeaponPresetsCount();
-        pOD = new Dropdown.OptionData((count == 0 ? ColorSys.mediumGray : ColorSys.cyan) + Lang.Get(0, 442) + "</color>", null);
-        presetsDropdown.options.Add(pOD);
+        option = new Dropdown.OptionData((count == 0 ? ColorSys.mediumGray : ColorSys.cyan) + Lang.Get(0, 442) + "</color>", null);
+        presetsDropdown.options.Add(option);
 
         // Add each one:
         for(int i = 0; i < count; i++) {
             weap = GameData.data.GetWeaponPreset(i).Weapon;
-            pOD = new Dropdown.OptionData(weap.GetNameModified(1, 0), weap.GetSprite);
-            presetsDropdown.options.Add(pOD);
+            option = new Dropdown.OptionData(weap.GetNameModified(1, 0), weap.GetSprite);
+            presetsDropdown.options.Add(option);
         }
         presetsDropdown.value = setIndex;
         presetsDropdown.RefreshShownValue();
@@ -670,10 +670,10 @@ public class WeaponCrafting : MonoBehaviour {
             newID = GameData.data.AddWeaponData(currWeapon);
             currWeapon.index = newID;
             
-            int wp = GameData.data.AddWeaponPreset(new WeaponPreset(newID, currComponents, currModifiers));
+            int newPresetIndex = GameData.data.AddWeaponPreset(new WeaponPreset(newID, currComponents, currModifiers));
             // The dropdown index is offset by 1 because option 0 is the global entry.
-            ShowWeaponPresets(wp + 1);
-            currWeapon = GameData.data.GetWeaponPreset(wp).Weapon; // the dropdown's preset load rebuilt it under the default name
+            ShowWeaponPresets(newPresetIndex + 1);
+            currWeapon = GameData.data.GetWeaponPreset(newPresetIndex).Weapon; // the dropdown's preset load rebuilt it under the default name
         }
 
         cargoSystem.StoreItem(1, newID, rarity, 1, 0, inventoryID);
@@ -962,9 +962,9 @@ public class WeaponCrafting : MonoBehaviour {
         }
     }
 
-    private bool HasRequiredModifier(int idRedMod) {
+    private bool HasRequiredModifier(int requiredModID) {
         for(int i = 0; i < currModifiers.Count; i++) {
-            if(currModifiers[i].id == idRedMod) {
+            if(currModifiers[i].id == requiredModID) {
                 return true;
             }
         }
@@ -988,8 +988,8 @@ public class WeaponCrafting : MonoBehaviour {
         modGroupSelected = new int[] { -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 };
         costMod = 0;
 
-        int ally = 0;
-        int allyKeep = 0;
+        int freeBoosters = 0;
+        int coveredBoosters = 0;
 
         // Calculate weapon main parameters with Components:
         if(currComponents.Count > 0) {
@@ -999,7 +999,7 @@ public class WeaponCrafting : MonoBehaviour {
                 if(comp.isBooster == 0) {
                     // Main traits:
                     int qnt = currComponents[i].qnt;
-                    ally += qnt;
+                    freeBoosters += qnt;
 
                     // Core ids 0–11 map to name keys 50–61 in table 9. Ids 16, 17, 18 and 21 have
                     // fixed keys, and any other id leaves the name unset.
@@ -1099,7 +1099,7 @@ public class WeaponCrafting : MonoBehaviour {
                         AddMaterials(comp.craftMaterials, qnt);
 
                         // Quantity in use:
-                        allyKeep += qnt;
+                        coveredBoosters += qnt;
                     }
                 }
             }
@@ -1215,14 +1215,14 @@ public class WeaponCrafting : MonoBehaviour {
         // The free-booster allowance is the core count scaled by every modifier's freeBoosterMod
         // and rounded, so 2 cores with a combined mod of 1.5 allow 3 boosters to reduce space.
         // Boosters beyond that allowance still add their own space but earn no reduction.
-        ally = Mathf.RoundToInt(ally * freeBoosterMod);
+        freeBoosters = Mathf.RoundToInt(freeBoosters * freeBoosterMod);
 
-        float spaceThrust = PChar.Char.SK[35] == 1 ? 0.25f : 0.5f;  // For Armazenamento skill.
-        if(allyKeep > ally) allyKeep = ally;
+        float boosterSpaceCut = PChar.Char.SK[35] == 1 ? 0.25f : 0.5f;  // For Armazenamento skill.
+        if(coveredBoosters > freeBoosters) coveredBoosters = freeBoosters;
         // Each covered booster cuts space by finalSpaceMod times 0.5, or times 0.25 when skill 35
         // is set. For example, 3 covered boosters with finalSpaceMod 0.8 and no skill take off 3 *
         // 0.8 * 0.5 = 1.2.
-        currWeapon.space -= allyKeep * (finalSpaceMod * spaceThrust);
+        currWeapon.space -= coveredBoosters * (finalSpaceMod * boosterSpaceCut);
 
         #endregion Reduce space with boosters
 
@@ -1305,10 +1305,10 @@ public class WeaponCrafting : MonoBehaviour {
         resultText2.text = Lang.Get(5, 136) + ": " + TotalComponents(); // Components
         // The number of free boosters shown is the scaled core count minus boosters already used,
         // floored at 0. For example, 2 cores with a mod of 1.5 and 1 booster leave 3 - 1 = 2.
-        int components = Mathf.RoundToInt(TotalComponents(0) * freeBoosterMod);
-        components -= TotalComponents(1);
-        if(components < 0) components = 0;
-        freeBoosterText.text = Lang.Get(5, 363) + ":\n<b>" + (components > 0 ? ColorSys.infoPos : ColorSys.mediumGray) + components + "</color></b>";
+        int freeBoosters = Mathf.RoundToInt(TotalComponents(0) * freeBoosterMod);
+        freeBoosters -= TotalComponents(1);
+        if(freeBoosters < 0) freeBoosters = 0;
+        freeBoosterText.text = Lang.Get(5, 363) + ":\n<b>" + (freeBoosters > 0 ? ColorSys.infoPos : ColorSys.mediumGray) + freeBoosters + "</color></b>";
 
         // Weapon Name:
         if(updateWeaponName) {
@@ -1353,18 +1353,18 @@ public class WeaponCrafting : MonoBehaviour {
             if(comp != null) {
                 int inventoryID = transform.parent.GetComponent<DockingUI>().station.id;
                 tooltip.sprite = comp.sprite;
-                string editor = "               ";
-                if(tooltip.sprite == null) editor = "";
-                tooltip.ShowItem(editor + Crafting.GetWeaponComponentString(id, cargoSystem, inventoryID), false);
+                string spritePadding = "               ";
+                if(tooltip.sprite == null) spritePadding = "";
+                tooltip.ShowItem(spritePadding + Crafting.GetWeaponComponentString(id, cargoSystem, inventoryID), false);
             }
         }
         if(type == 2) {
             WeaponModifier mod = Crafting.GetWeaponModifier(id);
             if(mod != null) {
                 tooltip.sprite = mod.sprite;
-                string editor = "               ";
-                if(tooltip.sprite == null) editor = "";
-                tooltip.ShowItem(editor + Crafting.GetWeaponModifierString(id, currWeapon), false);
+                string spritePadding = "               ";
+                if(tooltip.sprite == null) spritePadding = "";
+                tooltip.ShowItem(spritePadding + Crafting.GetWeaponModifierString(id, currWeapon), false);
             }
         }
     }
