@@ -719,7 +719,7 @@ public class WeaponCrafting : MonoBehaviour {
             case WeaponCompType.MissileObject: baseObj = missleObj; break;
         }
 
-        GameObject newObj = GameObject.Instantiate(baseObj, transDest.position, transDest.rotation) as GameObject;
+        GameObject newObj = GameObject.Instantiate(baseObj, transDest.position, transDest.rotation);
         newObj.transform.SetParent(transDest.Find("Weapons"));
         newObj.name = weap.name;
         Weapon w = newObj.GetComponent<Weapon>();
@@ -736,7 +736,7 @@ public class WeaponCrafting : MonoBehaviour {
         // uniform for missiles. Mines keep the default prefab size.
         if(weap.compType == WeaponCompType.WeaponObject) w.size = new Vector3(weap.size, 1, weap.size);
         if(weap.compType == WeaponCompType.BeamWeaponObject) {
-            LaserBeam beam = (LaserBeam)GameObject.Instantiate(ObjManager.GetLaser("Projectiles/LaserBeams/" + weap.beamName));
+            LaserBeam beam = GameObject.Instantiate(ObjManager.GetLaser("Projectiles/LaserBeams/" + weap.beamName));
             newObj.GetComponent<BeamWeapon>().baseLaserBeamObject = beam;
             w.size = new Vector3(1, weap.size * 0.8f, 1);
         }
@@ -762,9 +762,7 @@ public class WeaponCrafting : MonoBehaviour {
 
             if(comp != null) {
                 if(i >= selComponentsPanel.childCount) {
-                    var go = ((GameObject)Instantiate(componentSlot, selComponentsPanel));
-                    var go2 = go.GetComponent<WeaponComponentSlot>();
-                    go2.mode = 2;
+                    Instantiate(componentSlot, selComponentsPanel).GetComponent<WeaponComponentSlot>().mode = 2;
                 }
 
                 s = currComponents[j].qnt > 1 ? "(" + currComponents[j].qnt + ") " : "";
@@ -798,9 +796,7 @@ public class WeaponCrafting : MonoBehaviour {
             if(mod != null) {
                 if(i >= selModifiersPanel.childCount) {
                     // create new one:
-                    var go = ((GameObject)Instantiate(modifierSlot, selModifiersPanel));
-                    var go2 = go.GetComponent<WeaponModifierSlot>();
-                    go2.mode = 2;
+                    Instantiate(modifierSlot, selModifiersPanel).GetComponent<WeaponModifierSlot>().mode = 2;
                 }
 
                 s = currModifiers[j].qnt > 1 ? "(" + currModifiers[j].qnt + ") " : "";
