@@ -497,15 +497,15 @@ public class Station
 
     private int HasQuest(int refCode)
     {
-        int num = 0;
+        int count = 0;
         if (quests != null)
         {
             for (int i = 0; i < quests.Count; i++)
             {
-                if (quests[i].quest.refCode == refCode) num++;
+                if (quests[i].quest.refCode == refCode) count++;
             }
         }
-        return num;
+        return count;
     }
     
     public void GenerateQuests(int qntToAdd, int qntToRemove)
@@ -580,14 +580,14 @@ public class Station
                 rarity = GenRand.Next(0, 3);
 
                 int rank = 0;
-                int num = GenRand.Next(1, 101);
+                int rankRoll = GenRand.Next(1, 101);
                 // Rank roll: 50% rank 0, 32% rank 1 (50..81), and 18% rank 2 (82..100). Ranks 0, 1
                 // and 2 target station levels 2..10, 10..15 and 15..30.
-                if (num >= 82)
+                if (rankRoll >= 82)
                 {
                     rank = 2;
                 }
-                else if (num >= 50)
+                else if (rankRoll >= 50)
                 {
                     rank = 1;
                 }
@@ -632,19 +632,19 @@ public class Station
                 }
                 else
                 {
-                    int rep = (2 + sq.quest.rank);
+                    int rewardRarity = (2 + sq.quest.rank);
 
                     if ((int)sq.quest.rewards[0].type <= 2)
                     {
-                        sq.quest.rewards[0].par2 = rep;
+                        sq.quest.rewards[0].par2 = rewardRarity;
                     }
                     if ((int)sq.quest.rewards[1].type <= 2)
                     {
-                        sq.quest.rewards[1].par2 = rep;
+                        sq.quest.rewards[1].par2 = rewardRarity;
                     }
                     if ((int)sq.quest.rewards[2].type <= 2)
                     {
-                        sq.quest.rewards[2].par2 = rep;
+                        sq.quest.rewards[2].par2 = rewardRarity;
                     }
                 }
             }
@@ -874,7 +874,7 @@ public class Station
                     amount = GenRand.Next(amount / 2, amount + 1);
                     if (amount < 1) amount = 1;
 
-                    sq.quest.objectives[0].par4 = (int)amount;
+                    sq.quest.objectives[0].par4 = amount;
 
                     // REWARDS
                     amount = Mathf.RoundToInt(diff == 0 ? average * 2 : average * 4);
@@ -957,19 +957,19 @@ public class Station
         // Military ships can have weapons too powerful for their level
 
         if (level < 10) level = 10;
-        int level2 = level;
+        int minLevel = level;
 
-        bool chance = false;
-        while (!chance)
+        bool suitable = false;
+        while (!suitable)
         {
             // Redraws until the weapon cannot hit projectiles and is not index 0. Each retry
             // raises the upper level and lowers the lower one, down to 10, to widen the pool.
-            tw = GameData.data.GetRandomWeaponForAI(50, level2, level, false, false, false, false, false, false, factionIndex);
-            chance = true;
+            tw = GameData.data.GetRandomWeaponForAI(50, minLevel, level, false, false, false, false, false, false, factionIndex);
+            suitable = true;
             if (tw.canHitProjectiles || tw.index == 0)
             {
-                chance = false;
-                if (level2 > 10) level2--;
+                suitable = false;
+                if (minLevel > 10) minLevel--;
                 level++;
             }
         }
@@ -1026,9 +1026,7 @@ public class Station
         //If the game manager isnt' loaded, returns 1 (only called by the editor)
         if (GameManager.instance == null) return 1;
 
-        int faction = factionIndex;
-        int model = modelIndex;
         // modelIndex must be a valid model for this faction's station model list.
-        return GameManager.instance.stationModel[faction].model[model].transform.Find("WeaponSlots").childCount;
+        return GameManager.instance.stationModel[factionIndex].model[modelIndex].transform.Find("WeaponSlots").childCount;
     }
 }
