@@ -68,14 +68,14 @@ public class StationSystem
 
 		float distance;
 
-		bool longestDist = false;
-		Station longestDistStation = null;
-		float longestDistF = 9999f;
+		bool nearestOnly = false;
+		Station nearestStation = null;
+		float nearestDistance = 9999f;
 		// maxDist of -2 asks for one station from the nearest qualifying sector: range 1..20 and
 		// one result are enough.
 		if (maxDist == -2)
 		{
-			longestDist = true;
+			nearestOnly = true;
 			minDist = 1;
 			maxDist = 20;
 			minResults = 1;
@@ -104,12 +104,11 @@ public class StationSystem
 									if (station.factionIndex == faction || faction == -1)
 									{
 										resultStations.Add(station);
-										// Despite the names, this keeps the station with the
-										// smallest distance seen.
-										if (longestDist && distance < longestDistF)
+										// Keeps the station with the smallest distance seen.
+										if (nearestOnly && distance < nearestDistance)
 										{
-											longestDistStation = station;
-											longestDistF = distance;
+											nearestStation = station;
+											nearestDistance = distance;
 										}
 									}
 								}
@@ -145,9 +144,9 @@ public class StationSystem
 			}
 		} while (resultStations.Count < minResults && loopCount < 60);
 
-		if (longestDist && longestDistStation != null)
+		if (nearestOnly && nearestStation != null)
 		{
-			return longestDistStation;
+			return nearestStation;
 		}
 
 		if (resultStations.Count == 0)
