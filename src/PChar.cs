@@ -118,9 +118,9 @@ public static class PChar
     /// </summary>
     public static float LootScannerRange(bool strongSignal)
     {
-        float num = PChar.ss.stats.GetVarStatValue(VariableStatType.LootDetectStrong);
-        num = 1.5f * (1f + num);
-        return PChar.ss.stats.lootDetectionRange * ((!strongSignal) ? 1f : num);
+        float strongMultiplier = PChar.ss.stats.GetVarStatValue(VariableStatType.LootDetectStrong);
+        strongMultiplier = 1.5f * (1f + strongMultiplier);
+        return PChar.ss.stats.lootDetectionRange * ((!strongSignal) ? 1f : strongMultiplier);
     }
 
     public static bool HasLootSoundWarning()
@@ -139,15 +139,15 @@ public static class PChar
     /// </summary>
     public static int GetCarrierSpaceOcupied()
     {
-        int num = 0;
+        int occupied = 0;
         for (int i = 0; i < PChar.Char.mercenaries.Count; i++)
         {
             if (PChar.Char.mercenaries[i].hangarDocked)
             {
-                num += PChar.Char.mercenaries[i].ModelData().fleetSpaceOcupied;
+                occupied += PChar.Char.mercenaries[i].ModelData().fleetSpaceOcupied;
             }
         }
-        return num;
+        return occupied;
     }
 
     /// <summary>
@@ -155,15 +155,15 @@ public static class PChar
     /// </summary>
     public static int GetFleetSpaceOcupied()
     {
-        int num = 0;
+        int occupied = 0;
         for (int i = 0; i < PChar.Char.mercenaries.Count; i++)
         {
             if (PChar.Char.mercenaries[i] is PlayerFleetMember)
             {
-                num += PChar.Char.mercenaries[i].ModelData().fleetSpaceOcupied;
+                occupied += PChar.Char.mercenaries[i].ModelData().fleetSpaceOcupied;
             }
         }
-        return num;
+        return occupied;
     }
 
     /// <summary>
@@ -181,50 +181,50 @@ public static class PChar
     /// </summary>
     public static int IsSamHoloInTheFleet()
     {
-        AIMercenaryCharacter aimercenaryCharacter = null;
+        AIMercenaryCharacter mercenary = null;
         if (PChar.Char.mercenaries != null)
         {
-            aimercenaryCharacter = PChar.Char.mercenaries.Find((AIMercenaryCharacter m) => m.IsSamHolo);
+            mercenary = PChar.Char.mercenaries.Find((AIMercenaryCharacter m) => m.IsSamHolo);
         }
 
-        if (aimercenaryCharacter == null)
+        if (mercenary == null)
         {
             return -1;
         }
 
-        return PChar.Char.mercenaries.IndexOf(aimercenaryCharacter);
+        return PChar.Char.mercenaries.IndexOf(mercenary);
     }
 
     public static int IsCharacterInTheFleet(string name, int imgIndex)
     {
-        AIMercenaryCharacter aimercenaryCharacter = null;
+        AIMercenaryCharacter mercenary = null;
         if (PChar.Char.mercenaries != null)
         {
-            aimercenaryCharacter = PChar.Char.mercenaries.Find((AIMercenaryCharacter m) => m.imgIndex == imgIndex && m.name == name);
+            mercenary = PChar.Char.mercenaries.Find((AIMercenaryCharacter m) => m.imgIndex == imgIndex && m.name == name);
         }
 
-        if (aimercenaryCharacter == null)
+        if (mercenary == null)
         {
             return -1;
         }
 
-        return PChar.Char.mercenaries.IndexOf(aimercenaryCharacter);
+        return PChar.Char.mercenaries.IndexOf(mercenary);
     }
 
     public static int IsCharacterInTheFleet(int predefIndex)
     {
-        AIMercenaryCharacter aimercenaryCharacter = null;
+        AIMercenaryCharacter mercenary = null;
         if (PChar.Char.mercenaries != null)
         {
-            aimercenaryCharacter = PChar.Char.mercenaries.Find((AIMercenaryCharacter m) => m.Ind == predefIndex);
+            mercenary = PChar.Char.mercenaries.Find((AIMercenaryCharacter m) => m.Ind == predefIndex);
         }
 
-        if (aimercenaryCharacter == null)
+        if (mercenary == null)
         {
             return -1;
         }
 
-        return PChar.Char.mercenaries.IndexOf(aimercenaryCharacter);
+        return PChar.Char.mercenaries.IndexOf(mercenary);
     }
 
     /// <summary>
@@ -328,9 +328,9 @@ public static class PChar
         // Crew and fleet receive 1.2 times the modded amount, and the character keeps 0.65 of it.
         // Example: 100 becomes 120 for crew and fleet and 65 for the character before the per-type
         // bonuses.
-        float x = amount * 1.2f;
-        PChar.ss.crew.EarnXP(x, type, baseLevel);
-        GameManager.instance.AddXpToFleet(x);
+        float crewXP = amount * 1.2f;
+        PChar.ss.crew.EarnXP(crewXP, type, baseLevel);
+        GameManager.instance.AddXpToFleet(crewXP);
         amount *= 0.65f;
         if (PChar.Char.level >= PChar.maxLevel)
         {
@@ -338,43 +338,43 @@ public static class PChar
         }
         // Size multiplier for the floating XP text; combat (type 0) and types 3 and 4 show larger
         // text.
-        float num = 1f;
-        string text = "";
+        float textSize = 1f;
+        string typeLabel = "";
         // Per-type passive bonuses. Type 0 gets 5% per point of passive 0; types 1 and 2 get 3%
         // per point of their own passive; types 3 and 4 use passive 3; type 5 uses passive 0; type
         // 6 uses passive 4. Only types 0, 1, 4, 5 and 6 get a side message label.
         if (type == 0)
         {
             amount *= 1f + (float)PChar.Char.passive[type] * 0.05f;
-            num = 1.5f;
-            text = " " + Lang.Get(5, 1);
+            textSize = 1.5f;
+            typeLabel = " " + Lang.Get(5, 1);
         }
         if (type == 1 || type == 2)
         {
             amount *= 1f + (float)PChar.Char.passive[type] * 0.03f;
             if (type == 1)
             {
-                text = " " + Lang.Get(5, 2);
+                typeLabel = " " + Lang.Get(5, 2);
             }
         }
         if (type == 3 || type == 4)
         {
             amount *= 1f + (float)PChar.Char.passive[3] * 0.03f;
-            num = 1.5f;
+            textSize = 1.5f;
             if (type == 4)
             {
-                text = " " + Lang.Get(5, 3);
+                typeLabel = " " + Lang.Get(5, 3);
             }
         }
         if (type == 5)
         {
             amount *= 1f + (float)PChar.Char.passive[0] * 0.03f;
-            text = " " + Lang.Get(5, 4);
+            typeLabel = " " + Lang.Get(5, 4);
         }
         if (type == 6)
         {
             amount *= 1f + (float)PChar.Char.passive[4] * 0.03f;
-            text = " " + Lang.Get(5, 5);
+            typeLabel = " " + Lang.Get(5, 5);
         }
         // Floor of 1 XP, applied before the low-level penalty, so a trivial source can still
         // credit as little as 0.05.
@@ -405,19 +405,19 @@ public static class PChar
                 // Example: 3 levels above gives 12%, and 7 levels above is capped at 20%.
                 if (baseLevel > PChar.Char.level)
                 {
-                    float num2 = (float)(baseLevel - PChar.Char.level) * 0.04f;
-                    if (num2 > 0.2f)
+                    float higherLevelBonus = (float)(baseLevel - PChar.Char.level) * 0.04f;
+                    if (higherLevelBonus > 0.2f)
                     {
-                        num2 = 0.2f;
+                        higherLevelBonus = 0.2f;
                     }
-                    amount *= 1f + num2;
+                    amount *= 1f + higherLevelBonus;
                     icon_Index = 4;
                 }
             }
         }
-        if (text != "")
+        if (typeLabel != "")
         {
-            SideInfo.AddMsg(amount.ToString("0") + text);
+            SideInfo.AddMsg(amount.ToString("0") + typeLabel);
         }
         PChar.Char.currXP += amount;
         PChar.Char.AddXpCount(type, amount);
@@ -427,7 +427,7 @@ public static class PChar
         {
             PChar.UpdateChar();
         }
-        PChar.ss.hpBarControl.ShowFloatingText(amount.ToString("0") + " " + Lang.Get(5, 0), icon_Index, num);
+        PChar.ss.hpBarControl.ShowFloatingText(amount.ToString("0") + " " + Lang.Get(5, 0), icon_Index, textSize);
         // One level-up call is enough, because LevelUp recurses while currXP still exceeds the
         // next threshold.
         if (PChar.Char.currXP >= PChar.nextLevelXP)
@@ -463,8 +463,8 @@ public static class PChar
         }
         int knowledge = PChar.Char.fighterPilot;
         float modOverride = PChar.Char.spacePilotXpMod;
-        bool flag = PChar.ss.GetComponent<PlayerControl>().mercenaries.Count == 0;
-        if (!flag)
+        bool solo = PChar.ss.GetComponent<PlayerControl>().mercenaries.Count == 0;
+        if (!solo)
         {
             knowledge = PChar.Char.fleetCommander;
             modOverride = PChar.Char.fleetCommanderXpMod;
@@ -482,7 +482,7 @@ public static class PChar
         {
             relevantLevelRank *= 5;
         }
-        if (flag)
+        if (solo)
         {
             PChar.SpacePilotUp(relevantLevelRank);
             return;
@@ -570,14 +570,14 @@ public static class PChar
         {
             modOverride = PChar.Char.explorerXpMod;
         }
-        int num = PChar.Char.GetRelevantLevelRank(PChar.Char.explorer, levelBased, flatBonus, modOverride);
+        int gain = PChar.Char.GetRelevantLevelRank(PChar.Char.explorer, levelBased, flatBonus, modOverride);
         // Explorer gains always award at least 1, unlike the other knowledge gains, which award
         // nothing at 0.
-        if (num <= 1)
+        if (gain <= 1)
         {
-            num = 1;
+            gain = 1;
         }
-        if (!PChar.Char.KnowledgeUp(5, num))
+        if (!PChar.Char.KnowledgeUp(5, gain))
         {
             return;
         }
@@ -648,8 +648,8 @@ public static class PChar
     /// </summary>
     public static bool CanHireCrew(CrewMember crewMember)
     {
-        int minimumCost = crewMember.GetRequirement(false);
-        return PChar.SpacePilot() >= minimumCost || PChar.FleetCommander(true) >= minimumCost;
+        int requirement = crewMember.GetRequirement(false);
+        return PChar.SpacePilot() >= requirement || PChar.FleetCommander(true) >= requirement;
     }
 
     public static void VerifyLevelPerkUnlocks()
@@ -809,24 +809,24 @@ public static class PChar
 
     /// <summary>
     /// Supports at most two prerequisites, since a skill with three would overflow the two-slot
-    /// array. With zero prerequisites the result is false, because array[0] and array[1] default to
-    /// false. A taken exclusive group always blocks the skill.
+    /// array. With zero prerequisites the result is false, because preReqMet[0] and preReqMet[1]
+    /// default to false. A taken exclusive group always blocks the skill.
     /// </summary>
     public static bool VerifyPreReq(int skillID)
     {
         Skill skill = SkillDB.GetSkill(skillID);
-        bool[] array = new bool[2];
+        bool[] preReqMet = new bool[2];
         for (int i = 0; i < skill.preReq.Count; i++)
         {
-            array[i] = true;
+            preReqMet[i] = true;
             SkillPreReq skillPreReq = skill.preReq[i];
             if (skillPreReq.type == PreReqType.Skill && PChar.Char.SK[skillPreReq.skillID] < skillPreReq.qnt)
             {
-                array[i] = false;
+                preReqMet[i] = false;
             }
             if (skillPreReq.type == PreReqType.SkillTree && PChar.Char.GetSkillTreeLevel(skillPreReq.skillID) < skillPreReq.qnt)
             {
-                array[i] = false;
+                preReqMet[i] = false;
             }
         }
         if (skill.exclusiveGroup >= 0 && PChar.Char.exclusiveGroup[skill.exclusiveGroup] == 1)
@@ -835,9 +835,9 @@ public static class PChar
         }
         if (skill.preReqMode == PreReqMode.AND)
         {
-            return (skill.preReq.Count != 1) ? (array[0] && array[1]) : array[0];
+            return (skill.preReq.Count != 1) ? (preReqMet[0] && preReqMet[1]) : preReqMet[0];
         }
-        return (skill.preReq.Count != 1) ? (array[0] || array[1]) : array[0];
+        return (skill.preReq.Count != 1) ? (preReqMet[0] || preReqMet[1]) : preReqMet[0];
     }
 
     public static bool VerifyPreReq(int skillID, int index)
@@ -919,11 +919,11 @@ public static class PChar
     /// </summary>
     public static int GetAnyFactionWithMinReputation(int value)
     {
-        for (int num = 0; num < PChar.Char.rep.value.Length; num++)
+        for (int i = 0; i < PChar.Char.rep.value.Length; i++)
         {
-            if (PChar.Char.rep.value[num] >= value && (num != 0 || !PChar.IsMarauder))
+            if (PChar.Char.rep.value[i] >= value && (i != 0 || !PChar.IsMarauder))
             {
-                return num;
+                return i;
             }
         }
 
@@ -970,22 +970,22 @@ public static class PChar
                 FactionDB.GetNextRankPoints(repRank),
                 "</size></color>)</b><size=14>\n"
             });
-            string str = ColorSys.darkGray + Lang.Get(5, 28) + "</color>";
-            string str2 = str;
+            string pricesEffect = ColorSys.darkGray + Lang.Get(5, 28) + "</color>";
+            string rewardsEffect = pricesEffect;
             if (repRank > 0)
             {
                 // Each rank is worth 3% on the first line and 10% on the second, in either
                 // direction; for example, rank -2 shows 6% and 20%.
-                str = ColorSys.infoPos + repRank * 3 + "%</color> " + Lang.Get(5, 29);
-                str2 = ColorSys.infoPos + repRank * 10 + "%</color> " + Lang.Get(5, 29);
+                pricesEffect = ColorSys.infoPos + repRank * 3 + "%</color> " + Lang.Get(5, 29);
+                rewardsEffect = ColorSys.infoPos + repRank * 10 + "%</color> " + Lang.Get(5, 29);
             }
             if (repRank < 0)
             {
-                str = ColorSys.infoNeg + repRank * -3 + "%</color> " + Lang.Get(5, 30);
-                str2 = ColorSys.infoNeg + repRank * -10 + "%</color> " + Lang.Get(5, 30);
+                pricesEffect = ColorSys.infoNeg + repRank * -3 + "%</color> " + Lang.Get(5, 30);
+                rewardsEffect = ColorSys.infoNeg + repRank * -10 + "%</color> " + Lang.Get(5, 30);
             }
-            text = text + ColorSys.gray + "         " + Lang.Get(5, 31) + ": " + str + "</color></size>";
-            text = text + "<size=14>" + ColorSys.gray + "         " + Lang.Get(5, 32) + ": " + str2 + "</color></size>";
+            text = text + ColorSys.gray + "         " + Lang.Get(5, 31) + ": " + pricesEffect + "</color></size>";
+            text = text + "<size=14>" + ColorSys.gray + "         " + Lang.Get(5, 32) + ": " + rewardsEffect + "</color></size>";
         }
         return text;
     }
@@ -996,15 +996,15 @@ public static class PChar
     /// </summary>
     public static void SetRep(int factionID, int newValue, bool allowSkills)
     {
-        int num = newValue - PChar.Char.rep.value[factionID];
-        if (num > 0 && newValue > 0)
+        int difference = newValue - PChar.Char.rep.value[factionID];
+        if (difference > 0 && newValue > 0)
         {
-            PChar.AddRep(factionID, num, false, -1, allowSkills);
+            PChar.AddRep(factionID, difference, false, -1, allowSkills);
             return;
         }
-        if (num < 0 && newValue < 0)
+        if (difference < 0 && newValue < 0)
         {
-            PChar.AddRep(factionID, num, false, -1, allowSkills);
+            PChar.AddRep(factionID, difference, false, -1, allowSkills);
         }
     }
 
@@ -1019,7 +1019,7 @@ public static class PChar
         {
             return;
         }
-        bool flag = PChar.ss != null;
+        bool hasShip = PChar.ss != null;
         if (factionID == 0 || baseAmount == 0)
         {
             return;
@@ -1033,32 +1033,32 @@ public static class PChar
         }
         // The amount actually applied may differ from baseAmount, because skills and limits can
         // modify it, so messages show the returned value.
-        int num = PChar.Char.rep.ApplyRepChange(factionID, baseAmount, allowSkills);
-        bool flag2 = false;
+        int change = PChar.Char.rep.ApplyRepChange(factionID, baseAmount, allowSkills);
+        bool rankChanged = false;
         string factionName = FactionDB.GetFaction(factionID).factionName;
-        string text = ColorSys.infoPos + "<b>+";
-        string text2 = "+";
-        if (num < 0)
+        string colorPrefix = ColorSys.infoPos + "<b>+";
+        string signPrefix = "+";
+        if (change < 0)
         {
-            text = ColorSys.infoNeg + "<b>";
-            text2 = "";
+            colorPrefix = ColorSys.infoNeg + "<b>";
+            signPrefix = "";
         }
-        string text3 = string.Concat(new object[]
+        string floatingText = string.Concat(new object[]
         {
             factionName,
             ": ",
-            text,
-            num,
+            colorPrefix,
+            change,
             "</b></color> ",
             Lang.Get(5, 33)
         });
-        string str = factionName + ": " + text2 + num + " " + Lang.Get(5, 33);
-        if (flag)
+        string message = factionName + ": " + signPrefix + change + " " + Lang.Get(5, 33);
+        if (hasShip)
         {
-            PChar.ss.hpBarControl.ShowFloatingText(text3, 6, 1.5f);
+            PChar.ss.hpBarControl.ShowFloatingText(floatingText, 6, 1.5f);
         }
-        SideInfo.AddMsg(str);
-        bool flag3 = false;
+        SideInfo.AddMsg(message);
+        bool reachedTopRank = false;
         if (repRank != PChar.GetRepRank(factionID))
         {
             SideInfo.AddMsg(string.Concat(new object[]
@@ -1074,13 +1074,13 @@ public static class PChar
             {
                 SoundSys.PlaySound(4, true);
             }
-            flag2 = true;
+            rankChanged = true;
             PerkDB.VerifyUnlockByReputation(factionID, PChar.GetRepRank(factionID));
             QuestDB.TriggerByReputation(factionID, PChar.GetRepRank(factionID));
             if (PChar.GetRepRank(factionID) == 3)
             {
                 // Reaching rank 3 with any affected faction refreshes allied sectors.
-                flag3 = true;
+                reachedTopRank = true;
             }
         }
         if (reflect)
@@ -1088,28 +1088,28 @@ public static class PChar
             List<Faction> alliedFactions = FactionDB.GetAlliedFactions(factionID);
             for (int i = 0; i < alliedFactions.Count; i++)
             {
-                int num2 = (int)alliedFactions[i].faction;
+                int allyID = (int)alliedFactions[i].faction;
                 factionName = alliedFactions[i].factionName;
-                repRank = PChar.GetRepRank(num2);
+                repRank = PChar.GetRepRank(allyID);
                 // Allies use the text color prefix computed from the primary change's sign, even
                 // though their own change may differ in sign.
-                int num3 = PChar.Char.rep.ApplyRepChange(num2, baseAmount / 2, allowSkills);
-                text3 = string.Concat(new object[]
+                int allyChange = PChar.Char.rep.ApplyRepChange(allyID, baseAmount / 2, allowSkills);
+                floatingText = string.Concat(new object[]
                 {
                     factionName,
                     ": ",
-                    text,
-                    num3,
+                    colorPrefix,
+                    allyChange,
                     "</b></color> ",
                     Lang.Get(5, 33)
                 });
-                string str2 = factionName + ": " + text2 + num3 + " " + Lang.Get(5, 33);
-                if (flag)
+                string allyMessage = factionName + ": " + signPrefix + allyChange + " " + Lang.Get(5, 33);
+                if (hasShip)
                 {
-                    PChar.ss.hpBarControl.ShowFloatingText(text3, 6, 1.5f);
+                    PChar.ss.hpBarControl.ShowFloatingText(floatingText, 6, 1.5f);
                 }
-                SideInfo.AddMsg(str2);
-                if (repRank != PChar.GetRepRank(num2))
+                SideInfo.AddMsg(allyMessage);
+                if (repRank != PChar.GetRepRank(allyID))
                 {
                     SideInfo.AddMsg(string.Concat(new object[]
                     {
@@ -1117,57 +1117,57 @@ public static class PChar
                         " ",
                         Lang.Get(5, 34),
                         " <b>",
-                        FactionDB.GetRelationName(PChar.Char.rep.value[num2]),
+                        FactionDB.GetRelationName(PChar.Char.rep.value[allyID]),
                         "</b>"
                     }));
-                    if (repRank < PChar.GetRepRank(num2))
+                    if (repRank < PChar.GetRepRank(allyID))
                     {
                         SoundSys.PlaySound(4, true);
                     }
-                    flag2 = true;
-                    PerkDB.VerifyUnlockByReputation(num2, PChar.GetRepRank(num2));
-                    QuestDB.TriggerByReputation(num2, PChar.GetRepRank(num2));
-                    if (PChar.GetRepRank(num2) == 3)
+                    rankChanged = true;
+                    PerkDB.VerifyUnlockByReputation(allyID, PChar.GetRepRank(allyID));
+                    QuestDB.TriggerByReputation(allyID, PChar.GetRepRank(allyID));
+                    if (PChar.GetRepRank(allyID) == 3)
                     {
-                        flag3 = true;
+                        reachedTopRank = true;
                     }
                 }
             }
 
             // Integer halving truncates toward zero, so a change of ±1 spills 0 to allies and
             // enemies.
-            int num4 = baseAmount / 2 * -1;
-            text = ColorSys.infoPos + "<b>+";
-            text2 = "+";
-            if (num4 < 0)
+            int enemyAmount = baseAmount / 2 * -1;
+            colorPrefix = ColorSys.infoPos + "<b>+";
+            signPrefix = "+";
+            if (enemyAmount < 0)
             {
-                text = ColorSys.infoNeg + "<b>";
-                text2 = "";
+                colorPrefix = ColorSys.infoNeg + "<b>";
+                signPrefix = "";
             }
             List<Faction> enemyFactions = FactionDB.GetEnemyFactions(factionID);
-            int num5 = 0;
+            int enemyChange = 0;
             for (int j = 0; j < enemyFactions.Count; j++)
             {
-                int num6 = (int)enemyFactions[j].faction;
+                int enemyID = (int)enemyFactions[j].faction;
                 factionName = enemyFactions[j].factionName;
-                repRank = PChar.GetRepRank(num6);
-                num5 = PChar.Char.rep.ApplyRepChange(num6, num4, allowSkills);
-                text3 = string.Concat(new object[]
+                repRank = PChar.GetRepRank(enemyID);
+                enemyChange = PChar.Char.rep.ApplyRepChange(enemyID, enemyAmount, allowSkills);
+                floatingText = string.Concat(new object[]
                 {
                     factionName,
                     ": ",
-                    text,
-                    num5,
+                    colorPrefix,
+                    enemyChange,
                     "</b></color> ",
                     Lang.Get(5, 33)
                 });
-                string str3 = factionName + ": " + text2 + num5 + " " + Lang.Get(5, 33);
+                string enemyMessage = factionName + ": " + signPrefix + enemyChange + " " + Lang.Get(5, 33);
                 if (PChar.ss)
                 {
-                    PChar.ss.hpBarControl.ShowFloatingText(text3, 6, 1.5f);
+                    PChar.ss.hpBarControl.ShowFloatingText(floatingText, 6, 1.5f);
                 }
-                SideInfo.AddMsg(str3);
-                if (repRank != PChar.GetRepRank(num6))
+                SideInfo.AddMsg(enemyMessage);
+                if (repRank != PChar.GetRepRank(enemyID))
                 {
                     SideInfo.AddMsg(string.Concat(new object[]
                     {
@@ -1175,38 +1175,38 @@ public static class PChar
                         " ",
                         Lang.Get(5, 34),
                         " <b>",
-                        FactionDB.GetRelationName(PChar.Char.rep.value[num6]),
+                        FactionDB.GetRelationName(PChar.Char.rep.value[enemyID]),
                         "</b>"
                     }));
-                    if (repRank < PChar.GetRepRank(num6))
+                    if (repRank < PChar.GetRepRank(enemyID))
                     {
                         SoundSys.PlaySound(4, true);
                     }
-                    flag2 = true;
-                    PerkDB.VerifyUnlockByReputation(num6, PChar.GetRepRank(num6));
-                    QuestDB.TriggerByReputation(num6, PChar.GetRepRank(num6));
-                    if (PChar.GetRepRank(num6) == 3)
+                    rankChanged = true;
+                    PerkDB.VerifyUnlockByReputation(enemyID, PChar.GetRepRank(enemyID));
+                    QuestDB.TriggerByReputation(enemyID, PChar.GetRepRank(enemyID));
+                    if (PChar.GetRepRank(enemyID) == 3)
                     {
-                        flag3 = true;
+                        reachedTopRank = true;
                     }
                 }
             }
         }
         // Clamps all factions once after every change, including the spill-over.
         PChar.Char.rep.VerifyReputationLimits();
-        if (flag2 && flag)
+        if (rankChanged && hasShip)
         {
             PChar.ss.RefreshFriendlyFireSystem();
         }
-        if (flag3)
+        if (reachedTopRank)
         {
             GameData.data.UpdateAlliedSectors();
         }
-        if (flag2 && GameObject.FindGameObjectWithTag("GalaxyMap"))
+        if (rankChanged && GameObject.FindGameObjectWithTag("GalaxyMap"))
         {
             GameObject.FindGameObjectWithTag("GalaxyMap").GetComponent<GalaxyMap>().ApplyCharacterChanges();
         }
-        if (flag)
+        if (hasShip)
         {
             QuestControl.instance.VerifyReputationReachQuests_Delayed();
         }
@@ -1296,23 +1296,23 @@ public static class PChar
     public static string GetExplorerBonus()
     {
         string text = "<size=16><b>" + Lang.Get(5, 395) + "</b></size><size=14>\n";
-        string str = ColorSys.infoText3;
-        int num = PChar.Explorer(true);
+        string labelColor = ColorSys.infoText3;
+        int explorer = PChar.Explorer(true);
         // Explorer bonuses shown per point: +10, +15, 0.75% and -0.5%. For example, 8 points show
         // +80, +120, 6% and -4%.
-        text = text + "\n" + str + Lang.Get(5, 396) + ":</color> <b>+" + (num * 10).ToString("0") + "</b>\n";
-        text = text + "\n" + str + Lang.Get(5, 398) + " (" + Lang.Get(5, 397) + "):</color> <b>+" + (num * 15).ToString("0") + "</b>\n";
-        text = text + "\n" + str + Lang.Get(5, 402, "</color><b>" + ((float)num * 0.75f).ToString("0.##") + "%</b>" + str) + "</color>\n";
-        text = text + "\n<b>-" + ((float)num * 0.5f).ToString("0.#") + "%</b> " + str + Lang.Get(5, 389) + "</color>\n";
+        text = text + "\n" + labelColor + Lang.Get(5, 396) + ":</color> <b>+" + (explorer * 10).ToString("0") + "</b>\n";
+        text = text + "\n" + labelColor + Lang.Get(5, 398) + " (" + Lang.Get(5, 397) + "):</color> <b>+" + (explorer * 15).ToString("0") + "</b>\n";
+        text = text + "\n" + labelColor + Lang.Get(5, 402, "</color><b>" + ((float)explorer * 0.75f).ToString("0.##") + "%</b>" + labelColor) + "</color>\n";
+        text = text + "\n<b>-" + ((float)explorer * 0.5f).ToString("0.#") + "%</b> " + labelColor + Lang.Get(5, 389) + "</color>\n";
         return text + "</size>";
     }
 
     public static string GetFleetCommanderBonus()
     {
         string text = "<size=16><b>" + Lang.Get(5, 400) + "</b></size>\n<size=13>";
-        string str = ColorSys.infoText3;
-        int num = PChar.FleetCommander(true);
-        text = text + "\n" + str + Lang.Get(5, 401, "</color><b>" + num + "</b>");
+        string labelColor = ColorSys.infoText3;
+        int fleetCommander = PChar.FleetCommander(true);
+        text = text + "\n" + labelColor + Lang.Get(5, 401, "</color><b>" + fleetCommander + "</b>");
         // Lists six ship classes; class definition i-1 maps to label 100+i.
         for (int i = 1; i < 7; i++)
         {
@@ -1321,7 +1321,7 @@ public static class PChar
             {
                 text,
                 "\n",
-                str,
+                labelColor,
                 Lang.Get(5, 100 + i),
                 ":</color> <b>",
                 fleetSpaceUsed,
@@ -1334,14 +1334,14 @@ public static class PChar
     public static string GetSpacePilotBonus()
     {
         string text = "<size=16><b>" + Lang.Get(0, 350) + "</b></size>\n<size=13>";
-        int num = PChar.SpacePilot();
+        int spacePilot = PChar.SpacePilot();
         if (PChar.Char.GetFleetSize > 0)
         {
             text = text + "\n" + ColorSys.infoNeg + Lang.Get(0, 351) + "</color>\n";
         }
         for (int i = 1; i <= 12; i++)
         {
-            text = text + "\n" + PChar.GetSpacePilotBonusString(i, num);
+            text = text + "\n" + PChar.GetSpacePilotBonusString(i, spacePilot);
         }
         return text + "</size>";
     }
@@ -1351,66 +1351,66 @@ public static class PChar
     /// </summary>
     public static string GetSpacePilotBonusString(int rank, int playerSpacePilot)
     {
-        int num = rank * 5;
-        string str = ColorSys.mediumGray;
-        string text = "<b>?</b>";
-        if (playerSpacePilot >= num)
+        int requiredPilot = rank * 5;
+        string color = ColorSys.mediumGray;
+        string description = "<b>?</b>";
+        if (playerSpacePilot >= requiredPilot)
         {
-            str = ColorSys.silver;
-            text = PChar.GetSpacePilotBonusDescription(rank);
+            color = ColorSys.silver;
+            description = PChar.GetSpacePilotBonusDescription(rank);
         }
-        return str + "<b>(" + num.ToString("00") + ")</b></color> " + text;
+        return color + "<b>(" + requiredPilot.ToString("00") + ")</b></color> " + description;
     }
 
     private static string GetSpacePilotBonusDescription(int rank)
     {
-        string str = ColorSys.infoText3;
-        string text = string.Empty;
-        string str2 = Lang.Get(5, 349) + "</color>";
-        string str3 = Lang.Get(5, 354) + "</color>";
+        string labelColor = ColorSys.infoText3;
+        string description = string.Empty;
+        string critNote = Lang.Get(5, 349) + "</color>";
+        string armorNote = Lang.Get(5, 354) + "</color>";
         switch (rank)
         {
             case 1:
-                text = str + Lang.Get(5, 229, Lang.Get(5, 236), "+2");
+                description = labelColor + Lang.Get(5, 229, Lang.Get(5, 236), "+2");
                 break;
             case 2:
-                text = str + Lang.Get(0, 365) + ":</color> <b>+18</b>";
+                description = labelColor + Lang.Get(0, 365) + ":</color> <b>+18</b>";
                 break;
             case 3:
-                text = str + Lang.Get(5, 323) + ":</color> <b>+3</b>, <b>+3%</b>";
+                description = labelColor + Lang.Get(5, 323) + ":</color> <b>+3</b>, <b>+3%</b>";
                 break;
             case 4:
-                text = str + Lang.Get(5, 124) + ":</color> <b>+5</b> " + Lang.perSec;
+                description = labelColor + Lang.Get(5, 124) + ":</color> <b>+5</b> " + Lang.perSec;
                 break;
             case 5:
-                text = str + Lang.Get(23, 155) + ":</color> <b>+3%</b>";
+                description = labelColor + Lang.Get(23, 155) + ":</color> <b>+3%</b>";
                 break;
             case 6:
-                text = str + Lang.Get(5, 332, "</color><b>15%</b>" + str) + "</color>";
+                description = labelColor + Lang.Get(5, 332, "</color><b>15%</b>" + labelColor) + "</color>";
                 break;
             case 7:
-                text = str + Lang.Get(0, 399) + ":</color> <b>+100</b>, <b>+5%</b>";
+                description = labelColor + Lang.Get(0, 399) + ":</color> <b>+100</b>, <b>+5%</b>";
                 break;
             case 8:
-                text = str + Lang.Get(5, 229, Lang.Get(5, 236), "+6") + "\n\t   " + str + Lang.Get(0, 365) + ":</color> <b>+27</b>";
+                description = labelColor + Lang.Get(5, 229, Lang.Get(5, 236), "+6") + "\n\t   " + labelColor + Lang.Get(0, 365) + ":</color> <b>+27</b>";
                 break;
             case 9:
-                text = str + Lang.Get(5, 334) + ":</color> <b>+2</b>";
+                description = labelColor + Lang.Get(5, 334) + ":</color> <b>+2</b>";
                 break;
             case 10:
-                text = str + Lang.Get(5, 333) + ":</color> <b>+4</b>";
+                description = labelColor + Lang.Get(5, 333) + ":</color> <b>+4</b>";
                 break;
             case 11:
                 {
-                    string str4 = ColorSys.infoText2;
-                    text = str4 + Lang.Get(5, 140) + ":</color> <b>+15%</b> " + str4 + str2 + "\n\t   " + str4 + Lang.Get(0, 365) + ":</color> <b>+60</b> " + str4 + str3;
+                    string highlightColor = ColorSys.infoText2;
+                    description = highlightColor + Lang.Get(5, 140) + ":</color> <b>+15%</b> " + highlightColor + critNote + "\n\t   " + highlightColor + Lang.Get(0, 365) + ":</color> <b>+60</b> " + highlightColor + armorNote;
                     break;
                 }
             case 12:
-                text = ColorSys.infoText2 + Lang.Get(23, 161, "<b>" + Lang.Get(23, (PChar.ss.shipClass > 3) ? 10 : 40) + "</b>") + "</color>";
+                description = ColorSys.infoText2 + Lang.Get(23, 161, "<b>" + Lang.Get(23, (PChar.ss.shipClass > 3) ? 10 : 40) + "</b>") + "</color>";
                 break;
         }
-        return text;
+        return description;
     }
 
     /// <summary>
@@ -1485,10 +1485,10 @@ public static class PChar
         {
             return;
         }
-        int num = PChar.SpacePilot();
+        int spacePilot = PChar.SpacePilot();
         for (int i = 1; i < 13; i++)
         {
-            if (num >= i * 5)
+            if (spacePilot >= i * 5)
             {
                 PChar.ApplySpacePilotBonus(i);
             }
