@@ -265,7 +265,7 @@ public static class PChar
         {
             // Each point in passive 3 adds 0.03 to the ship's mining loot bonus; for example, 5
             // points add 0.15.
-            return PChar.ss.stats.miningLootBonus + (float)PChar.Char.passive[3] * 0.03f;
+            return PChar.ss.stats.miningLootBonus + PChar.Char.passive[3] * 0.03f;
         }
     }
 
@@ -296,7 +296,7 @@ public static class PChar
         {
             return 0f;
         }
-        return (float)PChar.Char.SK[skillIndex] * SkillDB.Skills[skillIndex].mod;
+        return PChar.Char.SK[skillIndex] * SkillDB.Skills[skillIndex].mod;
     }
 
     /// <summary>
@@ -304,7 +304,7 @@ public static class PChar
     /// </summary>
     public static float PriceDiscount()
     {
-        return (float)PChar.Char.GetTradeCodex() / 100f;
+        return PChar.Char.GetTradeCodex() / 100f;
     }
 
     /// <summary>
@@ -345,13 +345,13 @@ public static class PChar
         // 6 uses passive 4. Only types 0, 1, 4, 5 and 6 get a side message label.
         if (type == 0)
         {
-            amount *= 1f + (float)PChar.Char.passive[type] * 0.05f;
+            amount *= 1f + PChar.Char.passive[type] * 0.05f;
             textSize = 1.5f;
             typeLabel = " " + Lang.Get(5, 1);
         }
         if (type == 1 || type == 2)
         {
-            amount *= 1f + (float)PChar.Char.passive[type] * 0.03f;
+            amount *= 1f + PChar.Char.passive[type] * 0.03f;
             if (type == 1)
             {
                 typeLabel = " " + Lang.Get(5, 2);
@@ -359,7 +359,7 @@ public static class PChar
         }
         if (type == 3 || type == 4)
         {
-            amount *= 1f + (float)PChar.Char.passive[3] * 0.03f;
+            amount *= 1f + PChar.Char.passive[3] * 0.03f;
             textSize = 1.5f;
             if (type == 4)
             {
@@ -368,12 +368,12 @@ public static class PChar
         }
         if (type == 5)
         {
-            amount *= 1f + (float)PChar.Char.passive[0] * 0.03f;
+            amount *= 1f + PChar.Char.passive[0] * 0.03f;
             typeLabel = " " + Lang.Get(5, 4);
         }
         if (type == 6)
         {
-            amount *= 1f + (float)PChar.Char.passive[4] * 0.03f;
+            amount *= 1f + PChar.Char.passive[4] * 0.03f;
             typeLabel = " " + Lang.Get(5, 5);
         }
         // Floor of 1 XP, applied before the low-level penalty, so a trivial source can still
@@ -405,7 +405,7 @@ public static class PChar
                 // Example: 3 levels above gives 12%, and 7 levels above is capped at 20%.
                 if (baseLevel > PChar.Char.level)
                 {
-                    float higherLevelBonus = (float)(baseLevel - PChar.Char.level) * 0.04f;
+                    float higherLevelBonus = (baseLevel - PChar.Char.level) * 0.04f;
                     if (higherLevelBonus > 0.2f)
                     {
                         higherLevelBonus = 0.2f;
@@ -1302,8 +1302,8 @@ public static class PChar
         // +80, +120, 6% and -4%.
         text = text + "\n" + labelColor + Lang.Get(5, 396) + ":</color> <b>+" + (explorer * 10).ToString("0") + "</b>\n";
         text = text + "\n" + labelColor + Lang.Get(5, 398) + " (" + Lang.Get(5, 397) + "):</color> <b>+" + (explorer * 15).ToString("0") + "</b>\n";
-        text = text + "\n" + labelColor + Lang.Get(5, 402, "</color><b>" + ((float)explorer * 0.75f).ToString("0.##") + "%</b>" + labelColor) + "</color>\n";
-        text = text + "\n<b>-" + ((float)explorer * 0.5f).ToString("0.#") + "%</b> " + labelColor + Lang.Get(5, 389) + "</color>\n";
+        text = text + "\n" + labelColor + Lang.Get(5, 402, "</color><b>" + (explorer * 0.75f).ToString("0.##") + "%</b>" + labelColor) + "</color>\n";
+        text = text + "\n<b>-" + (explorer * 0.5f).ToString("0.#") + "%</b> " + labelColor + Lang.Get(5, 389) + "</color>\n";
         return text + "</size>";
     }
 
@@ -1433,7 +1433,7 @@ public static class PChar
                     PChar.ss.cs.cargoSpace += 3;
                     // Adds the flat amount before the percentage; for example, 40 cargo becomes 43
                     // and then round(44.29) = 44.
-                    PChar.ss.cs.cargoSpace = Mathf.RoundToInt((float)PChar.ss.cs.cargoSpace * 1.03f);
+                    PChar.ss.cs.cargoSpace = Mathf.RoundToInt(PChar.ss.cs.cargoSpace * 1.03f);
                 }
                 break;
             case 4:
