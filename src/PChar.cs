@@ -84,7 +84,7 @@ public static class PChar
         fleetCommander += PChar.ss.stats.fleetCommanderBonus;
         // Checks SK[43] == 1 rather than > 0, so the flat +10 only applies at that exact skill
         // rank.
-        if (PChar.Char.SK[43] == 1 && withBonus)
+        if (PChar.Char.SK[(int)Skill.SkillID.NavCom] == 1 && withBonus)
         {
             fleetCommander += 10;
         }
@@ -235,7 +235,7 @@ public static class PChar
     {
         get
         {
-            return 6f * (1f + PChar.SKMod(12)) * (1f + PChar.ss.stats.miningSpeedBonus);
+            return 6f * (1f + PChar.SKMod((int)Skill.SkillID.Mining)) * (1f + PChar.ss.stats.miningSpeedBonus);
         }
     }
 
@@ -282,7 +282,7 @@ public static class PChar
         get
         {
             // Each rank of skill 1 adds 3 to the chance; for example, rank 4 adds 12.
-            return PChar.ss.stats.scavengeTLBonus + PChar.Char.SK[1] * 3;
+            return PChar.ss.stats.scavengeTLBonus + PChar.Char.SK[(int)Skill.SkillID.Scavenger] * 3;
         }
     }
 
@@ -654,7 +654,7 @@ public static class PChar
 
     public static void VerifyLevelPerkUnlocks()
     {
-        if (PChar.Char.level == 50)
+        if (PChar.Char.level == PChar.maxLevel)
         {
             PerkDB.AcquirePerk(202);
         }
@@ -704,7 +704,7 @@ public static class PChar
         PChar.Char.UpdatePassives();
         PChar.ss.GetComponent<PlayerControl>().CalculateShip(true);
         // Skill 37 immediately reveals sectors connected to explored ones.
-        if (skillID == 37)
+        if (skillID == (int)Skill.SkillID.Cartography)
         {
             GameObject.FindGameObjectWithTag("GalaxyMap").GetComponent<GalaxyMap>().RevealConnectedSectors();
         }
