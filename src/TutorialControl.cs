@@ -50,7 +50,7 @@ public class TutorialControl : MonoBehaviour
         showToggle = panel.transform.Find("ShowToggle").GetComponent<Toggle>();
 
         // Stored as an int; missing means pause (1).
-        pauseOnTutorial = (PlayerPrefs.GetInt("PauseOnTutorial", 1) == 1) ? true : false;
+        pauseOnTutorial = PlayerPrefs.GetInt("PauseOnTutorial", 1) == 1;
         pauseToggle = panel.transform.Find("PauseToggle").GetComponent<Toggle>();
         pauseToggle.isOn = pauseOnTutorial;
         player = ReInput.players.GetPlayer(0);
@@ -63,7 +63,7 @@ public class TutorialControl : MonoBehaviour
         {
             PChar.Char.showTutorial = toggle;
         }
-        SoundSys.PlaySound(7);
+        SoundSys.PlaySound(SoundID.Menu);
 
         if (!toggle)
         {
@@ -76,7 +76,7 @@ public class TutorialControl : MonoBehaviour
     {
         pauseOnTutorial = mode;
         pauseToggle.isOn = pauseOnTutorial;
-        SoundSys.PlaySound(7);
+        SoundSys.PlaySound(SoundID.Menu);
 
         // Changing the mode applies at once, pausing or resuming even while no tutorial is open.
         if (pauseOnTutorial)
@@ -177,7 +177,7 @@ public class TutorialControl : MonoBehaviour
     public void Close()
     {
         panel.SetActive(false);
-        SoundSys.PlaySound(14);
+        SoundSys.PlaySound(SoundID.Deactivate);
         pc.ReleaseControls(true);
         state = 0;
     }
