@@ -17,13 +17,13 @@ public class StartingShipControl : MonoBehaviour
 		{
 			return;
 		}
-		this.emptyPerkGO = base.transform.Find("EmptyPerk").gameObject;
+		this.emptyPerkGO = transform.Find("EmptyPerk").gameObject;
 		this.emptyPerkGO.SetActive(true);
-		this.randomModeGO = base.transform.Find("RandomMode").gameObject;
+		this.randomModeGO = transform.Find("RandomMode").gameObject;
 		this.randomModeGO.SetActive(false);
-		this.btnRemove = base.transform.Find("BtnRemove").gameObject;
-		this.btnRandom = base.transform.Find("BtnRandom").gameObject;
-		this.imgLock = base.transform.Find("ImgLock").gameObject;
+		this.btnRemove = transform.Find("BtnRemove").gameObject;
+		this.btnRandom = transform.Find("BtnRandom").gameObject;
+		this.imgLock = transform.Find("ImgLock").gameObject;
 		this.newGameSC = GameObject.Find("MainMenu").transform.Find("NewGameSetup").GetComponent<NewGameSetupControl>();
 		this.btnRemove.SetActive(false);
 		this.btnRandom.SetActive(true);
@@ -52,12 +52,12 @@ public class StartingShipControl : MonoBehaviour
 		// on top of it.
 		if (this.perkGO == null)
 		{
-			this.perkGO = UnityEngine.Object.Instantiate<GameObject>(this.basePerkGO, base.transform);
+			this.perkGO = Instantiate(this.basePerkGO, transform);
 			this.btnRemove.transform.SetAsLastSibling();
 			this.imgLock.transform.SetAsLastSibling();
 		}
 		this.perkGO.GetComponent<PerkControl>().SetupShip(model, null);
-		this.perkGO.gameObject.SetActive(true);
+		this.perkGO.SetActive(true);
 		this.emptyPerkGO.SetActive(false);
 		this.randomModeGO.SetActive(false);
 		this.btnRemove.SetActive(true);
