@@ -102,7 +102,7 @@ public class SetupControl : MonoBehaviour
 		GameObject newSlot;
 		for (int i=0; i < equipmentList.Count; i++)
 		{
-			newSlot = (GameObject) Instantiate(equipmentKeySlot, equipmentKeyItemPanel);
+			newSlot = Instantiate(equipmentKeySlot, equipmentKeyItemPanel);
 			newSlot.GetComponent<EquipmentKeySlot>().Setup(equipmentList[i]);
 		}
 		// Each slot is given 25 units of height, so 12 equipment entries make the content 300
@@ -646,8 +646,7 @@ public class SetupControl : MonoBehaviour
 
 		// Intensity is kept as a fraction, so 0.3 is shown as "30%"; SaveConfig stores it as the
 		// whole number 30 under "bloom".
-		float numValue = bloomSettings.bloom.intensity*100.0f;
-		videoPanel.Find("Bloom").GetComponent<Text>().text = "Bloom: <b>" + numValue.ToString("0") + "%</b>";
+		videoPanel.Find("Bloom").GetComponent<Text>().text = "Bloom: <b>" + (bloomSettings.bloom.intensity*100.0f).ToString("0") + "%</b>";
 		videoPanel.Find("BloomSlider").GetComponent<Slider>().value = bloomSettings.bloom.intensity;
 
 		videoPanel.Find("TargetFPS").GetComponent<Text>().text = Lang.Get(5, 258, "<b>" + Application.targetFrameRate + "</b>");
