@@ -550,7 +550,7 @@ public class HPBarControl : MonoBehaviour
 		}
 		else
 		{
-			UnityEngine.Object.Destroy(gameObject, 0.5f);
+			Destroy(gameObject, 0.5f);
 		}
 	}
 }
