@@ -79,10 +79,10 @@ public class Tooltip : MonoBehaviour
             if (i >= slotsTrans.childCount) { go = Instantiate(weaponSlotPlacement); go.transform.SetParent(slotsTrans, false); }
             else { go = slotsTrans.GetChild(i).gameObject; slotsTrans.GetChild(i).gameObject.SetActive(true); }
 
-            Vector2 v2 = wT != null ? wT.iconTranslate : Vector2.zero;
+            Vector2 iconTranslate = wT != null ? wT.iconTranslate : Vector2.zero;
             // Ship x/z becomes screen x/y; scaled by the model's draw scale with 1.3 horizontally
             // and 1.25 vertically to fit the image.
-            go.transform.localPosition = new Vector3( (pos.x + v2.x) * scaleFactor* 1.3f, (pos.z + v2.y) * scaleFactor * 1.25f, 0);
+            go.transform.localPosition = new Vector3( (pos.x + iconTranslate.x) * scaleFactor* 1.3f, (pos.z + iconTranslate.y) * scaleFactor * 1.25f, 0);
             if (wT) { go.transform.Find("Button").eulerAngles = new Vector3(0, 0, -wT.baseDegree); }
             else { go.transform.eulerAngles = new Vector3(0, 0, -weaponSlots.GetChild(i).localEulerAngles.y); go.transform.Find("Button").eulerAngles = new Vector3(0, 0, 0); }
             go.GetComponent<WeaponPlaceSlot>().Setup(wT);
@@ -162,7 +162,7 @@ public class Tooltip : MonoBehaviour
         #region Data Loading
         // Type 4 is a ship: big image, centred, weapon layout; reads genItem2 unguarded, so a ship
         // always needs a second item.
-        if (genItem.itemType == 4)
+        if (genItem.itemType == ItemEntry.ENTRY_SHIP)
         {            
             textStart = "";
             bigImage = true;
@@ -204,8 +204,8 @@ public class Tooltip : MonoBehaviour
         }
 
         // Both conditions reduce to itemType 3, so every type 3 item is centred.
-        if (genItem.itemType == 3 && genItem.itemID == 54 ||
-            genItem.itemType == 3) { center = true; }
+        if (genItem.itemType == ItemEntry.ENTRY_ITEM && genItem.itemID == 54 ||
+            genItem.itemType == ItemEntry.ENTRY_ITEM) { center = true; }
         #endregion
 
         tooltip1.ShowItem(textStart + genItem.str, bigImage, center, anchorXToTransform, anchorYToTransform);
