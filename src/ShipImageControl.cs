@@ -10,7 +10,7 @@ public class ShipImageControl : MonoBehaviour {
 
     Transform modelTrans;
     Transform cameraBaseTrans;
-    Transform cameraGO;
+    Transform cameraTrans;
     Light lightObj;
     ModelRotator rotator;
 
@@ -22,8 +22,8 @@ public class ShipImageControl : MonoBehaviour {
         modelTrans = transform.Find("Model");
         rotator = modelTrans.GetComponent<ModelRotator>();
         cameraBaseTrans = transform.Find("CameraBase");
-        cameraGO = cameraBaseTrans.GetChild(0);
-        lightObj = cameraGO.GetChild(0).GetComponent<Light>();
+        cameraTrans = cameraBaseTrans.GetChild(0);
+        lightObj = cameraTrans.GetChild(0).GetComponent<Light>();
     }
 
     public void UpdateThrusters(SpaceShip ss) {
@@ -59,7 +59,7 @@ public class ShipImageControl : MonoBehaviour {
             else {
                 cameraPos.y = 3f;
             }
-            cameraGO.localPosition = cameraPos;
+            cameraTrans.localPosition = cameraPos;
             // The light reaches further on larger models, e.g. a scale of 2 gives a range of 80.
             lightObj.range = 10f + (35f * shipModelData.sizeScale);
 
