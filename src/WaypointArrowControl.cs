@@ -93,8 +93,8 @@ public class WaypointArrowControl : MonoBehaviour
                     }
                     // Closer targets get bigger arrows: 1000 away gives 0.6, 0 away gives 1.5;
                     // beyond 1000 Lerp clamps at 0.6.
-                    float dimAmount = Mathf.Lerp(0.6f, 1.5f, ((1000-mag) / 1000));
-                    pointerObj.transform.localScale = new Vector3(dimAmount, dimAmount, 1);
+                    float arrowScale = Mathf.Lerp(0.6f, 1.5f, ((1000-mag) / 1000));
+                    pointerObj.transform.localScale = new Vector3(arrowScale, arrowScale, 1);
                     pointerObj.SetActive(true);
                 }
                 else { pointerObj.SetActive(false); }
