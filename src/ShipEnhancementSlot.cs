@@ -58,8 +58,7 @@ public class ShipEnhancementSlot : MonoBehaviour {
             // Enhancement strength is scaled by the current ship's bonus, e.g. 0.2 gives a 1.2
             // multiplier.
             float bonus = 1f + PlayerControl.inst.GetSpaceShip.stats.enhancementModBonus;
-            string str = shipBonus.GetStr(1, bonus, ColorSys.infoText3);
-            mainText.text = rarityColor + str;
+            mainText.text = rarityColor + shipBonus.GetStr(1, bonus, ColorSys.infoText3);
 
             if(mode == 1 && BtnText != null) {
                 BtnText.text = Lang.Get(0, 51);
