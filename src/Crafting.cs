@@ -599,9 +599,9 @@ public class Crafting
 
     public static int GetSpecialComponentID (int itemType, int itemID)
     {
-        if (itemType==1) { // Equipment
+        if (itemType==1) { // Weapon
             return 50;
-        } else if (itemType==2) { // Weapon
+        } else if (itemType==2) { // Equipment
             // This throws if EquipmentDB has no entry for itemID.
             Equipment eq = EquipmentDB.GetEquipment(itemID);
             // Makes guns made from Ancient Ionic Technologies harder to Crit-Tier

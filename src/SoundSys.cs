@@ -5,8 +5,8 @@ using UnityEngine;
 public static class SoundSys
 {
     /// <summary>
-    /// Plays non-interrupting one-shots, while audioS2 below has a single clip that each call
-    /// replaces.
+    /// Has a single clip that each call replaces, while audioS2 below plays non-interrupting
+    /// one-shots.
     /// </summary>
     static AudioSource audioS;
     static AudioSource audioS2;
