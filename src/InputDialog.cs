@@ -6,7 +6,7 @@ public class InputDialog : MonoBehaviour
 	public static InputDialog inst;
 	private bool active;
 	private int mode;			// 0 = market, 1 = inventory(sell), 2 = ship(load), 3 = ship(unload), 4 = inventory(drop), 10 = Rename Weapon, 12 = Rename Crew
-	public int var1;			// Some reference to single index
+	public int refIndex;		// Index of what the mode acts on: market offer, cargo entry, weapon or crew member
 	
 	private GameObject panel;
 	private PlayerControl pc;
@@ -105,13 +105,13 @@ public class InputDialog : MonoBehaviour
 		if (mode == 10)
 		{
 			// Rename weapon
-			GameData.data.weaponList[var1].name = textInput.text;
+			GameData.data.weaponList[refIndex].name = textInput.text;
 			inventory.RefreshIfOpen (null, true, true);
 		}
 		if (mode == 12)
 		{
 			// Rename crew
-			CrewMember crew = CrewDB.GetCrewMember(var1);
+			CrewMember crew = CrewDB.GetCrewMember(refIndex);
 			if (crew != null)
 			{
 				crew.aiChar.SetNickname(textInput.text);
@@ -164,7 +164,7 @@ public class InputDialog : MonoBehaviour
 		
 		if (mode == 10)
 		{
-			TWeapon w = GameData.data.weaponList[var1];
+			TWeapon w = GameData.data.weaponList[refIndex];
 			textInput.text = w.name;
 			titleText.text = Lang.Get(5,320, "<b>"+w.name+"</b>");		//found in the lang text file
 		}
@@ -172,7 +172,7 @@ public class InputDialog : MonoBehaviour
 		if (mode == 12)
 		{
 			// Rename crew
-			CrewMember crew = CrewDB.GetCrewMember(var1);
+			CrewMember crew = CrewDB.GetCrewMember(refIndex);
 			textInput.text = crew.aiChar.nickname;
 			titleText.text = Lang.Get(5,321, "<b>" + crew.aiChar.name + "</b>");
 		}
@@ -185,13 +185,13 @@ public class InputDialog : MonoBehaviour
 	
 	
 	/// <summary>
-	/// var1 must be set before ShowData, which uses it as the weapon index or crew id.
+	/// refIndex must be set before ShowData, which uses it as the weapon index or crew id.
 	/// </summary>
-	public void Open(int newMode, int newVar1)
+	public void Open(int newMode, int newRefIndex)
 	{
 		active = true;
 		mode = newMode;
-		var1 = newVar1;
+		refIndex = newRefIndex;
 		ShowData ();
 		
 		if (pc)

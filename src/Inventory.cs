@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The inventory panel: the ship's cargo and, while docked, the stock kept at that station.
 /// Selling, loading, unloading and jettisoning are confirmed through the input dialog, which
-/// holds the chosen cargo index in var1. The panel shows while its "Panel" child is active; its
+/// holds the chosen cargo index in refIndex. The panel shows while its "Panel" child is active; its
 /// rows' buttons open that dialog. While docked a carried weapon or device is installed on the ship
 /// and an installed one (listed under installedContent) removed into the hold.
 /// </summary>
@@ -57,7 +57,7 @@ public class Inventory : MonoBehaviour {
     }
 
     private CargoItem ChosenItem() {
-        int index = InputDialog.inst.var1;
+        int index = InputDialog.inst.refIndex;
         List<CargoItem> cargo = PlayerCargo.cargo;
         if (index < 0 || index >= cargo.Count) return null;
         return cargo[index];

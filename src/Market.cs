@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The market panel of the docked station (on StationDocking/MarketPanel). Buying is confirmed
-/// through the input dialog, which holds the chosen offer index in var1. While the player is
+/// through the input dialog, which holds the chosen offer index in refIndex. While the player is
 /// docked it lists one row (MarketSlot) per offer under content; a row's button opens the dialog.
 /// </summary>
 public class Market : MonoBehaviour {
@@ -47,7 +47,7 @@ public class Market : MonoBehaviour {
     public void BuyMarketItem(int qnt) {
         DockingUI dockingUI = GetComponentInParent<DockingUI>();
         Station station = dockingUI != null ? dockingUI.station : null;
-        int index = InputDialog.inst.var1;
+        int index = InputDialog.inst.refIndex;
         if (station == null || station.market == null || index < 0 || index >= station.market.Count) return;
 
         MarketItem mi = station.market[index];
