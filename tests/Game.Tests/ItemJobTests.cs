@@ -268,6 +268,7 @@ public class ItemJobTests
         {
             SpaceShip ss = Harness.NewGame();
             Station st = Harness.Dock(ss);
+            ss.cs.cargo.Clear();   // loot that met the ship at the station is stored there, and crafting uses the station's stock first
             DockingUI dock = Docking().GetComponent<DockingUI>();
             WeaponCrafting wc = OpenWorkshop();
             BlueprintCrafting bc = wc.GetComponent<BlueprintCrafting>();
