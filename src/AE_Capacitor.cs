@@ -26,7 +26,7 @@ public class AE_Capacitor : ActiveEquipment
                 InfoPanelControl.inst.ShowWarning("<b>" + ItemDB.GetItem(this.equipment.requiredItemID).itemName + "</b> " + Lang.Get(6, 0) + "!", 1, true);
 				return;
             }
-            if (isPlayer) SoundSys.PlaySound(15, true);
+            if (isPlayer) SoundSys.PlaySound(SoundID.Capacitor, true);
             ss.stats.currEnergy += energyGenerated;
             // Energy is capped at baseEnergy, e.g. 90 + 30 with base 100 gives 100.
             if (ss.stats.currEnergy > ss.stats.baseEnergy) ss.stats.currEnergy = ss.stats.baseEnergy;

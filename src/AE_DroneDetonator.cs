@@ -19,7 +19,7 @@ public class AE_DroneDetonator : ActiveEquipment
                     ss.attackDrones[i].SelfDestruct();
                 }
             }
-            if (droneDestroyed && isPlayer) SoundSys.PlaySound(1, true);
+            if (droneDestroyed && isPlayer) SoundSys.PlaySound(SoundID.Beep1, true);
         }
 
         this.active = false;

@@ -37,14 +37,14 @@ public class ActiveEquipment // The equipment activated when H is pressed
         active = !active;
         if (active)
         {
-            if (isPlayer) SoundSys.PlaySound(13);
+            if (isPlayer) SoundSys.PlaySound(SoundID.Activate);
             this.AfterActivate();
             // Passive buffs have no equipment to key a saved state by.
             if (equipment != null) this.SaveState();
         }
         else
         {
-            if (isPlayer) SoundSys.PlaySound(14);
+            if (isPlayer) SoundSys.PlaySound(SoundID.Deactivate);
             this.AfterDeactivate();
             if (equipment != null) this.RemoveSaveState();
         }

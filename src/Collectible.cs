@@ -613,7 +613,7 @@ public class Collectible : MonoBehaviour
 				{
 					Player.GetComponent<CargoSystem>().StoreItem(itemType, itemID, rarity, qnt, 0, tempDockingControl.station.id, shipLoadoutID);
 
-					SoundSys.PlaySound(11, true);
+					SoundSys.PlaySound(SoundID.Loot, true);
 
 					string itemName = this.itemName;
 
@@ -678,7 +678,7 @@ public class Collectible : MonoBehaviour
 
 		if (GameOptions.PlayLootWarningSound(itemType, itemID))
 		{
-			SoundSys.PlaySound(27, true);
+			SoundSys.PlaySound(SoundID.Notification8, true);
 		}
 		SideInfo.AddMsg(Lang.Get(6, 102, itemName));  //{0} Detected
 

@@ -681,7 +681,7 @@ public class WeaponCrafting : MonoBehaviour {
         // Earn XP:
         PChar.EarnXP(currWeapon.price(rarity) * 0.12f, 0, currWeapon.itemLevel);
 
-        SoundSys.PlaySound(11, true);
+        SoundSys.PlaySound(SoundID.Loot, true);
         SideInfo.AddMsg(Lang.Get(6, 68, "<b>" + currWeapon.GetNameModified(rarity, 1) + "</b>")); // Weapon %1 built.
         // The tech XP modifier starts at -0.2 plus the character's own modifier.
         PChar.TechLevelUp(currWeapon.techLevel, 0, -0.2f + PChar.Char.techLevelXpMod);
