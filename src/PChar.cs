@@ -510,7 +510,7 @@ public static class PChar
             return false;
         }
         SideInfo.AddMsg(ColorSys.infoPos + "<b>+1</b> " + Lang.Get(0, 87) + "!</color>");
-        SoundSys.PlaySound(5, true);
+        SoundSys.PlaySound(SoundID.Knowledge, true);
         QuestControl.instance.VerifyQuestsByType(QuestObjectiveType.ReachKnowledge);
         return true;
     }
@@ -533,7 +533,7 @@ public static class PChar
             SideInfo.AddMsg(Lang.Get(0, 352, arg));
             PChar.ss.GetComponent<PlayerControl>().calculateShipASAP = true;
         }
-        SoundSys.PlaySound(5, true);
+        SoundSys.PlaySound(SoundID.Knowledge, true);
         QuestControl.instance.VerifyQuestsByType(QuestObjectiveType.ReachKnowledge);
     }
 
@@ -544,7 +544,7 @@ public static class PChar
             return;
         }
         SideInfo.AddMsg(ColorSys.infoPos + "<b>+1</b> " + Lang.Get(0, 93) + "!</color>");
-        SoundSys.PlaySound(5, true);
+        SoundSys.PlaySound(SoundID.Knowledge, true);
         QuestControl.instance.VerifyQuestsByType(QuestObjectiveType.ReachKnowledge);
     }
 
@@ -557,7 +557,7 @@ public static class PChar
             return;
         }
         SideInfo.AddMsg(ColorSys.infoPos + "<b>+1</b> " + Lang.Get(0, 96) + "!</color>");
-        SoundSys.PlaySound(5, true);
+        SoundSys.PlaySound(SoundID.Knowledge, true);
         QuestControl.instance.VerifyQuestsByType(QuestObjectiveType.ReachKnowledge);
         PChar.ShowTutorial(29, false);
         // Re-checks mining item requirements against the new geology value, including ship bonus.
@@ -583,7 +583,7 @@ public static class PChar
         }
         SideInfo.AddMsg(ColorSys.infoPos + "<b>+1</b> " + Lang.Get(0, 99) + "!</color>");
         PChar.ss.GetComponent<PlayerControl>().calculateShipASAP = true;
-        SoundSys.PlaySound(5, true);
+        SoundSys.PlaySound(SoundID.Knowledge, true);
         QuestControl.instance.VerifyQuestsByType(QuestObjectiveType.ReachKnowledge);
     }
 
@@ -598,7 +598,7 @@ public static class PChar
             return;
         }
         PChar.ss.hpBarControl.ShowFloatingText("<size=16>" + Lang.Get(5, 6) + "</size>", 5, 1.5f);
-        SoundSys.PlaySound(12, true);
+        SoundSys.PlaySound(SoundID.LevelUp, true);
         PChar.Char.LevelUP();
         // Pending level-ups come before UpdateChar, which clamps currXP below the next level.
         if (PChar.Char.level < PChar.maxLevel && PChar.Char.currXP >= PChar.Char.GetlevelEXP(PChar.Char.level + 1))
@@ -708,7 +708,7 @@ public static class PChar
         {
             GameObject.FindGameObjectWithTag("GalaxyMap").GetComponent<GalaxyMap>().RevealConnectedSectors();
         }
-        SoundSys.PlaySound(8, false);
+        SoundSys.PlaySound(SoundID.Beep4, false);
     }
 
     /// <summary>
@@ -956,20 +956,7 @@ public static class PChar
             int repRank = PChar.GetRepRank(i);
             string factionName = FactionDB.GetFaction(i).factionName;
             text += "\n\n";
-            text = string.Concat(new object[]
-            {
-                text,
-                factionName,
-                ": ",
-                FactionDB.GetRelationName(PChar.Char.rep.value[i]),
-                " <b>(",
-                ColorSys.gray,
-                "<size=14>",
-                PChar.Char.rep.value[i],
-                " / ",
-                FactionDB.GetNextRankPoints(repRank),
-                "</size></color>)</b><size=14>\n"
-            });
+            text = text + factionName + ": " + FactionDB.GetRelationName(PChar.Char.rep.value[i]) + " <b>(" + ColorSys.gray + "<size=14>" + PChar.Char.rep.value[i] + " / " + FactionDB.GetNextRankPoints(repRank) + "</size></color>)</b><size=14>\n";
             string pricesEffect = ColorSys.darkGray + Lang.Get(5, 28) + "</color>";
             string rewardsEffect = pricesEffect;
             if (repRank > 0)
@@ -1043,15 +1030,7 @@ public static class PChar
             colorPrefix = ColorSys.infoNeg + "<b>";
             signPrefix = "";
         }
-        string floatingText = string.Concat(new object[]
-        {
-            factionName,
-            ": ",
-            colorPrefix,
-            change,
-            "</b></color> ",
-            Lang.Get(5, 33)
-        });
+        string floatingText = factionName + ": " + colorPrefix + change + "</b></color> " + Lang.Get(5, 33);
         string message = factionName + ": " + signPrefix + change + " " + Lang.Get(5, 33);
         if (hasShip)
         {
@@ -1061,18 +1040,10 @@ public static class PChar
         bool reachedTopRank = false;
         if (repRank != PChar.GetRepRank(factionID))
         {
-            SideInfo.AddMsg(string.Concat(new object[]
-            {
-                factionName,
-                " ",
-                Lang.Get(5, 34),
-                " <b>",
-                FactionDB.GetRelationName(PChar.Char.rep.value[factionID]),
-                "</b>"
-            }));
+            SideInfo.AddMsg(factionName + " " + Lang.Get(5, 34) + " <b>" + FactionDB.GetRelationName(PChar.Char.rep.value[factionID]) + "</b>");
             if (repRank < PChar.GetRepRank(factionID))
             {
-                SoundSys.PlaySound(4, true);
+                SoundSys.PlaySound(SoundID.Notification, true);
             }
             rankChanged = true;
             PerkDB.VerifyUnlockByReputation(factionID, PChar.GetRepRank(factionID));
@@ -1094,15 +1065,7 @@ public static class PChar
                 // Allies use the text color prefix computed from the primary change's sign, even
                 // though their own change may differ in sign.
                 int allyChange = PChar.Char.rep.ApplyRepChange(allyID, baseAmount / 2, allowSkills);
-                floatingText = string.Concat(new object[]
-                {
-                    factionName,
-                    ": ",
-                    colorPrefix,
-                    allyChange,
-                    "</b></color> ",
-                    Lang.Get(5, 33)
-                });
+                floatingText = factionName + ": " + colorPrefix + allyChange + "</b></color> " + Lang.Get(5, 33);
                 string allyMessage = factionName + ": " + signPrefix + allyChange + " " + Lang.Get(5, 33);
                 if (hasShip)
                 {
@@ -1111,18 +1074,10 @@ public static class PChar
                 SideInfo.AddMsg(allyMessage);
                 if (repRank != PChar.GetRepRank(allyID))
                 {
-                    SideInfo.AddMsg(string.Concat(new object[]
-                    {
-                        factionName,
-                        " ",
-                        Lang.Get(5, 34),
-                        " <b>",
-                        FactionDB.GetRelationName(PChar.Char.rep.value[allyID]),
-                        "</b>"
-                    }));
+                    SideInfo.AddMsg(factionName + " " + Lang.Get(5, 34) + " <b>" + FactionDB.GetRelationName(PChar.Char.rep.value[allyID]) + "</b>");
                     if (repRank < PChar.GetRepRank(allyID))
                     {
-                        SoundSys.PlaySound(4, true);
+                        SoundSys.PlaySound(SoundID.Notification, true);
                     }
                     rankChanged = true;
                     PerkDB.VerifyUnlockByReputation(allyID, PChar.GetRepRank(allyID));
@@ -1152,15 +1107,7 @@ public static class PChar
                 factionName = enemyFactions[j].factionName;
                 repRank = PChar.GetRepRank(enemyID);
                 enemyChange = PChar.Char.rep.ApplyRepChange(enemyID, enemyAmount, allowSkills);
-                floatingText = string.Concat(new object[]
-                {
-                    factionName,
-                    ": ",
-                    colorPrefix,
-                    enemyChange,
-                    "</b></color> ",
-                    Lang.Get(5, 33)
-                });
+                floatingText = factionName + ": " + colorPrefix + enemyChange + "</b></color> " + Lang.Get(5, 33);
                 string enemyMessage = factionName + ": " + signPrefix + enemyChange + " " + Lang.Get(5, 33);
                 if (PChar.ss)
                 {
@@ -1169,18 +1116,10 @@ public static class PChar
                 SideInfo.AddMsg(enemyMessage);
                 if (repRank != PChar.GetRepRank(enemyID))
                 {
-                    SideInfo.AddMsg(string.Concat(new object[]
-                    {
-                        factionName,
-                        " ",
-                        Lang.Get(5, 34),
-                        " <b>",
-                        FactionDB.GetRelationName(PChar.Char.rep.value[enemyID]),
-                        "</b>"
-                    }));
+                    SideInfo.AddMsg(factionName + " " + Lang.Get(5, 34) + " <b>" + FactionDB.GetRelationName(PChar.Char.rep.value[enemyID]) + "</b>");
                     if (repRank < PChar.GetRepRank(enemyID))
                     {
-                        SoundSys.PlaySound(4, true);
+                        SoundSys.PlaySound(SoundID.Notification, true);
                     }
                     rankChanged = true;
                     PerkDB.VerifyUnlockByReputation(enemyID, PChar.GetRepRank(enemyID));
@@ -1317,16 +1256,7 @@ public static class PChar
         for (int i = 1; i < 7; i++)
         {
             int fleetSpaceUsed = GameManager.predefinitions.shipClassDefinitions[i - 1].fleetSpaceUsed;
-            text = string.Concat(new object[]
-            {
-                text,
-                "\n",
-                labelColor,
-                Lang.Get(5, 100 + i),
-                ":</color> <b>",
-                fleetSpaceUsed,
-                "</b>"
-            });
+            text = text + "\n" + labelColor + Lang.Get(5, 100 + i) + ":</color> <b>" + fleetSpaceUsed + "</b>";
         }
         return text + "</size>";
     }
