@@ -593,7 +593,7 @@ public class SpaceShip : Entity {
 
         if (tf.GetChild(2).GetChild(0).GetComponent<Collider>().GetType() == typeof(MeshCollider)) {
             MeshCollider m = this.gameObject.AddComponent<MeshCollider>();
-            MeshCollider cm = base.transform.GetChild(2).GetChild(0).GetComponent<MeshCollider>();
+            MeshCollider cm = transform.GetChild(2).GetChild(0).GetComponent<MeshCollider>();
             m.convex = cm.convex;
             m.sharedMesh = cm.sharedMesh;
             Destroy(cm);
@@ -601,7 +601,7 @@ public class SpaceShip : Entity {
 
         if (tf.GetChild(2).GetChild(0).GetComponent<Collider>().GetType() == typeof(CapsuleCollider)) {
             CapsuleCollider c = this.gameObject.AddComponent<CapsuleCollider>();
-            CapsuleCollider cc = base.transform.GetChild(2).GetChild(0).GetComponent<CapsuleCollider>();
+            CapsuleCollider cc = transform.GetChild(2).GetChild(0).GetComponent<CapsuleCollider>();
             c.center = cc.center;
             c.radius = cc.radius;
             c.height = cc.height;
@@ -1340,7 +1340,7 @@ public class SpaceShip : Entity {
     // =========================================
     private bool ShowShieldFX(Vector3 point, int soundMode) {
         if (shieldHitFX != null) {
-            bool playSound = (soundMode == 1 || soundMode == 4) ? true : playSoundCont == 1 ? true : false;
+            bool playSound = soundMode == 1 || soundMode == 4 || playSoundCont == 1;
 
             Transform impactFX = GameManager.instance.SpawnFX(
                 shieldObjType,
